@@ -1,0 +1,9 @@
+using AppKit;
+
+namespace App
+{
+    public interface IIconProvider
+    {
+        NSImage Icon { get; }
+    }
+}
