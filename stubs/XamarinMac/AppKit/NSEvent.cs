@@ -1,0 +1,24 @@
+// Stand-in for macOS AppKit: events. The stand-in host has no keyboard attached to its event system, so
+// no modifier key is ever held.
+using Foundation;
+
+namespace AppKit
+{
+	/// <summary>
+	/// An input event.
+	/// </summary>
+	public class NSEvent : NSObject
+	{
+		NSEvent()
+		{
+		}
+
+		/// <summary>
+		/// The modifier keys held now.
+		/// </summary>
+		public static NSEventModifierMask CurrentModifierFlags
+		{
+			get { return 0; }
+		}
+	}
+}

@@ -1,0 +1,42 @@
+// Stand-in for macOS Security: a keychain record is a plain object holding the item attributes set on it.
+using System;
+using Foundation;
+
+namespace Security
+{
+	/// <summary>
+	/// The attributes of a keychain item, used to add, find and update items.
+	/// </summary>
+	public class SecRecord
+	{
+		public SecRecord(SecKind secKind)
+		{
+			Kind = secKind;
+		}
+
+		/// <summary>
+		/// The item class.
+		/// </summary>
+		internal SecKind Kind { get; private set; }
+
+		/// <summary>
+		/// The service the item belongs to.
+		/// </summary>
+		public string Service { get; set; }
+
+		/// <summary>
+		/// The account name.
+		/// </summary>
+		public string Account { get; set; }
+
+		/// <summary>
+		/// The secret (the password bytes).
+		/// </summary>
+		public NSData ValueData { get; set; }
+
+		internal SecRecord Clone()
+		{
+			return new SecRecord(Kind) { Service = Service, Account = Account, ValueData = ValueData == null ? null : NSData.FromArray(ValueData.ToArray()) };
+		}
+	}
+}
