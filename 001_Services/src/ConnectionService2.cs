@@ -232,7 +232,7 @@ namespace App
 			{
 				if (ConnectionHandlerRegistry.IsSupported(connection.ConnectionType, connection.ConnectionSubType))
 				{
-					return ConnectionHandlerRegistry.CanHandle(connection);
+					return ConnectionHandlerRegistry.IsSupported(connection);
 				}
 				return false;
 			}

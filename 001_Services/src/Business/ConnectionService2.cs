@@ -294,7 +294,7 @@ namespace App
 
 		public static Connection CreateConnectionByName(string name, string subType)
 		{
-			foreach (ConnectionHandler handler in ConnectionHandlerRegistry.All)
+			foreach (ConnectionHandler handler in ConnectionHandlerRegistry.Handlers)
 			{
 				if (string.Equals(((ISubTypedDocumentHandler)handler).Name, name, StringComparison.CurrentCultureIgnoreCase))
 				{
@@ -337,7 +337,7 @@ namespace App
 		{
 			if (useTemplate)
 			{
-				Connection connection = TemplateManager.CreateFromTemplate(connectionType, string.Empty, true, string.Empty);
+				Connection connection = TemplateManager.LoadTemplate(connectionType, string.Empty, true, string.Empty);
 				if (connection != null)
 				{
 					return connection;

@@ -664,7 +664,7 @@ namespace App
 				return null;
 			}
 
-			if (QuickConnectHelper.OpenQuickConnect(new QuickConnectOptions() { TabTitle = tabTitle, HostName = hostname, Port = port, UserName = userName, Domain = domain, Password = StringUtils.ToSecureString(password), QuickConnectType = templateID }))
+			if (QuickConnectHelper.OpenQuickConnect(new QuickConnectOptions() { TabTitle = tabTitle, HostName = hostname, Port = Convert.ToInt32(port), UserName = userName, Domain = domain, Password = StringUtils.ToSecureString(password), QuickConnectType = templateID }))
 			{
 				return 0;
 			}
@@ -700,7 +700,7 @@ namespace App
 			{
 				if (connection.ConnectionType != ConnectionType.Group)
 				{
-					if (ConnectionHandlerRegistry.IsProtocolConnection(connection.ConnectionType, connection.ConnectionSubType))
+					if (ConnectionHandlerRegistry.IsSupported(connection.ConnectionType, connection.ConnectionSubType))
 					{
 						return connection;
 					}

@@ -109,7 +109,7 @@ namespace App
 
         private static void ApplyPrivateKey(Connection connection)
         {
-            var handler = ConnectionHandlerRegistry.GetHandler(connection);
+            var handler = ConnectionHandlerRegistry.FindHandler(connection);
             if (handler == null || !handler.SupportPrivateKey)
             {
                 return;

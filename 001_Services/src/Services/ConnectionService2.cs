@@ -207,7 +207,7 @@ namespace App
             {
                 connection.Document.Data = FileUtils.ReadAllBytes(fileName);
                 connection.Document.Filename = Path.GetFileName(fileName);
-                SaveConnection(DataSourceManager.CurrentDataSource, connection);
+                SaveConnection(DataSourceManager.CurrentDataSource, connection, null);
                 return;
             }
 
@@ -221,7 +221,7 @@ namespace App
                     if (connection.Document.Filename == filename || connection.Document.Filename == fileName) { return; }
 
                     connection.Document.Filename = connection.Document.DocumentDataMode == DocumentDataMode.FullPath ? fileName : filename;
-                    SaveConnection(DataSourceManager.CurrentDataSource, connection);
+                    SaveConnection(DataSourceManager.CurrentDataSource, connection, null);
                 }
             }
         }

@@ -88,6 +88,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             get { return DataSourceUsage.All; }
         }
 
+        public bool EnableDaldevelOnlineDrive { get; set; }
+
         public string FileName
         {
             get { return this.fileName; }
@@ -358,7 +360,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             base.RefreshBatchConnections();
         }
 
-        public override bool SaveConnection(Connection cx)
+        public override bool? SaveConnection(Connection cx)
         {
             List<Connection> connections;
             if (this.IsBatching)

@@ -10,13 +10,12 @@ namespace App
 {
     public sealed partial class RdmsServerClient : DataSourceBase2
     {
-        public RDMSConnectionDataSource DataSource { get; set; }
         
         #region Backup
 
         public BaseResultEntity SaveBackupJob(BackupJobEntity job)
         {
-            return ExecuteResult<SaveInfoEntity>(new DataRequest<SaveInfoEntity>(() => DataSource.RunBackupJob(job)));
+            return ExecuteResult<SaveInfoEntity>(new DataRequest<SaveInfoEntity>(() => BackupService.RunBackupJob(job)));
         }
 
         #endregion

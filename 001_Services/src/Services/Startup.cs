@@ -255,7 +255,7 @@ namespace App
 
             if (dataSource.CanGoOnline() || dataSource.IsGoingOnline)
             {
-                dataSource.State = DataSourceBase.OpeningState;
+                dataSource.ConnectionStatus = DataSourceBase.OpeningState;
                 return true;
             }
 
@@ -323,7 +323,7 @@ namespace App
 
         private static bool PingVpnHost(Connection connection, ref OpenResult2 onlineState)
         {
-            if (string.IsNullOrEmpty(ConnectionHandlerRegistry.GetHostName(connection)))
+            if (string.IsNullOrEmpty(ConnectionHandlerRegistry.GetHostName2(connection)))
             {
                 Logger.LogMessage(Messages.UnableToDetectTheHostAvailability);
                 return false;

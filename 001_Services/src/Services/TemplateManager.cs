@@ -203,6 +203,11 @@ namespace App
             target.ID = source.ID;
         }
 
+        public static Connection CreateDefaultTemplate()
+        {
+            return LoadTemplate(ConnectionType.RDPConfigured, string.Empty, false, string.Empty);
+        }
+
         public static Connection LoadTemplate(string typeId, bool nullIfMissing, string defaultGroup, bool asNewConnection = false)
         {
             return LoadTemplate(typeId, (string)null, nullIfMissing, defaultGroup, asNewConnection);
@@ -222,7 +227,7 @@ namespace App
 
         public static Connection LoadTemplate(ConnectionType connectionType, string subType, bool nullIfMissing, string defaultGroup)
         {
-            return LoadTemplate(ConnectionHandlerRegistry.BuildTypeKey(connectionType, subType), nullIfMissing, defaultGroup, true);
+            return LoadTemplate(ConnectionHandlerRegistry.BuildHandlerKey(connectionType, subType), nullIfMissing, defaultGroup, true);
         }
 
         public static Connection LoadTemplate(GroupConnectionType groupType, string subType, bool nullIfMissing, string defaultGroup)

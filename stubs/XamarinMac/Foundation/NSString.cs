@@ -52,7 +52,9 @@ namespace Foundation
 			var slash = value.IndexOf('/');
 			var user = slash < 0 ? value.Substring(1) : value.Substring(1, slash - 1);
 			var rest = slash < 0 ? string.Empty : value.Substring(slash);
-			var home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+			var home = Environment.GetEnvironmentVariable("HOME");
+			if (string.IsNullOrEmpty(home))
+				home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
 			if (user.Length > 0)
 			{
 				var parent = Path.GetDirectoryName(home.TrimEnd('/'));

@@ -298,9 +298,9 @@ namespace App
 
 		public static void RaiseChanged()
 		{
-			if (ConnectionService2.changeHandlers != null)
+			if (ConnectionService2.StateChanged != null)
 			{
-				ConnectionService2.changeHandlers();
+				ConnectionService2.StateChanged();
 			}
 		}
 

@@ -373,6 +373,31 @@ namespace App
 			return address;
 		}
 		
+		public static ConnectionLogCloseMode GetConnectionLogCloseMode(Daldevel.RemoteDesktopManager.ConnectionType connectionType, string connectionSubType)
+		{
+			ConnectionHandler handler = FindHandler(connectionType, connectionSubType);
+			if (handler == null) return ConnectionLogCloseMode.None;
+			return handler.SupportLogCloseEmbedded;
+		}
+		
+		public static ConnectionLogCloseMode GetConnectionLogClosePartialMode(Daldevel.RemoteDesktopManager.ConnectionType connectionType, string connectionSubType)
+		{
+			ConnectionHandler handler = FindHandler(connectionType, connectionSubType);
+			if (handler == null) return ConnectionLogCloseMode.None;
+			return handler.SupportLogCloseExternal;
+		}
+		
+		public static bool SupportsMode(Daldevel.RemoteDesktopManager.Business.Connection connection)
+		{
+			ConnectionHandler handler = FindHandler(connection);
+			return handler != null && handler.SupportEmbedded;
+		}
+		
+		public static string GetConnectionTypeSvgPath(Daldevel.RemoteDesktopManager.Business.Connection connection)
+		{
+			return BuildHandlerKey(connection) + ".svg";
+		}
+		
 		public static Daldevel.RemoteDesktopManager.Business.DataPrivateKey GetPrivateKey(Daldevel.RemoteDesktopManager.Business.Connection connection, bool resolve = true)
 		{
 			if (connection == null) return null;

@@ -92,7 +92,7 @@ namespace App{
 
                 parameters = new IDbDataParameter[] {
                     this.Database.CreateParameter(StringTable.DecodeString(34640), this.Database.ToDbValue(user.UserAccount.ID, null)),
-                    this.Database.CreateParameter(StringTable.DecodeString(55236), this.GetDisplayName(user)),
+                    this.Database.CreateParameter(StringTable.DecodeString(55236), GetDisplayName(user)),
                     this.Database.CreateParameter(StringTable.DecodeString(55255), user.UserAccount.IsTemplate),
                     this.Database.CreateParameter(StringTable.DecodeString(55278), user.UserAccount.Email),
                     this.Database.CreateParameter(StringTable.DecodeString(39598), user.GetMetaData().ToXml()),
@@ -110,7 +110,7 @@ namespace App{
 
                 parameters = new IDbDataParameter[] {
                     this.Database.CreateParameter(StringTable.DecodeString(34640), this.Database.ToDbValue(user.UserAccount.ID, null)),
-                    this.Database.CreateParameter(StringTable.DecodeString(55236), this.GetDisplayName(user)),
+                    this.Database.CreateParameter(StringTable.DecodeString(55236), GetDisplayName(user)),
                     this.Database.CreateParameter(StringTable.DecodeString(55255), user.UserAccount.IsTemplate),
                     this.Database.CreateParameter(StringTable.DecodeString(55278), user.UserAccount.Email),
                     this.Database.CreateParameter(StringTable.DecodeString(39598), user.GetMetaData().ToXml()),

@@ -130,14 +130,14 @@ namespace App
                     break;
             }
 
-            if (!db.SaveConnection(connection))
+            if (db.SaveConnection(connection) == null)
                 return false;
 
             Logger.OnConnectionSaved(connection);
 
             connection.Dispose();
 
-            if (!db.IsConnected)
+            if (!db.IsConnected())
             {
                 ResetConnectionCounters();
             }
@@ -219,7 +219,7 @@ namespace App
                     return new CredentialInfo();
             }
 
-            return ConnectionHandlerRegistry.ExtractCredentialFromConnection(connection, maximumRedirection);
+            return ConnectionHandlerRegistry.GetCredentialInfo(connection, resolveDynamicConnection);
         }
 
         public static DataConnectionString GetDataConnectionString(Connection connection, bool resolveDynamicConnection)
@@ -235,7 +235,7 @@ namespace App
                     return null;
             }
 
-            return ConnectionHandlerRegistry.ExtractDataConnectionStringFromDescriptor(connection, resolveDynamicConnection);
+            return ConnectionHandlerRegistry.GetConnectionString(connection, resolveDynamicConnection);
         }
 
         public static DataPrivateKey GetDataPrivateKey(Connection connection, bool resolveDynamicConnection)
@@ -251,7 +251,7 @@ namespace App
                     return null;
             }
 
-            return ConnectionHandlerRegistry.ExtractPrivateKeyFromDescriptor(connection, resolveDynamicConnection);
+            return ConnectionHandlerRegistry.GetPrivateKey(connection, resolveDynamicConnection);
         }
 
         public static string GetDataPassword(Connection connection, bool resolveDynamicConnection)
@@ -267,7 +267,7 @@ namespace App
                     return null;
             }
 
-            return ConnectionHandlerRegistry.ExtractPasswordFromDescriptor(connection, resolveDynamicConnection);
+            return ConnectionHandlerRegistry.GetPassword(connection, resolveDynamicConnection);
         }
 
         public static string GetDataSummary(Connection connection, bool resolveDynamicConnection)
@@ -305,7 +305,7 @@ namespace App
                     return null;
             }
 
-            return ConnectionHandlerRegistry.ExtractDomainFromDescriptor(connection, resolveDynamicConnection);
+            return ConnectionHandlerRegistry.GetDomain(connection, resolveDynamicConnection);
         }
 
         public static string GetSoftwareSerial(Connection connection)
@@ -334,7 +334,7 @@ namespace App
                     return null;
             }
 
-            return ConnectionHandlerRegistry.ExtractUserNameFromDescriptor(connection);
+            return ConnectionHandlerRegistry.GetUserName(connection);
         }
 
         public static string GetDataServer(Connection connection, bool resolveDynamicConnection)
@@ -350,7 +350,7 @@ namespace App
                     return null;
             }
 
-            return ConnectionHandlerRegistry.ExtractServerFromDescriptor(connection, resolveDynamicConnection);
+            return ConnectionHandlerRegistry.GetHostAddress(connection);
         }
 
         #endregion

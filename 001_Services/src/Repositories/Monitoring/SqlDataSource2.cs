@@ -12,10 +12,6 @@ namespace App
 {
     public abstract partial class SqlDataSource2 : DataSourceBase
     {
-        public int CommandTimeout { get; set; }
-
-        internal virtual string SQLTablePrefix => string.Empty;
-
         #region Query Methods
 
         /// <summary>
@@ -219,7 +215,7 @@ namespace App
 
                     using (var command = this.BuildPageCommand(connection, false))
                     {
-                        using (Profiler.Begin(this.BuildCommandText(command), true, ProfilerLevel.Verbose))
+                        using (Profiler.Begin(BuildCommandText(command), true, ProfilerLevel.Verbose))
                         {
                             records = this.LoadConnections(command, out connections, out repositoryPermission, out totalUsers, out repository);
                         }
@@ -262,7 +258,7 @@ namespace App
 
         public DataTable ExecuteDataTable(string sql, IDbDataParameter[] param = null)
         {
-            using (Profiler.Begin(this.BuildCommandText(sql), true, ProfilerLevel.Verbose))
+            using (Profiler.Begin(BuildCommandText(sql), true, ProfilerLevel.Verbose))
             {
                 using (var connection = this.OpenConnection(null, false))
                 {
@@ -289,7 +285,7 @@ namespace App
 
         public DataTable ExecuteDataTable(string sql, IDbDataParameter[] param, string repositoryID)
         {
-            using (Profiler.Begin(this.BuildCommandText(sql), true, ProfilerLevel.Verbose))
+            using (Profiler.Begin(BuildCommandText(sql), true, ProfilerLevel.Verbose))
             {
                 using (var connection = this.CreateConnection(repositoryID))
                 {
@@ -312,7 +308,7 @@ namespace App
             if (connection == null)
                 return null;
 
-            using (Profiler.Begin(this.BuildCommandText(sql), true, ProfilerLevel.Verbose))
+            using (Profiler.Begin(BuildCommandText(sql), true, ProfilerLevel.Verbose))
             {
                 using (var command = this.CreateDbCommand(sql, connection))
                 {
@@ -333,7 +329,7 @@ namespace App
             if (transaction == null)
                 return null;
 
-            using (Profiler.Begin(this.BuildCommandText(sql), true, ProfilerLevel.Verbose))
+            using (Profiler.Begin(BuildCommandText(sql), true, ProfilerLevel.Verbose))
             {
                 using (var command = CreateDbCommand(sql, transaction.Connection))
                 {

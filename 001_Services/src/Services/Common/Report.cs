@@ -578,7 +578,7 @@ namespace App
             List<ConnectionHandler> exportedConnectionHandlers,
             HtmlExportOptions options)
         {
-            var connectionHandler = ConnectionHandlerRegistry.FindDescriptor(connection.ConnectionType, connection.ConnectionSubType);
+            var connectionHandler = ConnectionHandlerRegistry.FindHandler(connection.ConnectionType, connection.ConnectionSubType);
 
             if (connectionHandler != null)
             {

@@ -887,6 +887,49 @@ CREATE TABLE `tbl_group_comp` (
             return new MySqlParameter();
         }
 
+        /// <summary>
+        /// INSERT of one connection log row; the parameters are named after the columns.
+        /// </summary>
+        internal static readonly string sInsertConnectionLogMessageText =
+            "INSERT INTO ConnectionLog (ID, User_Name, Machine_Name, Message, Message_Type, Connection_Name, Connection_Type_Name, Connection_ID, Start_Date_Time, End_Date_Time, Start_Date_Time_UTC, End_Date_Time_UTC, Group_Name, Comment, Logged_User_Name, Log_Date_Time, Prompt, Host, Close_Prompt, Managed_Credential_Mode, User_Info_ID, Close_mode, Active_Time, Is_Embedded, Reference_ID, Reserved1, Reserved2, Is_Template, VaultID) " +
+            "VALUES (?ID, ?User_Name, ?Machine_Name, ?Message, ?Message_Type, ?Connection_Name, ?Connection_Type_Name, ?Connection_ID, ?Start_Date_Time, ?End_Date_Time, ?Start_Date_Time_UTC, ?End_Date_Time_UTC, ?Group_Name, ?Comment, ?Logged_User_Name, ?Log_Date_Time, ?Prompt, ?Host, ?Close_Prompt, ?Managed_Credential_Mode, ?User_Info_ID, ?Close_mode, ?Active_Time, ?Is_Embedded, ?Reference_ID, ?Reserved1, ?Reserved2, ?Is_Template, ?VaultID)";
+
+        /// <summary>
+        /// Creates a typed MySQL parameter without value.
+        /// </summary>
+        public IDbDataParameter CreateParameter(string name, MySqlDbType dbType)
+        {
+            return new MySqlParameter(name, dbType);
+        }
+
+        /// <summary>
+        /// Creates a typed MySQL parameter of a given size (-1 or 0: no size) without value.
+        /// </summary>
+        public IDbDataParameter CreateParameter(string name, MySqlDbType dbType, int size)
+        {
+            return size > 0 ? new MySqlParameter(name, dbType, size) : new MySqlParameter(name, dbType);
+        }
+
+        /// <summary>
+        /// Name of the MySQL account standing for a Windows account ("DOMAIN\user"): the characters that would need
+        /// escaping in a quoted account name (backslash, quotes, backquote) become '_', so that the same name is
+        /// created, granted and dropped whatever quoting the statement uses.
+        /// </summary>
+        public static string EncodeAsTSql(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return string.Empty;
+            }
+
+            StringBuilder builder = new StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                builder.Append(c == '\\' || c == '\'' || c == '"' || c == '`' ? '_' : c);
+            }
+            return builder.ToString();
+        }
+
         protected override RepositoryBase CreateSchemaUpgrader()
         {
             return new MySqlUserDataSource();

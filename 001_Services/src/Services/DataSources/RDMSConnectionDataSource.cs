@@ -481,6 +481,41 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             get { return this.clientWebApi; }
         }
 
+        /// <summary>
+        /// The repository whose entries the offline cache holds, read when no cache id is known yet.
+        /// </summary>
+        [XmlIgnore]
+        public RepositoryCacheInfo CachedRepository { get; set; }
+
+        /// <summary>
+        /// The second factor of the user was checked in this session.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsTwoFactorChecked { get; set; }
+
+        /// <summary>
+        /// Keeps the session on the server open when the keep alive timer elapses (otherwise it is closed).
+        /// </summary>
+        public bool RefreshLogout { get; set; }
+
+        /// <summary>
+        /// Id of the repository opened on the server.
+        /// </summary>
+        [XmlIgnore]
+        public string RepositoryID { get; set; }
+
+        private string CacheID
+        {
+            get { return this.ConnectionCacheID; }
+            set { this.ConnectionCacheID = value; }
+        }
+
+        private SessionCachingType cachingType
+        {
+            get { return this.CachingType; }
+            set { this.CachingType = value; }
+        }
+
         #endregion
 
         #region Methods
@@ -847,6 +882,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             return base.HasServerChanges();
+        }
+
+        private bool IsCacheVersionValid(byte[] version)
+        {
+            return version == null || this.IsCurrentVersion(version);
         }
 
         public bool IsServerVersionAtLeast(string version, bool defaultValue = true)
@@ -2709,7 +2749,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             DuoSettingsEntity duoContext = this.Client.GetDuoSettings();
-            Duo.ConfigureFrame(duoContext.IntegrationKey, duoContext.SecretKey, duoContext.ApiHostname);
+            Daldevel.RemoteDesktopManager.Duo.ConfigureFrame(duoContext.IntegrationKey, duoContext.SecretKey, duoContext.ApiHostname);
 
             DuoAuthenticationResult duoResult = Diagnostics2.Dialogs.ShowDuoAuthentication(
                 device,
@@ -2958,6 +2998,134 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 Logger.HandleError(ex);
             }
         }
+        #endregion
+
+        #region Server calls
+
+        // Calls of the web API of the server, logging on first when needed; the second factor, code and
+        // server info calls are made while logging on, so they go through the session as it stands. Offline,
+        // there is no answer.
+
+        public SaveInfoEntity SaveConnection(ConnectionInfoEntity connection)
+        {
+            return this.clientWebApi.WebService?.SaveConnection(connection);
+        }
+
+        public SaveInfoEntity SaveConnectionOverride(ConnectionOverrideInfoEntity connection)
+        {
+            return this.clientWebApi.WebService?.SaveConnectionOverride(connection);
+        }
+
+        public SaveInfoEntity SaveConnections(ConnectionInfoEntity[] connections)
+        {
+            return this.clientWebApi.WebService?.SaveConnections(connections);
+        }
+
+        public SaveInfoEntity SaveDataSourceSettings(DataSourceSettingsEntity settings)
+        {
+            return this.clientWebApi.WebService?.SaveDataSourceSettings(settings);
+        }
+
+        public BaseResultEntity SaveFolder(GroupInfoEntity folder)
+        {
+            return this.clientWebApi.WebService?.SaveFolder(folder);
+        }
+
+        public SaveInfoEntity SaveJumpConnection(string jumpId)
+        {
+            return this.clientWebApi.WebService?.SaveJumpConnection(jumpId);
+        }
+
+        public BaseResultEntity SaveRepository(RepositoryEntity repository)
+        {
+            return this.clientWebApi.WebService?.SaveRepository(repository);
+        }
+
+        public InfoDataEntity<SaveResult> SaveRepositoriesAssignments(Guid idRepository, RepositoryAssignmentEntity[] assignments)
+        {
+            return this.clientWebApi.WebService?.SaveRepositoriesAssignments(idRepository, assignments);
+        }
+
+        public InfoDataEntity<SaveResult> ReplaceRepositoryAssignments(Guid idRepository, RepositoryAssignmentEntity[] assignments)
+        {
+            return this.clientWebApi.WebService?.ReplaceRepositoryAssignments(idRepository, assignments);
+        }
+
+        public BaseResultEntity SaveRole(RoleEntity role, SaveRoleElement action)
+        {
+            return this.clientWebApi.WebService?.SaveRole(role, action);
+        }
+
+        public BaseResultEntity SaveRoleAssignment(Guid idRole, RoleAssignment[] assignments)
+        {
+            return this.clientWebApi.WebService?.SaveRoleAssignment(idRole, assignments);
+        }
+
+        public BaseResultEntity SaveSecurityGroupAssignments(Guid idSecurityGroup, SecurityGroupAssignment[] assignments)
+        {
+            return this.clientWebApi.WebService?.SaveSecurityGroupAssignments(idSecurityGroup, assignments);
+        }
+
+        public InfoMultipleDataEntity<SaveInfoItem> SaveSubscriptions(SubscriptionEntity[] subscriptions)
+        {
+            return this.clientWebApi.WebService?.SaveSubscriptions(subscriptions);
+        }
+
+        public SaveInfoEntity SaveTodo(TodoEntity todo)
+        {
+            return this.clientWebApi.WebService?.SaveTodo(todo);
+        }
+
+        public BaseResultEntity SaveTwoFactorInfo(TwoFactorInfo twoFactorInfo)
+        {
+            return this.clientWebApi.CurrentWebClient?.SaveTwoFactorInfo(twoFactorInfo);
+        }
+
+        public BaseResultEntity SaveTwoFactorInfo(string userId, TwoFactorInfo twoFactorInfo)
+        {
+            return this.clientWebApi.CurrentWebClient?.SaveTwoFactorInfo(userId, twoFactorInfo);
+        }
+
+        public BaseResultEntity SaveUser(UserEntity user, SaveUserElement action)
+        {
+            return this.clientWebApi.WebService?.SaveUser(user, action);
+        }
+
+        public BaseResultEntity SaveUserRoaming(UserRoamingSettingModel model)
+        {
+            return this.clientWebApi.WebService?.SaveUserRoaming(model);
+        }
+
+        public BaseResultEntity DeleteByKey(string key)
+        {
+            return this.clientWebApi.WebService?.DeleteByKey(key);
+        }
+
+        public BaseResultEntity Synchronize()
+        {
+            return this.clientWebApi.CurrentWebClient?.Synchronize();
+        }
+
+        public BaseResultEntity Synchronize(string userName, string password)
+        {
+            return this.clientWebApi.CurrentWebClient?.Synchronize(userName, password);
+        }
+
+        public BaseResultEntity Synchronize(Guid id, string userName, string password)
+        {
+            return this.clientWebApi.CurrentWebClient?.Synchronize(id, userName, password);
+        }
+
+        public InfoDataEntity<ServerInfoEntity> QueryInfo()
+        {
+            return this.clientWebApi.CurrentWebClient?.QueryInfo();
+        }
+
+        public InfoDataEntity<ServerInfoEntity> QueryInfo(string userName, string password)
+        {
+            return this.clientWebApi.CurrentWebClient?.QueryInfo(userName, password);
+        }
+
         #endregion
 
         private sealed class ConnectionItem

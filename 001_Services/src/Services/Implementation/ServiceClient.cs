@@ -109,11 +109,6 @@ namespace App
 	        return this.ExecuteInfoMultiple<ConnectionHandbookPageSummary>(new DataRequest<InfoMultipleDataEntity<ConnectionHandbookPageSummary>>(() => this.Invoke<InfoMultipleDataEntity<ConnectionHandbookPageSummary>>("GetSummary", new object[] { connectionId })));
         }
 
-        public string DeleteConnectionLogs(DeleteConnectionLogFilter filter)
-        {
-	        return this.ExecuteInfo<string>(new DataRequest<InfoDataEntity<string>>(() => this.Invoke<InfoDataEntity<string>>("PurgeConnectionLog", new object[] { filter })));
-        }
-
         public string GetServerInfo()
         {
 	        return this.ExecuteInfo<string>(new DataRequest<InfoDataEntity<string>>(() => this.Invoke<InfoDataEntity<string>>("GetDefaultRdmFolder", new object[] { })));

@@ -72,7 +72,7 @@ namespace App
 
         public string[] QueryStrings(string sql, IDbDataParameter[] parameters)
         {
-            using (Profiler.Begin(this.BuildCommandText(sql), true, ProfilerLevel.None))
+            using (Profiler.Begin(BuildCommandText(sql), true, ProfilerLevel.None))
             {
                 using (IDbConnection cnn = this.OpenConnection(null, false))
                 {
@@ -82,7 +82,7 @@ namespace App
 
                         using (IDbCommand command = this.CreateDbCommand(sql, cnn))
                         {
-                            this.AddParameters(command, parameters);
+                            AddParameters(command, parameters);
                             this.ReplaceParameters(command);
 
                             List<string> users = new List<string>();
@@ -214,9 +214,9 @@ namespace App
                             {
                                 connectionWrappers.Add(new ConnectionRecord()
                                 {
-                                    ConnectionID = this.ReadGuid(reader, ordinal),
+                                    ConnectionID = ReadGuid(reader, ordinal),
                                     Value = reader.GetString(ordinalData),
-                                    SecurityGroup = this.ReadNullableGuid(reader, ordinalSecurityGroupId)
+                                    SecurityGroup = ReadNullableGuid(reader, ordinalSecurityGroupId)
                                 });
                             }
                             catch (Exception ex)
@@ -249,11 +249,11 @@ namespace App
                     this.CreateParameter(ConstSQLParams.AzureTenantId, this.ToDbValue((object)AuditConstants.DefaultRepositoryId, null)),
                     this.CreateParameter(ConstSQLParams.IsAd, this.ToDbValue(this.AzureTenantID, (object)AuditConstants.DefaultRepositoryId)),
                 };
-                query = string.Format(queryTmp, this.SQLTablePrefix, isNull);
+                query = string.Format(queryTmp, this.SQLTablePrefix, isNull, "@");
             }
             else
             {
-                query = string.Format(queryTmp, this.SQLTablePrefix, string.Empty);
+                query = string.Format(queryTmp, this.SQLTablePrefix, string.Empty, "@");
             }
             DataTable result = this.ExecuteDataTable(query, parameters);
 
@@ -304,7 +304,7 @@ namespace App
                 parameters.Add(this.CreateParameter(ConstSQLParams.Uuid, historyUUID));
 
 
-                return this.ExecuteScalar<string>(string.Format(query, this.SQLTablePrefix), parameters.ToArray());
+                return this.ExecuteScalar<string>(string.Format(query, this.SQLTablePrefix, "@"), parameters.ToArray());
             }
         }
         #endregion
@@ -459,7 +459,7 @@ namespace App
                         }
                         catch (Exception ex)
                         {
-                            this.RollbackQuietly(transaction);
+                            RollbackQuietly(transaction);
                             bool handled = Diagnostics2.Dialogs.LogError(ex.ToString(), false);
 
                             return false;
@@ -518,7 +518,7 @@ namespace App
                         }
                         catch (Exception ex)
                         {
-                            this.RollbackQuietly(transaction);
+                            RollbackQuietly(transaction);
                             bool handled = Logger.HandleException(ex);
                             Diagnostics2.Dialogs.WriteTrace(ex.ToString());
                             return null;
@@ -577,7 +577,7 @@ namespace App
                         }
                         catch (Exception ex)
                         {
-                            this.RollbackQuietly(transaction);
+                            RollbackQuietly(transaction);
                             bool handled = Logger.HandleException(ex);
                             Diagnostics2.Dialogs.WriteTrace(ex.ToString());
                             return false;

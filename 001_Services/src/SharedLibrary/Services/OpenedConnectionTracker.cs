@@ -73,7 +73,7 @@ namespace App
         {
             if (connectionResult == null) return;
             var connection = connectionResult.ConnectionResult.Connection;
-            LastOpenConnection = connection.CloneForAttachedConnection(true, false);
+            LastOpenConnection = connection.Clone(true, false);
             ms_dicID[connectionResult.ConnectionResult.ID.ToString()] = connection.ID.ToString();
             ms_listOpenedConnection.Add(connectionResult);
 

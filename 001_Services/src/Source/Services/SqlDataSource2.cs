@@ -93,7 +93,7 @@ namespace App {
                 return DataSourceManager.CreateDefaultSettings();
             }
 
-            base.DatabaseVersion = settingsTable.Rows[0]["Version"].ToString();
+            base.DatabaseVersion = Convert.ToInt32(settingsTable.Rows[0]["Version"]);
             string data = settingsTable.Rows[0]["Data"].ToString();
 
             if (string.IsNullOrEmpty(data) == true) {

@@ -298,7 +298,7 @@ namespace App
             {
                 return false;
             }
-            return ConnectionHandlerRegistry.IsConnected(connection);
+            return IsOnline(connection.VPN);
         }
 
         public static bool CanDisconnect(Connection connection)

@@ -20,6 +20,12 @@ namespace App
 		{
 			return KeywordExtractor.ExtractKeywordCollection(value, connections);
 		}
+		public static Connection GetCheckOutTarget(Connection connection)
+		{
+			System.Guid id;
+			if (connection == null || !System.Guid.TryParse(connection.CredentialConnectionID, out id)) return null;
+			return ConnectionService2.FindConnection(id, null);
+		}
 		#endregion
 	}
 }

@@ -310,7 +310,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         private List<Connection> BatchConnections { get; set; }
-        public override void LoadConnections()
+        public override Connection[] LoadConnections()
         {
             if (!this.IsBatchingMode)
             {
@@ -319,7 +319,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 this.BatchConnections.AddRange(connectionList);
             }
 
-            base.LoadConnections();
+            return base.LoadConnections();
         }
 
         public override void ClearCredentials()

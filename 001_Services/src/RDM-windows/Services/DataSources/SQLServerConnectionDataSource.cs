@@ -659,7 +659,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             sqlSource.AzureRedirectUri = this.AzureRedirectUri;
         }
 
-        public override bool Login()
+        public override void Login()
         {
             bool rValue;
             UserEntity data;
@@ -695,7 +695,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
             else
             {
-                rValue = base.Login();
+                base.Login(); rValue = this.IsLogged;
                 data = this.Security.GetCurrentUser();
             }
 
@@ -710,7 +710,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             CurrentUser2.OfflineHash = StringCipher.CreateHash(DevUtils.StringUtils.FromSecureString(this.ConnectionPassword));
             CurrentUser2.OfflineUserName = this.ConnectionUserName;
 
-            return rValue;
+            this.IsLogged = rValue;
         }
 
         public bool ValidateCredentials(string userName, SecureString password)
@@ -1321,7 +1321,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return true;
         }
 
-        protected override bool IsLoggingEnabled(Logger.OutputContext outputContext)
+        protected override bool IsLoggingEnabled(Logger.LogKey outputContext)
         {
             Dictionary<string, int> results = new Dictionary<string, int>();
             bool rValue = true;

@@ -158,7 +158,7 @@ namespace App
                 }
                 else
                 {
-                    var protocol = ConnectionHandlerRegistry.FindDescriptor(info.ConnectionType, info.ConnectionSubType);
+                    var protocol = ConnectionHandlerRegistry.FindHandler(info.ConnectionType, info.ConnectionSubType);
                     if (protocol != null)
                     {
                         var protocolKeys = protocol.GetCsvColumns(info);
@@ -188,7 +188,7 @@ namespace App
 
                     var row = new CsvRow(connectionNodes.Count);
                     csvWriter.AddRow(row);
-                    row.SetValue(0, ConnectionHandlerRegistry.GetConnectionTypeName(info));
+                    row.SetValue(0, ConnectionHandlerRegistry.GetTypeName(info));
                     row.SetValue(1, info.ConnectionSubType);
                     row.SetValue(2, info.SubMode.ToString(CultureInfo.InvariantCulture));
                     row.SetValue(3, info.Name);
@@ -254,7 +254,7 @@ namespace App
                     }
                     else
                     {
-                        var protocol = ConnectionHandlerRegistry.FindDescriptor(info.ConnectionType, info.ConnectionSubType);
+                        var protocol = ConnectionHandlerRegistry.FindHandler(info.ConnectionType, info.ConnectionSubType);
                         if (protocol != null)
                         {
                             var allowProtectedPassword = !CurrentUser2.AllowClearTextPasswordIfNoMasterPassword && CurrentUser2.DisabledTextPassword;
@@ -319,7 +319,7 @@ namespace App
                 var typeName = info.ConnectionType.ToString();
 
                 builder.AppendLine(string.Format(StringTable.DecodeString(971795), typeName));
-                builder.Append(FormatXmlElement(StringTable.DecodeString(1196), ConnectionHandlerRegistry.GetConnectionTypeName(info)));
+                builder.Append(FormatXmlElement(StringTable.DecodeString(1196), ConnectionHandlerRegistry.GetTypeName(info)));
                 builder.Append(FormatXmlElement(StringTable.DecodeString(1115), info.Name));
                 AppendXmlElement(builder, StringTable.DecodeString(894455), info.Group, true);
 
@@ -351,7 +351,7 @@ namespace App
                 }
                 else
                 {
-                    var protocol = ConnectionHandlerRegistry.FindDescriptor(info.ConnectionType, info.ConnectionSubType);
+                    var protocol = ConnectionHandlerRegistry.FindHandler(info.ConnectionType, info.ConnectionSubType);
                     if (protocol != null)
                         builder.AppendLine(protocol.ExportToXml(info));
                 }
@@ -675,7 +675,7 @@ namespace App
                             connection.Credentials.ClearTextConnectionString = string.Empty;
                         }
 
-                        connection.RepositoryID = ConnectionService2.CurrentDataSource.ID;
+                        connection.RepositoryID = ConnectionService2.CurrentDataSource.ID.ToString();
                         ConnectionService2.SaveConnection(ConnectionService2.CurrentDataSource, connection, connection.SharedTemplate);
                         progress.ReportProgress(savedCount);
                     }
@@ -1258,13 +1258,13 @@ namespace App
             List<Connection> connectionList = new List<Connection>();
             foreach (var info in experimentalFormat)
             {
-                info.RepositoryID = ConnectionService2.CurrentDataSource.ID;
+                info.RepositoryID = ConnectionService2.CurrentDataSource.ID.ToString();
                 connectionList.Add(info);
             }
 
             foreach (var info in experimentalFormat2)
             {
-                info.RepositoryID = ConnectionService2.CurrentDataSource.ID;
+                info.RepositoryID = ConnectionService2.CurrentDataSource.ID.ToString();
                 connectionList.Add(info);
             }
 

@@ -377,7 +377,7 @@ namespace App
             logEntity.ConnectionName = ConnectionInfo.GetConnectionName(connection);
             logEntity.ConnectionTypeName = connection.ConnectionTypeName;
             logEntity.ConnectionID = connection.ID;
-            logEntity.ConnectionUsername = ConnectionHandlerRegistry.GetConnectionUsername(connection, false);
+            logEntity.ConnectionUsername = ConnectionHandlerRegistry.GetUserName(connection, false);
             logEntity.Comment = args.Comment;
             logEntity.StartDateTime = args.StartDateTime;
             logEntity.EndDateTime = null;
@@ -412,7 +412,7 @@ namespace App
             logEntity.ConnectionName = ConnectionInfo.GetConnectionName(connection);
             logEntity.ConnectionTypeName = connection.ConnectionTypeName;
             logEntity.ConnectionID = connection.ID;
-            logEntity.ConnectionUsername = ConnectionHandlerRegistry.GetConnectionUsername(connection, false);
+            logEntity.ConnectionUsername = ConnectionHandlerRegistry.GetUserName(connection, false);
             logEntity.Comment = args.Comment;
             logEntity.StartDateTime = args.StartDateTime;
             logEntity.EndDateTime = null;
@@ -453,7 +453,7 @@ namespace App
             logEntity.ConnectionName = ConnectionInfo.GetConnectionName(connection);
             logEntity.ConnectionTypeName = connection.ConnectionTypeName;
             logEntity.ConnectionID = connection.ID;
-            logEntity.ConnectionUsername = ConnectionHandlerRegistry.GetConnectionUsername(connection, false);
+            logEntity.ConnectionUsername = ConnectionHandlerRegistry.GetUserName(connection, false);
             logEntity.StartDateTime = args.StartDateTime;
             logEntity.EndDateTime = args.EndDateTime;
             logEntity.Comment = args.Comment;
@@ -488,7 +488,7 @@ namespace App
             logEntity.ConnectionName = ConnectionInfo.GetConnectionName(connection);
             logEntity.ConnectionTypeName = connection.ConnectionTypeName;
             logEntity.ConnectionID = connection.ID;
-            logEntity.ConnectionUsername = ConnectionHandlerRegistry.GetConnectionUsername(connection, false);
+            logEntity.ConnectionUsername = ConnectionHandlerRegistry.GetUserName(connection, false);
             logEntity.StartDateTime = args.StartDateTime;
             logEntity.EndDateTime = null;
             logEntity.GroupName = ConnectionInfo.GetGroupName(connection);
@@ -527,7 +527,7 @@ namespace App
             logEntity.ConnectionName = ConnectionInfo.GetConnectionName(connection);
             logEntity.ConnectionTypeName = connection.ConnectionTypeName;
             logEntity.ConnectionID = connection.ID;
-            logEntity.ConnectionUsername = ConnectionHandlerRegistry.GetConnectionUsername(connection, false);
+            logEntity.ConnectionUsername = ConnectionHandlerRegistry.GetUserName(connection, false);
             logEntity.StartDateTime = args.StartDateTime;
             logEntity.EndDateTime = null;
             logEntity.Comment = args.Comment;

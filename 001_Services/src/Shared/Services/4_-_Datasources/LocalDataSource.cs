@@ -33,6 +33,7 @@ namespace App
         private static bool autoRefreshEnabled = true;
 
         public static event Action StateChanged;
+        internal static readonly ConnectionCleaner ConnectionCleaner = new ConnectionCleaner();
 
         public static Connection[] VisibleConnections
         {

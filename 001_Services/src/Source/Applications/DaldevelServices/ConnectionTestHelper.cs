@@ -293,7 +293,7 @@ namespace App
                 return ConnectionIsAvailable.None;
             }
 
-            if (!ConnectionHandlerRegistry.IsSupportConnection(connection.ConnectionType, connection.ConnectionSubType))
+            if (!ConnectionHandlerRegistry.IsSupported(connection.ConnectionType, connection.ConnectionSubType))
             {
                 return ConnectionIsAvailable.Unknown;
             }

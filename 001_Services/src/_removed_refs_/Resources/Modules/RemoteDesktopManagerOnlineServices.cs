@@ -305,7 +305,7 @@ namespace App
             get
             {
                 List<ApplicationGroup> entries = new List<ApplicationGroup>();
-                entries.AddRange(ConnectionHandlerRegistry.AllHandlers);
+                entries.AddRange(ConnectionHandlerRegistry.Handlers);
                 entries.AddRange(ToolRegistry.AllTools);
                 entries.AddRange(CredentialHelper.AllCredentials);
                 return entries.ToArray();

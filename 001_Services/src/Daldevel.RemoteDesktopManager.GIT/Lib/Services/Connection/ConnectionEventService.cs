@@ -56,7 +56,7 @@ namespace App
                 int port;
                 if (con.HostPort < 1)
                 {
-                    port = ConnectionHandlerRegistry.GetDefaultPortForProtocol(con);
+                    port = ConnectionHandlerRegistry.GetPort(con);
                 }
                 else
                 {

@@ -100,7 +100,7 @@ namespace App
                 {
                     try
                     {
-                        bool reset = security.Configure((ConnectionEntry)this.Parent, dataSourceSettings);
+                        bool reset = security.Configure(this.Parent, dataSourceSettings);
                         
                         string dataSourcePicture = dataSource.CurrentRepositoryId;
                         
@@ -108,7 +108,7 @@ namespace App
                         {
                             var currentRepositories = dataSource.LoadConnections(entity, trans);
                             dataSource.CurrentRepositoryId = entity.ToString();
-                            dataSource.SaveConnectionsInTransaction(currentRepositories, trans, security, entity);
+                            dataSource.SaveConnectionsInTransaction(currentRepositories, trans, (ConnectionIdResolver)security, entity);
                         }
                         
                         dataSource.CurrentRepositoryId = dataSourcePicture;
@@ -118,7 +118,7 @@ namespace App
                         settings.SecurityProviderSettings = dataSourceSettings.Configuration;
                         dataSource.SaveDataSourceSettings(settings, trans);
 
-                        dataSource.ActiveConnection = security;
+                        dataSource.ActiveConnection = (ConnectionIdResolver)security;
                         
                         trans.Commit();
                         
@@ -195,16 +195,16 @@ namespace App
                 {
                     try
                     {
-                        string script = @"DELETE FROM [{0}RoleUserAssoc] WHERE UserID = {1ID}";
+                        string script = @"DELETE FROM [{0}RoleUserAssoc] WHERE UserID = @ID";
                         System.Data.IDbDataParameter[] parameters = new[] { this.Database.CreateParameter("ID", this.Database.ToDbValue(userID, null)) };
                         this.Database.ExecuteCommand(string.Format(script, this.Database.SQLTablePrefix), trans, parameters, -1);
                         
                         // Deletes the methods
-                        script = @"DELETE FROM [{0}UserRoleMethodAssoc] WHERE UserID = {1ID}";
+                        script = @"DELETE FROM [{0}UserRoleMethodAssoc] WHERE UserID = @ID";
                         parameters = new[] { this.Database.CreateParameter("ID", this.Database.ToDbValue(userID, null)) };
                         this.Database.ExecuteCommand(string.Format(script, this.Database.SQLTablePrefix), trans, parameters, -1);
                         
-                        script = @"DELETE FROM [{0}Users] WHERE [ID] = {1ID}";
+                        script = @"DELETE FROM [{0}Users] WHERE [ID] = @ID";
                         parameters = new[]
                         {
                             this.Database.CreateParameter("ID", this.Database.ToDbValue(userID, null)),
@@ -254,19 +254,19 @@ namespace App
                         if (roleID.HasValue && this.Database.ExecuteScalar<object>(string.Format(@"
 SELECT [ID]
     FROM [{0}RoleUserAssoc]
-    WHERE [UserID] = {1UserID} AND [RoleID] = {1RoleID}"
+    WHERE [UserID] = @UserID AND [RoleID] = @RoleID"
                             , this.Database.SQLTablePrefix), new[] { this.Database.CreateParameter("RoleID", this.Database.ToDbValue(roleID, null)) }) != null)
                         {
-                            script = @"DELETE FROM [{0}RoleUserAssoc] WHERE [UserID] = {1UserID} AND [RoleID] = {1RoleID}";
+                            script = @"DELETE FROM [{0}RoleUserAssoc] WHERE [UserID] = @UserID AND [RoleID] = @RoleID";
                         }
                         else
                         {
-                            script = @"DELETE FROM [{0}RoleUserAssoc] WHERE [UserID] = {1UserID}";
+                            script = @"DELETE FROM [{0}RoleUserAssoc] WHERE [UserID] = @UserID";
                         }
 
                         script += @"
-; DELETE FROM [{0}ObjectSecurity] WHERE (UserID = {1UserID} OR GroupID = {1UserID})
-;DELETE FROM [{0}UserRoleMethodAssoc] WHERE UserID = {1UserID}";
+; DELETE FROM [{0}ObjectSecurity] WHERE (UserID = @UserID OR GroupID = @UserID)
+;DELETE FROM [{0}UserRoleMethodAssoc] WHERE UserID = @UserID";
 
                         System.Data.IDbDataParameter[] parameters = new[]
                         {
@@ -310,14 +310,14 @@ SELECT [ID]
                 {
                     try
                     {
-                        string script = string.Format(@"DELETE FROM [{0}Roles] WHERE ID = {1RoleID}", this.Database.SQLTablePrefix);
+                        string script = string.Format(@"DELETE FROM [{0}Roles] WHERE ID = @RoleID", this.Database.SQLTablePrefix);
                         var parameters = new[] { this.Database.CreateParameter("RoleID", this.Database.ToDbValue(((UserEntity)role).UserAccount.ID, null)) };
                         this.Database.ExecuteCommand(script, trans, parameters, -1);
 
                         // Deletes orphan records
-                        script = string.Format(@"DELETE FROM [{0}RoleUserAssoc] WHERE RoleID = {1RoleID}
-; DELETE FROM [{0}ObjectSecurity] WHERE GroupID = {1RoleID} AND UserID IS NULL AND GroupID IS NOT NULL
-; DELETE FROM [{0}UserRoleMethodAssoc] WHERE RoleID = {1RoleID}{2}", this.Database.SQLTablePrefix, this.Database.SQLVariableDeclare);
+                        script = string.Format(@"DELETE FROM [{0}RoleUserAssoc] WHERE RoleID = @RoleID
+; DELETE FROM [{0}ObjectSecurity] WHERE GroupID = @RoleID AND UserID IS NULL AND GroupID IS NOT NULL
+; DELETE FROM [{0}UserRoleMethodAssoc] WHERE RoleID = @RoleID{2}", this.Database.SQLTablePrefix, this.Database.SQLVariableDeclare, string.Empty);
                         parameters = new[]
                         {
                             this.Database.CreateParameter(StringTable.DecodeString(36655), this.Database.ToDbValue(((UserEntity)role).UserAccount.ID, null)),
@@ -367,7 +367,7 @@ SELECT [ID]
         public override string GetUserLogin()
         {
             var parameters = new[] { this.Database.CreateParameter("ID", this.Database.ToDbValue(base.UserId, null)) };
-            return this.Database.ExecuteScalar<string>(string.Format(@"SELECT [Password] FROM [{0}Users] WHERE [ID] = {1ID}", this.Database.SQLTablePrefix), parameters);
+            return this.Database.ExecuteScalar<string>(string.Format(@"SELECT [Password] FROM [{0}Users] WHERE [ID] = @ID", this.Database.SQLTablePrefix), parameters);
         }
         
         /// <summary>
@@ -386,7 +386,7 @@ SELECT [ID]
             
             try
             {
-                string script = string.Format(@"SELECT [Name] FROM [{0}Users] WHERE [ID] = {1ID}", this.Database.SQLTablePrefix);
+                string script = string.Format(@"SELECT [Name] FROM [{0}Users] WHERE [ID] = @ID", this.Database.SQLTablePrefix);
                 return this.Database.ExecuteScalar<string>(script, new[] { this.Database.CreateParameter("ID", this.Database.ToDbValue(user.UserAccount.ID, null)) });
             }
             catch
@@ -426,7 +426,7 @@ SELECT [ID]
                 return null;
             }
 
-            string script = @"SELECT [RoleID] FROM [{0}RoleUserAssoc] WHERE UserID = {1UserID}";
+            string script = @"SELECT [RoleID] FROM [{0}RoleUserAssoc] WHERE UserID = @UserID";
             script = string.Format(script, this.Database.SQLTablePrefix);
             return this.Database.ExecuteDataTable(script, new[] { this.Database.CreateParameter("UserID", this.Database.ToDbValue(userID, null)) }).Rows.Cast<System.Data.DataRow>().Select(x => GroupInfoEntity.ToEntity(x)).ToArray();
         }
@@ -441,7 +441,7 @@ SELECT [ID]
         {
             try
             {
-                string script = @"SELECT [ID] FROM [{0}Users] WHERE [Name] = {1UserName}";
+                string script = @"SELECT [ID] FROM [{0}Users] WHERE [Name] = @UserName";
                 script = string.Format(script, this.Database.SQLTablePrefix);
                 System.Data.IDbDataParameter[] parameters = new[] { this.Database.CreateParameter("UserName", this.Database.ToDbValue(UserSession.UserInfoID, null)) };
                 return this.Database.ExecuteScalar<string>(script, parameters);

@@ -18,25 +18,25 @@ namespace App
         {
             return ExecuteInfoMultiple
                 <SubscriptionEntity>(new DataRequest
-                    <InfoMultipleDataEntity<SubscriptionEntity>>(_ =>
+                    <InfoMultipleDataEntity<SubscriptionEntity>>(() =>
                 webClient.GetSubscriptions(userId)));
         }
 
         public RemoteCommandDefinition[] GetRemoteCommands() =>
             ExecuteInfoMultiple<RemoteCommandDefinition>(
                 new DataRequest<InfoMultipleDataEntity<RemoteCommandDefinition>>(
-                    _ => webClient.GetRemoteCommands()));
+                    () => webClient.GetRemoteCommands()));
 
         public TodoEntity[] GetTodos(RDMSTodoFilter filter) =>
             ExecuteInfoMultiple<TodoEntity>(
                 new DataRequest<InfoMultipleDataEntity<TodoEntity>>(
-                    _ => webClient.GetTodos(filter)));
+                    () => webClient.GetTodos(filter)));
 
         public int GetConfiguredLimit()
         {
             var result = InvokeAction<InfoDataEntity<int>>(
                 new DataRequest<InfoDataEntity<int>>(
-                    _ => webClient.GetConfiguredLimit()));
+                    () => webClient.GetConfiguredLimit()));
 
             if (result != null && result.Result == SaveResult.Success)
             {
@@ -49,84 +49,84 @@ namespace App
         public TwoFactorInfo RequestTwoFactorInfo(string userName) =>
             ExecuteInfo<TwoFactorInfo>(
                 new DataRequest<InfoDataEntity<TwoFactorInfo>>(
-                    _ => webClient.RequestTwoFactorInfo(userName)));
+                    () => webClient.RequestTwoFactorInfo(userName)));
 
         public TwoFactorAuthenticationType[] GetTwoFactorTypes() =>
             ExecuteInfoMultiple<TwoFactorAuthenticationType>(
                 new DataRequest<InfoMultipleDataEntity<TwoFactorAuthenticationType>>(
-                    _ => webClient.GetTwoFactorTypes()));
+                    () => webClient.GetTwoFactorTypes()));
 
         public UserEntity GetUser(Guid userId) =>
             ExecuteInfo<UserEntity>(
                 new DataRequest<InfoDataEntity<UserEntity>>(
-                    _ => webClient.GetUser(userId)));
+                    () => webClient.GetUser(userId)));
 
         public Guid[] GetRelatedIds(Guid id) =>
             ExecuteInfoMultiple<Guid>(
                 new DataRequest<InfoMultipleDataEntity<Guid>>(
-                    _ => webClient.GetRelatedIds(id)));
+                    () => webClient.GetRelatedIds(id)));
 
         public UserInfoHistoryEntity[] GetUserInfoHistory(Guid userId) =>
             ExecuteInfoMultiple<UserInfoHistoryEntity>(
                 new DataRequest<InfoMultipleDataEntity<UserInfoHistoryEntity>>(
-                    _ => webClient.GetUserInfoHistory(userId)));
+                    () => webClient.GetUserInfoHistory(userId)));
 
         public string GetItemName(int itemId) =>
             ExecuteInfo<string>(
                 new DataRequest<InfoDataEntity<string>>(
-                    _ => webClient.GetItemName(itemId)));
+                    () => webClient.GetItemName(itemId)));
 
         public string[] GetAvailableNames() =>
             ExecuteInfoMultiple<string>(
                 new DataRequest<InfoMultipleDataEntity<string>>(
-                    _ => webClient.GetAvailableNames()));
+                    () => webClient.GetAvailableNames()));
 
         public UserRoamingSettingModel GetRoamingSetting(UserRoamingSettingType settingType, string name) =>
             ExecuteInfo<UserRoamingSettingModel>(
                 new DataRequest<InfoDataEntity<UserRoamingSettingModel>>(
-                    _ => webClient.GetRoamingSetting(settingType, name)));
+                    () => webClient.GetRoamingSetting(settingType, name)));
 
         public UserEntity[] GetAllUsers() =>
             ExecuteInfoMultiple<UserEntity>(
                 new DataRequest<InfoMultipleDataEntity<UserEntity>>(
-                    _ => webClient.GetAllUsers()));
+                    () => webClient.GetAllUsers()));
 
         public IUserSummary[] GetAllEntries() =>
             ExecuteInfoMultiple<IUserSummary>(
                 new DataRequest<InfoMultipleDataEntity<IUserSummary>>(
-                    _ => webClient.GetAllEntries()));
+                    () => webClient.GetAllEntries()));
 
         public string[] GetDisplayNames() =>
             ExecuteInfoMultiple<string>(
                 new DataRequest<InfoMultipleDataEntity<string>>(
-                    _ => webClient.GetDisplayNames()));
+                    () => webClient.GetDisplayNames()));
 
         public Guid[] GetAllIds() =>
             ExecuteInfoMultiple<Guid>(
                 new DataRequest<InfoMultipleDataEntity<Guid>>(
-                    _ => webClient.GetAllIds()));
+                    () => webClient.GetAllIds()));
 
         public bool CommandExists(string commandName)
         {
             var result = this.ExecuteWithRetry(new DataRequest<InfoDataEntity<RemoteCommandDefinition>>(
-                                            _ => webClient.CommandExists(commandName)), ExecuteActionLogMode.Verbose);
+                                            () => webClient.CommandExists(commandName)), ExecuteActionLogMode.Verbose);
             return result?.Data != null;
         }
 
         public bool IsFlagSet(Guid id) =>
             ExecuteInfo<bool>(
                 new DataRequest<InfoDataEntity<bool>>(
-                    _ => webClient.IsFlagSet(id)));
+                    () => webClient.IsFlagSet(id)));
 
         public void ApplyActionMode() =>
             this.ExecuteWithRetry(
                 new DataRequest<InfoDataEntity<bool>>(
-                    _ => webClient.ApplyActionMode()), ExecuteActionLogMode.Quiet);
+                    () => webClient.ApplyActionMode()), ExecuteActionLogMode.Quiet);
 
         public BaseResultEntity ArchiveInfo(Guid id) =>
             ExecuteResult<SaveInfoEntity>(
                 new DataRequest<SaveInfoEntity>(
-                    _ => webClient.ArchiveInfo(id)));
+                    () => webClient.ArchiveInfo(id)));
 
         public RDMSLoginInfo LoginToServer(string login, LoginParameters parameters)
         {
@@ -143,7 +143,7 @@ namespace App
 
             var result = InvokeAction<InfoDataEntity<LoginEntity>>(
                                                 new DataRequest<InfoDataEntity<LoginEntity>>(
-                                                    _ => webClient.LoginToServer(login, parameters)));
+                                                    () => webClient.LoginToServer(login, parameters)));
             if (result.Data == null)
             {
                 allowReauthentication = false;
@@ -173,11 +173,11 @@ namespace App
 
         public BaseResultEntity RestoreInfo(Guid id) =>
                     ExecuteResult<SaveInfoEntity>(new DataRequest<SaveInfoEntity>(
-                        _ => webClient.RestoreInfo(id)));
+                        () => webClient.RestoreInfo(id)));
 
         public BaseResultEntity ActivateInfo(Guid id) =>
                     ExecuteResult<SaveInfoEntity>(new DataRequest<SaveInfoEntity>(
-                        _ => webClient.ActivateInfo(id)));
+                        () => webClient.ActivateInfo(id)));
 
         public void InitializeWebClient()
         {
@@ -193,13 +193,13 @@ namespace App
 
         public BaseResultEntity DeactivateInfo(Guid id) =>
                             ExecuteResult<SaveInfoEntity>(new DataRequest<SaveInfoEntity>(
-                                _ => webClient.DeactivateInfo(id)));
+                                () => webClient.DeactivateInfo(id)));
 
         public bool ChangePassword(UserEntity user, string newPassword)
         {
             var result = InvokeAction<SaveInfoEntity>(
                 new DataRequest<SaveInfoEntity>(
-                    _ => webClient.ChangePassword(user, newPassword)));
+                    () => webClient.ChangePassword(user, newPassword)));
             return result?.Result == SaveResult.Success;
         }
 
@@ -217,18 +217,18 @@ namespace App
         public bool ValidateCredentials(string userName, string password) =>
         ExecuteInfo<bool>(
                     new DataRequest<InfoDataEntity<bool>>(
-                        _ => webClient.ValidateCredentials(userName, password)));
+                        () => webClient.ValidateCredentials(userName, password)));
 
         public BaseResultEntity SaveAccountInfo(SaveAccountInfoEntity account) =>
                             ExecuteResult<SaveInfoEntity>(new DataRequest<SaveInfoEntity>(
-                                _ => webClient.SaveAccountInfo(account)));
+                                () => webClient.SaveAccountInfo(account)));
         public BaseResultEntity SaveAccountInfo(UserProfileModel profile) =>
                             ExecuteResult<SaveInfoEntity>(new DataRequest<SaveInfoEntity>(
-                                _ => webClient.SaveAccountInfo(profile)));
+                                () => webClient.SaveAccountInfo(profile)));
 
         public BaseResultEntity UploadAttachment(AttachmentItem attachment) =>
             ExecuteResult<SaveInfoEntity>(new DataRequest<SaveInfoEntity>(
-                _ => webClient.UploadAttachment(attachment)));
+                () => webClient.UploadAttachment(attachment)));
 
         #endregion
     }

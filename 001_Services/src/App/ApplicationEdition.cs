@@ -1,0 +1,11 @@
+namespace App
+{
+	/// <summary>
+	/// Edition of the product.
+	/// </summary>
+	public enum ApplicationEdition
+	{
+		Free,
+		Enterprise
+	}
+}

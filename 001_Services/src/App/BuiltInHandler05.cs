@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// Handler of Telnet entries (port 23): opens them with <c>telnet {Host} {Port}</c>.
+	/// </summary>
+	public sealed class BuiltInHandler05 : ConnectionHandler
+	{
+		/// <summary>
+		/// Initializes the handler.
+		/// </summary>
+		public BuiltInHandler05()
+			: base(ConnectionType.TelnetConnection, "Telnet", 23, "telnet {Host} {Port}")
+		{
+		}
+	}
+}

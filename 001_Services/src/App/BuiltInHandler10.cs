@@ -1,0 +1,24 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// Handler of Serial Port entries (port 9600): opens them with <c>screen {Host} {Port}</c>.
+	/// </summary>
+	public sealed class BuiltInHandler10 : ConnectionHandler
+	{
+		/// <summary>
+		/// Initializes the handler.
+		/// </summary>
+		public BuiltInHandler10()
+			: base(ConnectionType.SerialConnection, "Serial Port", 9600, "screen {Host} {Port}")
+		{
+		}
+
+		/// <summary>Gets whether the type uses credentials.</summary>
+		public override bool SupportCredentials
+		{
+			get { return false; }
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// Handler of TeamViewer entries (no port): opens them with <c>teamviewer --id {Host}</c>.
+	/// </summary>
+	public sealed class BuiltInHandler14 : ConnectionHandler
+	{
+		/// <summary>
+		/// Initializes the handler.
+		/// </summary>
+		public BuiltInHandler14()
+			: base(ConnectionType.TeamViewerConnection, "TeamViewer", 0, "teamviewer --id {Host}")
+		{
+		}
+	}
+}

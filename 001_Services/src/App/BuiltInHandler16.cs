@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// Handler of GoToMyPC entries (no port): opens them with <c>url https://www.gotomypc.com/</c>.
+	/// </summary>
+	public sealed class BuiltInHandler16 : ConnectionHandler
+	{
+		/// <summary>
+		/// Initializes the handler.
+		/// </summary>
+		public BuiltInHandler16()
+			: base(ConnectionType.GoToMyPCConnection, "GoToMyPC", 0, "url https://www.gotomypc.com/")
+		{
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// Handler of MySQL Workbench entries (port 3306): opens them with <c>mysql-workbench --query [{UserName}@]{Host}:{Port}</c>.
+	/// </summary>
+	public sealed class BuiltInHandler25 : ConnectionHandler
+	{
+		/// <summary>
+		/// Initializes the handler.
+		/// </summary>
+		public BuiltInHandler25()
+			: base(ConnectionType.MySQLWorkbenchConnection, "MySQL Workbench", 3306, "mysql-workbench --query [{UserName}@]{Host}:{Port}")
+		{
+		}
+	}
+}

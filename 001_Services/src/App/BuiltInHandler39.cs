@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// Handler of AWS CLI entries (no port): opens them with <c>aws --profile {UserName} --region {Host} configure list</c>.
+	/// </summary>
+	public sealed class BuiltInHandler39 : ConnectionHandler
+	{
+		/// <summary>
+		/// Initializes the handler.
+		/// </summary>
+		public BuiltInHandler39()
+			: base(ConnectionType.AwsCliSession, "AWS CLI", 0, "aws --profile {UserName} --region {Host} configure list")
+		{
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// Handler of Royal TSX entries (no port): opens them with <c>url rtsx://{Host}</c>.
+	/// </summary>
+	public sealed class BuiltInHandler45 : ConnectionHandler
+	{
+		/// <summary>
+		/// Initializes the handler.
+		/// </summary>
+		public BuiltInHandler45()
+			: base(ConnectionType.RoyalTlsConnection, "Royal TSX", 0, "url rtsx://{Host}")
+		{
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// Handler of Bitvise SSH entries (port 22): opens them with <c>BvSsh -host={Host} -port={Port} [-user={UserName}]</c>.
+	/// </summary>
+	public sealed class BuiltInHandler46 : ConnectionHandler
+	{
+		/// <summary>
+		/// Initializes the handler.
+		/// </summary>
+		public BuiltInHandler46()
+			: base(ConnectionType.BitVisorConnection, "Bitvise SSH", 22, "BvSsh -host={Host} -port={Port} [-user={UserName}]")
+		{
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// Handler of Microsoft Remote Desktop entries (port 3389): opens them with <c>xfreerdp /v:{Host}:{Port} [/u:{UserName}] [/d:{Domain}]</c>.
+	/// </summary>
+	public sealed class BuiltInHandler64 : ConnectionHandler
+	{
+		/// <summary>
+		/// Initializes the handler.
+		/// </summary>
+		public BuiltInHandler64()
+			: base(ConnectionType.RemoteDesktop, "Microsoft Remote Desktop", 3389, "xfreerdp /v:{Host}:{Port} [/u:{UserName}] [/d:{Domain}]")
+		{
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// Handler of WebDAV Folder entries (port 80): opens them with <c>url dav://{Host}:{Port}</c>.
+	/// </summary>
+	public sealed class BuiltInHandler65 : ConnectionHandler
+	{
+		/// <summary>
+		/// Initializes the handler.
+		/// </summary>
+		public BuiltInHandler65()
+			: base(ConnectionType.WebDav, "WebDAV Folder", 80, "url dav://{Host}:{Port}")
+		{
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// Handler of Shortcut entries (no port): opens them with <c>url {Host}</c>.
+	/// </summary>
+	public sealed class BuiltInHandler72 : ConnectionHandler
+	{
+		/// <summary>
+		/// Initializes the handler.
+		/// </summary>
+		public BuiltInHandler72()
+			: base(ConnectionType.Shortcut, "Shortcut", 0, "url {Host}")
+		{
+		}
+
+		/// <summary>Gets whether the type uses credentials.</summary>
+		public override bool SupportCredentials
+		{
+			get { return false; }
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// The Server data entry type.
+	/// </summary>
+	public sealed class ConnectionTypeDescriptor12 : DataEntryConnectionTypeDescriptor
+	{
+		/// <summary>
+		/// Initializes the descriptor.
+		/// </summary>
+		public ConnectionTypeDescriptor12()
+			: base(DataEntryConnectionType.ServerWithExternalCredential, string.Empty, "Server")
+		{
+			AddField("Host", c => c.DataEntry.Host);
+			AddField("Url", c => c.DataEntry.UrlMain);
+		}
+	}
+}

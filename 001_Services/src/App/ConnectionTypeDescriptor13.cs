@@ -1,0 +1,19 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// The Invoice data entry type.
+	/// </summary>
+	public sealed class ConnectionTypeDescriptor13 : DataEntryConnectionTypeDescriptor
+	{
+		/// <summary>
+		/// Initializes the descriptor.
+		/// </summary>
+		public ConnectionTypeDescriptor13()
+			: base(DataEntryConnectionType.Invoice, string.Empty, "Invoice")
+		{
+			AddField("Url", c => c.DataEntry.Url);
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// The Email Account data entry type.
+	/// </summary>
+	public sealed class ConnectionTypeDescriptor5 : DataEntryConnectionTypeDescriptor
+	{
+		/// <summary>
+		/// Initializes the descriptor.
+		/// </summary>
+		public ConnectionTypeDescriptor5()
+			: base(DataEntryConnectionType.EmailAccount, string.Empty, "Email Account")
+		{
+			AddField("Email", c => c.HostUserName);
+			AddField("Server", c => c.DataEntry.Host);
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// The Software License data entry type.
+	/// </summary>
+	public sealed class ConnectionTypeDescriptor6 : DataEntryConnectionTypeDescriptor
+	{
+		/// <summary>
+		/// Initializes the descriptor.
+		/// </summary>
+		public ConnectionTypeDescriptor6()
+			: base(DataEntryConnectionType.Software, string.Empty, "Software License")
+		{
+			AddField("Software", c => c.DataEntry.Software);
+			AddField("Version", c => c.DataEntry.SoftwareVersion);
+			AddField("Registered To", c => c.DataEntry.SoftwareUserName);
+			AddField("Serial", c => c.DataEntry.SoftwareSerials);
+			AddField("Download", c => c.DataEntry.DownloadUrl);
+		}
+	}
+}

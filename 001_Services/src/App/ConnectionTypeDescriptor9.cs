@@ -1,0 +1,19 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// The Wi-Fi data entry type.
+	/// </summary>
+	public sealed class ConnectionTypeDescriptor9 : DataEntryConnectionTypeDescriptor
+	{
+		/// <summary>
+		/// Initializes the descriptor.
+		/// </summary>
+		public ConnectionTypeDescriptor9()
+			: base(DataEntryConnectionType.Wifi, string.Empty, "Wi-Fi")
+		{
+			AddField("Network", c => c.DataEntry.Host);
+		}
+	}
+}

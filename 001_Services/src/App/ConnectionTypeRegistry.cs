@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace App
+{
+	/// <summary>
+	/// Hands out the shared services of the entry types (factories of handlers, the keyboard sender ...):
+	/// one instance per type, created on first use.
+	/// </summary>
+	public static class ConnectionTypeRegistry
+	{
+		private static readonly Dictionary<Type, object> instances = new Dictionary<Type, object>();
+		private static readonly object sync = new object();
+
+		/// <summary>
+		/// Gets the shared instance of a service type.
+		/// </summary>
+		public static T Resolve<T>() where T : class
+		{
+			lock (sync)
+			{
+				object instance;
+				if (!instances.TryGetValue(typeof(T), out instance))
+				{
+					instance = Activator.CreateInstance(typeof(T), true);
+					instances[typeof(T)] = instance;
+				}
+				return (T)instance;
+			}
+		}
+
+		/// <summary>
+		/// Gets the registered handlers of a family of entry types.
+		/// </summary>
+		internal static IEnumerable<THandler> GetHandlers<THandler>() where THandler : ApplicationGroup
+		{
+			IEnumerable<ApplicationGroup> all;
+			Type type = typeof(THandler);
+			if (typeof(ConnectionHandler).IsAssignableFrom(type))
+			{
+				all = ConnectionHandlerRegistry.Handlers;
+			}
+			else if (typeof(DataEntryConnectionTypeDescriptor).IsAssignableFrom(type))
+			{
+				all = DataEntryRegistry.Descriptors;
+			}
+			else if (typeof(GroupConnectionTypeDescriptor).IsAssignableFrom(type))
+			{
+				all = ConnectionTracker.Descriptors;
+			}
+			else if (typeof(SessionToolConnectionTypeDescriptor).IsAssignableFrom(type))
+			{
+				all = ToolRegistry.AllTools;
+			}
+			else if (typeof(ContactConnectionTypeDescriptor).IsAssignableFrom(type))
+			{
+				all = ContactHandlerRegistry.Handlers;
+			}
+			else if (typeof(DocumentConnectionTypeDescriptor).IsAssignableFrom(type))
+			{
+				all = DocumentConnections.Handlers;
+			}
+			else if (typeof(VpnApplicationDescriptor).IsAssignableFrom(type))
+			{
+				all = VpnManager.Handlers;
+			}
+			else if (typeof(CredentialItem).IsAssignableFrom(type))
+			{
+				all = CredentialHelper.Handlers;
+			}
+			else
+			{
+				all = Enumerable.Empty<ApplicationGroup>();
+			}
+			return all.OfType<THandler>();
+		}
+	}
+}

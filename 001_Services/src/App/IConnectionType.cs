@@ -1,0 +1,11 @@
+namespace App
+{
+	/// <summary>
+	/// A named way of looking at entries (a filter, a lookup ...).
+	/// </summary>
+	public interface IConnectionType
+	{
+		/// <summary>Gets the display name.</summary>
+		string DisplayName { get; }
+	}
+}

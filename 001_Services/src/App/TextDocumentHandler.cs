@@ -1,0 +1,24 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// The Text Document document type (*.txt, *.log, *.md, *.csv, *.xml, *.json).
+	/// </summary>
+	public sealed class TextDocumentHandler : DocumentConnectionTypeDescriptor
+	{
+		/// <summary>
+		/// Initializes the descriptor.
+		/// </summary>
+		public TextDocumentHandler()
+			: base(DocumentConnectionType.Text, string.Empty, "Text Document", "*.txt", "*.log", "*.md", "*.csv", "*.xml", "*.json")
+		{
+		}
+
+		/// <summary>Gets whether the document shows in a tab.</summary>
+		public override bool SupportEmbedded
+		{
+			get { return true; }
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// The Ping (20 times) session tool.
+	/// </summary>
+	public sealed class ToolHandler13 : SessionToolConnectionTypeDescriptor
+	{
+		/// <summary>
+		/// Initializes the descriptor.
+		/// </summary>
+		public ToolHandler13()
+			: base(SessionToolConnectionType.PingHost, "Continuous", "Ping (20 times)")
+		{
+		}
+
+		/// <summary>Creates the executor that runs the tool.</summary>
+		public override ToolExecutor CreateExecutor()
+		{
+			return new ToolExecutor.PingHost(20);
+		}
+	}
+}

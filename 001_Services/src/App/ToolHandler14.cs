@@ -1,0 +1,24 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// The Web Port Scanner session tool.
+	/// </summary>
+	public sealed class ToolHandler14 : SessionToolConnectionTypeDescriptor
+	{
+		/// <summary>
+		/// Initializes the descriptor.
+		/// </summary>
+		public ToolHandler14()
+			: base(SessionToolConnectionType.PortScanner, "Web", "Web Port Scanner")
+		{
+		}
+
+		/// <summary>Creates the executor that runs the tool.</summary>
+		public override ToolExecutor CreateExecutor()
+		{
+			return new ToolExecutor.PortScan(new[] { 80, 443, 8000, 8080, 8443, 8888 });
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace App
+{
+	/// <summary>
+	/// The Remote Command session tool.
+	/// </summary>
+	public sealed class ToolHandler5 : SessionToolConnectionTypeDescriptor
+	{
+		/// <summary>
+		/// Initializes the descriptor.
+		/// </summary>
+		public ToolHandler5()
+			: base(SessionToolConnectionType.Macro, string.Empty, "Remote Command")
+		{
+		}
+
+		/// <summary>Creates the executor that runs the tool.</summary>
+		public override ToolExecutor CreateExecutor()
+		{
+			return new ToolExecutor.Command("ssh", c => (string.IsNullOrEmpty(c.HostUserName) ? string.Empty : c.HostUserName + "@") + c.Host + " uptime");
+		}
+	}
+}

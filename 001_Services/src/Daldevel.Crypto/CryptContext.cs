@@ -1,0 +1,56 @@
+using System;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+
+namespace Daldevel.Crypto
+{
+    /// <summary>
+    /// A cryptographic context that makes self-signed certificates.
+    /// </summary>
+    public class CryptContext : IDisposable
+    {
+        private bool opened;
+
+        /// <summary>Opens the context.</summary>
+        public void Open()
+        {
+            this.opened = true;
+        }
+
+        /// <summary>
+        /// A new self-signed certificate with an exportable RSA private key.
+        /// </summary>
+        public X509Certificate2 CreateSelfSignedCertificate(SelfSignedCertProperties properties)
+        {
+            if (!this.opened)
+            {
+                throw new InvalidOperationException("The context is not open.");
+            }
+            if (properties == null)
+            {
+                throw new ArgumentNullException("properties");
+            }
+            string subject = string.IsNullOrEmpty(properties.Name) ? "CN=" + Environment.MachineName : properties.Name;
+            if (subject.IndexOf('=') < 0)
+            {
+                subject = "CN=" + subject;
+            }
+            using (RSA rsa = RSA.Create())
+            {
+                rsa.KeySize = (int)properties.KeySize;
+                CertificateRequest request = new CertificateRequest(new X500DistinguishedName(subject), rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.DigitalSignature | X509KeyUsageFlags.KeyEncipherment | X509KeyUsageFlags.DataEncipherment, false));
+                using (X509Certificate2 certificate = request.CreateSelfSigned(new DateTimeOffset(properties.ValidFrom), new DateTimeOffset(properties.ValidTo)))
+                {
+                    return new X509Certificate2(certificate.Export(X509ContentType.Pfx), (string)null, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.UserKeySet);
+                }
+            }
+        }
+
+        /// <summary>Closes the context.</summary>
+        public void Dispose()
+        {
+            this.opened = false;
+        }
+    }
+}

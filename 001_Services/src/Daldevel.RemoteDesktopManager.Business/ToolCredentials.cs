@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+	/// <summary>
+	/// Credential entry a tool of an entry logs on with.
+	/// </summary>
+	public class ToolCredentials
+	{
+		/// <summary>
+		/// Id of the credential entry.
+		/// </summary>
+		public string CredentialConnectionID { get; set; }
+	}
+}

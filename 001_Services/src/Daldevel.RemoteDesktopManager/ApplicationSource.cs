@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// How the application was installed.
+	/// </summary>
+	public enum ApplicationSource
+	{
+		Standalone
+	}
+}

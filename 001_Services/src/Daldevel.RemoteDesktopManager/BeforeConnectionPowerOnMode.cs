@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// What is done to power the host on before a session opens.
+	/// </summary>
+	public enum BeforeConnectionPowerOnMode
+	{
+		PowerOnAfterPromptMessage = 0
+	}
+}

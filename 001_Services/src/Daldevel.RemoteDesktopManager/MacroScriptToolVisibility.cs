@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Whether a macro or script tool is shown.
+	/// </summary>
+	public enum MacroScriptToolVisibility
+	{
+		ShowByDefault = 0
+	}
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Action offered by a notification.
+	/// </summary>
+	public enum NotificationAction
+	{
+		Buy = 0
+	}
+}

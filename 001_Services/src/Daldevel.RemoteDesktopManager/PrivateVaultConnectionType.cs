@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Storage of a private vault.
+	/// </summary>
+	public enum PrivateVaultConnectionType
+	{
+		Cloud = 0,
+		File = 1,
+		GoogleDrive = 2,
+		OneDrive = 3
+	}
+}

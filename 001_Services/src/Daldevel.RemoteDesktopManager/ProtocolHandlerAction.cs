@@ -1,0 +1,17 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Action requested through the rdm:// protocol handler.
+	/// </summary>
+	public enum ProtocolHandlerAction
+	{
+		None = 0,
+		Connect = 1,
+		Duplicate = 2,
+		Edit = 3,
+		Download = 4,
+		Launch = 5,
+		Open = 6,
+		Quick = 7
+	}
+}

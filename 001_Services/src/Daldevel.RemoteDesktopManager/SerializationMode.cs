@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// How an entry is serialized.
+	/// </summary>
+	public enum SerializationMode
+	{
+		Default = 0
+	}
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Character encoding of a terminal.
+	/// </summary>
+	public enum TerminalEncoding
+	{
+		UTF8 = 0
+	}
+}

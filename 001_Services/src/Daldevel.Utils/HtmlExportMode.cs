@@ -1,0 +1,13 @@
+namespace Daldevel.Utils
+{
+    /// <summary>
+    /// What an HTML export of entries contains.
+    /// </summary>
+    public enum HtmlExportMode
+    {
+        /// <summary>The entries without their passwords.</summary>
+        LightExportNoPassword,
+        /// <summary>The entries with their passwords.</summary>
+        FullExportPassword
+    }
+}

@@ -1,0 +1,9 @@
+namespace RemoteDesktopManager.AddOn
+{
+	/// <summary>
+	/// The control an add-on shows when its session is opened in a tab.
+	/// </summary>
+	public interface IEmbeddedSessionUserControl
+	{
+	}
+}

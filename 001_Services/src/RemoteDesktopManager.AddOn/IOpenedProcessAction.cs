@@ -1,0 +1,9 @@
+namespace RemoteDesktopManager.AddOn
+{
+	/// <summary>
+	/// An action offered on the process of an opened session.
+	/// </summary>
+	public interface IOpenedProcessAction
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace RemoteDesktopManager.AddOn
+{
+	/// <summary>
+	/// An action offered on a session entry.
+	/// </summary>
+	public interface ISessionAction
+	{
+	}
+}

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Services.Tests
+{
+	/// <summary>
+	/// Runs the program in this process with its own home folder, and captures what it writes.
+	/// </summary>
+	public sealed class ProgramFixture : IDisposable
+	{
+		public ProgramFixture()
+		{
+			Home = Path.Combine(Path.GetTempPath(), "rdm-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Home);
+			Environment.SetEnvironmentVariable("HOME", Home);
+		}
+
+		public string Home { get; }
+
+		/// <summary>Runs the program's entry point with the given arguments; returns its exit code and output.</summary>
+		public (int ExitCode, string Output) Run(params string[] args)
+		{
+			TextWriter stdout = Console.Out, stderr = Console.Error;
+			TextReader stdin = Console.In;
+			var output = new StringWriter();
+			Console.SetOut(output);
+			Console.SetError(output);
+			Console.SetIn(new StringReader(string.Empty));
+			try
+			{
+				App.CommandLineHandler.ResetCommandLine();
+				return (App.Program.Main(args), output.ToString());
+			}
+			finally
+			{
+				Console.SetOut(stdout);
+				Console.SetError(stderr);
+				Console.SetIn(stdin);
+			}
+		}
+
+		public void Dispose()
+		{
+			try { Directory.Delete(Home, true); } catch (IOException) { }
+		}
+	}
+
+	[CollectionDefinition("Program")]
+	public sealed class ProgramCollection : ICollectionFixture<ProgramFixture>
+	{
+	}
+}
