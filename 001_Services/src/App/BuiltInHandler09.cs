@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of SSH Tunnel entries (port 22): opens them with <c>ssh -N [-i {KeyFile}] -p {Port} [{UserName}@]{Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler09 : ConnectionHandler
+	public sealed class BuiltInHandler09 : PrivateKeyConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler09()
 			: base(ConnectionType.SshTunnelConnection, "SSH Tunnel", 22, "ssh -N [-i {KeyFile}] -p {Port} [{UserName}@]{Host}")
 		{
-		}
-
-		/// <summary>Gets whether the session authenticates with a private key.</summary>
-		public override bool SupportPrivateKey
-		{
-			get { return true; }
 		}
 	}
 }

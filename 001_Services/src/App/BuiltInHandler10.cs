@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of Serial Port entries (port 9600): opens them with <c>screen {Host} {Port}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler10 : ConnectionHandler
+	public sealed class BuiltInHandler10 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler10()
 			: base(ConnectionType.SerialConnection, "Serial Port", 9600, "screen {Host} {Port}")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

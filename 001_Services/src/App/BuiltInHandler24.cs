@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of Oracle VirtualBox entries (no port): opens them with <c>VBoxManage startvm {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler24 : ConnectionHandler
+	public sealed class BuiltInHandler24 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler24()
 			: base(ConnectionType.OracleVmVirtualBoxConnection, "Oracle VirtualBox", 0, "VBoxManage startvm {Host}")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of Windows Explorer entries (port 445): opens them with <c>url smb://{Host}/</c>.
 	/// </summary>
-	public sealed class BuiltInHandler30 : ConnectionHandler
+	public sealed class BuiltInHandler30 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler30()
 			: base(ConnectionType.WindowsConnection, "Windows Explorer", 445, "url smb://{Host}/")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of PuTTY Shell entries (port 22): opens them with <c>putty -ssh [-i {KeyFile}] -P {Port} [{UserName}@]{Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler51 : ConnectionHandler
+	public sealed class BuiltInHandler51 : PrivateKeyConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler51()
 			: base(ConnectionType.PuttyShell, "PuTTY Shell", 22, "putty -ssh [-i {KeyFile}] -P {Port} [{UserName}@]{Host}")
 		{
-		}
-
-		/// <summary>Gets whether the session authenticates with a private key.</summary>
-		public override bool SupportPrivateKey
-		{
-			get { return true; }
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of Console Script entries (no port): opens them with <c>sh -c {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler55 : ConnectionHandler
+	public sealed class BuiltInHandler55 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler55()
 			: base(ConnectionType.ConsoleScriptConnection, "Console Script", 0, "sh -c {Host}")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

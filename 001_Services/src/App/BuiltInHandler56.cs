@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of Script entries (no port): opens them with <c>sh {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler56 : ConnectionHandler
+	public sealed class BuiltInHandler56 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler56()
 			: base(ConnectionType.Script, "Script", 0, "sh {Host}")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of PowerShell entries (no port): opens them with <c>pwsh -NoExit</c>.
 	/// </summary>
-	public sealed class BuiltInHandler58 : ConnectionHandler
+	public sealed class BuiltInHandler58 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler58()
 			: base(ConnectionType.Powershell, "PowerShell", 0, "pwsh -NoExit")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of Veeam Agent entries (no port): opens them with <c>veeamconfig ui</c>.
 	/// </summary>
-	public sealed class BuiltInHandler60 : ConnectionHandler
+	public sealed class BuiltInHandler60 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler60()
 			: base(ConnectionType.VeeamAgentSession, "Veeam Agent", 0, "veeamconfig ui")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of Warrior Framework entries (no port): opens them with <c>warrior {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler63 : ConnectionHandler
+	public sealed class BuiltInHandler63 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler63()
 			: base(ConnectionType.WarriorFramework, "Warrior Framework", 0, "warrior {Host}")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of macOS Application entries (no port): opens them with <c>open -a {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler68 : ConnectionHandler
+	public sealed class BuiltInHandler68 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler68()
 			: base(ConnectionType.MacOSApp, "macOS Application", 0, "open -a {Host}")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

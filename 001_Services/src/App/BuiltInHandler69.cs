@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of Terminal entries (no port): opens them with <c>xterm</c>.
 	/// </summary>
-	public sealed class BuiltInHandler69 : ConnectionHandler
+	public sealed class BuiltInHandler69 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler69()
 			: base(ConnectionType.Terminal, "Terminal", 0, "xterm")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

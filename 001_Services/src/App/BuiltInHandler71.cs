@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of External Program entries (no port): opens them with <c>{Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler71 : ConnectionHandler
+	public sealed class BuiltInHandler71 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler71()
 			: base(ConnectionType.External, "External Program", 0, "{Host}")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

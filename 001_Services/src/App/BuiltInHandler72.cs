@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of Shortcut entries (no port): opens them with <c>url {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler72 : ConnectionHandler
+	public sealed class BuiltInHandler72 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler72()
 			: base(ConnectionType.Shortcut, "Shortcut", 0, "url {Host}")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

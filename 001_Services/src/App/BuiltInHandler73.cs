@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// Handler of Folder Link entries (no port): opens them with <c>url file://{Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler73 : ConnectionHandler
+	public sealed class BuiltInHandler73 : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -13,12 +13,6 @@ namespace App
 		public BuiltInHandler73()
 			: base(ConnectionType.FolderLink, "Folder Link", 0, "url file://{Host}")
 		{
-		}
-
-		/// <summary>Gets whether the type uses credentials.</summary>
-		public override bool SupportCredentials
-		{
-			get { return false; }
 		}
 	}
 }

@@ -1,12 +1,11 @@
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Business;
 
 namespace App
 {
 	/// <summary>
 	/// Handler of Chat entries (no port): opens them with <c>url {Address}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler74 : ConnectionHandler
+	public sealed class BuiltInHandler74 : WebConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
@@ -14,22 +13,6 @@ namespace App
 		public BuiltInHandler74()
 			: base(ConnectionType.Chat, "Chat", 0, "url {Address}")
 		{
-		}
-
-		/// <summary>Gets the address opened: the entry's URL, else the host.</summary>
-		public override string GetAddress(Connection connection)
-		{
-			string url = GetUrl(connection);
-			if (!string.IsNullOrEmpty(url))
-			{
-				return url;
-			}
-			string host = GetHostName(connection);
-			if (string.IsNullOrEmpty(host) || host.Contains("://"))
-			{
-				return host;
-			}
-			return "https://" + host;
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// The Image document type (*.png, *.jpg, *.jpeg, *.gif, *.bmp, *.tif, *.tiff).
 	/// </summary>
-	public sealed class ImageDocumentHandler : DocumentConnectionTypeDescriptor
+	public sealed class ImageDocumentHandler : EmbeddedViewerDocumentDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
@@ -13,12 +13,6 @@ namespace App
 		public ImageDocumentHandler()
 			: base(DocumentConnectionType.Image, string.Empty, "Image", "*.png", "*.jpg", "*.jpeg", "*.gif", "*.bmp", "*.tif", "*.tiff")
 		{
-		}
-
-		/// <summary>Gets whether the document shows in a tab.</summary>
-		public override bool SupportEmbedded
-		{
-			get { return true; }
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// The PDF Document document type (*.pdf).
 	/// </summary>
-	public sealed class PdfDocumentHandler : DocumentConnectionTypeDescriptor
+	public sealed class PdfDocumentHandler : EmbeddedViewerDocumentDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
@@ -13,12 +13,6 @@ namespace App
 		public PdfDocumentHandler()
 			: base(DocumentConnectionType.PDF, string.Empty, "PDF Document", "*.pdf")
 		{
-		}
-
-		/// <summary>Gets whether the document shows in a tab.</summary>
-		public override bool SupportEmbedded
-		{
-			get { return true; }
 		}
 	}
 }

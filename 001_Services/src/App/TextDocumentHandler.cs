@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// The Text Document document type (*.txt, *.log, *.md, *.csv, *.xml, *.json).
 	/// </summary>
-	public sealed class TextDocumentHandler : DocumentConnectionTypeDescriptor
+	public sealed class TextDocumentHandler : EmbeddedViewerDocumentDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
@@ -13,12 +13,6 @@ namespace App
 		public TextDocumentHandler()
 			: base(DocumentConnectionType.Text, string.Empty, "Text Document", "*.txt", "*.log", "*.md", "*.csv", "*.xml", "*.json")
 		{
-		}
-
-		/// <summary>Gets whether the document shows in a tab.</summary>
-		public override bool SupportEmbedded
-		{
-			get { return true; }
 		}
 	}
 }

@@ -5,20 +5,14 @@ namespace App
 	/// <summary>
 	/// The Cisco AnyConnect VPN type.
 	/// </summary>
-	public sealed class VPNAddOnElementCiscoAnyConnect : VpnApplicationDescriptor
+	public sealed class VPNAddOnElementCiscoAnyConnect : OpenConnectVpnDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
 		public VPNAddOnElementCiscoAnyConnect()
-			: base(VPNApplication.CiscoAnyConnect, string.Empty, "Cisco AnyConnect")
+			: base(VPNApplication.CiscoAnyConnect, string.Empty, "Cisco AnyConnect", null)
 		{
-		}
-
-		/// <summary>Creates the client that opens the VPNs of the type.</summary>
-		public override VpnClient GetVPNClient()
-		{
-			return new VpnClient(Application, ApplicationSubType, c => Command("openconnect", string.IsNullOrEmpty(VpnUser(c)) ? null : "--user=" + VpnUser(c), VpnName(c)), null);
 		}
 	}
 }

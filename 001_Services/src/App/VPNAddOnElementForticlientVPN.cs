@@ -18,7 +18,7 @@ namespace App
 		/// <summary>Creates the client that opens the VPNs of the type.</summary>
 		public override VpnClient GetVPNClient()
 		{
-			return new VpnClient(Application, ApplicationSubType, c => Command("openfortivpn", VpnName(c), string.IsNullOrEmpty(VpnUser(c)) ? null : "-u", string.IsNullOrEmpty(VpnUser(c)) ? null : VpnUser(c)), null);
+			return new VpnClient(Application, ApplicationSubType, c => Command("openfortivpn", VpnName(c), string.IsNullOrEmpty(VpnUser(c)) ? null : "-u", VpnUser(c)), null);
 		}
 	}
 }

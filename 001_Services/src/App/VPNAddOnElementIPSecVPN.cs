@@ -18,7 +18,7 @@ namespace App
 		/// <summary>Creates the client that opens the VPNs of the type.</summary>
 		public override VpnClient GetVPNClient()
 		{
-			return new VpnClient(Application, ApplicationSubType, c => Command("vpnc", "--gateway", VpnName(c), string.IsNullOrEmpty(VpnUser(c)) ? null : "--username", string.IsNullOrEmpty(VpnUser(c)) ? null : VpnUser(c), "--no-detach"), (name, c) => Command("vpnc-disconnect"));
+			return new VpnClient(Application, ApplicationSubType, c => Command("vpnc", "--gateway", VpnName(c), string.IsNullOrEmpty(VpnUser(c)) ? null : "--username", VpnUser(c), "--no-detach"), (name, c) => Command("vpnc-disconnect"));
 		}
 	}
 }

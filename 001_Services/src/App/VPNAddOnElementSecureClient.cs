@@ -18,7 +18,7 @@ namespace App
 		/// <summary>Creates the client that opens the VPNs of the type.</summary>
 		public override VpnClient GetVPNClient()
 		{
-			return new VpnClient(Application, ApplicationSubType, c => Command("snx", "-s", VpnName(c), string.IsNullOrEmpty(VpnUser(c)) ? null : "-u", string.IsNullOrEmpty(VpnUser(c)) ? null : VpnUser(c)), (name, c) => Command("snx", "-d"));
+			return new VpnClient(Application, ApplicationSubType, c => Command("snx", "-s", VpnName(c), string.IsNullOrEmpty(VpnUser(c)) ? null : "-u", VpnUser(c)), (name, c) => Command("snx", "-d"));
 		}
 	}
 }

@@ -5,20 +5,14 @@ namespace App
 	/// <summary>
 	/// The GlobalProtect VPN type.
 	/// </summary>
-	public sealed class VPNAddOnElementVpnLibAddOn : VpnApplicationDescriptor
+	public sealed class VPNAddOnElementVpnLibAddOn : OpenConnectVpnDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
 		public VPNAddOnElementVpnLibAddOn()
-			: base(VPNApplication.GlobalProtect, string.Empty, "GlobalProtect")
+			: base(VPNApplication.GlobalProtect, string.Empty, "GlobalProtect", "gp")
 		{
-		}
-
-		/// <summary>Creates the client that opens the VPNs of the type.</summary>
-		public override VpnClient GetVPNClient()
-		{
-			return new VpnClient(Application, ApplicationSubType, c => Command("openconnect", "--protocol=gp", string.IsNullOrEmpty(VpnUser(c)) ? null : "--user=" + VpnUser(c), VpnName(c)), null);
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace App
 	/// <summary>
 	/// The Web Page document type (*.html, *.htm).
 	/// </summary>
-	public sealed class WebDocumentHandler : DocumentConnectionTypeDescriptor
+	public sealed class WebDocumentHandler : EmbeddedViewerDocumentDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
@@ -13,12 +13,6 @@ namespace App
 		public WebDocumentHandler()
 			: base(DocumentConnectionType.Html, string.Empty, "Web Page", "*.html", "*.htm")
 		{
-		}
-
-		/// <summary>Gets whether the document shows in a tab.</summary>
-		public override bool SupportEmbedded
-		{
-			get { return true; }
 		}
 	}
 }

@@ -12,32 +12,18 @@ namespace RemoteDesktopManager.AddOn.AzureStorageExplorerAddOn
 		/// <summary>The identifier of the add-on.</summary>
 		public static string ADDON_ID = "9C4B2D8E-6A1F-4B3C-A7D5-1E8F0C2B4D44";
 
-		/// <summary>Gets the description of the add-on.</summary>
-		public override string AddOnDescription
+		/// <summary>
+		/// Initializes the add-on.
+		/// </summary>
+		public AzureStorageExplorerAddOn()
+			: base(ADDON_ID, "Azure Storage Explorer", "Opens an Azure storage account in Microsoft Azure Storage Explorer.")
 		{
-			get { return "Opens an Azure storage account in Microsoft Azure Storage Explorer."; }
-		}
-
-		/// <summary>Gets the identifier of the add-on.</summary>
-		public override Guid AddOnID
-		{
-			get { return new Guid(ADDON_ID); }
-		}
-
-		/// <summary>Gets the name of the add-on.</summary>
-		public override string Name
-		{
-			get { return "Azure Storage Explorer"; }
 		}
 
 		/// <summary>Builds the command line that opens the session.</summary>
 		protected override ProcessStartInfo CreateStartInfo(AddOnParameters p)
 		{
-			if (string.IsNullOrEmpty(p.Host))
-			{
-				return null;
-			}
-			return OpenWithDesktop(string.IsNullOrEmpty(p.Host) ? null : "storageexplorer://v=1&accountid=" + Uri.EscapeDataString(p.Host));
+			return OpenWithDesktop("storageexplorer://v=1&accountid=" + Uri.EscapeDataString(p.Host));
 		}
 	}
 }

@@ -12,31 +12,17 @@ namespace RemoteDesktopManager.AddOn.OfficeAddOn
 		/// <summary>The identifier of the add-on.</summary>
 		public static string ADDON_ID = "7D1C6E2A-4B0F-4C55-9A3E-0C2F5B8E9A11";
 
-		/// <summary>Gets the description of the add-on.</summary>
-		public override string AddOnDescription
+		/// <summary>
+		/// Initializes the add-on.
+		/// </summary>
+		public OfficeAddOn()
+			: base(ADDON_ID, "Office Document", "Opens Word, Excel and PowerPoint documents with LibreOffice.")
 		{
-			get { return "Opens Word, Excel and PowerPoint documents with LibreOffice."; }
-		}
-
-		/// <summary>Gets the identifier of the add-on.</summary>
-		public override Guid AddOnID
-		{
-			get { return new Guid(ADDON_ID); }
-		}
-
-		/// <summary>Gets the name of the add-on.</summary>
-		public override string Name
-		{
-			get { return "Office Document"; }
 		}
 
 		/// <summary>Builds the command line that opens the session.</summary>
 		protected override ProcessStartInfo CreateStartInfo(AddOnParameters p)
 		{
-			if (string.IsNullOrEmpty(p.Host))
-			{
-				return null;
-			}
 			return Command("libreoffice", p.Arguments, p.Host);
 		}
 	}

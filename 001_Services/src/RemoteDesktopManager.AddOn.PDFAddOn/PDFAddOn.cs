@@ -12,31 +12,17 @@ namespace RemoteDesktopManager.AddOn.PDFAddOn
 		/// <summary>The identifier of the add-on.</summary>
 		public static string ADDON_ID = "2B9E4F7C-8D1A-4E63-B5C0-6A7D3E2F1B22";
 
-		/// <summary>Gets the description of the add-on.</summary>
-		public override string AddOnDescription
+		/// <summary>
+		/// Initializes the add-on.
+		/// </summary>
+		public PDFAddOn()
+			: base(ADDON_ID, "PDF Document", "Opens PDF documents with the desktop's PDF viewer.")
 		{
-			get { return "Opens PDF documents with the desktop's PDF viewer."; }
-		}
-
-		/// <summary>Gets the identifier of the add-on.</summary>
-		public override Guid AddOnID
-		{
-			get { return new Guid(ADDON_ID); }
-		}
-
-		/// <summary>Gets the name of the add-on.</summary>
-		public override string Name
-		{
-			get { return "PDF Document"; }
 		}
 
 		/// <summary>Builds the command line that opens the session.</summary>
 		protected override ProcessStartInfo CreateStartInfo(AddOnParameters p)
 		{
-			if (string.IsNullOrEmpty(p.Host))
-			{
-				return null;
-			}
 			return OpenWithDesktop(p.Host);
 		}
 	}

@@ -83,25 +83,19 @@ namespace RemoteDesktopManager.AddOn.TheGreenBowVPNAddOn
 		/// <summary>Writes the tunnel name into the parameters.</summary>
 		public override string SetHost(string parameters, string host)
 		{
-			AddOnParameters values = AddOnParameters.FromXml(parameters);
-			values.Host = host;
-			return values.ToXml();
+			return AddOnParameters.Change(parameters, values => values.Host = host);
 		}
 
 		/// <summary>Writes the user name into the parameters.</summary>
 		public override string SetUserName(string parameters, string userName)
 		{
-			AddOnParameters values = AddOnParameters.FromXml(parameters);
-			values.UserName = userName;
-			return values.ToXml();
+			return AddOnParameters.Change(parameters, values => values.UserName = userName);
 		}
 
 		/// <summary>Writes the password into the parameters.</summary>
 		public override string SetPassword(string parameters, string password)
 		{
-			AddOnParameters values = AddOnParameters.FromXml(parameters);
-			values.Password = password;
-			return values.ToXml();
+			return AddOnParameters.Change(parameters, values => values.Password = password);
 		}
 	}
 }

@@ -12,31 +12,17 @@ namespace RemoteDesktopManager.AddOn.VisioAddOn
 		/// <summary>The identifier of the add-on.</summary>
 		public static string ADDON_ID = "5E3A1C9B-2F4D-4A7E-8C61-9B0D2E4F3C33";
 
-		/// <summary>Gets the description of the add-on.</summary>
-		public override string AddOnDescription
+		/// <summary>
+		/// Initializes the add-on.
+		/// </summary>
+		public VisioAddOn()
+			: base(ADDON_ID, "Visio Diagram", "Opens Visio diagrams with LibreOffice Draw.")
 		{
-			get { return "Opens Visio diagrams with LibreOffice Draw."; }
-		}
-
-		/// <summary>Gets the identifier of the add-on.</summary>
-		public override Guid AddOnID
-		{
-			get { return new Guid(ADDON_ID); }
-		}
-
-		/// <summary>Gets the name of the add-on.</summary>
-		public override string Name
-		{
-			get { return "Visio Diagram"; }
 		}
 
 		/// <summary>Builds the command line that opens the session.</summary>
 		protected override ProcessStartInfo CreateStartInfo(AddOnParameters p)
 		{
-			if (string.IsNullOrEmpty(p.Host))
-			{
-				return null;
-			}
 			return Command("libreoffice", "--draw", p.Host);
 		}
 	}

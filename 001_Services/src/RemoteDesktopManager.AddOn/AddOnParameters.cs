@@ -38,5 +38,13 @@ namespace RemoteDesktopManager.AddOn
 		{
 			return AddOnConfigurationSerializer.ToXml(this);
 		}
+
+		/// <summary>Reads parameters from their XML, changes them and returns their new XML.</summary>
+		public static string Change(string xml, Action<AddOnParameters> change)
+		{
+			AddOnParameters values = FromXml(xml);
+			change(values);
+			return values.ToXml();
+		}
 	}
 }

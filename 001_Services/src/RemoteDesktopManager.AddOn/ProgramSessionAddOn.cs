@@ -10,6 +10,41 @@ namespace RemoteDesktopManager.AddOn
 	/// </summary>
 	public abstract class ProgramSessionAddOn : BaseSessionAddOn4
 	{
+		private readonly Guid addOnId;
+		private readonly string name;
+		private readonly string description;
+
+		/// <summary>
+		/// Initializes an add-on.
+		/// </summary>
+		/// <param name="addOnId">The unique identifier of the add-on.</param>
+		/// <param name="name">The display name of the add-on.</param>
+		/// <param name="description">The description of the add-on.</param>
+		protected ProgramSessionAddOn(string addOnId, string name, string description)
+		{
+			this.addOnId = new Guid(addOnId);
+			this.name = name;
+			this.description = description;
+		}
+
+		/// <summary>Gets the unique identifier of the add-on.</summary>
+		public override Guid AddOnID
+		{
+			get { return addOnId; }
+		}
+
+		/// <summary>Gets the display name of the add-on.</summary>
+		public override string Name
+		{
+			get { return name; }
+		}
+
+		/// <summary>Gets the description of the add-on.</summary>
+		public override string AddOnDescription
+		{
+			get { return description; }
+		}
+
 		/// <summary>Gets whether the session uses credentials.</summary>
 		public override bool SupportCredentials
 		{
@@ -22,13 +57,17 @@ namespace RemoteDesktopManager.AddOn
 			get { return true; }
 		}
 
-		/// <summary>Builds the command line that opens the session (null when the parameters lack what it needs).</summary>
+		/// <summary>
+		/// Builds the command line that opens the session (null when the parameters lack what it needs). Only
+		/// called for parameters that name a host.
+		/// </summary>
 		protected abstract ProcessStartInfo CreateStartInfo(AddOnParameters parameters);
 
-		/// <summary>Opens the session in its program.</summary>
+		/// <summary>Opens the session in its program; nothing opens when the parameters name no host.</summary>
 		public override Process ConnectExternal(string parameters)
 		{
-			ProcessStartInfo startInfo = CreateStartInfo(AddOnParameters.FromXml(parameters));
+			AddOnParameters values = AddOnParameters.FromXml(parameters);
+			ProcessStartInfo startInfo = string.IsNullOrEmpty(values.Host) ? null : CreateStartInfo(values);
 			if (startInfo == null)
 			{
 				return null;
@@ -88,33 +127,25 @@ namespace RemoteDesktopManager.AddOn
 		/// <summary>Writes the host into the parameters.</summary>
 		public override string SetHost(string parameters, string host)
 		{
-			AddOnParameters values = AddOnParameters.FromXml(parameters);
-			values.Host = host;
-			return values.ToXml();
+			return AddOnParameters.Change(parameters, values => values.Host = host);
 		}
 
 		/// <summary>Writes the user name into the parameters.</summary>
 		public override string SetUserName(string parameters, string userName)
 		{
-			AddOnParameters values = AddOnParameters.FromXml(parameters);
-			values.UserName = userName;
-			return values.ToXml();
+			return AddOnParameters.Change(parameters, values => values.UserName = userName);
 		}
 
 		/// <summary>Writes the domain into the parameters.</summary>
 		public override string SetDomain(string parameters, string domain)
 		{
-			AddOnParameters values = AddOnParameters.FromXml(parameters);
-			values.Domain = domain;
-			return values.ToXml();
+			return AddOnParameters.Change(parameters, values => values.Domain = domain);
 		}
 
 		/// <summary>Writes the password into the parameters.</summary>
 		public override string SetPassword(string parameters, string password)
 		{
-			AddOnParameters values = AddOnParameters.FromXml(parameters);
-			values.Password = password;
-			return values.ToXml();
+			return AddOnParameters.Change(parameters, values => values.Password = password);
 		}
 	}
 }
