@@ -27,6 +27,22 @@ public static class AppHost
 
 		/// <summary>Whether the enterprise edition is licensed.</summary>
 		public static bool IsEnterprise => LicenseManager.IsEnterpriseLicensed;
+
+		/// <summary>The application's version as text (major.minor.build.revision).</summary>
+		public static string VersionString => Diagnostics2.AppInfo.VersionText;
+	}
+
+	/// <summary>The state of the licence.</summary>
+	public static class LicenseState
+	{
+		/// <summary>Whether the licence is one of a beta version.</summary>
+		public static bool IsBetaLicense => LicenseManager.IsBeta;
+
+		/// <summary>Whether the free upgrade period of the licence still runs.</summary>
+		public static bool IsInUpgradePeriod()
+		{
+			return LicenseManager.IsUpgradeWithinPeriod();
+		}
 	}
 
 	/// <summary>Which client the program is.</summary>
@@ -46,6 +62,12 @@ public static class AppHost
 		public static void Log(string message)
 		{
 			App.Logger.HandleError(message, DebugLevel.Error, false);
+		}
+
+		/// <summary>Writes an exception.</summary>
+		public static void Log(Exception exception)
+		{
+			App.Logger.HandleError(exception);
 		}
 	}
 
@@ -83,6 +105,12 @@ public static class AppHost
 			get { return remoteCommandMode; }
 			internal set { remoteCommandMode = value; }
 		}
+
+		/// <summary>Whether the update check also offers beta versions.</summary>
+		public static bool IncludeBetaVersions { get; set; }
+
+		/// <summary>Which versions the automatic update offers.</summary>
+		public static AutoUpdateType AutoUpdateType { get; set; } = AutoUpdateType.Release;
 	}
 
 	/// <summary>Opens an entry from a quick connect.</summary>
@@ -262,6 +290,12 @@ public static class AppHost
 
 		/// <summary>Asks for a confirmation; true when confirmed.</summary>
 		public static bool MessageBoxConfirm(string question, bool defaultAnswer, MessageBoxIcon icon)
+		{
+			return Diagnostics2.Dialogs.ShowConfirmation(question, defaultAnswer, icon);
+		}
+
+		/// <summary>Asks for a confirmation; true when confirmed.</summary>
+		public static bool Confirm(string question, bool defaultAnswer, MessageBoxIcon icon)
 		{
 			return Diagnostics2.Dialogs.ShowConfirmation(question, defaultAnswer, icon);
 		}

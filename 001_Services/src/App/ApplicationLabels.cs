@@ -3,7 +3,7 @@ namespace App
 	/// <summary>
 	/// Labels of the application's enums, add-on kinds, installation paths and log messages, in English.
 	/// </summary>
-	public static class ApplicationLabels
+	public static partial class ApplicationLabels
 	{
 		private static readonly System.Lazy<System.Resources.ResourceManager> resourceManager =
 			new System.Lazy<System.Resources.ResourceManager>(() => new App.TextResourceManager(typeof(ApplicationLabels)));

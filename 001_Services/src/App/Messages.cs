@@ -55,6 +55,11 @@ namespace App
 		public static string AccessToTheDataSourceRefusedPleaseContactYourAdministrator => "Access to the data source was refused, please contact your administrator.";
 
 		/// <summary>
+		/// An update was found but your free upgrade period is expired. Do you want to continue?
+		/// </summary>
+		public static string AnUpdateWasFoundBuYourFreeUpgradePeriodIsExpiredDo => "An update was found but your free upgrade period is expired. Do you want to continue?";
+
+		/// <summary>
 		/// The application requires the .NET Framework 4.6 or later.
 		/// </summary>
 		public static string ApplicationRequiredDotNetFramework46 => "The application requires the .NET Framework 4.6 or later.";

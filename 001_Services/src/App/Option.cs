@@ -90,6 +90,11 @@ namespace App
 		public bool CheckForUpdateAtStartup { get; set; } = true;
 
 		/// <summary>
+		/// Installs the next update without asking (set by the update check).
+		/// </summary>
+		public bool ForceUpdate { get; set; }
+
+		/// <summary>
 		/// Warns about opened sessions when the application closes.
 		/// </summary>
 		public bool CheckOpenedConnectionOnClose { get; set; } = true;

@@ -22,7 +22,7 @@ namespace App
             get { return Localization.StartupCulture; }
         }
 
-        public string LocalizedText
+        public string DisplayName
         {
             get { return StringTable.DecodeString(950417); }
         }

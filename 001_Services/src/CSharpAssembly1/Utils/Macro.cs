@@ -10,7 +10,7 @@ namespace App
             get { return CountryRegistry.AllCountries; }
         }
 
-        public string LocalizedText
+        public string DisplayName
         {
             get { return StringTable.DecodeString(950456); }
         }

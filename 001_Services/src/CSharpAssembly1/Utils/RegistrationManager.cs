@@ -61,7 +61,7 @@ namespace App
             get { return LicenseManager.IsTrialExpired; }
         }
 
-        public string LocalizedText
+        public string DisplayName
         {
             get { return StringTable.DecodeString(950250); }
         }

@@ -9,7 +9,7 @@ namespace App
 {
 	public sealed class MaintenanceFacade : IMaintenance, IConnectionType
     {
-        public string LocalizedText
+        public string DisplayName
         {
             get { return StringTable.DecodeString(950320); }
         }

@@ -285,7 +285,7 @@ namespace App
         }
     }
 
-    public static class AppEnvironment
+    public static partial class AppEnvironment
     {
         private static readonly DateTime startTime;
         private static bool inDesign;
