@@ -27,12 +27,21 @@ namespace Services.Tests
 		[Fact]
 		public void RegistrationFromTheCommandLineRefusesAMadeUpSerial()
 		{
-			var (exitCode, output) = program.Run("/registrationName:Bob", "/registrationSerial:" + UnknownSerial);
+			try
+			{
+				var (exitCode, output) = program.Run("/registrationName:Bob", "/registrationSerial:" + UnknownSerial);
 
-			Assert.Contains(Messages.ConsoleManagerInvalidSerialNumberSpecified, output);
-			Assert.Contains("The registration failed: ", output);
-			Assert.Equal(-1, exitCode);
-			Assert.False(LicenseManager.IsPaidEdition);
+				Assert.Contains(Messages.ConsoleManagerInvalidSerialNumberSpecified, output);
+				Assert.Contains("The registration failed: ", output);
+				Assert.Equal(-1, exitCode);
+				Assert.False(LicenseManager.IsPaidEdition);
+				Assert.False(LicenseManager.HasValidSerial);
+			}
+			finally
+			{
+				OptionManager.CurrentOption.RegistrationName = string.Empty;
+				OptionManager.CurrentOption.RegistrationSerial = string.Empty;
+			}
 		}
 
 		[Fact]

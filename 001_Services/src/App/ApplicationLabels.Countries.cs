@@ -371,9 +371,9 @@ namespace App
 		public static string CountryEthiopia => "Ethiopia";
 
 		/// <summary>
-		/// Falkland Islands Malvinas
+		/// Falkland Islands (Malvinas)
 		/// </summary>
-		public static string CountryFalklandIslandsMalvinas => "Falkland Islands Malvinas";
+		public static string CountryFalklandIslandsMalvinas => "Falkland Islands (Malvinas)";
 
 		/// <summary>
 		/// Faroe Islands
@@ -491,9 +491,9 @@ namespace App
 		public static string CountryHaiti => "Haiti";
 
 		/// <summary>
-		/// Heard Island and Mcdonald Islands
+		/// Heard Island and McDonald Islands
 		/// </summary>
-		public static string CountryHeardIslandAndMcdonaldIslands => "Heard Island and Mcdonald Islands";
+		public static string CountryHeardIslandAndMcdonaldIslands => "Heard Island and McDonald Islands";
 
 		/// <summary>
 		/// Honduras
@@ -611,9 +611,9 @@ namespace App
 		public static string CountryKyrgyzstan => "Kyrgyzstan";
 
 		/// <summary>
-		/// Lao People Democratic Republic
+		/// Lao People's Democratic Republic
 		/// </summary>
-		public static string CountryLaoPeopleDemocraticRepublic => "Lao People Democratic Republic";
+		public static string CountryLaoPeopleDemocraticRepublic => "Lao People's Democratic Republic";
 
 		/// <summary>
 		/// Latvia
@@ -1201,14 +1201,14 @@ namespace App
 		public static string CountryVietNam => "Viet Nam";
 
 		/// <summary>
-		/// Virgin Islands British
+		/// Virgin Islands, British
 		/// </summary>
-		public static string CountryVirginIslandsBritish => "Virgin Islands British";
+		public static string CountryVirginIslandsBritish => "Virgin Islands, British";
 
 		/// <summary>
-		/// Virgin Islands Us
+		/// Virgin Islands, U.S.
 		/// </summary>
-		public static string CountryVirginIslandsUs => "Virgin Islands Us";
+		public static string CountryVirginIslandsUs => "Virgin Islands, U.S.";
 
 		/// <summary>
 		/// Wallis and Futuna
