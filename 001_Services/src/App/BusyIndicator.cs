@@ -120,6 +120,12 @@ namespace App
 			Trace("refresh");
 		}
 
+		/// <summary>Refreshes the view; <paramref name="reload"/> reads the entries again.</summary>
+		public void Refresh(bool reload)
+		{
+			Trace(reload ? "reload" : "refresh");
+		}
+
 		/// <summary>Refreshes the list of data sources.</summary>
 		public void RefreshDataSources()
 		{

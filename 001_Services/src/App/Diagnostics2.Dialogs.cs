@@ -1480,6 +1480,61 @@ namespace App
 
 			#endregion
 
+			#region Batch actions
+
+			/// <summary>Asks the protocol of the PuTTY entries a conversion makes.</summary>
+			public PuttyRebexDialogResult ShowConvertToPuttyRebexDialog()
+			{
+				var types = (BatchActionPuttyRebexConnectionType[])Enum.GetValues(typeof(BatchActionPuttyRebexConnectionType));
+				int index = ReadChoice(LabelSource.mnuConvertDaldevelTerminalToPuttyRebex, types.Select(t => t.ToString()).ToList());
+				return new PuttyRebexDialogResult { Canceled = index < 0, TargetType = index < 0 ? default(BatchActionPuttyRebexConnectionType) : types[index] };
+			}
+
+			/// <summary>Asks the kind of the terminal entries made from iTerm entries.</summary>
+			public DaldevelTerminalDialogResult ShowConvertToDaldevelTerminalDialog()
+			{
+				return AskTerminalType(LabelSource.mnuConvertITermToSsh, BatchActionDaldevelTerminalConnectionType.Telnet, BatchActionDaldevelTerminalConnectionType.Raw, BatchActionDaldevelTerminalConnectionType.XModem, BatchActionDaldevelTerminalConnectionType.ZModem);
+			}
+
+			/// <summary>Asks the kind of the terminal entries made from PuTTY entries.</summary>
+			public DaldevelTerminalDialogResult ShowConvertToTerminalDialog()
+			{
+				return AskTerminalType(LabelSource.mnuConvertPuttyRebexToDaldevelTerminal, BatchActionDaldevelTerminalConnectionType.Telnet, BatchActionDaldevelTerminalConnectionType.SSH2, BatchActionDaldevelTerminalConnectionType.GatewayRDG, BatchActionDaldevelTerminalConnectionType.GatewayRDCB);
+			}
+
+			private static DaldevelTerminalDialogResult AskTerminalType(string question, params BatchActionDaldevelTerminalConnectionType[] types)
+			{
+				int index = ReadChoice(question, types.Select(t => t.ToString()).ToList());
+				return new DaldevelTerminalDialogResult { Canceled = index < 0, TargetType = index < 0 ? default(BatchActionDaldevelTerminalConnectionType) : types[index] };
+			}
+
+			/// <summary>Asks the AppleScript to run on the entries; null or empty when cancelled.</summary>
+			public string AskAppleScript()
+			{
+				return ReadLine(LabelSource.mnuCustomAppleScript + ":");
+			}
+
+			/// <summary>Runs a command of an action.</summary>
+			public void RunCommand(ActionCommand command)
+			{
+				if (command != null)
+					command.Execute();
+			}
+
+			/// <summary>Shows or hides the preview of the terminal entries.</summary>
+			public void SetHidePreviewTerminal(bool hide)
+			{
+				mainView.Refresh();
+			}
+
+			/// <summary>Redraws the view; <paramref name="reload"/> reads the entries again.</summary>
+			public void Invalidate(bool reload)
+			{
+				Refresh(reload);
+			}
+
+			#endregion
+
 			#region Support
 
 			/// <summary>Asks for the details of an error report; null when cancelled.</summary>

@@ -101,6 +101,66 @@ namespace App
 		public static ImageKey BarclaysLarge { get; } = new ImageKey("BarclaysLarge");
 
 		/// <summary>
+		/// Key of the large (32 x 32) icon: Auto Discover Autofill.
+		/// </summary>
+		public static ImageKey BatchActionAutoDiscoverAutofillLarge { get; } = new ImageKey("BatchActionAutoDiscoverAutofillLarge");
+
+		/// <summary>
+		/// Key of the small (16 x 16) icon: Auto Discover Autofill.
+		/// </summary>
+		public static ImageKey BatchActionAutoDiscoverAutofillSmall { get; } = new ImageKey("BatchActionAutoDiscoverAutofillSmall");
+
+		/// <summary>
+		/// Key of the large (32 x 32) icon: Automatic Autofill.
+		/// </summary>
+		public static ImageKey BatchActionAutomaticAutofillLarge { get; } = new ImageKey("BatchActionAutomaticAutofillLarge");
+
+		/// <summary>
+		/// Key of the small (16 x 16) icon: Automatic Autofill.
+		/// </summary>
+		public static ImageKey BatchActionAutomaticAutofillSmall { get; } = new ImageKey("BatchActionAutomaticAutofillSmall");
+
+		/// <summary>
+		/// Key of the large (32 x 32) icon: Convert Terminal To PuTTY.
+		/// </summary>
+		public static ImageKey BatchActionConvertDaldevelTerminalToPuttyRebexLarge { get; } = new ImageKey("BatchActionConvertDaldevelTerminalToPuttyRebexLarge");
+
+		/// <summary>
+		/// Key of the small (16 x 16) icon: Convert Terminal To PuTTY.
+		/// </summary>
+		public static ImageKey BatchActionConvertDaldevelTerminalToPuttyRebexSmall { get; } = new ImageKey("BatchActionConvertDaldevelTerminalToPuttyRebexSmall");
+
+		/// <summary>
+		/// Key of the large (32 x 32) icon: Convert PuTTY To Terminal.
+		/// </summary>
+		public static ImageKey BatchActionConvertPuttyRebexToDaldevelTerminalLarge { get; } = new ImageKey("BatchActionConvertPuttyRebexToDaldevelTerminalLarge");
+
+		/// <summary>
+		/// Key of the small (16 x 16) icon: Convert PuTTY To Terminal.
+		/// </summary>
+		public static ImageKey BatchActionConvertPuttyRebexToDaldevelTerminalSmall { get; } = new ImageKey("BatchActionConvertPuttyRebexToDaldevelTerminalSmall");
+
+		/// <summary>
+		/// Key of the large (32 x 32) icon: Custom AppleScript.
+		/// </summary>
+		public static ImageKey BatchActionCustomAppleScriptLarge { get; } = new ImageKey("BatchActionCustomAppleScriptLarge");
+
+		/// <summary>
+		/// Key of the small (16 x 16) icon: Custom AppleScript.
+		/// </summary>
+		public static ImageKey BatchActionCustomAppleScriptSmall { get; } = new ImageKey("BatchActionCustomAppleScriptSmall");
+
+		/// <summary>
+		/// Key of the large (32 x 32) icon: Detect MAC Addresses.
+		/// </summary>
+		public static ImageKey BatchActionDetectMacAddressesLarge { get; } = new ImageKey("BatchActionDetectMacAddressesLarge");
+
+		/// <summary>
+		/// Key of the small (16 x 16) icon: Detect MAC Addresses.
+		/// </summary>
+		public static ImageKey BatchActionDetectMacAddressesSmall { get; } = new ImageKey("BatchActionDetectMacAddressesSmall");
+
+		/// <summary>
 		/// Key of the large (32 x 32) icon: Blogger.
 		/// </summary>
 		public static ImageKey BloggerLarge { get; } = new ImageKey("BloggerLarge");

@@ -544,6 +544,46 @@ namespace App
 		public static string lblYes => "Yes";
 
 		/// <summary>
+		/// Discover the logon forms
+		/// </summary>
+		public static string mnuAutoDiscoverAutofill => "Discover the logon forms";
+
+		/// <summary>
+		/// Find the logon forms automatically
+		/// </summary>
+		public static string mnuAutomaticAutofill => "Find the logon forms automatically";
+
+		/// <summary>
+		/// Convert to PuTTY
+		/// </summary>
+		public static string mnuConvertDaldevelTerminalToPuttyRebex => "Convert to PuTTY";
+
+		/// <summary>
+		/// Convert iTerm to terminal
+		/// </summary>
+		public static string mnuConvertITermToSsh => "Convert iTerm to terminal";
+
+		/// <summary>
+		/// Convert PuTTY to terminal
+		/// </summary>
+		public static string mnuConvertPuttyRebexToDaldevelTerminal => "Convert PuTTY to terminal";
+
+		/// <summary>
+		/// Convert to iTerm
+		/// </summary>
+		public static string mnuConvertSshToITerm => "Convert to iTerm";
+
+		/// <summary>
+		/// Run an AppleScript
+		/// </summary>
+		public static string mnuCustomAppleScript => "Run an AppleScript";
+
+		/// <summary>
+		/// Detect the MAC addresses
+		/// </summary>
+		public static string mnuDetectMacAddresses => "Detect the MAC addresses";
+
+		/// <summary>
 		/// My data source information
 		/// </summary>
 		public static string mnuMyDataSourceInfo => "My data source information";

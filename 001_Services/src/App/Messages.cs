@@ -75,6 +75,11 @@ namespace App
 		public static string BackupFailed => "The backup failed.";
 
 		/// <summary>
+		/// The action can't be run on this entry.
+		/// </summary>
+		public static string BatchActionCouldNotBeExecuted => "The action can't be run on this entry.";
+
+		/// <summary>
 		/// Can't do the selected action on a session linked to the credential entry {0} while in offline mode.
 		/// </summary>
 		public static string CantDoTheSelectedActionOnASessionLinkedToTheCredentialEntryXWhileInOfflineMode =>
@@ -508,6 +513,11 @@ namespace App
 		public static string MACAddressMustContain6BytesSeparatedByColonX => "The MAC address must contain 6 bytes separated by a colon: {0}";
 
 		/// <summary>
+		/// The MAC address could not be detected: the host doesn't answer.
+		/// </summary>
+		public static string MacAddressCouldNotBeDetected => "The MAC address could not be detected: the host doesn't answer.";
+
+		/// <summary>
 		/// {0} (Database: {1}, Connection: {2})
 		/// </summary>
 		public static string MySQLConnectionDataSourceDescriptionFormat => "{0} (Database: {1}, Connection: {2})";
@@ -543,9 +553,19 @@ namespace App
 		public static string NoInternetDetected => "No Internet connection detected.";
 
 		/// <summary>
+		/// No logon form was found on the page.
+		/// </summary>
+		public static string NoLogonFormFound => "No logon form was found on the page.";
+
+		/// <summary>
 		/// No new computer found.
 		/// </summary>
 		public static string NoNewComputerFound => "No new computer found.";
+
+		/// <summary>
+		/// No parameter was given.
+		/// </summary>
+		public static string NullParameter => "No parameter was given.";
 
 		/// <summary>
 		/// Nothing to copy to the clipboard.

@@ -77,6 +77,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			this.Sync = new SyncConnection();
 			this.Jump = new JumpConnection();
 			this.ITerm = new ITermConnection();
+			this.Terminal = new TerminalConnection();
 			this.Ftp = new FtpConnection();
 			this.Document = new DocumentConnection();
 			this.DataEntry = new DataEntryConnection();
@@ -1197,6 +1198,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public ITermConnection ITerm { get; set; }
 
 		/// <summary>
+		/// Built-in terminal settings (telnet, ssh).
+		/// </summary>
+		public TerminalConnection Terminal { get; set; }
+
+		/// <summary>
 		/// Ftp settings.
 		/// </summary>
 		public FtpConnection Ftp { get; set; }
@@ -1886,6 +1892,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			if (this.Sync == null) this.Sync = new SyncConnection();
 			if (this.Jump == null) this.Jump = new JumpConnection();
 			if (this.ITerm == null) this.ITerm = new ITermConnection();
+			if (this.Terminal == null) this.Terminal = new TerminalConnection();
 			if (this.Ftp == null) this.Ftp = new FtpConnection();
 			if (this.Document == null) this.Document = new DocumentConnection();
 			if (this.DataEntry == null) this.DataEntry = new DataEntryConnection();

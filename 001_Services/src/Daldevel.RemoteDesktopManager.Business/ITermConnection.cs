@@ -72,5 +72,55 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// Terminal name sent to the host.
 		/// </summary>
 		public string TerminalName { get; set; }
+
+		/// <summary>
+		/// Command run instead of the connection.
+		/// </summary>
+		public string CustomCommand { get; set; }
+
+		/// <summary>
+		/// True when the font is smoothed.
+		/// </summary>
+		public bool FontAntiAliased { get; set; }
+
+		/// <summary>
+		/// Font of the non-ASCII characters.
+		/// </summary>
+		public string NonAsciiFontName { get; set; }
+
+		/// <summary>
+		/// Font size of the non-ASCII characters.
+		/// </summary>
+		public int NonAsciiFontSize { get; set; }
+
+		/// <summary>
+		/// What the left option key sends.
+		/// </summary>
+		public ITermOptionKeyType OptionLeft { get; set; }
+
+		/// <summary>
+		/// What the right option key sends.
+		/// </summary>
+		public ITermOptionKeyType OptionRight { get; set; }
+
+		/// <summary>
+		/// Port of the host, as text.
+		/// </summary>
+		public string PortName { get; set; }
+
+		/// <summary>
+		/// True when X11 is forwarded.
+		/// </summary>
+		public bool SshX11Forwarding { get; set; }
+
+		/// <summary>
+		/// True when the scrollback has no limit.
+		/// </summary>
+		public bool UnlimitedScrollback { get; set; }
+
+		/// <summary>
+		/// Protocol the entry opens.
+		/// </summary>
+		public ITermProtocolType ProtocolType { get; set; }
 	}
 }

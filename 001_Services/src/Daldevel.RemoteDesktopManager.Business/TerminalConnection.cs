@@ -224,5 +224,38 @@ namespace Daldevel.RemoteDesktopManager.Business
 		{
 			this.HostKey = keyOrFingerPrint;
 		}
+		/// <summary>
+		/// Command run on a telnet proxy.
+		/// </summary>
+		public string ProxyTelnetCommand { get; set; }
+
+		/// <summary>
+		/// True when the session is written to the log folder.
+		/// </summary>
+		public bool EnableLogging { get; set; }
+
+		/// <summary>
+		/// True when X11 is forwarded.
+		/// </summary>
+		public bool UseX11Forwarding { get; set; }
+
+		/// <summary>
+		/// True when entries of <paramref name="connectionType"/> open in the built-in terminal.
+		/// </summary>
+		public static bool IsTerminalConnectionType(ConnectionType connectionType)
+		{
+			switch (connectionType)
+			{
+				case ConnectionType.Telnet:
+				case ConnectionType.SSHShell:
+				case ConnectionType.Terminal:
+				case ConnectionType.Raw:
+				case ConnectionType.XModem:
+				case ConnectionType.ZModem:
+					return true;
+				default:
+					return false;
+			}
+		}
 	}
 }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager
 		Global,
 		Personal,
 		Both,
-		Recent
+		Recent,
+		DataSource
 	}
 }

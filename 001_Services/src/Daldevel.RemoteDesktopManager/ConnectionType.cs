@@ -126,6 +126,17 @@ namespace Daldevel.RemoteDesktopManager
 		WinSCP = 192,
 		XenCenterConnection = 193,
 		Container = 194,
-		Folder = 195
+		Folder = 195,
+		SCP = 196,
+		Putty = 197,
+		PuttyRebex = 198,
+		ITerm = 199,
+		XModem = 200,
+		ZModem = 201,
+		Raw = 202,
+		ExternalAppGateway = 203,
+		ExternalAppProxy = 204,
+		ExternalAppSSH = 205,
+		ExternalAppTelnet = 206
 	}
 }

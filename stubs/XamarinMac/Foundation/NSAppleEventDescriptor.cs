@@ -30,6 +30,30 @@ namespace Foundation
 			}
 		}
 
+		/// <summary>
+		/// The result as text.
+		/// </summary>
+		public string StringValue
+		{
+			get { return value; }
+		}
+
+		/// <summary>
+		/// Number of items of a list result; 0 for a plain value (osascript gives results as text).
+		/// </summary>
+		public nint NumberOfItems
+		{
+			get { return 0; }
+		}
+
+		/// <summary>
+		/// Item <paramref name="index"/> (1-based) of a list result; null for a plain value.
+		/// </summary>
+		public NSAppleEventDescriptor DescriptorAtIndex(nint index)
+		{
+			return null;
+		}
+
 		/// <inheritdoc/>
 		public override string Description
 		{

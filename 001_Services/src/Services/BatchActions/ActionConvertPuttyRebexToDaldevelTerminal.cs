@@ -71,7 +71,7 @@ namespace App
                     }
                 }
 
-                ConnectionService2.SaveConnection(ConnectionService2.CurrentDataSource, connection);
+                ConnectionService2.SaveConnection(ConnectionService2.CurrentDataSource, connection, null);
                 result.Status = BatchActionResultStatus.Success;
             }
             finally

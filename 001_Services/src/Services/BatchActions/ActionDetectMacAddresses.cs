@@ -31,12 +31,12 @@ namespace App
             ConnectionService2.CurrentDataSource.BeginBatch();
             try
             {
-                string macAddress = ConnectionChecker.GetMacAddress(ConnectionService2.GetDataSummary(connection));
+                string macAddress = ConnectionChecker.GetMacAddress(ConnectionService2.GetDataSummary(connection, false));
                 if (!string.IsNullOrEmpty(macAddress))
                 {
                     connection.MetaInformation.MAC = macAddress;
 
-                    ConnectionService2.SaveConnection(ConnectionService2.CurrentDataSource, connection);
+                    ConnectionService2.SaveConnection(ConnectionService2.CurrentDataSource, connection, null);
                     result.Status = BatchActionResultStatus.Success;
                 }
                 else
