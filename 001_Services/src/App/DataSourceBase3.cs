@@ -17,6 +17,7 @@ namespace App
 	public abstract class DataSourceBase3 : DataSourceBase
 	{
 		private List<Connection> _batchConnections;
+		private int _batchCount;
 		private bool _refreshCancelled;
 
 		#region Properties
@@ -53,7 +54,7 @@ namespace App
 		/// Changes are kept in memory until <see cref="EndBatch"/>.
 		/// </summary>
 		[XmlIgnore]
-		public bool IsBatchingMode => _batchConnections != null;
+		public bool IsBatchingMode => _batchCount > 0;
 
 		/// <summary>
 		/// Same as <see cref="IsBatchingMode"/>.
@@ -171,6 +172,7 @@ namespace App
 		{
 			Loaded = false;
 			_batchConnections = null;
+			_batchCount = 0;
 			_refreshCancelled = false;
 		}
 
@@ -260,14 +262,15 @@ namespace App
 		#region Batch
 
 		/// <summary>
-		/// Starts keeping the changes in memory.
+		/// Starts keeping the changes in memory (batches nest: the outermost one loads the entries).
 		/// </summary>
 		public void BeginBatch()
 		{
-			if (_batchConnections == null)
+			if (_batchCount == 0)
 			{
-				_batchConnections = new List<Connection>(GetConnections() ?? new Connection[0]);
+				LoadBatchConnections();
 			}
+			_batchCount++;
 		}
 
 		/// <summary>
@@ -290,16 +293,14 @@ namespace App
 		}
 
 		/// <summary>
-		/// Writes the entries kept during the batch.
+		/// Ends a batch; the outermost one leaves batch mode and writes the entries kept (the data sources
+		/// keeping their own list write it once <see cref="IsBatchingMode"/> is off).
 		/// </summary>
 		public virtual void FlushBatch()
 		{
-			if (_batchConnections != null)
+			if (_batchCount > 0 && --_batchCount == 0 && _batchConnections != null)
 			{
-				var connections = _batchConnections.ToArray();
-				_batchConnections = null;
-				SaveConnections(connections);
-				_batchConnections = new List<Connection>(connections);
+				SaveConnections(_batchConnections.ToArray());
 			}
 		}
 

@@ -34,17 +34,16 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public int DestinationPort { get; set; }
 
 		/// <summary>
-		/// The forward as written on an ssh command line ("L 8080:host:80").
+		/// The forward as PuTTY lists it: "[source:]port:destination:port", or "[source:]port" for a dynamic one.
 		/// </summary>
 		public override string ToString()
 		{
-			string mode = this.Mode == PortForwardMode.Remote ? "R" : this.Mode == PortForwardMode.Dynamic ? "D" : "L";
 			string source = string.IsNullOrEmpty(this.Source) ? this.SourcePort.ToString() : string.Concat(this.Source, ":", this.SourcePort.ToString());
 			if (this.Mode == PortForwardMode.Dynamic)
 			{
-				return string.Concat(mode, " ", source);
+				return source;
 			}
-			return string.Concat(mode, " ", source, ":", this.Destination, ":", this.DestinationPort.ToString());
+			return string.Concat(source, ":", this.Destination, ":", this.DestinationPort.ToString());
 		}
 	}
 }

@@ -18,13 +18,17 @@ namespace Foundation
 		}
 
 		/// <summary>
-		/// Resolves a host name; a name that does not resolve gives a host without addresses.
+		/// Resolves a host name; a name that does not resolve gives a host without addresses; an address is its own host (the
+		/// unspecified address 0.0.0.0 included, as on macOS).
 		/// </summary>
 		public static NSHost FromName(string name)
 		{
 			if (name == null)
 				throw new ArgumentNullException("name");
 			string[] addresses;
+			IPAddress literal;
+			if (IPAddress.TryParse(name, out literal))
+				return new NSHost(name, new[] { literal.ToString() });
 			try
 			{
 				addresses = Dns.GetHostAddresses(name).OrderBy(address => address.AddressFamily == AddressFamily.InterNetwork ? 0 : 1).Select(address => address.ToString()).ToArray();

@@ -50,7 +50,7 @@ namespace App
 
                 currentConnection.ITerm = sshInfos.ITerm;
                 currentConnection.Terminal = new TerminalConnection();
-                currentConnection.ConnectionType = ConnectionType.Terminal;
+                currentConnection.ConnectionType = ConnectionType.ITerm;
                 currentConnection.Host = host;
                 currentConnection.HostPort = port;
                 ConnectionService2.SaveConnection(ConnectionService2.CurrentDataSource, currentConnection, null, ConnectionDataSourceDestination.Default, true);

@@ -141,7 +141,7 @@ namespace App
             xtterm.AfterConnectMacroDelay = conn.ScriptingDelay;
             xtterm.AfterConnectMacroEnterAfterCommand = conn.ScriptingEnterAfterCommand;
             xtterm.OverrideTerminalName = conn.TerminalName;
-            if (conn.TelnetEncoding.ToLowerInvariant().Contains("utf8"))
+            if (conn.TelnetEncoding.ToLowerInvariant().Contains("utf-8"))
             {
                 xtterm.Encoding = TerminalEncoding.UTF8;
             }
