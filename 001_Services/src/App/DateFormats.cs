@@ -38,6 +38,14 @@ namespace App
         }
 
         /// <summary>
+        /// The current culture's date and time format without seconds (long or short date).
+        /// </summary>
+        public static string TimeFormat(bool longFormat)
+        {
+            return GetDateTimeFormat(longFormat, false);
+        }
+
+        /// <summary>
         /// A duration as "2d 03:04:05" (days only when there are some).
         /// </summary>
         public static string FormatDuration(TimeSpan duration)

@@ -29,7 +29,7 @@ namespace App
 		/// <summary>1680 x 1050.</summary>
 		Screen1680 = 7,
 
-		/// <summary>1920 x 1080.</summary>
+		/// <summary>1920 x 1200.</summary>
 		Screen1920 = 8,
 
 		/// <summary>The whole screen.</summary>
@@ -42,6 +42,9 @@ namespace App
 		MaximizeWindow = 11,
 
 		/// <summary>A size given in the entry.</summary>
-		Custom = 12
+		Custom = 12,
+
+		/// <summary>1280 x 1024.</summary>
+		Screen1280 = 13
 	}
 }

@@ -1015,7 +1015,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[XmlIgnore]
 		public int RdpScreenWidth
 		{
-			get { return this.RDP.CustomWidth; }
+			get { return ScreenSizeDimension(0, this.RDP.CustomWidth); }
 		}
 
 		/// <summary>
@@ -1024,7 +1024,27 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[XmlIgnore]
 		public int RdpScreenHeight
 		{
-			get { return this.RDP.CustomHeight; }
+			get { return ScreenSizeDimension(1, this.RDP.CustomHeight); }
+		}
+
+		/// <summary>
+		/// A dimension (0: width, 1: height) of the fixed screen size, or the custom one for the other sizes.
+		/// </summary>
+		private int ScreenSizeDimension(int index, int custom)
+		{
+			switch (this.ScreenSize)
+			{
+				case ScreenSize.Screen640: return index == 0 ? 640 : 480;
+				case ScreenSize.Screen800: return index == 0 ? 800 : 600;
+				case ScreenSize.Screen1024: return index == 0 ? 1024 : 768;
+				case ScreenSize.Screen1152: return index == 0 ? 1152 : 864;
+				case ScreenSize.Screen1280: return index == 0 ? 1280 : 1024;
+				case ScreenSize.Screen1440: return index == 0 ? 1440 : 900;
+				case ScreenSize.Screen1600: return index == 0 ? 1600 : 1200;
+				case ScreenSize.Screen1680: return index == 0 ? 1680 : 1050;
+				case ScreenSize.Screen1920: return index == 0 ? 1920 : 1200;
+				default: return custom;
+			}
 		}
 
 		/// <summary>

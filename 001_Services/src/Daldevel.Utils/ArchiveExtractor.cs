@@ -1,6 +1,6 @@
 using System.IO;
-using System.IO.Compression;
 using System.Text;
+using Ionic.Zip;
 
 namespace Daldevel.Utils
 {
@@ -10,8 +10,8 @@ namespace Daldevel.Utils
     public static class ArchiveExtractor
     {
         /// <summary>
-        /// Writes a zip archive holding one text file. With a password, the text is stored encrypted (AES, see
-        /// <see cref="EncryptionUtils.Encrypt"/>) under the entry name followed by ".enc".
+        /// Writes a zip archive holding one text file. With a password, the file is encrypted in the archive
+        /// (WinZip AES-256, readable by the usual archive tools).
         /// </summary>
         /// <param name="zipPath">Archive to create (replaced if it exists).</param>
         /// <param name="entryName">Name of the file inside the archive.</param>
@@ -23,15 +23,15 @@ namespace Daldevel.Utils
             {
                 File.Delete(zipPath);
             }
-            using (FileStream stream = new FileStream(zipPath, FileMode.CreateNew, FileAccess.Write))
-            using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Create))
+            using (ZipFile zip = new ZipFile(Encoding.UTF8))
             {
-                bool encrypt = !string.IsNullOrEmpty(password);
-                ZipArchiveEntry entry = archive.CreateEntry(encrypt ? entryName + ".enc" : entryName, CompressionLevel.Optimal);
-                using (StreamWriter writer = new StreamWriter(entry.Open(), new UTF8Encoding(false)))
+                if (!string.IsNullOrEmpty(password))
                 {
-                    writer.Write(encrypt ? EncryptionUtils.Encrypt(contents ?? string.Empty, password) : contents ?? string.Empty);
+                    zip.Password = password;
+                    zip.Encryption = EncryptionAlgorithm.WinZipAes256;
                 }
+                zip.AddEntry(entryName, contents ?? string.Empty, new UTF8Encoding(false));
+                zip.Save(zipPath);
             }
         }
     }

@@ -257,7 +257,7 @@ namespace RemoteDesktopManager.AddOn.OpenVPNAddOn
 		public byte[] TLSKeyFile { get; set; }
 
 		/// <summary>
-		/// TLS key direction (0, 1; 2: tls-crypt).
+		/// TLS key direction (0, 1; 2: none given).
 		/// </summary>
 		public int TLSType { get; set; }
 

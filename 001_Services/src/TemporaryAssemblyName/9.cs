@@ -1,4 +1,3 @@
-using Core;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager;
@@ -9,7 +8,7 @@ public sealed class ClientHelperService : IClientHelperService, IConnectionType
 
   public string SettingsFilePath => ClientHelper.SettingsFilePath;
 
-  public string Name
+  public string DisplayName
   {
     get
     {

@@ -227,7 +227,7 @@ namespace App
                     {
                         info.DataEntry.ConnectionTypes.ForEach(ct =>
                         {
-                            row.SetValue(8, info.DataEntry.Url);
+                            row.SetValue(connectionNodes.IndexOf(StringTable.DecodeString(971788)), info.DataEntry.Url);
                             var connectionType = DataEntryRegistry.FindDescriptor(ct.DataEntryConnectionType, ct.SubConnectionType);
                             if (connectionType == null)
                                 return;
@@ -1189,7 +1189,7 @@ namespace App
                             }
                             else if (num == 1280 && num2 == 1024)
                             {
-                                info.ScreenSize = ScreenSize.Screen1152;
+                                info.ScreenSize = ScreenSize.Screen1280;
                             }
                             else if (num == 1440 && num2 == 900)
                             {

@@ -454,7 +454,7 @@ namespace RemoteDesktopManager.AddOn.OpenVPNAddOn
                                         {
                                             openvpnConfiguration.TLSKeyFile = File.ReadAllBytes(Path.Combine(fi.DirectoryName, values[1]));
                                         }
-                                        openvpnConfiguration.TLSType = Convert.ToInt32(values[2]);
+                                        openvpnConfiguration.TLSType = values.Length > 2 ? Convert.ToInt32(values[2]) : 2;
                                         break;
                                     case "verb":
                                         openvpnConfiguration.Verb = Convert.ToInt32(values[1]);
@@ -597,7 +597,7 @@ namespace RemoteDesktopManager.AddOn.OpenVPNAddOn
                                         if (values[0] == App.StringTable.DecodeString(9758))
                                         {
                                             // start of a connection block
-                                            first = true;
+                                            first = true; hostIndex = openvpnConfiguration.HostConfigurations.Count;
                                             openvpnConfiguration.HostConfigurations.Add(new OpenVPNConnection());
                                         }
                                         else if (values[0] == App.StringTable.DecodeString(9783))

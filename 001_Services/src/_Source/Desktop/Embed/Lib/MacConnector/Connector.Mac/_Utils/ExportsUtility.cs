@@ -13,7 +13,7 @@ namespace App
         {
         }
 
-        public string Platform
+        public string DisplayName
         {
             get
             {

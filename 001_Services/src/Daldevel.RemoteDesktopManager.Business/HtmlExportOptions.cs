@@ -1,6 +1,6 @@
 using System.Security;
 
-namespace Daldevel.Utils
+namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
     /// Options of an HTML export of entries.

@@ -1,4 +1,4 @@
-namespace Daldevel.Utils
+namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
     /// How an HTML export embeds the entry images.

@@ -1,4 +1,4 @@
-namespace Daldevel.Utils
+namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
     /// What an HTML export of entries contains.
