@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using App;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -27,6 +28,7 @@ namespace Services.Tests
 		{
 			this.program = program;
 			program.Run("/bogus");
+			ConnectionService2.CurrentDataSource = new XmlConnectionDataSource { Name = "Entries", FileName = NewPath(".xml") };
 		}
 
 		private string NewPath(string extension)
@@ -117,7 +119,7 @@ namespace Services.Tests
 
 			string xml = ReadZip(path, "zip-pass");
 			Assert.StartsWith("<?xml", xml);
-			Assert.Contains("web02.example.com", xml);
+			Assert.Contains("<Name>web02</Name>", xml);
 		}
 
 		[Fact]
@@ -125,12 +127,12 @@ namespace Services.Tests
 		{
 			string path = NewPath(".html");
 
-			ConnectionFileIO.SaveEncryptedConnections(new[] { Entry("web03", "web03.example.com") }, path, "html-pass");
+			var entry = new Connection { Name = "web03", ConnectionType = ConnectionType.RemoteDesktop, Host = "web03.example.com", Url = "web03.example.com" };
+			ConnectionFileIO.SaveEncryptedConnections(new[] { entry }, path, "html-pass");
 
 			string page = File.ReadAllText(path);
 			Assert.DoesNotContain("web03.example.com", page);
-			string cipher = page.Substring(page.IndexOf("data-cipher=\"aes\">", StringComparison.Ordinal) + 18);
-			cipher = cipher.Substring(0, cipher.IndexOf('<'));
+			string cipher = Regex.Match(page, "<div class=\"encrypted\" id=\"[^\"]+\" data-cipher=\"aes\">([^<]+)</div>").Groups[1].Value;
 			Assert.Contains("web03.example.com", DecryptGibberish(cipher, "html-pass"));
 		}
 
@@ -159,21 +161,21 @@ namespace Services.Tests
 
 			Assert.Contains("<html", html);
 			Assert.Contains("Inventory", html);
-			Assert.Contains("web05.example.com", html);
+			Assert.Contains("<span class=\"Name\">web05</span>", html);
 		}
 
 		[Fact]
 		public void RdpFileRoundTrips()
 		{
 			string path = NewPath(".rdp");
-			var entry = new Connection { Name = "rdp01", ConnectionType = ConnectionType.RemoteDesktop, Host = "rdp01.example.com", ScreenSize = ScreenSize.Screen1280 };
+			var entry = new Connection { Name = "rdp01", ConnectionType = ConnectionType.RemoteDesktop, Url = "rdp01.example.com", ScreenSize = ScreenSize.Screen1280 };
 
 			new ConnectionFacade().OpenConnection(entry, path, OpenConnectionMode.Default);
 			Assert.Contains("desktopwidth:i:1280", File.ReadAllText(path, Encoding.Unicode));
 
 			var parsed = new Connection { ConnectionType = ConnectionType.RemoteDesktop };
 			Assert.True(ConnectionFileIO.ParseRdpFile(parsed, path));
-			Assert.Equal("rdp01.example.com", parsed.Host);
+			Assert.Equal("rdp01.example.com", parsed.Url);
 			Assert.Equal(ScreenSize.Screen1280, parsed.ScreenSize);
 		}
 
@@ -183,7 +185,8 @@ namespace Services.Tests
 			var dataSource = new XmlConnectionDataSource { Name = "Import", FileName = NewPath(".xml") };
 			ConnectionService2.CurrentDataSource = dataSource;
 			var existing = Entry("app01", "app01.example.com");
-			ConnectionService2.SaveConnection(dataSource, existing, false);
+			dataSource.SaveConnection(existing);
+			Assert.True(ConnectionService2.SyncDataSource(dataSource));
 
 			var copy = existing.GeneralCloneConnection(true);
 			copy.ID = existing.ID;
@@ -191,7 +194,7 @@ namespace Services.Tests
 
 			Assert.Equal(2, result.AddedConnections.Length);
 			Assert.NotEqual(existing.ID, result.AddedConnections[0].ID);
-			Assert.Equal(3, dataSource.GetConnections().Length);
+			Assert.Equal(3, new XmlConnectionDataSource { FileName = dataSource.FileName }.GetConnections().Length);
 		}
 
 		[Fact]

@@ -564,7 +564,7 @@ namespace App
 			return builder.ToString();
 		}
 
-		/// <summary>Exports the values of an entry as an HTML table (the password only when the options allow it).</summary>
+		/// <summary>Exports the values of an entry as an HTML table (the password only when the options allow it), encrypted when the options hold a password.</summary>
 		public virtual string ExportToHtml(Connection connection, HtmlExportOptions options)
 		{
 			if (connection == null)
@@ -584,7 +584,7 @@ namespace App
 				AppendHtmlRow(builder, "Password", GetPassword(connection));
 			}
 			builder.Append("</table>");
-			return builder.ToString();
+			return HtmlExporter.EncryptHtml(builder.ToString(), options);
 		}
 
 		private static void AppendHtmlRow(StringBuilder builder, string label, string value)

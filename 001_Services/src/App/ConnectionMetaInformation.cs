@@ -43,7 +43,7 @@ namespace App
 		public string MAC { get; set; }
 
 		/// <summary>Gets or sets the entry's keywords (tags are written :tag:).</summary>
-		public string Keywords { get; set; }
+		public string Keywords { get; set; } = string.Empty;
 
 		/// <summary>Gets or sets the URL of the machine's remote management page.</summary>
 		public string ServerRemoteManagementUrl { get; set; }

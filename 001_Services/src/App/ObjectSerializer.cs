@@ -38,7 +38,9 @@ namespace App
                 throw new ArgumentNullException("type");
             }
             string key = type.AssemblyQualifiedName + (extraTypes == null ? string.Empty : "|" + string.Join("|", extraTypes.Select(t => t.AssemblyQualifiedName)));
-            return serializers.GetOrAdd(key, k => extraTypes == null || extraTypes.Length == 0 ? new XmlSerializer(type) : new XmlSerializer(type, extraTypes));
+            // The overload with extra types builds the serializer itself rather than looking for a pre-generated
+            // serializer assembly named by [XmlSerializerAssembly] (which this build does not make).
+            return serializers.GetOrAdd(key, k => new XmlSerializer(type, extraTypes ?? Type.EmptyTypes));
         }
 
         #endregion

@@ -32,6 +32,7 @@ namespace RemoteDesktopManager.AddOn.OpenVPNAddOn
                 {
                     if (!string.IsNullOrEmpty(openvpnConfig.HostConfigurations[i].Host))
                     {
+                        if (openvpnConfig.HostConfigurations.Count > 1) stream.WriteLine(App.StringTable.DecodeString(9758));
                         stream.WriteLine("remote " + openvpnConfig.HostConfigurations[i].Host + " " + openvpnConfig.HostConfigurations[i].Port);
 
                         if (!string.IsNullOrEmpty(openvpnConfig.HostConfigurations[i].HttpProxyHost))
@@ -102,6 +103,7 @@ namespace RemoteDesktopManager.AddOn.OpenVPNAddOn
                         {
                             stream.WriteLine("float");
                         }
+                        if (openvpnConfig.HostConfigurations.Count > 1) stream.WriteLine(App.StringTable.DecodeString(9783));
                     }
                 }
                 
