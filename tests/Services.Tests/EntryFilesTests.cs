@@ -177,6 +177,10 @@ namespace Services.Tests
 			Assert.True(ConnectionFileIO.ParseRdpFile(parsed, path));
 			Assert.Equal("rdp01.example.com", parsed.Url);
 			Assert.Equal(ScreenSize.Screen1280, parsed.ScreenSize);
+
+			QuickConnect.Connection = null;
+			Assert.Equal(0, program.Run(path).ExitCode);
+			Assert.Equal("rdp01.example.com", QuickConnect.Connection.Url);
 		}
 
 		[Fact]
