@@ -683,10 +683,17 @@ namespace App
 				messageShown = false;
 			}
 
-			/// <summary>The console has no lock screen: the user is asked to press Enter.</summary>
+			/// <summary>The lock screen: asks the application password (three tries) until it matches the version stamp, then unlocks.</summary>
 			public void ShowLockScreen()
 			{
-				ReadLine("Locked. Press Enter to continue.");
+				for (int attempt = 0; attempt < 3 && LockManager.IsLocked; attempt++)
+				{
+					string password = ReadLine("Locked. Application password:", true);
+					if (password == null)
+						return;
+					if (LockManager.IsVersionStampEqual(password))
+						LockManager.IsLocked = false;
+				}
 			}
 
 			#endregion

@@ -138,7 +138,25 @@ namespace App
 		/// <returns>The stored form of the entry.</returns>
 		public virtual string EncryptPassphrase(ConnectionContext2 context, Connection connection)
 		{
-			return ObjectSerializer.ToXml(connection);
+			return base.EncryptConnection(context, connection);
+		}
+
+		/// <summary>
+		/// Encrypts an entry for storage through <see cref="EncryptPassphrase"/>.
+		/// </summary>
+		/// <returns>The stored form of the entry.</returns>
+		public override string EncryptConnection(ConnectionContext2 context, Connection connection)
+		{
+			return this.EncryptPassphrase(context, connection);
+		}
+
+		/// <summary>
+		/// Decrypts one value of an entry through <see cref="DecryptPassphrase"/>.
+		/// </summary>
+		/// <returns>The value in clear.</returns>
+		public override string DecryptValue(ConnectionContext2 context, Guid id, string value)
+		{
+			return this.DecryptPassphrase(context, id, value);
 		}
 
 		/// <summary>

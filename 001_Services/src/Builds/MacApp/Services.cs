@@ -426,7 +426,7 @@ namespace App {
 
                 return true;
             }
-            catch (CryptographicException ex) {
+            catch (Exception ex) {
                 Diagnostics2.Dialogs.ShowError(ex.Message);
             }
 

@@ -330,7 +330,7 @@ namespace App
             {
                 if (string.IsNullOrEmpty(StoredVersionStamp))
                 {
-                    Initialize();
+                    SetVersionStamp(StringTable.DecodeString(881459));
                 }
             }
         }
@@ -353,6 +353,10 @@ namespace App
         public static void SetVersionStamp(string credential)
         {
             VersionStamp = StringCipher.ComputeMd5(credential);
+            foreach (var ds in OptionManager.CurrentOption.DataSources)
+            {
+                ds.VersionStamp = VersionStamp;
+            }
             OptionManager.SaveOptions(false);
 
             _isApplicationCredentialsSet = null;

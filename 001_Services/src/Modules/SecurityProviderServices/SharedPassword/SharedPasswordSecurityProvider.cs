@@ -116,7 +116,7 @@ namespace App
 
             var masterKeyProperties = ObjectSerializer.FromXml<SharedPasswordSecurityProviderConfiguration>(dataSource.Configuration, false);
             this.IsRegistry = masterKeyProperties.IsRegistry;
-            return !VerifyMasterkey(masterKeyProperties, StringUtils.ToSecureString(sharedDataSource.Passphrase), false);
+            return VerifyMasterkey(masterKeyProperties, StringUtils.ToSecureString(sharedDataSource.Passphrase), false);
         }
 
         public bool VerifyMasterkey(SharedPasswordSecurityProviderConfiguration securityData, SecureString pass, bool force = false)

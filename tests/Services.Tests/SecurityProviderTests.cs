@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using App;
+using Daldevel.RemoteDesktopManager.Business;
+using Xunit;
+
+namespace Services.Tests
+{
+	/// <summary>
+	/// G2: the shared-passphrase and certificate security providers and their registry.
+	/// </summary>
+	[Collection("Program")]
+	public class SecurityProviderTests
+	{
+		private sealed class DataSourceContext : ConnectionContext2
+		{
+			public Guid ID { get; } = Guid.NewGuid();
+		}
+
+		private static T WithInput<T>(string input, Func<T> action)
+		{
+			TextReader stdin = Console.In;
+			TextWriter stdout = Console.Out;
+			Console.SetIn(new StringReader(input));
+			Console.SetOut(new StringWriter());
+			try
+			{
+				return action();
+			}
+			finally
+			{
+				Console.SetIn(stdin);
+				Console.SetOut(stdout);
+			}
+		}
+
+		[Fact]
+		public void SharedPassphraseConfigurationAcceptsOnlyItsPassphrase()
+		{
+			var context = new DataSourceContext();
+			string configuration = ObjectSerializer.Serialize(new SharedPasswordSecurityProviderConfiguration("open sesame"));
+			var provider = new SharedPasswordSecurityProvider2();
+
+			Assert.True(provider.ValidateConfiguration(context, new SharedPasswordProviderSettings(context, "open sesame", configuration)));
+			Assert.False(provider.ValidateConfiguration(context, new SharedPasswordProviderSettings(context, "wrong", configuration)));
+		}
+
+		[Fact]
+		public void SharedPassphraseEncryptsEntriesAndRefusesTamperedOnes()
+		{
+			var context = new DataSourceContext();
+			string configuration = ObjectSerializer.Serialize(new SharedPasswordSecurityProviderConfiguration("open sesame"));
+			var provider = (SecurityProviderBase)SecurityProviderRegistry.CreateProvider("SharedPasswordSecurityProvider2");
+
+			Assert.False(WithInput("wrong\nwrong\nwrong\n", () => provider.ValidatePassphrase(context, configuration)));
+			Assert.True(WithInput("wrong\nopen sesame\n", () => provider.ValidatePassphrase(context, configuration)));
+
+			var entry = new Connection { Name = "server01" };
+			string stored = provider.EncryptConnection(context, entry);
+			Assert.DoesNotContain("server01", stored);
+
+			// A new instance finds the passphrase kept in the keychain.
+			var reopened = new SharedPasswordSecurityProvider2();
+			Assert.True(WithInput(string.Empty, () => reopened.ValidatePassphrase(context, configuration)));
+			Assert.Contains("server01", reopened.DecryptValue(context, entry.ID, stored));
+
+			byte[] tampered = Convert.FromBase64String(stored);
+			tampered[tampered.Length - 1] ^= 0x55;
+			Assert.DoesNotContain("server01", reopened.DecryptValue(context, entry.ID, Convert.ToBase64String(tampered)));
+		}
+
+		[Fact]
+		public void CertificateProviderEncryptsWithTheKeychainCertificate()
+		{
+			X509Certificate2 certificate;
+			using (RSA rsa = RSA.Create(2048))
+			{
+				var request = new CertificateRequest("CN=rdm-provider-test", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+				using (X509Certificate2 created = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30)))
+					certificate = new X509Certificate2(created.Export(X509ContentType.Pfx), (string)null, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
+			}
+			using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
+			{
+				store.Open(OpenFlags.ReadWrite);
+				store.Add(certificate);
+			}
+			var context = new DataSourceContext();
+			var provider = (CertificateSecurityProvider)SecurityProviderRegistry.CreateProvider("Certificate");
+
+			SecurityProviderConfigurationBase configuration = WithInput(certificate.Thumbprint + "\n", () => provider.GetProviderContext(context));
+			var reopened = new CertificateSecurityProvider();
+			Assert.True(reopened.CheckPassphrase(context, configuration.Configuration));
+
+			var entry = new Connection { Name = "server02" };
+			string stored = provider.EncryptConnection(context, entry);
+			Assert.DoesNotContain("server02", stored);
+			Assert.Contains("server02", reopened.DecryptValue(context, entry.ID, stored));
+
+			string unknown = ObjectSerializer.Serialize(new CertificateSecurityProviderConfiguration { Thumbprint = "00112233445566778899AABBCCDDEEFF00112233" });
+			Assert.False(WithInput(string.Empty, () => new CertificateSecurityProvider().CheckPassphrase(context, unknown)));
+		}
+
+		[Fact]
+		public void RegistrySelectsAndCreatesProviders()
+		{
+			SecurityProviderRegistry.ResetCachedProviderName();
+
+			Assert.IsType<LocalSecurityProvider>(SecurityProviderRegistry.CurrentSecurityProvider);
+			Assert.NotSame(SecurityProviderRegistry.GetProviderByName("Shared passphrase"), SecurityProviderRegistry.CreateProvider("Shared passphrase"));
+			Assert.IsType<SharedPasswordSecurityProvider>(SecurityProviderRegistry.CreateProvider("Shared passphrase"));
+			Assert.Throws<Exception>(() => SecurityProviderRegistry.CreateProvider("Nope"));
+		}
+	}
+}
