@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using App;
 using Daldevel.RemoteDesktopManager.Business;
@@ -74,13 +73,7 @@ namespace Services.Tests
 		[Fact]
 		public void CertificateProviderEncryptsWithTheKeychainCertificate()
 		{
-			X509Certificate2 certificate;
-			using (RSA rsa = RSA.Create(2048))
-			{
-				var request = new CertificateRequest("CN=rdm-provider-test", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-				using (X509Certificate2 created = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30)))
-					certificate = new X509Certificate2(created.Export(X509ContentType.Pfx), (string)null, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
-			}
+			X509Certificate2 certificate = CertificateHelper.CreateSelfSignedCertificate(new Daldevel.Crypto.SelfSignedCertProperties { Name = "rdm-provider-test" });
 			using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
 			{
 				store.Open(OpenFlags.ReadWrite);

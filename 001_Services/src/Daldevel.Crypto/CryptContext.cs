@@ -38,9 +38,7 @@ namespace Daldevel.Crypto
             using (RSA rsa = RSA.Create())
             {
                 rsa.KeySize = (int)properties.KeySize;
-                CertificateRequest request = new CertificateRequest(new X500DistinguishedName(subject), rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.DigitalSignature | X509KeyUsageFlags.KeyEncipherment | X509KeyUsageFlags.DataEncipherment, false));
-                using (X509Certificate2 certificate = request.CreateSelfSigned(new DateTimeOffset(properties.ValidFrom), new DateTimeOffset(properties.ValidTo)))
+                using (X509Certificate2 certificate = CertificateBuilder.CreateSelfSigned(new X500DistinguishedName(subject), rsa, properties.ValidFrom, properties.ValidTo))
                 {
                     return new X509Certificate2(certificate.Export(X509ContentType.Pfx), (string)null, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.UserKeySet);
                 }
