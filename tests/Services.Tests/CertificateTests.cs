@@ -28,10 +28,17 @@ namespace Services.Tests
 			{
 				store.Open(OpenFlags.ReadWrite);
 				store.Add(certificate);
+				try
+				{
+					Assert.True(CertificateHelper.CertificateExists(certificate.Thumbprint, StoreName.My, StoreLocation.CurrentUser));
+					Assert.False(CertificateHelper.CertificateExists("00112233445566778899AABBCCDDEEFF00112233", StoreName.My, StoreLocation.CurrentUser));
+				}
+				finally
+				{
+					store.Remove(certificate);
+				}
 			}
-
-			Assert.True(CertificateHelper.HasCertificateWithPrivateKey(certificate.Thumbprint));
-			Assert.False(CertificateHelper.CertificateExists("00112233445566778899AABBCCDDEEFF00112233", StoreName.My, StoreLocation.CurrentUser));
+			Assert.True(certificate.HasPrivateKey);
 
 			string file = Path.Combine(program.Home, "exported.pfx");
 			CertificateHelper.ExportCertificate(certificate, file, "pfx-pass");

@@ -74,11 +74,7 @@ namespace Services.Tests
 		public void CertificateProviderEncryptsWithTheKeychainCertificate()
 		{
 			X509Certificate2 certificate = CertificateHelper.CreateSelfSignedCertificate(new Daldevel.Crypto.SelfSignedCertProperties { Name = "rdm-provider-test" });
-			using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
-			{
-				store.Open(OpenFlags.ReadWrite);
-				store.Add(certificate);
-			}
+			Security.SecKeyChain.Add(new Security.SecRecord(Security.SecIdentity.Import(certificate)));
 			var context = new DataSourceContext();
 			var provider = (CertificateSecurityProvider)SecurityProviderRegistry.CreateProvider("Certificate");
 

@@ -53,11 +53,11 @@ namespace Daldevel.Crypto
             // Mono cannot attach a key to a certificate: pack both in a PKCS#12 with its own writer.
             Type certificateType = pkcs12Type.Assembly.GetType("Mono.Security.X509.X509Certificate");
             object pkcs12 = Activator.CreateInstance(pkcs12Type);
-            pkcs12Type.GetProperty("Password").SetValue(pkcs12, null);
+            pkcs12Type.GetProperty("Password").SetValue(pkcs12, "pfx");
             pkcs12Type.GetMethod("AddCertificate", new[] { certificateType }).Invoke(pkcs12, new[] { Activator.CreateInstance(certificateType, der) });
             pkcs12Type.GetMethod("AddPkcs8ShroudedKeyBag", new[] { typeof(AsymmetricAlgorithm) }).Invoke(pkcs12, new object[] { privateKey });
             byte[] pfx = (byte[])pkcs12Type.GetMethod("GetBytes", Type.EmptyTypes).Invoke(pkcs12, null);
-            return new X509Certificate2(pfx, (string)null, X509KeyStorageFlags.Exportable);
+            return new X509Certificate2(pfx, "pfx", X509KeyStorageFlags.Exportable);
         }
 
         private static byte[] Time(DateTime value)

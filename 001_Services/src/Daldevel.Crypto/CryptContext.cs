@@ -35,13 +35,9 @@ namespace Daldevel.Crypto
             {
                 subject = "CN=" + subject;
             }
-            using (RSA rsa = RSA.Create())
+            using (RSA rsa = new RSACryptoServiceProvider((int)properties.KeySize))
             {
-                rsa.KeySize = (int)properties.KeySize;
-                using (X509Certificate2 certificate = CertificateBuilder.CreateSelfSigned(new X500DistinguishedName(subject), rsa, properties.ValidFrom, properties.ValidTo))
-                {
-                    return new X509Certificate2(certificate.Export(X509ContentType.Pfx), (string)null, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.UserKeySet);
-                }
+                return CertificateBuilder.CreateSelfSigned(new X500DistinguishedName(subject), rsa, properties.ValidFrom, properties.ValidTo);
             }
         }
 

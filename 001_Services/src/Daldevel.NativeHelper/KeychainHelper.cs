@@ -2,6 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Foundation;
+using Security;
 
 namespace Daldevel.NativeHelper
 {
@@ -10,8 +11,16 @@ namespace Daldevel.NativeHelper
     /// </summary>
     public static class KeychainHelper
     {
+        private static bool Matches(X509Certificate2 certificate, string name)
+        {
+            return string.Equals(certificate.Thumbprint, name.Replace(" ", string.Empty), StringComparison.OrdinalIgnoreCase)
+                || string.Equals(certificate.GetNameInfo(X509NameType.SimpleName, false), name, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(certificate.Subject, name, StringComparison.OrdinalIgnoreCase);
+        }
+
         /// <summary>
-        /// The certificate with its private key whose thumbprint or subject name is <paramref name="name"/>; null when none has a private key.
+        /// The certificate with its private key whose thumbprint or subject name is <paramref name="name"/>, from the
+        /// keychain's identities, then the CurrentUser/My store; null when none has a private key.
         /// </summary>
         public static KeychainCertificate GetCertificatePrivateKeyPair(string name)
         {
@@ -19,15 +28,25 @@ namespace Daldevel.NativeHelper
             {
                 return null;
             }
+            SecStatusCode status;
+            object[] identities = SecKeyChain.QueryAsConcreteType(new SecRecord(SecKind.Identity), int.MaxValue, out status);
+            if (status == SecStatusCode.Success)
+            {
+                foreach (SecIdentity identity in identities)
+                {
+                    X509Certificate2 certificate = identity.Certificate.ToX509Certificate2();
+                    if (Matches(certificate, name) && certificate.HasPrivateKey)
+                    {
+                        return new KeychainCertificate(certificate);
+                    }
+                }
+            }
             using (X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
             {
                 store.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
                 foreach (X509Certificate2 certificate in store.Certificates)
                 {
-                    bool matches = string.Equals(certificate.Thumbprint, name.Replace(" ", string.Empty), StringComparison.OrdinalIgnoreCase)
-                        || string.Equals(certificate.GetNameInfo(X509NameType.SimpleName, false), name, StringComparison.OrdinalIgnoreCase)
-                        || string.Equals(certificate.Subject, name, StringComparison.OrdinalIgnoreCase);
-                    if (matches && certificate.HasPrivateKey)
+                    if (Matches(certificate, name) && certificate.HasPrivateKey)
                     {
                         return new KeychainCertificate(certificate);
                     }

@@ -86,6 +86,38 @@ namespace Security
 		}
 
 		/// <summary>
+		/// Adds an item (an identity); <see cref="SecStatusCode.DuplicateItem"/> when the keychain already holds it.
+		/// </summary>
+		public static SecStatusCode Add(SecRecord record)
+		{
+			if (record == null)
+				return SecStatusCode.Param;
+			lock (sync)
+			{
+				if (record.Identity != null && items.Exists(item => item.Identity != null && item.Identity.Certificate.ToX509Certificate2().Thumbprint == record.Identity.Certificate.ToX509Certificate2().Thumbprint))
+					return SecStatusCode.DuplicateItem;
+				items.Add(record.Clone());
+				return SecStatusCode.Success;
+			}
+		}
+
+		/// <summary>
+		/// The items (identities) of the kind of the query, at most <paramref name="max"/>;
+		/// <see cref="SecStatusCode.ItemNotFound"/> when there is none.
+		/// </summary>
+		public static object[] QueryAsConcreteType(SecRecord query, int max, out SecStatusCode result)
+		{
+			lock (sync)
+			{
+				var found = items.FindAll(item => Matches(item, query)).ConvertAll(item => item.Identity != null ? (object)item.Identity : item.ValueData);
+				if (found.Count > max)
+					found.RemoveRange(max, found.Count - max);
+				result = found.Count == 0 ? SecStatusCode.ItemNotFound : SecStatusCode.Success;
+				return found.Count == 0 ? null : found.ToArray();
+			}
+		}
+
+		/// <summary>
 		/// An item matches a query when it has every attribute the query sets.
 		/// </summary>
 		static bool Matches(SecRecord item, SecRecord query)

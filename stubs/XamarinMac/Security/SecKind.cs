@@ -7,5 +7,6 @@ namespace Security
 	public enum SecKind
 	{
 		GenericPassword,
+		Identity,
 	}
 }

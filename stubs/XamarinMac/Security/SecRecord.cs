@@ -15,6 +15,20 @@ namespace Security
 		}
 
 		/// <summary>
+		/// A record of an identity (certificate and private key), to add it to the keychain.
+		/// </summary>
+		public SecRecord(SecIdentity identity)
+		{
+			Kind = SecKind.Identity;
+			Identity = identity;
+		}
+
+		/// <summary>
+		/// The identity the record holds.
+		/// </summary>
+		internal SecIdentity Identity { get; private set; }
+
+		/// <summary>
 		/// The item class.
 		/// </summary>
 		internal SecKind Kind { get; private set; }
@@ -36,7 +50,7 @@ namespace Security
 
 		internal SecRecord Clone()
 		{
-			return new SecRecord(Kind) { Service = Service, Account = Account, ValueData = ValueData == null ? null : NSData.FromArray(ValueData.ToArray()) };
+			return new SecRecord(Kind) { Identity = Identity, Service = Service, Account = Account, ValueData = ValueData == null ? null : NSData.FromArray(ValueData.ToArray()) };
 		}
 	}
 }
