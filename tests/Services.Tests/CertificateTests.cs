@@ -1,8 +1,13 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
 using App;
 using Daldevel.Crypto;
+using Rebex.Net;
 using Xunit;
 
 namespace Services.Tests
@@ -60,6 +65,65 @@ namespace Services.Tests
 			finally
 			{
 				Console.SetOut(stdout);
+			}
+		}
+	
+
+		/// <summary>Runs the TLS handshake of a TlsSocket checked by the program's verifier against a local server.</summary>
+		private static void Handshake(X509Certificate2 serverCertificate)
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Task server = Task.Run(() =>
+			{
+				using (TcpClient client = listener.AcceptTcpClient())
+				using (var stream = new SslStream(client.GetStream()))
+				{
+					try
+					{
+						stream.AuthenticateAsServer(serverCertificate);
+					}
+					catch (Exception)
+					{
+					}
+				}
+			});
+			try
+			{
+				using (var socket = new TlsSocket())
+				{
+					socket.Parameters.CertificateVerifier = new TlsCertificateVerifier();
+					socket.Parameters.CommonName = "localhost";
+					socket.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+					socket.Negotiate();
+				}
+			}
+			finally
+			{
+				server.Wait(10000);
+				listener.Stop();
+			}
+		}
+
+		[Fact]
+		public void TlsServerCertificateIsVerified()
+		{
+			X509Certificate2 trusted = CertificateHelper.CreateSelfSignedCertificate(new SelfSignedCertProperties { Name = "localhost" });
+			X509Certificate2 expired = CertificateHelper.CreateSelfSignedCertificate(new SelfSignedCertProperties { Name = "localhost", ValidFrom = DateTime.UtcNow.AddDays(-10), ValidTo = DateTime.UtcNow.AddDays(-1) });
+			var root = new X509Certificate2(trusted.RawData);
+			using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
+			{
+				store.Open(OpenFlags.ReadWrite);
+				store.Add(root);
+				try
+				{
+					Handshake(trusted);
+					Assert.Throws<TlsException>(() => Handshake(expired));
+				}
+				finally
+				{
+					store.Remove(root);
+				}
 			}
 		}
 	}

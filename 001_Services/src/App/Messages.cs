@@ -366,6 +366,11 @@ namespace App
 		public static string ErrorKeyFileNotFoundOrDenied => "Error: the key file was not found or access was denied.";
 
 		/// <summary>
+		/// Error {0} encountered while validating the server's certificate.
+		/// </summary>
+		public static string ErrorXxEncounteredWhileValidatingServerSCertificate => "Error {0} encountered while validating the server's certificate.";
+
+		/// <summary>
 		/// Error: password authentication denied.
 		/// </summary>
 		public static string ErrorPasswordAuthenticationDenied => "Error: password authentication denied.";
@@ -699,6 +704,41 @@ namespace App
 		/// This serial number is blacklisted.
 		/// </summary>
 		public static string SerialIsBlackListed => "This serial number is blacklisted.";
+
+		/// <summary>
+		/// The server certificate does not chain up to a trusted root authority.
+		/// </summary>
+		public static string ServerCertificateDoesNotChainUpToATrustedRootAuthority => "The server certificate does not chain up to a trusted root authority.";
+
+		/// <summary>
+		/// The server certificate has been revoked.
+		/// </summary>
+		public static string ServerCertificateHasBeenRevoked => "The server certificate has been revoked.";
+
+		/// <summary>
+		/// The server certificate has expired or is not valid yet.
+		/// </summary>
+		public static string ServerCertificateHasExpiredOrIsNotValidYet => "The server certificate has expired or is not valid yet.";
+
+		/// <summary>
+		/// The server certificate is malformed.
+		/// </summary>
+		public static string ServerCertificateIsMalformed => "The server certificate is malformed.";
+
+		/// <summary>
+		/// The server certificate was issued by an unknown authority.
+		/// </summary>
+		public static string ServerCertificateWasIssuedByAnUnknownAuthority => "The server certificate was issued by an unknown authority.";
+
+		/// <summary>
+		/// The server certificate was issued by an untrusted authority.
+		/// </summary>
+		public static string ServerCertificateWasIssuedByAnUntrustedAuthority => "The server certificate was issued by an untrusted authority.";
+
+		/// <summary>
+		/// The server hostname does not match the certificate.
+		/// </summary>
+		public static string ServerHostnameDoesNotMatchTheCertificate => "The server hostname does not match the certificate.";
 
 		/// <summary>
 		/// Skip the file
