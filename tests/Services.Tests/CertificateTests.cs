@@ -28,7 +28,7 @@ namespace Services.Tests
 		[Fact]
 		public void SelfSignedCertificateIsFoundAndExportedToPfx()
 		{
-			X509Certificate2 certificate = CertificateHelper.CreateSelfSignedCertificate(new SelfSignedCertProperties { Name = "rdm-helper-test" });
+			X509Certificate2 certificate = CertificateHelper.CreateSelfSignedCertificate(new SelfSignedCertProperties { Name = "rdm-helper-test", KeySize = CertificateKeySize.ck1024 });
 			using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
 			{
 				store.Open(OpenFlags.ReadWrite);
@@ -55,8 +55,9 @@ namespace Services.Tests
 		[Fact]
 		public void DistinguishedNameIsValidated()
 		{
-			TextWriter stdout = Console.Out;
+			TextWriter stdout = Console.Out, stderr = Console.Error;
 			Console.SetOut(new StringWriter());
+			Console.SetError(new StringWriter());
 			try
 			{
 				Assert.True(CertificateHelper.IsValidDistinguishedName("CN=server01, O=Daldevel, C=CA"));
@@ -65,6 +66,7 @@ namespace Services.Tests
 			finally
 			{
 				Console.SetOut(stdout);
+				Console.SetError(stderr);
 			}
 		}
 	
@@ -108,8 +110,8 @@ namespace Services.Tests
 		[Fact]
 		public void TlsServerCertificateIsVerified()
 		{
-			X509Certificate2 trusted = CertificateHelper.CreateSelfSignedCertificate(new SelfSignedCertProperties { Name = "localhost" });
-			X509Certificate2 expired = CertificateHelper.CreateSelfSignedCertificate(new SelfSignedCertProperties { Name = "localhost", ValidFrom = DateTime.UtcNow.AddDays(-10), ValidTo = DateTime.UtcNow.AddDays(-1) });
+			X509Certificate2 trusted = CertificateHelper.CreateSelfSignedCertificate(new SelfSignedCertProperties { Name = "localhost", KeySize = CertificateKeySize.ck1024 });
+			X509Certificate2 expired = CertificateHelper.CreateSelfSignedCertificate(new SelfSignedCertProperties { Name = "localhost", KeySize = CertificateKeySize.ck1024, ValidFrom = DateTime.UtcNow.AddDays(-10), ValidTo = DateTime.UtcNow.AddDays(-1) });
 			var root = new X509Certificate2(trusted.RawData);
 			using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
 			{

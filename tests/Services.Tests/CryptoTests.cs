@@ -80,5 +80,20 @@ namespace Services.Tests
 			Assert.True(CryptoHelper.VerifyPassword(hash, "p4ss"));
 			Assert.False(CryptoHelper.VerifyPassword(hash, "wrong"));
 		}
+	
+
+		[Fact]
+		public void CryptoServiceEncryptsWithKeyAndSaltAndKeepsEncryptedSettings()
+		{
+			ICryptoService crypto = new CryptoService();
+			string cipher = crypto.EncryptWithKey("token", "key", "salt");
+
+			Assert.Equal("token", crypto.DecryptData(cipher, "key", "salt"));
+			Assert.Throws<CryptographicException>(() => crypto.DecryptData(cipher, "key", "other salt"));
+
+			crypto.SetConfigValue("crypto-test", "proxy password", "key", true);
+			Assert.Equal("proxy password", crypto.DeserializeConfig<string>("crypto-test", true, "key"));
+			Assert.Throws<CryptographicException>(() => crypto.DeserializeConfig<string>("crypto-test", true, "wrong"));
+		}
 	}
 }

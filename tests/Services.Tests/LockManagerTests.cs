@@ -31,9 +31,10 @@ namespace Services.Tests
 		private static void WithInput(string input, Action action)
 		{
 			TextReader stdin = Console.In;
-			TextWriter stdout = Console.Out;
+			TextWriter stdout = Console.Out, stderr = Console.Error;
 			Console.SetIn(new StringReader(input));
 			Console.SetOut(new StringWriter());
+			Console.SetError(new StringWriter());
 			try
 			{
 				action();
@@ -42,6 +43,7 @@ namespace Services.Tests
 			{
 				Console.SetIn(stdin);
 				Console.SetOut(stdout);
+				Console.SetError(stderr);
 			}
 		}
 

@@ -21,9 +21,10 @@ namespace Services.Tests
 		private static T WithInput<T>(string input, Func<T> action)
 		{
 			TextReader stdin = Console.In;
-			TextWriter stdout = Console.Out;
+			TextWriter stdout = Console.Out, stderr = Console.Error;
 			Console.SetIn(new StringReader(input));
 			Console.SetOut(new StringWriter());
+			Console.SetError(new StringWriter());
 			try
 			{
 				return action();
@@ -32,6 +33,7 @@ namespace Services.Tests
 			{
 				Console.SetIn(stdin);
 				Console.SetOut(stdout);
+				Console.SetError(stderr);
 			}
 		}
 
@@ -73,7 +75,7 @@ namespace Services.Tests
 		[Fact]
 		public void CertificateProviderEncryptsWithTheKeychainCertificate()
 		{
-			X509Certificate2 certificate = CertificateHelper.CreateSelfSignedCertificate(new Daldevel.Crypto.SelfSignedCertProperties { Name = "rdm-provider-test" });
+			X509Certificate2 certificate = CertificateHelper.CreateSelfSignedCertificate(new Daldevel.Crypto.SelfSignedCertProperties { Name = "rdm-provider-test", KeySize = Daldevel.Crypto.CertificateKeySize.ck1024 });
 			Security.SecKeyChain.Add(new Security.SecRecord(Security.SecIdentity.Import(certificate)));
 			var context = new DataSourceContext();
 			var provider = (CertificateSecurityProvider)SecurityProviderRegistry.CreateProvider("Certificate");
@@ -100,6 +102,24 @@ namespace Services.Tests
 			Assert.NotSame(SecurityProviderRegistry.GetProviderByName("Shared passphrase"), SecurityProviderRegistry.CreateProvider("Shared passphrase"));
 			Assert.IsType<SharedPasswordSecurityProvider>(SecurityProviderRegistry.CreateProvider("Shared passphrase"));
 			Assert.Throws<Exception>(() => SecurityProviderRegistry.CreateProvider("Nope"));
+		}
+	
+
+		[Fact]
+		public void LegacySharedPassphraseIsKeptInTheKeychainAndEncryptsEntries()
+		{
+			var context = new DataSourceContext();
+			string configuration = ObjectSerializer.Serialize(new SharedPasswordSecurityProviderConfigurationLegacy(SharedPasswordSecurityProvider.EncryptPassphrase("legacy pass")));
+			var provider = new SharedPasswordSecurityProvider();
+
+			Assert.False(WithInput("wrong\n", () => provider.CheckPassphrase(context, configuration)));
+			new SharedPasswordSecurityProvider3(context, "legacy pass", configuration).CheckPassphrase();
+			Assert.True(WithInput(string.Empty, () => provider.CheckPassphrase(context, configuration)));
+
+			var entry = new Connection { Name = "server03" };
+			string stored = provider.EncryptConnection(context, entry);
+			Assert.DoesNotContain("server03", stored);
+			Assert.Contains("server03", new SharedPasswordSecurityProvider { Passphrase = provider.Passphrase }.DecryptValue(context, entry.ID, stored));
 		}
 	}
 }

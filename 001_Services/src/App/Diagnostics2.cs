@@ -505,16 +505,40 @@ namespace App
 				return StringCipher.Decrypt(text, password, salt);
 			}
 
-			/// <summary>Protects a text with a key (AES).</summary>
+			private static readonly byte[] ProtectionSalt = Encoding.UTF8.GetBytes("Diagnostics2.Crypto.Protect");
+
+			/// <summary>
+			/// Protects a text with a key (AES-256-CBC, IV from an HMAC of the text): the same text and key always give
+			/// the same result, since the shared passphrase uses its protected form as its key. Base64.
+			/// </summary>
 			public static string Protect(string text, string key)
 			{
-				return CryptoHelper.Encrypt(text, key);
+				if (string.IsNullOrEmpty(text))
+					return string.Empty;
+				byte[] protectionKey = CryptoHelper.DeriveKey(key ?? string.Empty, ProtectionSalt, 1000);
+				byte[] plain = Encoding.UTF8.GetBytes(text);
+				byte[] iv = new byte[16];
+				using (HMACSHA256 hmac = new HMACSHA256(protectionKey))
+					Buffer.BlockCopy(hmac.ComputeHash(plain), 0, iv, 0, iv.Length);
+				using (Aes aes = Aes.Create())
+				using (ICryptoTransform encryptor = aes.CreateEncryptor(protectionKey, iv))
+				{
+					byte[] cipher = encryptor.TransformFinalBlock(plain, 0, plain.Length);
+					byte[] result = new byte[iv.Length + cipher.Length];
+					Buffer.BlockCopy(iv, 0, result, 0, iv.Length);
+					Buffer.BlockCopy(cipher, 0, result, iv.Length, cipher.Length);
+					return Convert.ToBase64String(result);
+				}
 			}
 
-			/// <summary>Reads a text protected by <see cref="Protect"/>.</summary>
+			/// <summary>Reads a text protected by <see cref="Protect"/>; throws <see cref="CryptographicException"/> when the key is wrong.</summary>
 			public static string Unprotect(string text, string key)
 			{
-				return CryptoHelper.Decrypt(text, key);
+				if (string.IsNullOrEmpty(text))
+					return string.Empty;
+				byte[] data = Convert.FromBase64String(text);
+				byte[] protectionKey = CryptoHelper.DeriveKey(key ?? string.Empty, ProtectionSalt, 1000);
+				return Encoding.UTF8.GetString(Daldevel.Utils.EncryptionUtils.AesWithIVDecrypt(data, protectionKey));
 			}
 		}
 

@@ -36,6 +36,13 @@ namespace App
 		public string Configuration { get; set; }
 
 		/// <summary>
+		/// Checks (and keeps) the passphrase the configuration was made with; the base has none.
+		/// </summary>
+		public virtual void CheckPassphrase()
+		{
+		}
+
+		/// <summary>
 		/// Writes a new or changed configuration into the settings of the data source.
 		/// </summary>
 		public virtual void Persist()

@@ -323,6 +323,146 @@ namespace App
 
         #endregion
 
+        #region Crypto service
+
+        /// <summary>
+        /// Encrypts bytes with the program's built-in key; returns base64.
+        /// </summary>
+        public static string Encrypt(byte[] data)
+        {
+            return data == null ? null : Convert.ToBase64String(EncryptCore(data, GetDefaultKey(), null));
+        }
+
+        /// <summary>
+        /// Encrypts a text with the program's built-in key; returns base64.
+        /// </summary>
+        public static string Encrypt(string value)
+        {
+            return Encrypt(value, GetDefaultKey(), null);
+        }
+
+        /// <summary>
+        /// Decrypts bytes encrypted with a key (see <see cref="EncryptWithKey(byte[], string, string)"/> without salt);
+        /// throws <see cref="CryptographicException"/> when the key is wrong.
+        /// </summary>
+        public static byte[] Decrypt(byte[] data, string key)
+        {
+            return Decrypt(data, key, null);
+        }
+
+        /// <summary>
+        /// Salted hash of a text (see <see cref="ComputeHash(string)"/>).
+        /// </summary>
+        public static string Hash(string value)
+        {
+            return ComputeHash(value);
+        }
+
+        /// <summary>
+        /// Encrypts a text with a key and a salt; returns base64 (decrypted by <see cref="DecryptData(string, string, string)"/>).
+        /// </summary>
+        public static string EncryptWithKey(string text, string key, string salt)
+        {
+            return Encrypt(text, key, salt);
+        }
+
+        /// <summary>
+        /// Encrypts bytes with a key and a salt (decrypted by <see cref="DecryptData(byte[], string, string)"/>).
+        /// </summary>
+        public static byte[] EncryptWithKey(byte[] data, string key, string salt)
+        {
+            return Encrypt(data, key, salt);
+        }
+
+        /// <summary>
+        /// Encrypts a text with a key; returns base64 (decrypted by <see cref="Decrypt(string, string)"/>).
+        /// </summary>
+        public static string EncryptData(string input, string key)
+        {
+            return Encrypt(input, key, null);
+        }
+
+        /// <summary>
+        /// Encrypts the content of a stream with a key (see <see cref="EncryptStream"/>).
+        /// </summary>
+        public static Stream EncryptData(Stream input, string key)
+        {
+            return EncryptStream(input, key);
+        }
+
+        /// <summary>
+        /// Decrypts a text made by <see cref="EncryptWithKey(string, string, string)"/>; throws <see cref="CryptographicException"/> when the key or salt is wrong.
+        /// </summary>
+        public static string DecryptData(string input, string key, string salt)
+        {
+            return Decrypt(input, key, salt);
+        }
+
+        /// <summary>
+        /// Decrypts bytes made by <see cref="EncryptWithKey(byte[], string, string)"/>; throws <see cref="CryptographicException"/> when the key or salt is wrong.
+        /// </summary>
+        public static byte[] DecryptData(byte[] input, string key, string salt)
+        {
+            return Decrypt(input, key, salt);
+        }
+
+        /// <summary>
+        /// A new random 256-bit key.
+        /// </summary>
+        public static byte[] GenerateKey()
+        {
+            byte[] key = new byte[32];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(key);
+            }
+            return key;
+        }
+
+        private static string ConfigPath(string name)
+        {
+            string folder = Path.Combine(AppDirectories.OptionsDirectory, "Config");
+            Directory.CreateDirectory(folder);
+            return Path.Combine(folder, name + ".config");
+        }
+
+        /// <summary>
+        /// Writes a named configuration value (serialized to XML) in the options folder, encrypted with the key (or the
+        /// built-in key) when <paramref name="useEncryption"/> is set.
+        /// </summary>
+        public static void SetConfigValue(string name, object value, string key, bool useEncryption)
+        {
+            string path = ConfigPath(name);
+            if (value == null)
+            {
+                File.Delete(path);
+                return;
+            }
+            string text = ObjectSerializer.Serialize(value);
+            File.WriteAllText(path, useEncryption ? Encrypt(text, string.IsNullOrEmpty(key) ? GetDefaultKey() : key, name) : text, Encoding.UTF8);
+        }
+
+        /// <summary>
+        /// Reads a named configuration value written by <see cref="SetConfigValue"/>; the default value when there is none.
+        /// Throws <see cref="CryptographicException"/> when the key is wrong.
+        /// </summary>
+        public static T DeserializeConfig<T>(string name, bool useEncryption, string key = null)
+        {
+            string path = ConfigPath(name);
+            if (!File.Exists(path))
+            {
+                return default(T);
+            }
+            string text = File.ReadAllText(path, Encoding.UTF8);
+            if (useEncryption)
+            {
+                text = Decrypt(text, string.IsNullOrEmpty(key) ? GetDefaultKey() : key, name);
+            }
+            return ObjectSerializer.Deserialize<T>(text, true);
+        }
+
+        #endregion
+
         #region Hashes
 
         private static string Hex(byte[] bytes)
