@@ -35,15 +35,9 @@ namespace Daldevel.Crypto
             {
                 subject = "CN=" + subject;
             }
-            using (RSA rsa = RSA.Create())
+            using (RSA rsa = new RSACryptoServiceProvider((int)properties.KeySize))
             {
-                rsa.KeySize = (int)properties.KeySize;
-                CertificateRequest request = new CertificateRequest(new X500DistinguishedName(subject), rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.DigitalSignature | X509KeyUsageFlags.KeyEncipherment | X509KeyUsageFlags.DataEncipherment, false));
-                using (X509Certificate2 certificate = request.CreateSelfSigned(new DateTimeOffset(properties.ValidFrom), new DateTimeOffset(properties.ValidTo)))
-                {
-                    return new X509Certificate2(certificate.Export(X509ContentType.Pfx), (string)null, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.UserKeySet);
-                }
+                return CertificateBuilder.CreateSelfSigned(new X500DistinguishedName(subject), rsa, properties.ValidFrom, properties.ValidTo);
             }
         }
 
