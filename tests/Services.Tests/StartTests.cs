@@ -33,16 +33,18 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void RdmUrlArgumentFillsTheQuickConnect()
+		public void RdmUrlArgumentOpensItsDataSourceThroughTheQuickConnect()
 		{
-			Guid dataSourceId = Guid.NewGuid(), entryId = Guid.NewGuid();
+			program.Run("/bogus");
+			var dataSource = new XmlConnectionDataSource { Name = "Url", FileName = Path.Combine(program.Home, "url.xml") };
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
 
-			var (exitCode, _) = program.Run("rdmurl://open?DataSource=" + dataSourceId + "&Session=" + entryId + "&Host=server01");
+			var (exitCode, _) = program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + Guid.NewGuid() + "&Host=server01");
 
 			Assert.Equal(0, exitCode);
-			Assert.Equal(dataSourceId, QuickConnect.DataSourceID);
-			Assert.Equal(new[] { entryId }, QuickConnect.ConnectionIDs);
-			Assert.Equal("server01", QuickConnect.HostName);
+			Assert.Equal(dataSource.ID, ConnectionService2.CurrentDataSource.ID);
+			Assert.Equal(Guid.Empty, QuickConnect.DataSourceID);
 		}
 
 		[Fact]

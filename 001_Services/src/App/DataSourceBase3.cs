@@ -129,6 +129,7 @@ namespace App
 		/// </summary>
 		public virtual bool InitializeNewFile()
 		{
+			Loaded = true;
 			return SaveConnections(new Connection[0]) != false;
 		}
 
@@ -299,7 +300,6 @@ namespace App
 				var connections = _batchConnections.ToArray();
 				_batchConnections = null;
 				SaveConnections(connections);
-				_batchConnections = new List<Connection>(connections);
 			}
 		}
 

@@ -16,6 +16,8 @@ namespace App
 
 			AppEnvironment.Initialize(args);
 			int? result = CommandLineHandler.ProcessStartupArguments(args);
+			if (result == null || QuickConnect.Close)
+				QuickConnect.Launch();
 			AppEnvironment.CleanupOnExit();
 
 			return result ?? 0;

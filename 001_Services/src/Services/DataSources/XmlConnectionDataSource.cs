@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             get
             {
-                if (String.IsNullOrEmpty(this.fullFileName))
+                if (!String.IsNullOrEmpty(this.FileName))
                 {
                     this.fullFileName = AppDirectories.GetFullPathSafe(this.FileName);
                 }

@@ -427,7 +427,7 @@ namespace App
                 }
 
                 string oldPlayListDirectory = MonoUtils.StringUtils.EnsureTraillingSlash(MonoUtils.FileUtils.Combine(folder, StringTable.DecodeString(904461)));
-                if (Directory.Exists(oldPlayListDirectory))
+                if (oldPlayListDirectory != playListDirectory && Directory.Exists(oldPlayListDirectory))
                 {
                     MonoUtils.FileUtils.CopyDirectoryContent(oldPlayListDirectory, playListDirectory, false);
                     Directory.Delete(oldPlayListDirectory, true);
@@ -903,7 +903,7 @@ namespace App
             }
 
             string oldFolder = MonoUtils.StringUtils.EnsureTraillingSlash(MonoUtils.FileUtils.Combine(OptionsDirectory, dataSource.ID.ToString().ToUpper()));
-            if (Directory.Exists(oldFolder))
+            if (oldFolder != folder && Directory.Exists(oldFolder))
             {
                 MonoUtils.FileUtils.CopyDirectoryContent(oldFolder, folder, false);
                 Directory.Delete(oldFolder, true);
@@ -1201,7 +1201,7 @@ namespace App
             }
 
             string oldFolder = MonoUtils.StringUtils.EnsureTraillingSlash(Path.Combine(DataDirectory, dataSource.ID.ToString().ToUpper()));
-            if (Directory.Exists(oldFolder))
+            if (oldFolder != folder && Directory.Exists(oldFolder))
             {
                 MonoUtils.FileUtils.CopyDirectoryContent(oldFolder, folder, false);
                 Directory.Delete(oldFolder, true);
