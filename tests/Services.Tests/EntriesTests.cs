@@ -121,6 +121,34 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void OptionsWithoutDataSourceGetTheDefaultOneAndSavingKeepsABackup()
+		{
+			ObjectSerializer.SaveToFile(AppDirectories.CacheDirectory, new Option());
+
+			OptionManager.ApplyRuntimeSettings();
+			OptionManager.SaveOptions(true);
+
+			DataSourceBase dataSource = Assert.Single(OptionManager.CurrentOption.DataSources);
+			Assert.Equal(LabelSource.gbLocalDataSource, dataSource.Name);
+			Assert.True(File.Exists(AppDirectories.CacheIndexPath));
+		}
+
+		[Fact]
+		public void RestartOptionsCarryTheDataSourceLocation()
+		{
+			Guid id = Guid.NewGuid();
+			OptionManager.CurrentOption.DataSourceLocation = new DataSourceLocation { DataSourceID = id };
+
+			Assert.Contains(id.ToString(), Daldevel.RemoteDesktopManager.Business.Options.RestartOptions.Current.ToString());
+		}
+
+		[Fact]
+		public void SubConnectionsAreRefusedInTheFreeEdition()
+		{
+			Assert.False(SubConnectionPolicy.IsSubConnectionAllowed);
+		}
+
+		[Fact]
 		public void QuickConnectHistoryKeepsTheLatestHostFirstOnce()
 		{
 			QuickConnectHelper.AddQuickConnectHistory("host-a");

@@ -67,6 +67,9 @@ namespace App
 				}
 			}
 
+			/// <summary>Whether sub-connections are refused when the data source leaves them to the default.</summary>
+			public static bool RestrictSubConnections => ReadBool(nameof(RestrictSubConnections));
+
 			/// <summary>Whether the program runs as a kiosk.</summary>
 			internal static bool Kiosk => ReadBool(nameof(Kiosk));
 		}

@@ -11,7 +11,7 @@ namespace App
 		/// <summary>
 		/// Upgrades entries; returns whether one was changed.
 		/// </summary>
-		public bool Fix(Connection[] connections)
+		public virtual bool Fix(Connection[] connections)
 		{
 			if (connections == null)
 			{

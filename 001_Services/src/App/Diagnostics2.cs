@@ -243,6 +243,9 @@ namespace App
 			/// <summary>Whether the current data source is read-only.</summary>
 			public static bool IsReadOnly => ConnectionService2.CurrentDataSource != null && ConnectionService2.CurrentDataSource.IsReadOnly;
 
+			/// <summary>Whether the administrator's policy refuses sub-connections by default.</summary>
+			public static bool RestrictSubConnections => AppConfiguration.Policy.RestrictSubConnections;
+
 			/// <summary>Whether every entry is shown.</summary>
 			public static bool ShowAllEntries => true;
 

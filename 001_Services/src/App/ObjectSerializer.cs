@@ -444,6 +444,22 @@ namespace App
         }
 
         /// <summary>
+        /// Reads an object of <paramref name="type"/> from the XML file <paramref name="path"/> (same as <see cref="LoadFromFile(string, Type)"/>).
+        /// </summary>
+        public static object Deserialize(string path, Type type)
+        {
+            return LoadFromFile(path, type);
+        }
+
+        /// <summary>
+        /// Writes the XML of an object to the file <paramref name="path"/> (same as <see cref="SaveToFile"/>).
+        /// </summary>
+        public static void Serialize(string path, object value)
+        {
+            SaveToFile(path, value);
+        }
+
+        /// <summary>
         /// Writes the XML of an object to a file encrypted with the program's key.
         /// </summary>
         public static void SaveToEncryptedFile(string path, object value)

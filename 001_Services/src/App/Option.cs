@@ -305,6 +305,11 @@ namespace App
 		public bool LoadSessionToolInSessions { get; set; }
 
 		/// <summary>
+		/// The data source location kept for the restart of the application.
+		/// </summary>
+		public DataSourceLocation DataSourceLocation { get; set; }
+
+		/// <summary>
 		/// Shows the sub entries in the tree.
 		/// </summary>
 		public bool LoadSubConnectionInTreeView { get; set; } = true;
