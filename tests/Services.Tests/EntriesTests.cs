@@ -149,6 +149,29 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void TemplateIsFoundByNameAndClonedAsANewEntry()
+		{
+			var template = new Connection { Name = "ssh-template", TemplateName = "SSH jump", ConnectionType = ConnectionType.SSHShell, Host = "jump01" };
+			TemplateManager.AddTemplate(template);
+
+			Assert.Same(template, TemplateManager.FindConnection("ssh jump"));
+			Connection copy = TemplateManager.CloneConnectionById(template.ID.ToString());
+			Assert.NotEqual(template.ID, copy.ID);
+			Assert.Equal("jump01", copy.Host);
+			Assert.Null(TemplateManager.CloneConnectionById(Guid.NewGuid().ToString()));
+		}
+
+		[Fact]
+		public void GroupTreeHasOneRootPerGroupOfTheEntries()
+		{
+			Connection[] entries = { NewEntry("a", "Web"), NewEntry("b", "Web"), NewEntry("c", "Databases") };
+
+			var roots = ConnectionGrouping.CollectGroupRoots(entries);
+
+			Assert.Equal(new[] { "Databases", "Web" }, roots.Select(r => r.GroupMain).OrderBy(g => g).ToArray());
+		}
+
+		[Fact]
 		public void QuickConnectHistoryKeepsTheLatestHostFirstOnce()
 		{
 			QuickConnectHelper.AddQuickConnectHistory("host-a");
