@@ -172,6 +172,17 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void OfflineCacheWithoutAUserSessionIsEmptyReadOnlyAndRefusesToSave()
+		{
+			CurrentUser2.Reset();
+			var cache = new CachedXmlConnectionDataSource();
+
+			Assert.Empty(cache.GetConnections());
+			Assert.True(cache.IsReadOnly);
+			Assert.Null(cache.CanCacheConnection(NewEntry("a", "G")));
+		}
+
+		[Fact]
 		public void QuickConnectHistoryKeepsTheLatestHostFirstOnce()
 		{
 			QuickConnectHelper.AddQuickConnectHistory("host-a");

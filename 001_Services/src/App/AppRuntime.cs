@@ -71,6 +71,9 @@ namespace App
 		/// <summary>Whether entries can be changed while offline.</summary>
 		public static bool CanEditOffline => AppConfiguration.Policy.OfflineMode != OfflineMode.RestrictedOffline && AppConfiguration.Policy.OfflineMode != OfflineMode.Disabled;
 
+		/// <summary>Whether the offline cache of the logged user may be changed (a user session is known and the policy allows editing offline).</summary>
+		public static bool HasAllowableOfflineSessionID => CanEditOffline && CurrentUser2.UserInfoID.HasValue;
+
 		/// <summary>Whether overrides may be saved when restricted.</summary>
 		public static bool AllowOverridesWhenRestricted => CanEditOffline;
 

@@ -652,6 +652,18 @@ namespace App
 		[XmlIgnore] public virtual bool SupportLogOff => false;
 		/// <summary>Whether the data source works offline.</summary>
 		[XmlIgnore] public virtual bool SupportOfflineMode => false;
+		/// <summary>Where the data source caches its sessions.</summary>
+		public virtual SessionCachingType CachingMode { get; set; }
+
+		/// <summary>
+		/// Keeps <paramref name="connection"/> in the data source's offline cache: true when replaced, false when added,
+		/// null when the data source keeps no cache.
+		/// </summary>
+		public virtual bool? CanCacheConnection(Connection connection)
+		{
+			return null;
+		}
+
 		/// <summary>Whether the server is pinged before use.</summary>
 		[XmlIgnore] public virtual bool SupportPingOnline => false;
 		/// <summary>Whether remote commands go through the data source.</summary>

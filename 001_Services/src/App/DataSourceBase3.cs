@@ -50,6 +50,18 @@ namespace App
 		public bool Loaded { get; protected set; }
 
 		/// <summary>
+		/// Key of the storage the entries were last read from (a file path, or the cache key of an offline cache).
+		/// </summary>
+		[XmlIgnore]
+		public string FilePath { get; set; }
+
+		/// <summary>
+		/// When true, writing the entries is skipped (reported as done).
+		/// </summary>
+		[XmlIgnore]
+		public bool IsSavingDisabled { get; set; }
+
+		/// <summary>
 		/// Changes are kept in memory until <see cref="EndBatch"/>.
 		/// </summary>
 		[XmlIgnore]
@@ -398,6 +410,22 @@ namespace App
 		protected Connection[] GetConnectionsFromText(string content)
 		{
 			return DeserializeConnections(content);
+		}
+
+		/// <summary>
+		/// Same as <see cref="CreateXmlContent"/>.
+		/// </summary>
+		protected string CreateFile(Connection[] connections)
+		{
+			return CreateXmlContent(connections);
+		}
+
+		/// <summary>
+		/// Same as <see cref="GetConnectionsInternalFromContent"/>.
+		/// </summary>
+		protected Connection[] FileLoadManager(string content)
+		{
+			return GetConnectionsInternalFromContent(content);
 		}
 
 		/// <summary>

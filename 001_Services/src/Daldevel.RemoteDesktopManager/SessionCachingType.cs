@@ -7,6 +7,7 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		AppData = 0,
 		IntelligentCaching,
-		RemoteDesktopManagerOnline
+		RemoteDesktopManagerOnline,
+		NoSessionCreated
 	}
 }
