@@ -183,6 +183,22 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void LocalOverrideIsKeptPerEntryAndSurvivesItsSavedText()
+		{
+			Connection entry = NewEntry("override01", "Web");
+			ConnectionOverrideManager.SetOverride(entry, new BaseConnectionOverride { OverrideCredential = true, CredentialConnectionID = "cred-1" }, OverrideMode.Local);
+			string saved = ConnectionOverrideManager.LocalOverrides;
+
+			ConnectionOverrideManager.LocalOverrides = null;
+			Assert.Null(ConnectionOverrideManager.FindOverride(entry, OverrideMode.Local));
+			ConnectionOverrideManager.LocalOverrides = saved;
+
+			Assert.Equal("cred-1", ConnectionOverrideManager.FindOverride(entry, OverrideMode.Local).CredentialConnectionID);
+			Assert.Null(ConnectionOverrideManager.FindOverride(entry, OverrideMode.Session));
+			Assert.Equal(ConnectionSettingOverrideMode.LocalOnly, ConnectionOverrideManager.GetOverrideMode(entry));
+		}
+
+		[Fact]
 		public void QuickConnectHistoryKeepsTheLatestHostFirstOnce()
 		{
 			QuickConnectHelper.AddQuickConnectHistory("host-a");
