@@ -246,6 +246,21 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void EntryServiceSavesANewEntryInTheLoadedDataSource()
+		{
+			var dataSource = NewDataSource("service");
+			dataSource.SaveConnection(NewEntry("first", "Web"));
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
+			program.Run("/enterpriseDataSourceId:" + dataSource.ID, "/sessionId:" + Guid.NewGuid());
+			Connection entry = NewEntry("second", "Databases");
+
+			Assert.True(ConnectionService2.SaveConnection(ConnectionService2.CurrentDataSource, entry, ConnectionDataSourceDestination.Both));
+
+			Assert.Contains(NewDataSource("service").GetConnections(), c => c.ID == entry.ID && c.Group == "Databases");
+		}
+
+		[Fact]
 		public void ConsoleFilterIsAppliedAfterTheCommandLine()
 		{
 			var (exitCode, _) = program.Run("/filter:console", "/enterpriseDataSourceId:" + Guid.NewGuid());
