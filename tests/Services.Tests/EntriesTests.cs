@@ -134,6 +134,23 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void DuplicateDataSourceIdsInTheOptionsFileAreMadeUnique()
+		{
+			XmlConnectionDataSource first = NewDataSource("dup1"), second = NewDataSource("dup2");
+			second.ID = first.ID;
+			OptionManager.CurrentOption.DataSourceList.Add(first);
+			OptionManager.CurrentOption.DataSourceList.Add(second);
+			OptionManager.CurrentOption.OptionMigrationVersion = null;
+			OptionManager.SaveOptions(true);
+
+			OptionManager.ApplyRuntimeSettings();
+
+			Guid[] ids = OptionManager.CurrentOption.DataSources.Where(d => d.Name.StartsWith("dup")).Select(d => d.ID).ToArray();
+			Assert.Equal(2, ids.Distinct().Count());
+			Assert.DoesNotContain(first.ID, ids);
+		}
+
+		[Fact]
 		public void RestartOptionsCarryTheDataSourceLocation()
 		{
 			Guid id = Guid.NewGuid();
