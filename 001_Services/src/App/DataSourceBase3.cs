@@ -303,7 +303,7 @@ namespace App
 		}
 
 		/// <summary>
-		/// Writes the entries kept during the batch.
+		/// Writes the entries kept during the batch and ends the batch.
 		/// </summary>
 		public virtual void FlushBatch()
 		{
