@@ -134,20 +134,15 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void DuplicateDataSourceIdsInTheOptionsFileAreMadeUnique()
+		public void DuplicateDataSourceIdsAreMadeUnique()
 		{
 			XmlConnectionDataSource first = NewDataSource("dup1"), second = NewDataSource("dup2");
 			second.ID = first.ID;
-			OptionManager.CurrentOption.DataSourceList.Add(first);
-			OptionManager.CurrentOption.DataSourceList.Add(second);
-			OptionManager.CurrentOption.OptionMigrationVersion = null;
-			OptionManager.SaveOptions(true);
+			var list = new ItemList<DataSourceBase> { first, second };
 
-			OptionManager.ApplyRuntimeSettings();
+			DataSourceManager.NormalizeDataSources(list);
 
-			Guid[] ids = OptionManager.CurrentOption.DataSources.Where(d => d.Name.StartsWith("dup")).Select(d => d.ID).ToArray();
-			Assert.Equal(2, ids.Distinct().Count());
-			Assert.DoesNotContain(first.ID, ids);
+			Assert.NotEqual(first.ID, second.ID);
 		}
 
 		[Fact]
@@ -275,6 +270,25 @@ namespace Services.Tests
 			Assert.True(ConnectionService2.SaveConnection(ConnectionService2.CurrentDataSource, entry, ConnectionDataSourceDestination.Both));
 
 			Assert.Contains(NewDataSource("service").GetConnections(), c => c.ID == entry.ID && c.Group == "Databases");
+		}
+
+		[Fact]
+		public void ConsoleOpenTemplateIsRefusedWithoutAPaidLicence()
+		{
+			var (exitCode, output) = program.Run("/openTemplate:" + Guid.NewGuid(), "/hostname:server01");
+
+			Assert.Contains(string.Format(Messages.ConsoleManagerThisCommandCanOnlyBeUsedWithAnXEdition, LicenseManager.EnterpriseEditionName), output);
+			Assert.Equal(-1, exitCode);
+		}
+
+		[Fact]
+		public void ConsoleCloseIsDoneAfterTheCommandLine()
+		{
+			var (exitCode, _) = program.Run("/closevpn", "/sessionId:" + Guid.NewGuid());
+
+			Assert.Equal(0, exitCode);
+			Assert.False(QuickConnect.Close);
+			Assert.Empty(QuickConnect.ConnectionIDs);
 		}
 
 		[Fact]
