@@ -96,6 +96,18 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void XmlDataSourceOnAnExportFileIsReadOnly()
+		{
+			string path = Path.Combine(program.Home, "export.ps_remotedesktopmanager");
+			File.WriteAllText(path, "[]");
+			var dataSource = new XmlConnectionDataSource { Name = "export", FileName = path };
+
+			Assert.Empty(dataSource.GetConnections());
+
+			Assert.True(dataSource.IsReadOnly);
+		}
+
+		[Fact]
 		public void XmlDataSourceFileNameChangeIsFollowed()
 		{
 			var dataSource = NewDataSource("first");
