@@ -85,11 +85,10 @@ namespace Services.Tests
 			string path = NewPath(".rdm");
 			var entry = new Connection { Name = "desk01", ConnectionType = ConnectionType.RemoteDesktop, Host = "desk01", OpenEmbedded = true };
 			ConnectionFileIO.SaveConnectionsFile(path, new[] { entry }, true, false, false);
+			program.Run("/bogus");
 			QuickConnect.Connection = null;
 
-			var (exitCode, _) = program.Run(path);
-
-			Assert.Equal(0, exitCode);
+			Assert.Null(CommandLineHandler.RunCommandLine(new[] { path }));
 			Assert.Equal(entry.ID, QuickConnect.Connection.ID);
 		}
 
@@ -179,7 +178,7 @@ namespace Services.Tests
 			Assert.Equal(ScreenSize.Screen1280, parsed.ScreenSize);
 
 			QuickConnect.Connection = null;
-			Assert.Equal(0, program.Run(path).ExitCode);
+			Assert.Null(CommandLineHandler.RunCommandLine(new[] { path }));
 			Assert.Equal("rdp01.example.com", QuickConnect.Connection.Url);
 		}
 

@@ -349,7 +349,7 @@ namespace App
 		public ConnectionState ConnectionStatus { get; set; } = ConnectionState.Closed;
 
 		/// <summary>
-		/// Store of the states of the entries (sessions opened, check-outs), or null when the data source keeps none.
+		/// Store of the states of the entries (sessions opened, check-outs); one that never enables states when the data source keeps none.
 		/// </summary>
 		[XmlIgnore]
 		public ConnectionStatePolicyBase State
@@ -358,7 +358,7 @@ namespace App
 			{
 				if (_state == null)
 				{
-					_state = CreateCacheModel() ?? CreateStatePolicy() ?? CreateWellKnownConstantsInstance();
+					_state = CreateCacheModel() ?? CreateStatePolicy() ?? CreateWellKnownConstantsInstance() ?? new NoConnectionStatePolicy();
 					if (_state != null)
 					{
 						_state.Parent = this;

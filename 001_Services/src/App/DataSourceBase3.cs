@@ -84,7 +84,7 @@ namespace App
 		/// Entries kept during a batch.
 		/// </summary>
 		[XmlIgnore]
-		protected List<Connection> BatchConnections => _batchConnections;
+		protected List<Connection> BatchConnections => _batchConnections ?? (_batchConnections = new List<Connection>());
 
 		/// <summary>
 		/// The last refresh was cancelled.
@@ -283,15 +283,22 @@ namespace App
 			{
 				LoadBatchConnections();
 			}
-			_batchCount++;
+			else
+			{
+				_batchCount++;
+			}
 		}
 
 		/// <summary>
-		/// Loads the entries kept during the batch.
+		/// Starts a batch: loads the entries kept during it.
 		/// </summary>
 		public virtual void LoadBatchConnections()
 		{
 			_batchConnections = new List<Connection>(GetConnections() ?? new Connection[0]);
+			if (_batchCount == 0)
+			{
+				_batchCount = 1;
+			}
 		}
 
 		/// <summary>

@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// Whether the states can be read and written now: the store belongs to a data source that is online
 		/// and, for the current data source, whose settings allow entry states.
 		/// </summary>
-		public bool Enable
+		public virtual bool Enable
 		{
 			get
 			{

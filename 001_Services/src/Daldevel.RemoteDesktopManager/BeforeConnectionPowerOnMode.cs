@@ -5,6 +5,7 @@ namespace Daldevel.RemoteDesktopManager
 	/// </summary>
 	public enum BeforeConnectionPowerOnMode
 	{
-		PowerOnAfterPromptMessage = 0
+		None = 0,
+		PowerOnAfterPromptMessage = 1
 	}
 }
