@@ -46,10 +46,10 @@ namespace App
 		public static string QueryDBScriptTestUpdate => "UPDATE {0} SET {1} = @New_Identity WHERE {1} = @Old_Identity";
 
 		/// <summary>
-		/// CREATE TABLE IF NOT EXISTS DatabaseInfo (ID INTEGER PRIMARY KEY, Version INTEGER NOT NULL DEFAULT 0, Creati...
+		/// CREATE TABLE IF NOT EXISTS DatabaseInfo (ID INTEGER PRIMARY KEY, Version INT NOT NULL DEFAULT 0, Creati...
 		/// </summary>
 		public static string QueryDefaultDataSourceUnsecureSQLite =>
-			"CREATE TABLE IF NOT EXISTS DatabaseInfo (ID INTEGER PRIMARY KEY, Version INTEGER NOT NULL DEFAULT 0, CreationDate DATETIME, UpgradeDate DATETIME);\r\n" +
+			"CREATE TABLE IF NOT EXISTS DatabaseInfo (ID INTEGER PRIMARY KEY, Version INT NOT NULL DEFAULT 0, CreationDate DATETIME, UpgradeDate DATETIME);\r\n" +
 			"INSERT INTO DatabaseInfo (ID, Version, CreationDate) SELECT 1, 0, CURRENT_TIMESTAMP WHERE NOT EXISTS (SELECT 1 FROM DatabaseInfo);\r\n";
 
 		/// <summary>
