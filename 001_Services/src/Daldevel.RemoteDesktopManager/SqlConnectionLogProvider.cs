@@ -170,14 +170,22 @@ namespace Daldevel.RemoteDesktopManager
 
 		#region Writing
 
-		/// <summary>Records the start of a session.</summary>
+		/// <summary>Records the start of an action on an entry (an impersonation).</summary>
 		public virtual void LogConnectionStart(ConnectionLogArgs args)
 		{
+			if (args != null)
+			{
+				LogConnectionMessage(args, ConnectionLogMessage.Impersonate);
+			}
 		}
 
-		/// <summary>Records the end of a session.</summary>
+		/// <summary>Records the end of an action on an entry (an impersonation).</summary>
 		public virtual void LogConnectionEnd(ConnectionLogRequest2 args)
 		{
+			if (args != null)
+			{
+				LogConnectionMessage(args, ConnectionLogMessage.StopImpersonate);
+			}
 		}
 
 		/// <summary>Records a session.</summary>

@@ -373,7 +373,7 @@ namespace App
             {
                 if (i > 0)
                 {
-                    connectionIds.Append(",");
+                    connectionIds.Append(" AND ");
                 }
 
                 connectionIds.Append(list[i]);
