@@ -72,7 +72,7 @@ namespace App
 
             var idParameter = Database.CreateParameter("@ID", Database.ToDbValue(attachmentItem.ID, null));
 
-            byte[] data = Database.ExecuteScalar<byte[]>(string.Format("SELECT {0}PrivateAttachment_z.{1} FROM {0}PrivateAttachment as {0}PrivateAttachment_z INNER JOIN {0}PrivateAttachment as {0}PrivateAttachment INNER JOIN {0}PrivateAttachment_z ON {0}PrivateAttachment_z.ID = {0}PrivateAttachment_a.ID WHERE {0}PrivateAttachment.ID = @ID", Database.SQLTablePrefix, Database.GetFallbackScript(1), Database.GetDefaultScript(1)), new IDbDataParameter[] { idParameter });
+            byte[] data = Database.ExecuteScalar<byte[]>(string.Format("SELECT {1} {0}PrivateAttachment.AttachmentData FROM {0}PrivateAttachment WHERE {0}PrivateAttachment.ID = @ID{2}", Database.SQLTablePrefix, Database.GetFallbackScript(1), Database.GetDefaultScript(1)), new IDbDataParameter[] { idParameter });
             if (data == null) return null;
             return this.DecryptContent(attachmentItem, data);
         }
@@ -243,7 +243,7 @@ namespace App
         /// <param name="dataRow">The data row.</param>
         private static AttachmentItem CreateAttachmentItem(DataRow dataRow)
         {
-            var item = ObjectSerializer.Deserialize<AttachmentItem>(dataRow["AttachmentData"].ToString(), false);
+            var item = ObjectSerializer.Deserialize<AttachmentItem>(dataRow["Filename"].ToString(), false);
             Guid securityGroup = System.Guid.Empty;
             if (!DataSetUtils.IsNullOrDBNullOrEmpty(dataRow["SecurityGroup"])) 
             {

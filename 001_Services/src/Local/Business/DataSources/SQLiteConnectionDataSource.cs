@@ -255,6 +255,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         protected override string UpgradeScriptSeparator => string.Empty;
 
+        internal override string SQLGetUtcDate => "datetime('now')";
+
+        internal override string SQLIsNullSyntax => "IFNULL";
+
+        public override string FormatMessage(string unit, int amount, string date)
+        {
+            return string.Format("datetime({0}, '{1} {2}')", date, amount, unit == "mi" ? "minutes" : unit == "hh" ? "hours" : "days");
+        }
+
         public override ImageResource DashboardImageLarge => DataSourceImages.SqliteDashboardLarge;
 
         public override ImageResource ImageLarge => DataSourceImages.SqliteLarge;
