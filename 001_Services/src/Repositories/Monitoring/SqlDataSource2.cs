@@ -81,7 +81,7 @@ namespace App
                     var result = command.ExecuteScalar();
                     if (result == DBNull.Value)
                         return default(T);
-                    return (T)result;
+                    return result is IConvertible && !(result is T) ? (T)Convert.ChangeType(result, typeof(T)) : (T)result;
                 }
             }
         }
@@ -106,7 +106,7 @@ namespace App
                         var result = command.ExecuteScalar();
                         if (result == DBNull.Value)
                             return default(T);
-                        return (T)result;
+                        return result is IConvertible && !(result is T) ? (T)Convert.ChangeType(result, typeof(T)) : (T)result;
                     }
                 }
             }
@@ -122,7 +122,7 @@ namespace App
                     var result = command.ExecuteScalar();
                     if (result == DBNull.Value)
                         return default(T);
-                    return (T)result;
+                    return result is IConvertible && !(result is T) ? (T)Convert.ChangeType(result, typeof(T)) : (T)result;
                 }
             }
         }
