@@ -5,12 +5,13 @@ using App;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using Xunit;
 
 namespace Services.Tests
 {
 	/// <summary>
-	/// The SQLite data source on a database file in a temp folder.
+	/// The SQLite data source and its database features, on a database file in a temp folder.
 	/// </summary>
 	[Collection("Program")]
 	public class SQLiteDataSourceTests : IDisposable
@@ -34,22 +35,124 @@ namespace Services.Tests
 			return dataSource;
 		}
 
+		private static Connection SaveEntry(SQLiteConnectionDataSource dataSource)
+		{
+			var entry = new Connection { Name = "server01", Group = "Servers" };
+			Assert.True(dataSource.SaveConnectionsAndSettings(new[] { entry }, null));
+			return entry;
+		}
+
 		[Fact]
-		public void NewDatabaseSavesLoadsAndDeletesEntries()
+		public void NewDatabaseRunsEveryUpgradeStepAndKeepsEntries()
 		{
 			var dataSource = CreateDataSource();
 			Assert.True(File.Exists(dataSource.DatabasePathExpanded));
-			Assert.True(dataSource.DatabaseVersion > 0);
+			Assert.Equal(dataSource.UpgradeScriptCount, dataSource.DatabaseVersion);
+			Assert.False(dataSource.IsUpgradeRequired);
 
-			var entry = new Connection { Name = "server01", Group = "Servers" };
-			Assert.True(dataSource.SaveConnectionsAndSettings(new[] { entry }, null));
-
+			var entry = SaveEntry(dataSource);
 			var loaded = dataSource.GetConnections().Single();
 			Assert.Equal(entry.ID, loaded.ID);
 			Assert.Equal("server01", loaded.Name);
 
 			Assert.True(dataSource.DeleteConnection(loaded));
 			Assert.Empty(dataSource.GetConnections());
+		}
+
+		[Fact]
+		public void OlderDatabaseIsUpgradedToTheLastStep()
+		{
+			var dataSource = CreateDataSource();
+			dataSource.ExecuteCommand("UPDATE DatabaseInfo SET Version = 5");
+
+			var reopened = new SQLiteConnectionDataSource { Database = dataSource.Database };
+			Assert.True(reopened.Initialize());
+			Assert.Equal(5, reopened.DatabaseVersion);
+			Assert.True(reopened.IsUpgradeRequired);
+
+			Assert.True(reopened.UpgradeDatabase(true));
+			Assert.Equal(reopened.UpgradeScriptCount, reopened.DatabaseVersion);
+		}
+
+		[Fact]
+		public void MissingFileNameIsRefused()
+		{
+			Assert.False(new SQLiteConnectionDataSource { Database = string.Empty }.Initialize());
+		}
+
+		[Fact]
+		public void WrongPasswordIsReported()
+		{
+			var dataSource = CreateDataSource();
+
+			Assert.Equal(string.Empty, dataSource.TestPassword(string.Empty));
+			Assert.NotEqual(string.Empty, dataSource.TestPassword("wrong"));
+		}
+
+		[Fact]
+		public void ConnectionLogIsWrittenQueriedAndPurged()
+		{
+			var dataSource = CreateDataSource();
+			var entry = SaveEntry(dataSource);
+
+			dataSource.Log.LogConnectionStart(new ConnectionLogArgs { Connection = entry, Message = "impersonated", StartDateTime = DateTime.Now, StartDateTimeUtc = DateTime.UtcNow });
+
+			var logs = dataSource.Log.GetConnectionLogs(new LogFilter { ConnectionID = entry.ID, MachineName = Environment.MachineName });
+			Assert.Equal("impersonated", Assert.Single(logs).Message);
+			Assert.Equal("server01", logs[0].ConnectionName);
+			Assert.Empty(dataSource.Log.GetConnectionLogs(new LogFilter { ConnectionID = entry.ID, MachineName = "elsewhere" }));
+
+			dataSource.Log.PurgeLogs(DateTime.UtcNow.AddMinutes(1));
+			Assert.Empty(dataSource.Log.GetConnectionLogs(new LogFilter { ConnectionID = entry.ID }));
+		}
+
+		[Fact]
+		public void AttachmentRoundTrip()
+		{
+			CryptoHelper.RotateMasterkey("attachments");
+			var dataSource = CreateDataSource();
+			var entry = SaveEntry(dataSource);
+			var item = new AttachmentItem { ID = Guid.NewGuid(), ConnectionID = entry.ID };
+
+			dataSource.Attachment.Save(item, Path.Combine(folder, "notes.txt"), new byte[] { 1, 2, 3 });
+
+			Assert.Equal("notes.txt", Assert.Single(dataSource.Attachment.GetByConnection(entry)).Filename);
+			Assert.Equal(new byte[] { 1, 2, 3 }, dataSource.Attachment.GetContent(item));
+
+			dataSource.Attachment.DeleteAttachment(item);
+			Assert.Empty(dataSource.Attachment.GetByConnection(entry));
+		}
+
+		[Fact]
+		public void TodoIsSavedReadAndDeletedWithItsEntry()
+		{
+			var dataSource = CreateDataSource();
+			var entry = SaveEntry(dataSource);
+			var todo = new TodoEntity { ID = Guid.NewGuid(), ConnectionID = entry.ID, Name = "patch", Comment = "reboot after" };
+
+			dataSource.Todo.SaveTodo(todo);
+
+			Assert.True(dataSource.Todo.TodoExists(todo.ID));
+			Assert.Equal("patch", Assert.Single(dataSource.Todo.GetTodos(new TodoFilter { ConnectionID = entry.ID })).Name);
+
+			Assert.True(dataSource.DeleteConnection(entry));
+			Assert.False(dataSource.Todo.TodoExists(todo.ID));
+		}
+
+		[Fact]
+		public void CheckOutStateIsListedThenReset()
+		{
+			var dataSource = CreateDataSource();
+			var entry = SaveEntry(dataSource);
+			var states = new SqlConnectionStateStore { Parent = dataSource };
+
+			Assert.True(states.AddConnectionState(entry, "checked out", DateTime.UtcNow.AddHours(1)));
+			Assert.True(states.SetConnectionStateConnected(entry.ID));
+
+			Assert.Equal(entry.ID, Assert.Single(states.GetConnectionStateList()).ConnectionID);
+
+			Assert.True(states.ResetConnectionState(entry.ID));
+			Assert.Empty(states.GetConnectionStateList());
 		}
 	}
 }
