@@ -17,7 +17,6 @@ namespace Services.Tests
 	public class SQLiteDataSourceTests : IDisposable
 	{
 		private readonly string folder = Path.Combine(Path.GetTempPath(), "rdm-sqlite-" + Guid.NewGuid().ToString("N"));
-
 		public SQLiteDataSourceTests(ProgramFixture program)
 		{
 			Directory.CreateDirectory(folder);
@@ -30,6 +29,9 @@ namespace Services.Tests
 
 		private SQLiteConnectionDataSource CreateDataSource()
 		{
+			// System.Data.SQLite.dll.config maps the native library to a path under the output folder; the
+			// program's start moves the current folder to the host's, so come back before SQLite loads it
+			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
 			var dataSource = new SQLiteConnectionDataSource { Database = Path.Combine(folder, "test.db") };
 			Assert.True(dataSource.Initialize());
 			return dataSource;
