@@ -92,6 +92,18 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void SettingsHistoryIsReadBack()
+		{
+			var dataSource = CreateDataSource();
+			Assert.Empty(dataSource.GetDataSourceSettingHistory());
+			dataSource.ExecuteCommand("INSERT INTO DataSourceSettingHistory (ID, LastModifiedDate, LastModifiedUserName, Data) VALUES (1, CURRENT_TIMESTAMP, 'admin', '<settings/>')");
+
+			var history = Assert.Single(dataSource.GetDataSourceSettingHistory());
+			Assert.Equal("admin", history.ModifiedUserName);
+			Assert.Equal("<settings/>", dataSource.GetDataSourceSettingData(history.ID));
+		}
+
+		[Fact]
 		public void ConnectionLogIsWrittenQueriedAndPurged()
 		{
 			var dataSource = CreateDataSource();

@@ -388,7 +388,7 @@ namespace App
                 return string.Empty;
             }
 
-            return data.Rows[0][0].ToString();
+            return data.Rows[0][1].ToString();
         }
 
         #endregion
