@@ -77,6 +77,18 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void SchemaIsExportedOneFilePerStep()
+		{
+			var dataSource = CreateDataSource();
+			var export = Directory.CreateDirectory(Path.Combine(folder, "schema")).FullName;
+
+			dataSource.ExportScripts(export);
+
+			Assert.Equal(dataSource.UpgradeScriptCount, Directory.GetFiles(export).Length);
+			Assert.StartsWith("CREATE TABLE IF NOT EXISTS DatabaseInfo", File.ReadAllText(Directory.GetFiles(export).OrderBy(f => f).First()));
+		}
+
+		[Fact]
 		public void MissingFileNameIsRefused()
 		{
 			Assert.False(new SQLiteConnectionDataSource { Database = string.Empty }.Initialize());
