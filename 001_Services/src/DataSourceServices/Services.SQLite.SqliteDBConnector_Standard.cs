@@ -401,16 +401,16 @@ namespace App
             }
             else if (logFilter.FromDate != null)
             {
-                wherePart.Add("LogMessageDateTime <= @fromDate");
+                wherePart.Add("LogMessageDateTime >= @fromDate");
                 IDbDataParameter paramFrom = ParentDataSource.CreateParameter("@fromDate", SqlDbType.DateTime);
-                paramFrom.Value = logFilter.FromDate.Value.AddDays(1).AddMilliseconds(-1);
+                paramFrom.Value = logFilter.FromDate.Value;
                 parameters.Add(paramFrom);
             }
             else if (logFilter.ToDate != null)
             {
-                wherePart.Add("LogMessageDateTime >= @toDate");
+                wherePart.Add("LogMessageDateTime <= @toDate");
                 IDbDataParameter paramTo = ParentDataSource.CreateParameter("@toDate", SqlDbType.DateTime);
-                paramTo.Value = logFilter.ToDate.Value;
+                paramTo.Value = logFilter.ToDate.Value.AddDays(1).AddMilliseconds(-1);
                 parameters.Add(paramTo);
             }
                 
