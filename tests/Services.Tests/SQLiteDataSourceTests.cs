@@ -95,15 +95,6 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void WrongPasswordIsReported()
-		{
-			var dataSource = CreateDataSource();
-
-			Assert.Equal(string.Empty, dataSource.TestPassword(string.Empty));
-			Assert.NotEqual(string.Empty, dataSource.TestPassword("wrong"));
-		}
-
-		[Fact]
 		public void SettingsHistoryIsReadBack()
 		{
 			var dataSource = CreateDataSource();
@@ -113,6 +104,32 @@ namespace Services.Tests
 			var history = Assert.Single(dataSource.GetDataSourceSettingHistory());
 			Assert.Equal("admin", history.ModifiedUserName);
 			Assert.Equal("<settings/>", dataSource.GetDataSourceSettingData(history.ID));
+		}
+
+		[Fact]
+		public void LockedDataSourceUnlocksOnlyWithTheRightPassword()
+		{
+			var dataSource = CreateDataSource();
+			dataSource.RequiresPassword = true;
+			dataSource.Lock();
+			Assert.True(dataSource.IsLocked);
+
+			TextReader input = Console.In;
+			try
+			{
+				Console.SetIn(new StringReader("wrong" + Environment.NewLine));
+				Assert.False(dataSource.Unlock());
+				Assert.True(dataSource.IsLocked);
+
+				// the file has no password: the empty one opens it
+				Console.SetIn(new StringReader(Environment.NewLine));
+				Assert.True(dataSource.Unlock());
+				Assert.False(dataSource.IsLocked);
+			}
+			finally
+			{
+				Console.SetIn(input);
+			}
 		}
 
 		[Fact]
