@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using Xunit;
 
+// The program keeps its state in statics (options, current data source, console): tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Services.Tests
 {
 	/// <summary>
