@@ -182,7 +182,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override ImageResource DashboardImageLarge => DataSourceImages.MySqlDashboardLarge;
 
-        public override string DBScriptFullUpgrade => string.Format("USE `{0}`;{1}{2}", UpgradeScriptSeparator , base.DBScriptFullUpgrade, Environment.NewLine);
+        public override string DBScriptFullUpgrade => string.Format("USE `{0}`;{1}{2}", Database , base.DBScriptFullUpgrade, Environment.NewLine);
 
         public override string DBScriptInit => @"
 -- ---------------------------
@@ -604,7 +604,7 @@ CREATE TABLE `tbl_group_comp` (
 
         public override string ExportDatabase()
         {
-            return $"USE {DatabaseVersion}";
+            return $"USE `{Database}`";
         }
 
         public override string GetCacheKeyPrefix()
@@ -739,7 +739,7 @@ CREATE TABLE `tbl_group_comp` (
 
 			if (connectionTimeout.HasValue)
 			{
-				builder.ConnectionTimeout = Convert.ToUInt32(Math.Max(connectionTimeout.Value, 15)) * 1000u;
+				builder.ConnectionTimeout = Convert.ToUInt32(Math.Max(connectionTimeout.Value, 15));
 				builder.DefaultCommandTimeout = builder.ConnectionTimeout;
 				builder.Pooling = false;
 			}
@@ -1113,7 +1113,7 @@ CREATE TABLE `tbl_group_comp` (
                 {
                     v += ";";
                 }
-                v = string.Format(@"CREATE DATABASE IF NOT EXISTS `{0}` /*!40100 DEFAULT CHARACTER SET utf8 */ {0} USE `{0}` {0} {1}", this.UpgradeScriptSeparator, v);
+                v = string.Format(@"CREATE DATABASE IF NOT EXISTS `{2}` /*!40100 DEFAULT CHARACTER SET utf8 */ {0} USE `{2}` {0} {1}", this.UpgradeScriptSeparator, v, Database);
             }
 
             return v;

@@ -140,12 +140,12 @@ namespace App
 
             string[] arrSkip = SplitStatements(equalString);
 
-            List<Pair<string, string>> arrNew = arrSkip.Where((x) => { return (x.Contains(":") && !string.IsNullOrEmpty(x)); }).Select((x) =>
+            List<Pair<string, string>> arrNew = arrSkip.Where((x) => { return (x.Contains("=") && !string.IsNullOrEmpty(x)); }).Select((x) =>
             {
-                string[] pair = x.Split(':');
+                string[] pair = x.Split('=');
 
-                return new Pair<string, string>(pair[0], pair[1]);
-            }).Where(x => Guid.TryParse(x.Value, out Guid toto)).ToList();
+                return new Pair<string, string>(pair[0], x);
+            }).Where(x => !Guid.TryParse(x.Value, out Guid toto)).ToList();
 
             List<Pair<string, string>> pairs = arrNew.Where((x) => false).ToList();
             arrNew.ForEach((x) =>

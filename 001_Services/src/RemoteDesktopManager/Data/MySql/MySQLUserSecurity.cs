@@ -218,7 +218,7 @@ namespace App
                     var transaction = connection.BeginTransaction();
                     try
                     {
-                        ((SqlDataSource2)ds).ExecuteCommand(string.Format("ALTER USER '{0}'@'%' IDENTIFIED BY \"{0}\"", StringUtils.FromSecureString(newPassword).Replace("\"", "\\\"")), transaction, null, -1);
+                        ((SqlDataSource2)ds).ExecuteCommand(string.Format("ALTER USER '{1}'@'%' IDENTIFIED BY \"{0}\"", StringUtils.FromSecureString(newPassword).Replace("\"", "\\\""), ds.ConnectionUserName), transaction, null, -1);
                         SafeExecute(transaction, StringTable.DecodeString(387552));
                         transaction.Commit();
                     }
@@ -405,13 +405,13 @@ namespace App
             switch (tlsOption)
             {
                 case TlsOption.SSL:
-                    SafeExecute(transaction, string.Format("GRANT USAGE ON *.* TO '{0}'@'{1}' REQUIRE SSL;", database, user));
+                    SafeExecute(transaction, string.Format("GRANT USAGE ON *.* TO '{1}'@'%' REQUIRE SSL;", database, user));
                     break;
                 case TlsOption.X509:
-                    SafeExecute(transaction, string.Format("GRANT USAGE ON *.* TO '{0}'@'{1}' REQUIRE X509;", database, user));
+                    SafeExecute(transaction, string.Format("GRANT USAGE ON *.* TO '{1}'@'%' REQUIRE X509;", database, user));
                     break;
                 case TlsOption.NONE:
-                    SafeExecute(transaction, string.Format("GRANT USAGE ON *.* TO '{0}'@'{1}' REQUIRE NONE;", database, user));
+                    SafeExecute(transaction, string.Format("GRANT USAGE ON *.* TO '{1}'@'%' REQUIRE NONE;", database, user));
                     break;
             }
         }

@@ -228,7 +228,7 @@ namespace App
 
             try
             {
-                return EntityConverter.ToConnectionLogEntities(this.ParentDataSource.ExecuteDataTable("SELECT TOP 15 * FROM ConnectionLog WHERE Message_Type = ?Message_Type AND Connection_ID = ?Connection_ID AND Start_Date_Time >= ?Start_Date_Time ORDER BY Start_Date_Time DESC", @params));
+                return EntityConverter.ToConnectionLogEntities(this.ParentDataSource.ExecuteDataTable("SELECT * FROM ConnectionLog WHERE Message_Type = ?Message_Type AND Connection_ID = ?Connection_ID AND Start_Date_Time >= ?Start_Date_Time ORDER BY Start_Date_Time DESC LIMIT 15", @params));
             }
             catch (Exception ex)
             {
@@ -358,7 +358,7 @@ namespace App
             IDbDataParameter[] @params = new IDbDataParameter[8];
             @params[0] = this.ParentDataSource.CreateParameter("End_Date_Time", item.EndDateTime);
             @params[1] = this.ParentDataSource.CreateParameter("End_Date_Time_UTC", item.EndDateTimeUtc);
-            @params[2] = this.ParentDataSource.CreateParameter("Active_Time", dbEndTime);
+            @params[2] = this.ParentDataSource.CreateParameter("Closed_Date_Time", dbEndTime);
             @params[3] = this.ParentDataSource.CreateParameter("Logged_User_Name", SqlValues.ToDbValue(loggedUserName, 256));
             @params[4] = this.ParentDataSource.CreateParameter("Close_Mode", item.CloseMode);
             @params[5] = this.ParentDataSource.CreateParameter("Close_Prompt", item.ClosePrompt);
@@ -367,7 +367,7 @@ namespace App
 
             try
             {
-                this.ParentDataSource.ExecuteCommand("UPDATE ConnectionLog SET End_Date_Time_UTC = ?End_Date_Time, End_Date_Time = ?End_Date_Time_UTC, Active_Time = ?Active_Time, Logged_User_Name = ?Logged_User_Name, Close_Mode = ?Close_Mode, Close_Prompt = ?Close_Prompt, Active_Time = ?Active_Time WHERE ResultID = ?ResultID", @params);
+                this.ParentDataSource.ExecuteCommand("UPDATE ConnectionLog SET End_Date_Time_UTC = ?End_Date_Time_UTC, End_Date_Time = ?End_Date_Time, Logged_User_Name = ?Logged_User_Name, Close_Mode = ?Close_Mode, Close_Prompt = ?Close_Prompt, Active_Time = ?Active_Time WHERE ResultID = ?ResultID", @params);
             }
             catch (Exception ex)
             {
@@ -480,7 +480,7 @@ namespace App
                 this.ParentDataSource.CreateParameter("Group_Name", SqlValues.ToDbValue(ConnectionInfo.GetGroupName(item), 0)),
                 this.ParentDataSource.CreateParameter("Comment", SqlValues.ToDbValue(pItem.Comment, 0)),
                 this.ParentDataSource.CreateParameter("Logged_User_Name", SqlValues.ToDbValue(CurrentUser2.CurrentUserInfoId, 256)),
-                this.ParentDataSource.CreateParameter("Log_Date_Time", SqlValues.ToDbValue(ConnectionHandlerRegistry.GetSummary(pItem.Connection), 0)),
+                this.ParentDataSource.CreateParameter("Log_Date_Time", DateTime.Now),
                 this.ParentDataSource.CreateParameter("Prompt", DBNull.Value),
                 this.ParentDataSource.CreateParameter("Host", host),
                 this.ParentDataSource.CreateParameter("Close_Prompt", DBNull.Value),
@@ -536,7 +536,7 @@ namespace App
                 this.ParentDataSource.CreateParameter("Group_Name", SqlValues.ToDbValue(ConnectionInfo.GetGroupName(item), 0)),
                 this.ParentDataSource.CreateParameter("Comment", SqlValues.ToDbValue(pItem.Comment, 0)),
                 this.ParentDataSource.CreateParameter("Logged_User_Name", SqlValues.ToDbValue(CurrentUser2.CurrentUserInfoId, 256)),
-                this.ParentDataSource.CreateParameter("Log_Date_Time", SqlValues.ToDbValue(ConnectionHandlerRegistry.GetSummary(pItem.Connection), 0)),
+                this.ParentDataSource.CreateParameter("Log_Date_Time", DateTime.Now),
                 this.ParentDataSource.CreateParameter("Prompt", DBNull.Value),
                 this.ParentDataSource.CreateParameter("Host", host),
                 this.ParentDataSource.CreateParameter("Close_Prompt", DBNull.Value),
@@ -592,7 +592,7 @@ namespace App
                 this.ParentDataSource.CreateParameter("Group_Name", SqlValues.ToDbValue(ConnectionInfo.GetGroupName(item), 0)),
                 this.ParentDataSource.CreateParameter("Comment", SqlValues.ToDbValue(pItem.Comment, 0)),
                 this.ParentDataSource.CreateParameter("Logged_User_Name", SqlValues.ToDbValue(CurrentUser2.CurrentUserInfoId, 256)),
-                this.ParentDataSource.CreateParameter("Log_Date_Time", SqlValues.ToDbValue(ConnectionHandlerRegistry.GetSummary(pItem.Connection), 0)),
+                this.ParentDataSource.CreateParameter("Log_Date_Time", DateTime.Now),
                 this.ParentDataSource.CreateParameter("Prompt", DBNull.Value),
                 this.ParentDataSource.CreateParameter("Host", host),
                 this.ParentDataSource.CreateParameter("Close_Prompt", DBNull.Value),
@@ -648,7 +648,7 @@ namespace App
                 this.ParentDataSource.CreateParameter("Group_Name", SqlValues.ToDbValue(ConnectionInfo.GetGroupName(item), 0)),
                 this.ParentDataSource.CreateParameter("Comment", SqlValues.ToDbValue(pItem.Comment, 0)),
                 this.ParentDataSource.CreateParameter("Logged_User_Name", SqlValues.ToDbValue(CurrentUser2.CurrentUserInfoId, 256)),
-                this.ParentDataSource.CreateParameter("Log_Date_Time", SqlValues.ToDbValue(ConnectionHandlerRegistry.GetSummary(pItem.Connection), 0)),
+                this.ParentDataSource.CreateParameter("Log_Date_Time", DateTime.Now),
                 this.ParentDataSource.CreateParameter("Prompt", SqlValues.ToDbValue(pItem.Prompt, 0)),
                 this.ParentDataSource.CreateParameter("Host", host),
                 this.ParentDataSource.CreateParameter("Close_Prompt", DBNull.Value),
@@ -704,7 +704,7 @@ namespace App
                 this.ParentDataSource.CreateParameter("Group_Name", SqlValues.ToDbValue(ConnectionInfo.GetGroupName(item), 0)),
                 this.ParentDataSource.CreateParameter("Comment", SqlValues.ToDbValue(pItem.Comment, 0)),
                 this.ParentDataSource.CreateParameter("Logged_User_Name", SqlValues.ToDbValue(CurrentUser2.CurrentUserInfoId, 256)),
-                this.ParentDataSource.CreateParameter("Log_Date_Time", SqlValues.ToDbValue(ConnectionHandlerRegistry.GetSummary(pItem.Connection), 0)),
+                this.ParentDataSource.CreateParameter("Log_Date_Time", DateTime.Now),
                 this.ParentDataSource.CreateParameter("Prompt", DBNull.Value),
                 this.ParentDataSource.CreateParameter("Host", host),
                 this.ParentDataSource.CreateParameter("Close_Prompt", DBNull.Value),
