@@ -62,7 +62,8 @@ namespace Services.Tests
 			while (true)
 			{
 				TcpClient client = listener.AcceptTcpClient();
-				var server = new TcpClient(host, port);
+				var server = new TcpClient(host, port) { NoDelay = true };
+				client.NoDelay = true;
 				NetworkStream fromClient = client.GetStream(), toServer = server.GetStream();
 				new Thread(() => Copy(server.GetStream(), fromClient, client, server)) { IsBackground = true }.Start();
 				new Thread(() => Relay(fromClient, toServer, client, server)) { IsBackground = true }.Start();
@@ -103,8 +104,10 @@ namespace Services.Tests
 						header[2] = (byte)(query.Length >> 16);
 						payload = query;
 					}
-					to.Write(header, 0, 4);
-					to.Write(payload, 0, payload.Length);
+					var packet = new byte[4 + payload.Length];
+					Buffer.BlockCopy(header, 0, packet, 0, 4);
+					Buffer.BlockCopy(payload, 0, packet, 4, payload.Length);
+					to.Write(packet, 0, packet.Length);
 				}
 			}
 			catch (IOException) { }

@@ -888,6 +888,15 @@ CREATE TABLE `tbl_group_comp` (
         }
 
         /// <summary>
+        /// Names the parameters, then quotes the bracketed column of the shared SQL (<c>[Group]</c>) the MySQL way.
+        /// </summary>
+        public override void ReplaceParameters(IDbCommand command)
+        {
+            base.ReplaceParameters(command);
+            command.CommandText = command.CommandText.Replace("[Group]", "`Group`");
+        }
+
+        /// <summary>
         /// INSERT of one connection log row; the parameters are named after the columns.
         /// </summary>
         internal static readonly string sInsertConnectionLogMessageText =
@@ -1113,7 +1122,7 @@ CREATE TABLE `tbl_group_comp` (
                 {
                     v += ";";
                 }
-                v = string.Format(@"CREATE DATABASE IF NOT EXISTS `{2}` /*!40100 DEFAULT CHARACTER SET utf8 */ {0} USE `{2}` {0} {1}", this.UpgradeScriptSeparator, v, Database);
+                v = string.Format(@"CREATE DATABASE IF NOT EXISTS `{2}` /*!40100 DEFAULT CHARACTER SET utf8 */ {0} USE `{2}` {0} {1}", this.UpgradeScriptSeparator, v, ConnectionDatabaseUpgrader.RDSDatabaseToken);
             }
 
             return v;
@@ -1134,12 +1143,12 @@ CREATE TABLE `tbl_group_comp` (
 
                     OpenConnection(connection);
 
-                    return base.ExecuteScalar("database_version", connection, null);
+                    return base.ExecuteScalar("SELECT Version FROM DatabaseInfo WHERE ID = 1", connection, null);
                 }
             }
             catch (MySqlException ex)
             {
-                if (ex.Message.ToLower().Contains("unknown database"))
+                if (ex.Message.ToLower().Contains("unknown database") || ex.Number == 1146)
                 {
                     return 0;
                 }
@@ -1262,7 +1271,14 @@ CREATE TABLE `tbl_group_comp` (
 
         protected override void CreateSchema()
         {
-            AddStep("-- schema step 1", true, null);
+            AddStep(@"CREATE TABLE IF NOT EXISTS DatabaseInfo (ID int NOT NULL PRIMARY KEY, Version int NOT NULL DEFAULT 0, CreationDate datetime NULL, UpgradeDate datetime NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+INSERT INTO DatabaseInfo (ID, Version, CreationDate) SELECT 1, 0, UTC_TIMESTAMP() FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM DatabaseInfo);
+{0}
+CREATE TABLE IF NOT EXISTS Connection (ID varchar(38) NOT NULL PRIMARY KEY, RepositoryID varchar(38) NULL, Data longtext NULL, SecurityGroup varchar(38) NULL, Name varchar(255) NULL, ConnectionType int NULL, ConnectionSubType varchar(255) NULL, `Group` varchar(1024) NULL, Owner varchar(255) NULL, CreatedByUser varchar(255) NULL, CreationDate datetime NULL, ModifiedByUser varchar(255) NULL, ModificationDate datetime NULL, MetaInformation varchar(4000) NULL, UpdatedOn datetime NULL, UpdatedBy varchar(255) NULL, UpdatedByUserName varchar(255) NULL, PermissionChangedID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS ConnectionLog (ID varchar(38) NOT NULL PRIMARY KEY, ResultID varchar(38) NULL, User_Name varchar(256) NULL, Machine_Name varchar(256) NULL, Message longtext NULL, Message_Type int NULL, Connection_Name varchar(512) NULL, Connection_Type_Name varchar(512) NULL, Connection_ID varchar(38) NULL, Start_Date_Time datetime NULL, End_Date_Time datetime NULL, Start_Date_Time_UTC datetime NULL, End_Date_Time_UTC datetime NULL, Group_Name varchar(1024) NULL, Comment longtext NULL, Logged_User_Name varchar(256) NULL, Log_Date_Time datetime NULL, Log_Date_Time_UTC datetime NULL, Prompt longtext NULL, Host varchar(1024) NULL, Close_Prompt longtext NULL, Managed_Credential_Mode int NULL, User_Info_ID varchar(38) NULL, Close_Mode int NULL, Active_Time int NULL, Is_Embedded bit NULL, Reference_ID varchar(38) NULL, Reserved1 varchar(100) NULL, Reserved2 varchar(100) NULL, Is_Template bit NULL, VaultID varchar(38) NULL, Status int NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS LogMessage (ResultID varchar(38) NOT NULL PRIMARY KEY, Category varchar(255) NULL, MessageType int NULL, UserName varchar(256) NULL, Text longtext NULL, Details longtext NULL, Details2 longtext NULL, GroupName varchar(1024) NULL, MessageText longtext NULL, VaultID varchar(38) NULL, ConnectionID varchar(38) NULL, LogDateTime datetime NULL, LogDateTimeUTC datetime NULL, Reserved1 varchar(255) NULL, Reserved2 varchar(255) NULL, Reserved3 varchar(255) NULL, Reserved4 varchar(255) NULL, Reserved5 varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;", true, null);
             AddStep("-- schema step 2", true, "QUERYOPTIMIZER");
             AddStep("-- schema step 3", false, null);
             AddStep("-- schema step 4", true, "GROUPNAME");

@@ -63,8 +63,8 @@ namespace App {
                     parameters.Add(CreateParameter("@OriginalRepositoryID", ToIdValue(connection, recordId)));
                 }
                 else {
-                    query = query.Replace(", Data, ", string.Empty);
-                    query = query.Replace(", @Data, ", string.Empty);
+                    query = query.Replace(", Data, ", ", Data, ");
+                    query = query.Replace(", @Data, ", ", @Data, ");
                 }
             }
 

@@ -70,7 +70,7 @@ namespace App
             {
                 using (IDbConnection connection = commonConnectionDatabase.OpenConnection(timeout, false))
                 {
-                    connection.Open();
+                    if (connection.State != ConnectionState.Open) connection.Open();
 
                     this.UpgradeVersionTable(commonConnectionDatabase, connection);
                 }
@@ -86,7 +86,7 @@ namespace App
                     {
                         using (IDbConnection connection = commonConnectionDatabase.OpenConnection(timeout, false))
                         {
-                            connection.Open();
+                            if (connection.State != ConnectionState.Open) connection.Open();
 
                             string targetStatement = this.Statement.Replace(ConnectionDatabaseUpgrader.RDSDatabaseToken,
                                 connection.Database.Replace(ConnectionDatabaseUpgrader.DatabaseVersionPrefix, "")).Trim();
