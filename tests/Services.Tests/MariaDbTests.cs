@@ -79,35 +79,72 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void ExportsTheSchema()
+		public void UpgradeCreatesTheSchemaThatIsExported()
 		{
-			var dataSource = NewDataSource();
+			var dataSource = Upgraded();
 			if (dataSource == null) return;
-			MySqlSchemaExporter.CreateDatabase(dataSource.Database, Server().ConnectionString);
-			MySqlSchemaExporter.ExecuteNonQuery2("CREATE TABLE tbl_version (Name varchar(500), Value varchar(500))", dataSource.ConnectionString);
 
+			Assert.Equal(dataSource.UpgradeScriptCount, dataSource.DatabaseVersion);
 			string schema = MySqlSchemaExporter.ExportSchemaXml(dataSource.ConnectionString);
-
-			Assert.Contains("<DaldevelDatabaseSchema", schema);
-			Assert.Contains("tbl_version", schema);
+			Assert.Contains("connectionlog", schema.ToLowerInvariant());
+			Assert.Contains("privateattachment", schema.ToLowerInvariant());
 		}
 
 		[Fact]
-		public void Explore()
+		public void SavesAnEntryThenUpdatesIt()
 		{
-			program.Run("/bogus");
-			var ds = NewDataSource();
-			if (ds == null) return;
-			var server = Server();
-			MySqlSchemaExporter.CreateDatabase(ds.Database, server.ConnectionString);
-			output.WriteLine("test: " + MySqlSchemaExporter.TestConnection(ds.ConnectionString));
-			output.WriteLine("version: " + ds.DatabaseVersion);
-			try { output.WriteLine("upgrade: " + ds.UpgradeDatabase(true)); } catch (Exception ex) { output.WriteLine(ex.ToString()); }
-			output.WriteLine("version: " + ds.DatabaseVersion);
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
 			var entry = new Connection { Name = "server01", ConnectionType = ConnectionType.SSHShell, Host = "server01" };
-			try { output.WriteLine("save: " + ds.SaveConnection(entry)); } catch (Exception ex) { output.WriteLine(ex.ToString()); }
-			try { output.WriteLine("load: " + ds.GetConnections().Length); } catch (Exception ex) { output.WriteLine(ex.ToString()); }
-			try { output.WriteLine("schema: " + MySqlSchemaExporter.ExportSchemaXml(ds.ConnectionString)); } catch (Exception ex) { output.WriteLine(ex.ToString()); }
+
+			Assert.Equal(false, dataSource.SaveConnection(entry));
+			entry.Name = "server02";
+			Assert.Equal(true, dataSource.SaveConnection(entry));
+
+			var id = new[] { dataSource.CreateParameter("@ID", entry.ID.ToString()) };
+			Assert.Equal("server02", (string)dataSource.ExecuteDataTable("SELECT Name FROM Connection WHERE ID = @ID", id).Rows[0][0]);
+			Assert.Contains("server01", (string)dataSource.ExecuteDataTable("SELECT Data FROM Connection WHERE ID = @ID", id).Rows[0][0]);
+		}
+
+		[Fact]
+		public void ClosesALogRowAndReadsItBack()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			Guid entryId = Guid.NewGuid(), resultId = Guid.NewGuid();
+			dataSource.ExecuteCommand("INSERT INTO ConnectionLog (ID, ResultID, Message_Type, Connection_ID, Start_Date_Time) VALUES (@ID, @ResultID, 4, @Connection_ID, @Start)", new[]
+			{
+				dataSource.CreateParameter("@ID", Guid.NewGuid().ToString()), dataSource.CreateParameter("@ResultID", resultId.ToString()),
+				dataSource.CreateParameter("@Connection_ID", entryId.ToString()), dataSource.CreateParameter("@Start", DateTime.Now.AddMinutes(-5))
+			});
+			DateTime end = new DateTime(2026, 1, 2, 3, 4, 5), endUtc = end.AddHours(5);
+
+			dataSource.Log.UpdateConnectionLog(new AuditAction { ResultID = resultId.ToString(), CloseMode = LogConnectionClosedMode.Active, EndDateTime = end, EndDateTimeUtc = endUtc, ActiveTime = 300 });
+
+			var param = new[] { dataSource.CreateParameter("@ResultID", resultId.ToString()) };
+			Assert.Equal(end, Convert.ToDateTime(dataSource.ExecuteDataTable("SELECT End_Date_Time FROM ConnectionLog WHERE ResultID = @ResultID", param).Rows[0][0]));
+			Assert.Equal(endUtc, Convert.ToDateTime(dataSource.ExecuteDataTable("SELECT End_Date_Time_UTC FROM ConnectionLog WHERE ResultID = @ResultID", param).Rows[0][0]));
+			Assert.Single(dataSource.Log.GetRecentConnectionLogsByConnection(entryId));
+		}
+
+		private static MariaDBConnectionDataSource upgraded;
+
+		/// <summary>A data source whose fresh database was created and brought to the last version by the program's upgrade.</summary>
+		private MariaDBConnectionDataSource Upgraded()
+		{
+			lock (typeof(MariaDbTests))
+			{
+				if (upgraded == null)
+				{
+					var dataSource = NewDataSource();
+					if (dataSource == null) return null;
+					program.Run("/bogus");
+					MySqlSchemaExporter.CreateDatabase(dataSource.Database, Server().ConnectionString);
+					Assert.True(dataSource.UpgradeDatabase(true));
+					upgraded = dataSource;
+				}
+				return upgraded;
+			}
 		}
 	}
 }

@@ -888,11 +888,15 @@ CREATE TABLE `tbl_group_comp` (
         }
 
         /// <summary>
-        /// Names the parameters, then quotes the bracketed column of the shared SQL (<c>[Group]</c>) the MySQL way.
+        /// Names the positional parameters ("?") of the shared SQL, unless the text names them the MySQL way
+        /// ("?Name"), then quotes its bracketed column (<c>[Group]</c>) the MySQL way.
         /// </summary>
         public override void ReplaceParameters(IDbCommand command)
         {
-            base.ReplaceParameters(command);
+            if (!System.Text.RegularExpressions.Regex.IsMatch(command.CommandText, @"\?\w"))
+            {
+                base.ReplaceParameters(command);
+            }
             command.CommandText = command.CommandText.Replace("[Group]", "`Group`");
         }
 
@@ -975,7 +979,7 @@ CREATE TABLE `tbl_group_comp` (
         protected override void UpdateConnection(Connection connection, IDbTransaction transaction, ConnectionIdResolver resolver, Guid? repositoryId)
         {
             connection.SerializationMode = SerializationMode.Default;
-            string data = resolver.Serialize((ConnectionContext2)this, connection);
+            string data = resolver.Serialize(this, connection);
             if (string.IsNullOrEmpty(data))
                 return;
 
@@ -1274,7 +1278,7 @@ CREATE TABLE `tbl_group_comp` (
             AddStep(@"CREATE TABLE IF NOT EXISTS DatabaseInfo (ID int NOT NULL PRIMARY KEY, Version int NOT NULL DEFAULT 0, CreationDate datetime NULL, UpgradeDate datetime NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 INSERT INTO DatabaseInfo (ID, Version, CreationDate) SELECT 1, 0, UTC_TIMESTAMP() FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM DatabaseInfo);
 {0}
-CREATE TABLE IF NOT EXISTS Connection (ID varchar(38) NOT NULL PRIMARY KEY, RepositoryID varchar(38) NULL, Data longtext NULL, SecurityGroup varchar(38) NULL, Name varchar(255) NULL, ConnectionType int NULL, ConnectionSubType varchar(255) NULL, `Group` varchar(1024) NULL, Owner varchar(255) NULL, CreatedByUser varchar(255) NULL, CreationDate datetime NULL, ModifiedByUser varchar(255) NULL, ModificationDate datetime NULL, MetaInformation varchar(4000) NULL, UpdatedOn datetime NULL, UpdatedBy varchar(255) NULL, UpdatedByUserName varchar(255) NULL, PermissionChangedID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS Connection (ID varchar(38) NOT NULL PRIMARY KEY, RepositoryID varchar(38) NOT NULL DEFAULT '00000000-0000-0000-0000-000000000000', Data longtext NULL, SecurityGroup varchar(38) NULL, Name varchar(255) NULL, ConnectionType int NULL, ConnectionSubType varchar(255) NULL, `Group` varchar(1024) NULL, Owner varchar(255) NULL, CreatedByUser varchar(255) NULL, CreationDate datetime NULL, ModifiedByUser varchar(255) NULL, ModificationDate datetime NULL, MetaInformation varchar(4000) NULL, UpdatedOn datetime NULL, UpdatedBy varchar(255) NULL, UpdatedByUserName varchar(255) NULL, PermissionChangedID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 {0}
 CREATE TABLE IF NOT EXISTS ConnectionLog (ID varchar(38) NOT NULL PRIMARY KEY, ResultID varchar(38) NULL, User_Name varchar(256) NULL, Machine_Name varchar(256) NULL, Message longtext NULL, Message_Type int NULL, Connection_Name varchar(512) NULL, Connection_Type_Name varchar(512) NULL, Connection_ID varchar(38) NULL, Start_Date_Time datetime NULL, End_Date_Time datetime NULL, Start_Date_Time_UTC datetime NULL, End_Date_Time_UTC datetime NULL, Group_Name varchar(1024) NULL, Comment longtext NULL, Logged_User_Name varchar(256) NULL, Log_Date_Time datetime NULL, Log_Date_Time_UTC datetime NULL, Prompt longtext NULL, Host varchar(1024) NULL, Close_Prompt longtext NULL, Managed_Credential_Mode int NULL, User_Info_ID varchar(38) NULL, Close_Mode int NULL, Active_Time int NULL, Is_Embedded bit NULL, Reference_ID varchar(38) NULL, Reserved1 varchar(100) NULL, Reserved2 varchar(100) NULL, Is_Template bit NULL, VaultID varchar(38) NULL, Status int NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 {0}
