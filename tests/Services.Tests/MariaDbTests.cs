@@ -3,6 +3,7 @@ using App;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Connections;
 using MySql.Data.MySqlClient;
 using Xunit;
 using Xunit.Abstractions;
@@ -125,6 +126,26 @@ namespace Services.Tests
 			Assert.Equal(end, Convert.ToDateTime(dataSource.ExecuteDataTable("SELECT End_Date_Time FROM ConnectionLog WHERE ResultID = @ResultID", param).Rows[0][0]));
 			Assert.Equal(endUtc, Convert.ToDateTime(dataSource.ExecuteDataTable("SELECT End_Date_Time_UTC FROM ConnectionLog WHERE ResultID = @ResultID", param).Rows[0][0]));
 			Assert.Single(dataSource.Log.GetRecentConnectionLogsByConnection(entryId));
+		}
+
+		[Fact]
+		public void KeepsHandbookPagesOfAnEntry()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			var entry = new Connection { Name = "server03", ConnectionType = ConnectionType.SSHShell };
+			var page = new ConnectionHandbookPage
+			{
+				ID = Guid.NewGuid().ToString(), ConnectionID = entry.ID.ToString(), Name = "Runbook", Data = "Restart the service",
+				SortPriority = 1, CreationDate = DateTime.UtcNow, ModifiedDate = DateTime.UtcNow
+			};
+
+			dataSource.Handbook.InsertPage(page);
+
+			Assert.Equal("Runbook", Assert.Single(dataSource.Handbook.GetPages(entry)).Name);
+			Assert.Contains(dataSource.Handbook.SearchPages("Run"), p => p.ID == page.ID);
+			dataSource.Handbook.DeletePage(page);
+			Assert.Empty(dataSource.Handbook.GetPages(entry));
 		}
 
 		private static MariaDBConnectionDataSource upgraded;

@@ -467,6 +467,28 @@ namespace App
 			}
 		}
 
+		private HandbookProviderBase _handbook;
+
+		/// <summary>
+		/// Handbook pages (documentation of the entries) of the data source; null when it keeps none.
+		/// </summary>
+		[XmlIgnore]
+		public HandbookProviderBase Handbook
+		{
+			get
+			{
+				if (_handbook == null)
+				{
+					_handbook = CreateHandbookProvider();
+					if (_handbook != null)
+					{
+						_handbook.Parent = this;
+					}
+				}
+				return _handbook;
+			}
+		}
+
 		/// <summary>
 		/// Connection log of the data source.
 		/// </summary>
