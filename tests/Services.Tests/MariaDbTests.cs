@@ -108,7 +108,7 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void ClosesALogRowAndReadsItBack()
+		public void ClosesALogRowReadsItBackAndPurgesIt()
 		{
 			var dataSource = Upgraded();
 			if (dataSource == null) return;
@@ -126,6 +126,8 @@ namespace Services.Tests
 			Assert.Equal(end, Convert.ToDateTime(dataSource.ExecuteDataTable("SELECT End_Date_Time FROM ConnectionLog WHERE ResultID = @ResultID", param).Rows[0][0]));
 			Assert.Equal(endUtc, Convert.ToDateTime(dataSource.ExecuteDataTable("SELECT End_Date_Time_UTC FROM ConnectionLog WHERE ResultID = @ResultID", param).Rows[0][0]));
 			Assert.Single(dataSource.Log.GetRecentConnectionLogsByConnection(entryId));
+			dataSource.Log.PurgeHistory(entryId);
+			Assert.Empty(dataSource.Log.GetRecentConnectionLogsByConnection(entryId));
 		}
 
 		[Fact]

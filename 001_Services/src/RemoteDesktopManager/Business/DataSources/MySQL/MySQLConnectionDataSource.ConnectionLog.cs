@@ -756,7 +756,7 @@ namespace App
 
             using (IDbConnection conn = this.ParentDataSource.OpenConnection(null, false))
             {
-                conn.Open();
+                this.ParentDataSource.OpenConnection(conn);
 
                 IDbTransaction tran = conn.BeginTransaction();
                 try
@@ -785,7 +785,7 @@ namespace App
 
             using (IDbConnection conn = this.ParentDataSource.OpenConnection(null, false))
             {
-                conn.Open();
+                this.ParentDataSource.OpenConnection(conn);
 
                 IDbTransaction tran = conn.BeginTransaction();
                 try
