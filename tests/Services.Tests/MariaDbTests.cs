@@ -92,7 +92,7 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void SavesAnEntryThenUpdatesIt()
+		public void SavesUpdatesAndDeletesAnEntry()
 		{
 			var dataSource = Upgraded();
 			if (dataSource == null) return;
@@ -105,6 +105,8 @@ namespace Services.Tests
 			var id = new[] { dataSource.CreateParameter("@ID", entry.ID.ToString()) };
 			Assert.Equal("server02", (string)dataSource.ExecuteDataTable("SELECT Name FROM Connection WHERE ID = @ID", id).Rows[0][0]);
 			Assert.Contains("server01", (string)dataSource.ExecuteDataTable("SELECT Data FROM Connection WHERE ID = @ID", id).Rows[0][0]);
+			Assert.True(dataSource.DeleteConnection(entry));
+			Assert.Empty(dataSource.ExecuteDataTable("SELECT Name FROM Connection WHERE ID = @ID", id).Rows);
 		}
 
 		[Fact]

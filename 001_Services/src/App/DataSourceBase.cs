@@ -549,6 +549,10 @@ namespace App
 				if (_todo == null)
 				{
 					_todo = CreateEntryModel() ?? CreateNode() ?? CreateWellKnownSecurityGroupTemplatesInstance() ?? CreateTransactionHelper();
+					if (_todo != null)
+					{
+						_todo.Parent = this;
+					}
 				}
 				return _todo;
 			}

@@ -1290,6 +1290,8 @@ CREATE TABLE IF NOT EXISTS sv_security (ID varchar(38) NOT NULL PRIMARY KEY, Nam
 {0}
 CREATE OR REPLACE VIEW sv_connection AS SELECT * FROM Connection;
 {0}
+CREATE TABLE IF NOT EXISTS Todo (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Data longtext NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
 CREATE TABLE IF NOT EXISTS PrivateAttachment (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Filename varchar(1024) NULL, Description longtext NULL, AttachmentData longblob NULL, Data longtext NULL, AttachmentType varchar(255) NULL, Size bigint NULL, AttachmentFlags int NULL, IsPrivate bit NOT NULL DEFAULT 0, CreationDateTime datetime NULL, UserID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 {0}
 CREATE TABLE IF NOT EXISTS druidatsessionshandbookpage (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Name varchar(255) NULL, Data longtext NULL, SortPriority int NULL, `Default` bit NULL, CreationDate datetime NULL, CreationUsername varchar(255) NULL, CreationLoggedUsername varchar(255) NULL, ModifiedDate datetime NULL, ModifiedUsername varchar(255) NULL, ModifiedLoggedUsername varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
