@@ -182,7 +182,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override ImageResource DashboardImageLarge => DataSourceImages.MySqlDashboardLarge;
 
-        public override string DBScriptFullUpgrade => string.Format("USE `{0}`;{1}{2}", UpgradeScriptSeparator , base.DBScriptFullUpgrade, Environment.NewLine);
+        public override string DBScriptFullUpgrade => string.Format("USE `{0}`;{1}{2}", Database , base.DBScriptFullUpgrade, Environment.NewLine);
 
         public override string DBScriptInit => @"
 -- ---------------------------
@@ -604,7 +604,7 @@ CREATE TABLE `tbl_group_comp` (
 
         public override string ExportDatabase()
         {
-            return $"USE {DatabaseVersion}";
+            return $"USE `{Database}`";
         }
 
         public override string GetCacheKeyPrefix()
@@ -739,7 +739,7 @@ CREATE TABLE `tbl_group_comp` (
 
 			if (connectionTimeout.HasValue)
 			{
-				builder.ConnectionTimeout = Convert.ToUInt32(Math.Max(connectionTimeout.Value, 15)) * 1000u;
+				builder.ConnectionTimeout = Convert.ToUInt32(Math.Max(connectionTimeout.Value, 15));
 				builder.DefaultCommandTimeout = builder.ConnectionTimeout;
 				builder.Pooling = false;
 			}
@@ -888,6 +888,19 @@ CREATE TABLE `tbl_group_comp` (
         }
 
         /// <summary>
+        /// Names the positional parameters ("?") of the shared SQL, unless the text names them the MySQL way
+        /// ("?Name"), then quotes its bracketed column (<c>[Group]</c>) the MySQL way.
+        /// </summary>
+        public override void ReplaceParameters(IDbCommand command)
+        {
+            if (!System.Text.RegularExpressions.Regex.IsMatch(command.CommandText, @"\?\w"))
+            {
+                base.ReplaceParameters(command);
+            }
+            command.CommandText = command.CommandText.Replace("[Group]", "`Group`");
+        }
+
+        /// <summary>
         /// INSERT of one connection log row; the parameters are named after the columns.
         /// </summary>
         internal static readonly string sInsertConnectionLogMessageText =
@@ -966,7 +979,7 @@ CREATE TABLE `tbl_group_comp` (
         protected override void UpdateConnection(Connection connection, IDbTransaction transaction, ConnectionIdResolver resolver, Guid? repositoryId)
         {
             connection.SerializationMode = SerializationMode.Default;
-            string data = resolver.Serialize((ConnectionContext2)this, connection);
+            string data = resolver.Serialize(this, connection);
             if (string.IsNullOrEmpty(data))
                 return;
 
@@ -1113,7 +1126,7 @@ CREATE TABLE `tbl_group_comp` (
                 {
                     v += ";";
                 }
-                v = string.Format(@"CREATE DATABASE IF NOT EXISTS `{0}` /*!40100 DEFAULT CHARACTER SET utf8 */ {0} USE `{0}` {0} {1}", this.UpgradeScriptSeparator, v);
+                v = string.Format(@"CREATE DATABASE IF NOT EXISTS `{2}` /*!40100 DEFAULT CHARACTER SET utf8 */ {0} USE `{2}` {0} {1}", this.UpgradeScriptSeparator, v, ConnectionDatabaseUpgrader.RDSDatabaseToken);
             }
 
             return v;
@@ -1134,12 +1147,12 @@ CREATE TABLE `tbl_group_comp` (
 
                     OpenConnection(connection);
 
-                    return base.ExecuteScalar("database_version", connection, null);
+                    return base.ExecuteScalar("SELECT Version FROM DatabaseInfo WHERE ID = 1", connection, null);
                 }
             }
             catch (MySqlException ex)
             {
-                if (ex.Message.ToLower().Contains("unknown database"))
+                if (ex.Message.ToLower().Contains("unknown database") || ex.Number == 1146)
                 {
                     return 0;
                 }
@@ -1262,7 +1275,28 @@ CREATE TABLE `tbl_group_comp` (
 
         protected override void CreateSchema()
         {
-            AddStep("-- schema step 1", true, null);
+            AddStep(@"CREATE TABLE IF NOT EXISTS DatabaseInfo (ID int NOT NULL PRIMARY KEY, Version int NOT NULL DEFAULT 0, CreationDate datetime NULL, UpgradeDate datetime NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+INSERT INTO DatabaseInfo (ID, Version, CreationDate) SELECT 1, 0, UTC_TIMESTAMP() FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM DatabaseInfo);
+{0}
+CREATE TABLE IF NOT EXISTS Connection (ID varchar(38) NOT NULL PRIMARY KEY, RepositoryID varchar(38) NOT NULL DEFAULT '00000000-0000-0000-0000-000000000000', Data longtext NULL, SecurityGroup varchar(38) NULL, Name varchar(255) NULL, ConnectionType int NULL, ConnectionSubType varchar(255) NULL, `Group` varchar(1024) NULL, Owner varchar(255) NULL, CreatedByUser varchar(255) NULL, CreationDate datetime NULL, ModifiedByUser varchar(255) NULL, ModificationDate datetime NULL, MetaInformation varchar(4000) NULL, UpdatedOn datetime NULL, UpdatedBy varchar(255) NULL, UpdatedByUserName varchar(255) NULL, PermissionChangedID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS ConnectionLog (ID varchar(38) NOT NULL PRIMARY KEY, ResultID varchar(38) NULL, User_Name varchar(256) NULL, Machine_Name varchar(256) NULL, Message longtext NULL, Message_Type int NULL, Connection_Name varchar(512) NULL, Connection_Type_Name varchar(512) NULL, Connection_ID varchar(38) NULL, Start_Date_Time datetime NULL, End_Date_Time datetime NULL, Start_Date_Time_UTC datetime NULL, End_Date_Time_UTC datetime NULL, Group_Name varchar(1024) NULL, Comment longtext NULL, Logged_User_Name varchar(256) NULL, Log_Date_Time datetime NULL, Log_Date_Time_UTC datetime NULL, Prompt longtext NULL, Host varchar(1024) NULL, Close_Prompt longtext NULL, Managed_Credential_Mode int NULL, User_Info_ID varchar(38) NULL, Close_Mode int NULL, Active_Time int NULL, Is_Embedded bit NULL, Reference_ID varchar(38) NULL, Reserved1 varchar(100) NULL, Reserved2 varchar(100) NULL, Is_Template bit NULL, VaultID varchar(38) NULL, Status int NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS LogMessage (ResultID varchar(38) NOT NULL PRIMARY KEY, Category varchar(255) NULL, MessageType int NULL, UserName varchar(256) NULL, Text longtext NULL, Details longtext NULL, Details2 longtext NULL, GroupName varchar(1024) NULL, MessageText longtext NULL, VaultID varchar(38) NULL, ConnectionID varchar(38) NULL, LogDateTime datetime NULL, LogDateTimeUTC datetime NULL, Reserved1 varchar(255) NULL, Reserved2 varchar(255) NULL, Reserved3 varchar(255) NULL, Reserved4 varchar(255) NULL, Reserved5 varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS UserInfo (ID varchar(38) NOT NULL PRIMARY KEY, Name varchar(255) NOT NULL, FullName varchar(255) NULL, Email varchar(255) NULL, IsAdministrator bit NOT NULL DEFAULT 0, IsTemplate bit NOT NULL DEFAULT 0, Data longtext NULL, MustChangePassword bit NOT NULL DEFAULT 0, CreationDate datetime NULL, CreatedBy varchar(255) NULL, CreatedByUserInfoID varchar(38) NULL, ModifiedDate datetime NULL, ModifiedBy varchar(255) NULL, ModifiedByUserInfoID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS sv_security (ID varchar(38) NOT NULL PRIMARY KEY, Name varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE OR REPLACE VIEW sv_connection AS SELECT * FROM Connection;
+{0}
+CREATE TABLE IF NOT EXISTS Todo (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Data longtext NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS PrivateAttachment (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Filename varchar(1024) NULL, Description longtext NULL, AttachmentData longblob NULL, Data longtext NULL, AttachmentType varchar(255) NULL, Size bigint NULL, AttachmentFlags int NULL, IsPrivate bit NOT NULL DEFAULT 0, CreationDateTime datetime NULL, UserID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS druidatsessionshandbookpage (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Name varchar(255) NULL, Data longtext NULL, SortPriority int NULL, `Default` bit NULL, CreationDate datetime NULL, CreationUsername varchar(255) NULL, CreationLoggedUsername varchar(255) NULL, ModifiedDate datetime NULL, ModifiedUsername varchar(255) NULL, ModifiedLoggedUsername varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS druidatsessionshandbookpagehistory (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Name varchar(255) NULL, Data longtext NULL, SortPriority int NULL, `Default` bit NULL, CreationDate datetime NULL, CreationUsername varchar(255) NULL, CreationLoggedUsername varchar(255) NULL, ModifiedDate datetime NULL, ModifiedUsername varchar(255) NULL, ModifiedLoggedUsername varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;", true, null);
             AddStep("-- schema step 2", true, "QUERYOPTIMIZER");
             AddStep("-- schema step 3", false, null);
             AddStep("-- schema step 4", true, "GROUPNAME");

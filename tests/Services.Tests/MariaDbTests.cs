@@ -1,0 +1,175 @@
+using System;
+using App;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Connections;
+using MySql.Data.MySqlClient;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Services.Tests
+{
+	/// <summary>
+	/// The MariaDB data source and its database features, against the server named by RDM_TEST_MYSQL.
+	/// </summary>
+	[Collection("Program")]
+	public class MariaDbTests
+	{
+		private readonly ProgramFixture program;
+		private readonly ITestOutputHelper output;
+
+		public MariaDbTests(ProgramFixture program, ITestOutputHelper output)
+		{
+			this.program = program;
+			this.output = output;
+		}
+
+		private static MySqlConnectionStringBuilder Server()
+		{
+			return MariaDbServer.Get()?.Settings;
+		}
+
+		private static MariaDBConnectionDataSource NewDataSource()
+		{
+			var server = Server();
+			if (server == null) return null;
+			return new MariaDBConnectionDataSource
+			{
+				Name = "MariaDB",
+				Host = server.Server,
+				Port = (int)server.Port,
+				User = server.UserID,
+				Password = server.Password,
+				Database = "rdmtest_" + Guid.NewGuid().ToString("N").Substring(0, 12)
+			};
+		}
+
+		[Fact]
+		public void CreatesTheDatabaseAndConnectsToIt()
+		{
+			var dataSource = NewDataSource();
+			if (dataSource == null) return;
+
+			MySqlSchemaExporter.CreateDatabase(dataSource.Database, Server().ConnectionString);
+
+			Assert.True(MySqlSchemaExporter.DatabaseExists(dataSource.Database, Server().ConnectionString));
+			Assert.Equal(string.Empty, MySqlSchemaExporter.TestConnection(dataSource.ConnectionString));
+			Assert.Equal(string.Empty, MySQLConnectionDataSource.ReadVersion(dataSource.ConnectionString));
+		}
+
+		[Fact]
+		public void WrongPasswordIsReported()
+		{
+			var dataSource = NewDataSource();
+			if (dataSource == null) return;
+			MySqlSchemaExporter.CreateDatabase(dataSource.Database, Server().ConnectionString);
+			dataSource.Password = "not-the-password";
+
+			Assert.Contains("Access denied", MySqlSchemaExporter.TestConnection(dataSource.ConnectionString));
+		}
+
+		[Fact]
+		public void MissingDatabaseIsReported()
+		{
+			var dataSource = NewDataSource();
+			if (dataSource == null) return;
+
+			Assert.False(MySqlSchemaExporter.DatabaseExists(dataSource.Database, Server().ConnectionString));
+			Assert.Contains("Unknown database", MySqlSchemaExporter.TestConnection(dataSource.ConnectionString));
+		}
+
+		[Fact]
+		public void UpgradeCreatesTheSchemaThatIsExported()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+
+			Assert.Equal(dataSource.UpgradeScriptCount, dataSource.DatabaseVersion);
+			string schema = MySqlSchemaExporter.ExportSchemaXml(dataSource.ConnectionString);
+			Assert.Contains("connectionlog", schema.ToLowerInvariant());
+			Assert.Contains("privateattachment", schema.ToLowerInvariant());
+		}
+
+		[Fact]
+		public void SavesUpdatesAndDeletesAnEntry()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			var entry = new Connection { Name = "server01", ConnectionType = ConnectionType.SSHShell, Host = "server01" };
+
+			Assert.Equal(false, dataSource.SaveConnection(entry));
+			entry.Name = "server02";
+			Assert.Equal(true, dataSource.SaveConnection(entry));
+
+			var id = new[] { dataSource.CreateParameter("@ID", entry.ID.ToString()) };
+			Assert.Equal("server02", (string)dataSource.ExecuteDataTable("SELECT Name FROM Connection WHERE ID = @ID", id).Rows[0][0]);
+			Assert.Contains("server01", (string)dataSource.ExecuteDataTable("SELECT Data FROM Connection WHERE ID = @ID", id).Rows[0][0]);
+			Assert.True(dataSource.DeleteConnection(entry));
+			Assert.Empty(dataSource.ExecuteDataTable("SELECT Name FROM Connection WHERE ID = @ID", id).Rows);
+		}
+
+		[Fact]
+		public void ClosesALogRowReadsItBackAndPurgesIt()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			Guid entryId = Guid.NewGuid(), resultId = Guid.NewGuid();
+			dataSource.ExecuteCommand("INSERT INTO ConnectionLog (ID, ResultID, Message_Type, Connection_ID, Start_Date_Time) VALUES (@ID, @ResultID, 4, @Connection_ID, @Start)", new[]
+			{
+				dataSource.CreateParameter("@ID", Guid.NewGuid().ToString()), dataSource.CreateParameter("@ResultID", resultId.ToString()),
+				dataSource.CreateParameter("@Connection_ID", entryId.ToString()), dataSource.CreateParameter("@Start", DateTime.Now.AddMinutes(-5))
+			});
+			DateTime end = new DateTime(2026, 1, 2, 3, 4, 5), endUtc = end.AddHours(5);
+
+			dataSource.Log.UpdateConnectionLog(new AuditAction { ResultID = resultId.ToString(), CloseMode = LogConnectionClosedMode.Active, EndDateTime = end, EndDateTimeUtc = endUtc, ActiveTime = 300 });
+
+			var param = new[] { dataSource.CreateParameter("@ResultID", resultId.ToString()) };
+			Assert.Equal(end, Convert.ToDateTime(dataSource.ExecuteDataTable("SELECT End_Date_Time FROM ConnectionLog WHERE ResultID = @ResultID", param).Rows[0][0]));
+			Assert.Equal(endUtc, Convert.ToDateTime(dataSource.ExecuteDataTable("SELECT End_Date_Time_UTC FROM ConnectionLog WHERE ResultID = @ResultID", param).Rows[0][0]));
+			Assert.Single(dataSource.Log.GetRecentConnectionLogsByConnection(entryId));
+			dataSource.Log.PurgeHistory(entryId);
+			Assert.Empty(dataSource.Log.GetRecentConnectionLogsByConnection(entryId));
+		}
+
+		[Fact]
+		public void KeepsHandbookPagesOfAnEntry()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			var entry = new Connection { Name = "server03", ConnectionType = ConnectionType.SSHShell };
+			var page = new ConnectionHandbookPage
+			{
+				ID = Guid.NewGuid().ToString(), ConnectionID = entry.ID.ToString(), Name = "Runbook", Data = "Restart the service",
+				SortPriority = 1, CreationDate = DateTime.UtcNow, ModifiedDate = DateTime.UtcNow
+			};
+
+			dataSource.Handbook.InsertPage(page);
+
+			Assert.Equal("Runbook", Assert.Single(dataSource.Handbook.GetPages(entry)).Name);
+			Assert.Contains(dataSource.Handbook.SearchPages("Run"), p => p.ID == page.ID);
+			dataSource.Handbook.DeletePage(page);
+			Assert.Empty(dataSource.Handbook.GetPages(entry));
+		}
+
+		private static MariaDBConnectionDataSource upgraded;
+
+		/// <summary>A data source whose fresh database was created and brought to the last version by the program's upgrade.</summary>
+		private MariaDBConnectionDataSource Upgraded()
+		{
+			lock (typeof(MariaDbTests))
+			{
+				if (upgraded == null)
+				{
+					var dataSource = NewDataSource();
+					if (dataSource == null) return null;
+					program.Run("/bogus");
+					MySqlSchemaExporter.CreateDatabase(dataSource.Database, Server().ConnectionString);
+					Assert.True(dataSource.UpgradeDatabase(true));
+					upgraded = dataSource;
+				}
+				return upgraded;
+			}
+		}
+	}
+}
