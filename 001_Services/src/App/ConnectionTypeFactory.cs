@@ -1,43 +1,26 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace App
 {
 	/// <summary>
-	/// The handlers or descriptors of one family of entry types, found by their kind value and sub type. The
-	/// list is read from the family's registry each time, so types added later (add-ons) are seen.
+	/// The handlers or descriptors of one family of entry types, keyed by their kind value and sub type. A
+	/// family's provider implements it; <see cref="ConnectionTypeRegistry.Resolve{T}"/> hands it out.
 	/// </summary>
-	public class ConnectionTypeFactory<TKey, THandler> where THandler : ApplicationGroup
+	public interface ConnectionTypeFactory<TKey, THandler> where THandler : ApplicationGroup
 	{
-		private readonly Func<IEnumerable<THandler>> source;
-
-		/// <summary>
-		/// Initializes a factory reading the registry of <typeparamref name="THandler"/>.
-		/// </summary>
-		public ConnectionTypeFactory()
-			: this(() => ConnectionTypeRegistry.GetHandlers<THandler>())
-		{
-		}
-
-		/// <summary>
-		/// Initializes a factory reading a given list.
-		/// </summary>
-		public ConnectionTypeFactory(Func<IEnumerable<THandler>> source)
-		{
-			this.source = source;
-		}
-
 		/// <summary>Gets the handlers of the family.</summary>
-		public THandler[] Handlers
-		{
-			get { return (source() ?? Enumerable.Empty<THandler>()).ToArray(); }
-		}
+		THandler[] Handlers { get; }
+	}
 
+	/// <summary>
+	/// Lookups over a <see cref="ConnectionTypeFactory{TKey, THandler}"/>.
+	/// </summary>
+	public static class ConnectionTypeFactoryExtensions
+	{
 		/// <summary>Finds the handler of a kind value and sub type.</summary>
-		public THandler FindHandler(TKey type, string subType)
+		public static THandler FindHandler<TKey, THandler>(this ConnectionTypeFactory<TKey, THandler> factory, TKey type, string subType) where THandler : ApplicationGroup
 		{
-			return Handlers.FirstOrDefault(h => h.Serves(type, subType));
+			return (factory.Handlers ?? new THandler[0]).FirstOrDefault(h => h.Serves(type, subType));
 		}
 	}
 }

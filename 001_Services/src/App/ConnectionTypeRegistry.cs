@@ -23,11 +23,28 @@ namespace App
 				object instance;
 				if (!instances.TryGetValue(typeof(T), out instance))
 				{
-					instance = Activator.CreateInstance(typeof(T), true);
+					instance = Activator.CreateInstance(ImplementationOf(typeof(T)), true);
 					instances[typeof(T)] = instance;
 				}
 				return (T)instance;
 			}
+		}
+
+		/// <summary>
+		/// Gets the type created for a service type: the provider of a family's
+		/// <see cref="ConnectionTypeFactory{TKey, THandler}"/> (the session tools have their own), else the type itself.
+		/// </summary>
+		private static Type ImplementationOf(Type type)
+		{
+			if (!type.IsInterface || !type.IsGenericType || type.GetGenericTypeDefinition() != typeof(ConnectionTypeFactory<,>))
+			{
+				return type;
+			}
+			if (typeof(SessionToolProvider).GetInterfaces().Contains(type))
+			{
+				return typeof(SessionToolProvider);
+			}
+			return typeof(RegistryConnectionTypeFactory<,>).MakeGenericType(type.GetGenericArguments());
 		}
 
 		/// <summary>

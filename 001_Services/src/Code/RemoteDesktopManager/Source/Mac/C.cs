@@ -13,7 +13,7 @@ namespace App
 			}
 		}
 
-		SessionToolConnectionTypeDescriptor[] ConnectionTypeFactory<SessionToolConnectionType, SessionToolConnectionTypeDescriptor>.ToolConnections
+		SessionToolConnectionTypeDescriptor[] ConnectionTypeFactory<SessionToolConnectionType, SessionToolConnectionTypeDescriptor>.Handlers
 		{
 			get
 			{
