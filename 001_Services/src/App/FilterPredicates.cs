@@ -66,5 +66,59 @@ namespace App
 				sessionToolAddOns.Add(addOn.AddOnID.ToString());
 			}
 		}
+
+		/// <summary>
+		/// Gets whether the session tool with the given key (<see cref="ToolRegistry.GetToolKey(SessionToolConnectionType, string)"/>)
+		/// is shown; unknown keys are shown by default.
+		/// </summary>
+		public static MacroScriptToolVisibility GetToolVisibility(string id)
+		{
+			foreach (SessionToolConnectionTypeDescriptor descriptor in ToolRegistry.AllTools)
+			{
+				if (string.Equals(ToolRegistry.GetToolKey(descriptor.ConnectionType, ((ISubTypedDocumentHandler)descriptor).ConnectionSubType), id, StringComparison.OrdinalIgnoreCase))
+				{
+					return descriptor.DefaultVisibility;
+				}
+			}
+			return MacroScriptToolVisibility.ShowByDefault;
+		}
+
+		/// <summary>
+		/// Gets whether an entry is a macro, a script or a session tool this program has (templates excluded).
+		/// </summary>
+		public static bool IsMacroSupported(Connection connection)
+		{
+			if (connection == null || !connection.IsSessionScriptTool(false))
+			{
+				return false;
+			}
+			if (connection.ConnectionType != ConnectionType.SessionTool)
+			{
+				return true;
+			}
+			SessionToolConnectionTypeDescriptor descriptor = connection.Tools == null ? null : ToolRegistry.FindTool(connection.Tools.ConnectionType, connection.Tools.ConnectionSubType);
+			return descriptor != null && descriptor.IsSupported;
+		}
+
+		/// <summary>
+		/// Gets whether an entry's macro, script or tool may be used: supported and its type allowed.
+		/// </summary>
+		public static bool IsMacroEnabled(Connection connection)
+		{
+			return IsMacroSupported(connection) && IsAllowed(connection);
+		}
+
+		/// <summary>
+		/// Gets whether an entry's macro, script or tool can be launched; with the entry's own credentials it
+		/// needs a user name.
+		/// </summary>
+		public static bool CanLaunch(Connection connection, ToolCredentialSource? credentialSource)
+		{
+			if (!IsMacroEnabled(connection))
+			{
+				return false;
+			}
+			return credentialSource != ToolCredentialSource.Connection || !string.IsNullOrEmpty(connection.UserName);
+		}
 	}
 }
