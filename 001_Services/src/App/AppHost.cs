@@ -53,6 +53,9 @@ public static class AppHost
 
 		/// <summary>Whether the program is the password vault client.</summary>
 		public static bool IsPvmClient => AppEnvironment.AppInfo.Type == ApplicationType.Vault;
+
+		/// <summary>Whether the extra menu and toolbar actions are listed (off unless turned on).</summary>
+		public static bool ExtraActionsEnabled { get; set; }
 	}
 
 	/// <summary>Writes errors to the log.</summary>
