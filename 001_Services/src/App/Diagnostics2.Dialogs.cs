@@ -816,6 +816,16 @@ namespace App
 				return choice < 0 ? null : items[choice];
 			}
 
+			/// <summary>Lets the user pick one of the offered reports; null when cancelled or none is offered.</summary>
+			public Daldevel.RemoteDesktopManager.Business.Results.IdentityInfo GetTerminalEmbeddedViewer()
+			{
+				Daldevel.RemoteDesktopManager.Business.Results.IdentityInfo[] reports = ReportRegistry.EnabledReports;
+				if (reports.Length == 0)
+					return null;
+				int choice = ReadChoice("Report", reports.Select(r => r.Name).ToArray());
+				return choice < 0 ? null : reports[choice];
+			}
+
 			/// <summary>Asks what to do with an entry that already exists.</summary>
 			public DuplicateAction AskDuplicateAction(string message, bool forMany)
 			{

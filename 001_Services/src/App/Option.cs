@@ -22,6 +22,9 @@ namespace App
 		private List<CustomInstallationPath> _executableOverrideList = new List<CustomInstallationPath>();
 		private ProxySettings _defaultProxy = new ProxySettings();
 
+		/// <summary>Gets or sets the user's settings of the reports (their style sheets).</summary>
+		public ViewerReport[] ReportsArray { get; set; } = new ViewerReport[0];
+
 		#region Preferences
 
 		/// <summary>

@@ -279,6 +279,14 @@ namespace App
         }
 
         /// <summary>
+        /// A path with its macros resolved: same as <see cref="ExpandPath"/>.
+        /// </summary>
+        public static string ResolveMacro(string path)
+        {
+            return ExpandPath(path);
+        }
+
+        /// <summary>
         /// Same as <see cref="ExpandPath"/>.
         /// </summary>
         public static string ReplaceMacros(string path)
