@@ -55,12 +55,17 @@ namespace Daldevel.RemoteDesktopManager.Business.Results
 		public string FileName { get; private set; }
 
 		/// <summary>
-		/// Writes (or rewrites) the report of the stored entries of the current data source as an HTML file,
-		/// with the report's style sheet; true when written.
+		/// Writes (or rewrites) the report of the entries of the current data source as an HTML file, with the
+		/// report's style sheet; true when written, false without a data source.
 		/// </summary>
 		public bool InstallOrUpdate()
 		{
-			List<Connection> connections = (ConnectionService2.StoredConnections ?? new Connection[0]).Where(c => c != null).ToList();
+			DataSourceBase dataSource = ConnectionService2.CurrentDataSource;
+			if (dataSource == null)
+			{
+				return false;
+			}
+			List<Connection> connections = (dataSource.GetConnections() ?? new Connection[0]).Where(c => c != null).ToList();
 			HtmlExportOptions options = new HtmlExportOptions();
 			options.IncludeConnectionPassword = false;
 			options.ShowState = ShowState;
