@@ -32,7 +32,8 @@ namespace App
 
 		/// <summary>
 		/// Gets the type created for a service type: the provider of a family's
-		/// <see cref="ConnectionTypeFactory{TKey, THandler}"/> (the session tools have their own), else the type itself.
+		/// <see cref="ConnectionTypeFactory{TKey, THandler}"/> (a family's own provider, such as the session tools',
+		/// else one reading the family's registry), else the type itself.
 		/// </summary>
 		private static Type ImplementationOf(Type type)
 		{
@@ -40,11 +41,23 @@ namespace App
 			{
 				return type;
 			}
-			if (typeof(SessionToolProvider).GetInterfaces().Contains(type))
+			Type provider = ProgramTypes().FirstOrDefault(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters && type.IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null);
+			return provider ?? typeof(RegistryConnectionTypeFactory<,>).MakeGenericType(type.GetGenericArguments());
+		}
+
+		/// <summary>
+		/// Gets the program's types (those that could not be loaded left out).
+		/// </summary>
+		private static IEnumerable<Type> ProgramTypes()
+		{
+			try
 			{
-				return typeof(SessionToolProvider);
+				return typeof(ConnectionTypeRegistry).Assembly.GetTypes();
 			}
-			return typeof(RegistryConnectionTypeFactory<,>).MakeGenericType(type.GetGenericArguments());
+			catch (System.Reflection.ReflectionTypeLoadException e)
+			{
+				return e.Types.Where(t => t != null);
+			}
 		}
 
 		/// <summary>
