@@ -23,10 +23,40 @@ namespace App
 				object instance;
 				if (!instances.TryGetValue(typeof(T), out instance))
 				{
-					instance = Activator.CreateInstance(typeof(T), true);
+					instance = Activator.CreateInstance(ImplementationOf(typeof(T)), true);
 					instances[typeof(T)] = instance;
 				}
 				return (T)instance;
+			}
+		}
+
+		/// <summary>
+		/// Gets the type created for a service type: the provider of a family's
+		/// <see cref="ConnectionTypeFactory{TKey, THandler}"/> (a family's own provider, such as the session tools',
+		/// else one reading the family's registry), else the type itself.
+		/// </summary>
+		private static Type ImplementationOf(Type type)
+		{
+			if (!type.IsInterface || !type.IsGenericType || type.GetGenericTypeDefinition() != typeof(ConnectionTypeFactory<,>))
+			{
+				return type;
+			}
+			Type provider = ProgramTypes().FirstOrDefault(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters && type.IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null);
+			return provider ?? typeof(RegistryConnectionTypeFactory<,>).MakeGenericType(type.GetGenericArguments());
+		}
+
+		/// <summary>
+		/// Gets the program's types (those that could not be loaded left out).
+		/// </summary>
+		private static IEnumerable<Type> ProgramTypes()
+		{
+			try
+			{
+				return typeof(ConnectionTypeRegistry).Assembly.GetTypes();
+			}
+			catch (System.Reflection.ReflectionTypeLoadException e)
+			{
+				return e.Types.Where(t => t != null);
 			}
 		}
 
