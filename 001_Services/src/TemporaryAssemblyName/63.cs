@@ -9,7 +9,7 @@ public sealed class DataSourceService : IDataSourceService, IConnectionType
 {
   public DataSourceBase[] DataSources => DataSourceRegistry.DataSources;
 
-  public string Name
+  public string DisplayName
   {
     get
     {

@@ -72,12 +72,12 @@ namespace App
             return ConnectionOverrideManager.GetOverrideMode(connection);
 		}
 
-		public bool HasOverride(Connection connection, OverrideMode mode = OverrideMode.Inherit)
+		public bool HasOverride(Connection connection, OverrideMode mode = OverrideMode.All)
 		{
 			return ConnectionOverrideManager.UsesCredentialOverride(connection, mode);
 		}
 
-		public bool IsOverridden(Connection connection, OverrideMode mode = OverrideMode.Inherit)
+		public bool IsOverridden(Connection connection, OverrideMode mode = OverrideMode.All)
 		{
 			return ConnectionOverrideManager.HasOverride(connection, mode);
 		}
