@@ -118,6 +118,44 @@ namespace Daldevel.RemoteDesktopManager.Business
 			return statusId.ToString();
 		}
 
+		/// <summary>
+		/// How a status change acts on the entry: a locked entry is read-only and keeps its locker.
+		/// </summary>
+		public static ConnectionStatusBehavior GetStatusBehavior(Connection connection)
+		{
+			return IsLocked(connection) ? ConnectionStatusBehavior.ReadOnlyWithLocker : ConnectionStatusBehavior.Default;
+		}
+
+		/// <summary>
+		/// A name or status text without surrounding blanks (empty for none).
+		/// </summary>
+		public static string NormalizeText(string text)
+		{
+			return text == null ? string.Empty : text.Trim();
+		}
+
+		/// <summary>
+		/// True when the text can name an entry: not empty and without control characters.
+		/// </summary>
+		public static bool IsValidName(string text)
+		{
+			string name = NormalizeText(text);
+			if (name.Length == 0)
+			{
+				return false;
+			}
+
+			foreach (char c in name)
+			{
+				if (char.IsControl(c))
+				{
+					return false;
+				}
+			}
+
+			return true;
+		}
+
 		private static bool Is(Connection connection, string status)
 		{
 			return connection != null && IsSameStatus(connection.Status, status);

@@ -142,7 +142,7 @@ namespace App
             get { return ConnectionService2.IsAvailable; }
         }
 
-        public string HelpText
+        public string DisplayName
         {
             get { return StringTable.DecodeString(950024); }
         }
