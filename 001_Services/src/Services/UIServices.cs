@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils;
 
