@@ -809,6 +809,14 @@ namespace App
 				return ShowChoice(titleOrImage as string, question, yesText, noText, cancelText);
 			}
 
+			/// <summary>
+			/// Shows a message with an image and up to three answers: Yes, No, Cancel in that order.
+			/// </summary>
+			public DialogResult ShowMessage(ImageResource image, string message, string yesText, string noText, string cancelText, string details)
+			{
+				return ShowCustomDialog(image, message, yesText, noText, cancelText, details);
+			}
+
 			/// <summary>Lets the user pick one of the given items; null when cancelled.</summary>
 			public string ShowSelection(string title, string label, string[] items)
 			{

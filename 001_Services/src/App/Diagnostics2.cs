@@ -666,6 +666,12 @@ namespace App
 		/// <summary>Keeps the overrides of the entries.</summary>
 		public static class ConnectionCache
 		{
+			/// <summary>Gets the entries of the current data source.</summary>
+			public static Connection[] Connections
+			{
+				get { return ConnectionRegistry.LoadedConnections; }
+			}
+
 			/// <summary>Applies the serialized overrides of the entries.</summary>
 			public static void UpdateConnectionOverrides(string overrides)
 			{

@@ -581,6 +581,11 @@ namespace App
 		public static ImageKey StatusConnectedSmall { get; } = new ImageKey("StatusConnectedSmall");
 
 		/// <summary>
+		/// Key of the large (32 x 32) icon: Status Warning.
+		/// </summary>
+		public static ImageKey StatusWarningLarge { get; } = new ImageKey("StatusWarningLarge");
+
+		/// <summary>
 		/// Key of the large (32 x 32) icon: Steam.
 		/// </summary>
 		public static ImageKey SteamLarge { get; } = new ImageKey("SteamLarge");

@@ -42,6 +42,11 @@ namespace App
 		public static string butDetails => "Details";
 
 		/// <summary>
+		/// No
+		/// </summary>
+		public static string butNo => "No";
+
+		/// <summary>
 		/// OK
 		/// </summary>
 		public static string butOk => "OK";
@@ -95,6 +100,16 @@ namespace App
 		/// Other supported Plug and Play (PnP) devices
 		/// </summary>
 		public static string FrmSelectRDPDrives_PlugAndPlayDevices => "Other supported Plug and Play (PnP) devices";
+
+		/// <summary>
+		/// Yes
+		/// </summary>
+		public static string butYes => "Yes";
+
+		/// <summary>
+		/// Yes to all
+		/// </summary>
+		public static string butYesToAll => "Yes to all";
 
 		/// <summary>
 		/// Data source type

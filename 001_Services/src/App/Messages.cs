@@ -876,6 +876,11 @@ namespace App
 		public static string TheHostIsUnreachableOnPortX => "The host is unreachable on port {0}.";
 
 		/// <summary>
+		/// The name &quot;{0}&quot; already exists. Do you want to override it?
+		/// </summary>
+		public static string TheNameXAlreadyExistsDoYouWantToOverrideIt => "The name \"{0}\" already exists. Do you want to override it?";
+
+		/// <summary>
 		/// The user was created, but the password can't be set because the login already exists.
 		/// </summary>
 		public static string ThePasswordCantBeSetBecauseLoginAlreadyExistsButCreated => "The user was created, but the password can't be set because the login already exists.";
@@ -1164,6 +1169,11 @@ namespace App
 		/// Unable to load the option file.
 		/// </summary>
 		public static string UnableToLoadOptionFile => "Unable to load the option file.";
+
+		/// <summary>
+		/// Unable to load the data.
+		/// </summary>
+		public static string UnableToLoadTheData => "Unable to load the data.";
 
 		/// <summary>
 		/// Unable to load the SQLite data source: the saved master key is invalid.

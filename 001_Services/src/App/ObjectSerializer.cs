@@ -462,6 +462,22 @@ namespace App
         }
 
         /// <summary>
+        /// Writes the XML of an object to the file <paramref name="path"/> (same as <see cref="SaveToFile"/>).
+        /// </summary>
+        public static void SerializeToFile(string path, object value)
+        {
+            SaveToFile(path, value);
+        }
+
+        /// <summary>
+        /// Reads an object of <paramref name="type"/> from the XML file <paramref name="path"/> (same as <see cref="LoadFromFile(string, Type)"/>).
+        /// </summary>
+        public static object DeserializeFromFile(string path, Type type)
+        {
+            return LoadFromFile(path, type);
+        }
+
+        /// <summary>
         /// Writes the XML of an object to a file encrypted with the program's key.
         /// </summary>
         public static void SaveToEncryptedFile(string path, object value)

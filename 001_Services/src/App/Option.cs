@@ -20,6 +20,7 @@ namespace App
 		private List<string> _quickConnect = new List<string>();
 		private List<CustomInstallationPath> _customInstallationPathList = new List<CustomInstallationPath>();
 		private List<CustomInstallationPath> _executableOverrideList = new List<CustomInstallationPath>();
+		private List<SearchItemParameters> _savedSearchItemParametersList = new List<SearchItemParameters>();
 		private ProxySettings _defaultProxy = new ProxySettings();
 
 		#region Preferences
@@ -621,6 +622,23 @@ namespace App
 		{
 			get { return _executableOverrideList.ToArray(); }
 			set { _executableOverrideList = value == null ? new List<CustomInstallationPath>() : new List<CustomInstallationPath>(value); }
+		}
+
+		/// <summary>
+		/// The user's saved searches.
+		/// </summary>
+		[XmlIgnore]
+		public List<SearchItemParameters> SavedSearchItemParametersList => _savedSearchItemParametersList;
+
+		/// <summary>
+		/// The user's saved searches (serialized form).
+		/// </summary>
+		[XmlArray("SavedSearches")]
+		[XmlArrayItem("SavedSearch")]
+		public SearchItemParameters[] SavedSearchItemParametersArray
+		{
+			get { return _savedSearchItemParametersList.ToArray(); }
+			set { _savedSearchItemParametersList = value == null ? new List<SearchItemParameters>() : new List<SearchItemParameters>(value); }
 		}
 
 		#endregion

@@ -1,0 +1,29 @@
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace App
+{
+	/// <summary>
+	/// Matches the name of an entry in a saved search.
+	/// </summary>
+	public sealed class SearchHandler01 : ISearchHandler
+	{
+		/// <inheritdoc/>
+		public SearchItemType SearchItemType
+		{
+			get { return SearchItemType.Name; }
+		}
+
+		/// <inheritdoc/>
+		public string DisplayName
+		{
+			get { return "Name"; }
+		}
+
+		/// <inheritdoc/>
+		public string GetValue(Connection connection)
+		{
+			return connection == null ? null : connection.Name;
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace App
+{
+	/// <summary>
+	/// Matches the icon of an entry in a saved search.
+	/// </summary>
+	public sealed class SearchHandler17 : ISearchHandler
+	{
+		/// <inheritdoc/>
+		public SearchItemType SearchItemType
+		{
+			get { return SearchItemType.ImageName; }
+		}
+
+		/// <inheritdoc/>
+		public string DisplayName
+		{
+			get { return "Icon"; }
+		}
+
+		/// <inheritdoc/>
+		public string GetValue(Connection connection)
+		{
+			return connection == null ? null : connection.ImageName;
+		}
+	}
+}
