@@ -669,7 +669,7 @@ namespace App
 			/// <summary>Gets the entries of the current data source.</summary>
 			public static Connection[] Connections
 			{
-				get { return ConnectionRegistry.LoadedConnections; }
+				get { return ConnectionService2.AllConnections2; }
 			}
 
 			/// <summary>Applies the serialized overrides of the entries.</summary>
