@@ -12,7 +12,7 @@ namespace App
 	/// preferences, defaults of new entries, registration and the list of data sources.
 	/// </summary>
 	[Serializable]
-	public class Option
+	public partial class Option
 	{
 		private ItemList<DataSourceBase> _dataSourceList = new ItemList<DataSourceBase>();
 		private ItemList<Connection> _templates = new ItemList<Connection>();

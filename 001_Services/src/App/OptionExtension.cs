@@ -26,6 +26,16 @@ namespace App
 		public string ConnectionLocalOverrides { get; set; }
 
 		/// <summary>
+		/// The key of the application that opens web links.
+		/// </summary>
+		public string HttpBrowserLinkerApplicationKey { get; set; }
+
+		/// <summary>
+		/// Which value of an entry names its host.
+		/// </summary>
+		public Daldevel.RemoteDesktopManager.HostValue SelectHostByOptionMac { get; set; }
+
+		/// <summary>
 		/// Files to delete at the next start.
 		/// </summary>
 		[XmlIgnore]

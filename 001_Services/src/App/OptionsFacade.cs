@@ -326,7 +326,7 @@ namespace App
         /// Gets the option extension.
         /// </summary>
         /// <value>The option extension.</value>
-        public Daldevel.RemoteDesktopManager.Business.Options.OptionExtension Extension
+        public OptionExtension Extension
         {
             get
             {
@@ -334,7 +334,7 @@ namespace App
             }
         }
 
-        public OptionsStore Store
+        public Option Store
         {
             get
             {
@@ -426,7 +426,7 @@ namespace App
             }
         }
 
-        public string ResourceText
+        public string DisplayName
         {
             get
             {

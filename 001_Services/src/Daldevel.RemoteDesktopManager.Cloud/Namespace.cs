@@ -1,0 +1,4 @@
+// Namespace imported by the sources; its types are not used by the program.
+namespace Daldevel.RemoteDesktopManager.Cloud
+{
+}
