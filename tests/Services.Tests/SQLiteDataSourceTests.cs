@@ -197,5 +197,22 @@ namespace Services.Tests
 			Assert.True(states.ResetConnectionState(entry.ID));
 			Assert.Empty(states.GetConnectionStateList());
 		}
+
+		[Fact]
+		public void UserAndRoleAreSavedAndReadBack()
+		{
+			var dataSource = CreateDataSource();
+			var security = Assert.IsAssignableFrom<UserRepository>(dataSource.Security);
+
+			Assert.True(security.CreateUser());
+			Assert.Equal(1, security.CountUsers());
+
+			var role = new RoleEntity();
+			role.UserSecurity.Name = "Operators";
+			var member = Guid.NewGuid();
+			Assert.Equal(SaveDataRowResult.Saved, security.SaveRole(role, new[] { member }, SaveRoleElement.All));
+			Assert.False(security.IsUserMissing(role.ID));
+			Assert.Equal(SaveDataRowResult.Updated, security.SaveRole(role, new[] { member }, SaveRoleElement.All));
+		}
 	}
 }

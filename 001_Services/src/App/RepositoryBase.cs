@@ -2923,7 +2923,7 @@ namespace App
 			}
 
 			var parameters = new IDbDataParameter[] { database.CreateParameter("ID", database.ToDbValue(user.UserAccount.ID, null)) };
-			return database.ExecuteScalar<object>(string.Format("SELECT ID FROM {0}UserAccount WHERE ID = @ID", database.SQLTablePrefix), transaction, parameters) != null;
+			return database.ExecuteScalar<object>(string.Format("SELECT ID FROM {0}UserInfo WHERE ID = @ID", database.SQLTablePrefix), transaction, parameters) != null;
 		}
 
 		/// <summary>
@@ -2945,7 +2945,9 @@ namespace App
 			var parameters = new IDbDataParameter[]
 			{
 				database.CreateParameter("ID", database.ToDbValue(account.ID, null)),
+				database.CreateParameter("NAME", (object)user.UserSecurity.Name ?? DBNull.Value),
 				database.CreateParameter("FULLNAME", (object)account.FullName ?? DBNull.Value),
+				database.CreateParameter("ISADMIN", user.UserSecurity.IsAdministrator),
 				database.CreateParameter("EMAIL", (object)account.Email ?? DBNull.Value),
 				database.CreateParameter("ISTEMPLATE", account.IsTemplate),
 				database.CreateParameter("METADATA", user.GetMetaData().ToXml()),
@@ -2955,8 +2957,8 @@ namespace App
 			};
 
 			string sql = exists
-				? "UPDATE {0}UserAccount SET FULLNAME = @FULLNAME, EMAIL = @EMAIL, ISTEMPLATE = @ISTEMPLATE, METADATA = @METADATA, MUSTCHANGEPASSWORD = @MUSTCHANGEPASSWORD, DATAMODIFICATION = @DATAMODIFICATION, DATAMODIFIER = @DATAMODIFIER WHERE ID = @ID"
-				: "INSERT INTO {0}UserAccount (ID, FULLNAME, EMAIL, ISTEMPLATE, METADATA, MUSTCHANGEPASSWORD, DATAMODIFICATION, DATAMODIFIER) VALUES (@ID, @FULLNAME, @EMAIL, @ISTEMPLATE, @METADATA, @MUSTCHANGEPASSWORD, @DATAMODIFICATION, @DATAMODIFIER)";
+				? "UPDATE {0}UserInfo SET Name = @NAME, FullName = @FULLNAME, IsAdministrator = @ISADMIN, Email = @EMAIL, IsTemplate = @ISTEMPLATE, Data = @METADATA, MustChangePassword = @MUSTCHANGEPASSWORD, ModifiedDate = @DATAMODIFICATION, ModifiedBy = @DATAMODIFIER WHERE ID = @ID"
+				: "INSERT INTO {0}UserInfo (ID, Name, FullName, IsAdministrator, Email, IsTemplate, Data, MustChangePassword, CreationDate, CreatedBy) VALUES (@ID, @NAME, @FULLNAME, @ISADMIN, @EMAIL, @ISTEMPLATE, @METADATA, @MUSTCHANGEPASSWORD, @DATAMODIFICATION, @DATAMODIFIER)";
 			database.ExecuteCommand(string.Format(sql, database.SQLTablePrefix), transaction, parameters, -1);
 			return !exists;
 		}
@@ -3037,7 +3039,7 @@ namespace App
 				database.CreateParameter("COUNTRYNAME", (object)profile.CountryName ?? DBNull.Value),
 				database.CreateParameter("GRAVATAREMAIL", (object)profile.GravatarEmail ?? DBNull.Value),
 				database.CreateParameter("CULTURE", (object)profile.Culture ?? DBNull.Value),
-				database.CreateParameter("DATAMODIFICATION", DateTime.UtcNow)
+				database.CreateParameter("CREATIONDATE", DateTime.UtcNow)
 			};
 
 			var exists = database.ExecuteScalar<object>(
@@ -3045,8 +3047,8 @@ namespace App
 				transaction,
 				new IDbDataParameter[] { database.CreateParameter("ID", database.ToDbValue(profile.ID, null)) }) != null;
 			string sql = exists
-				? "UPDATE {0}UserProfile SET USERID = @USERID, FIRSTNAME = @FIRSTNAME, LASTNAME = @LASTNAME, COMPANYNAME = @COMPANYNAME, PHONE = @PHONE, FAX = @FAX, ADDRESS = @ADDRESS, STATE = @STATE, COUNTRYCODE = @COUNTRYCODE, COUNTRYNAME = @COUNTRYNAME, GRAVATAREMAIL = @GRAVATAREMAIL, CULTURE = @CULTURE, DATAMODIFICATION = @DATAMODIFICATION WHERE ID = @ID"
-				: "INSERT INTO {0}UserProfile (ID, USERID, FIRSTNAME, LASTNAME, COMPANYNAME, PHONE, FAX, ADDRESS, STATE, COUNTRYCODE, COUNTRYNAME, GRAVATAREMAIL, CULTURE, DATAMODIFICATION) VALUES (@ID, @USERID, @FIRSTNAME, @LASTNAME, @COMPANYNAME, @PHONE, @FAX, @ADDRESS, @STATE, @COUNTRYCODE, @COUNTRYNAME, @GRAVATAREMAIL, @CULTURE, @DATAMODIFICATION)";
+				? "UPDATE {0}UserProfile SET USERID = @USERID, FIRSTNAME = @FIRSTNAME, LASTNAME = @LASTNAME, COMPANYNAME = @COMPANYNAME, PHONE = @PHONE, FAX = @FAX, ADDRESS = @ADDRESS, STATE = @STATE, COUNTRYCODE = @COUNTRYCODE, COUNTRYNAME = @COUNTRYNAME, GRAVATAREMAIL = @GRAVATAREMAIL, CULTURE = @CULTURE WHERE ID = @ID"
+				: "INSERT INTO {0}UserProfile (ID, USERID, FIRSTNAME, LASTNAME, COMPANYNAME, PHONE, FAX, ADDRESS, STATE, COUNTRYCODE, COUNTRYNAME, GRAVATAREMAIL, CULTURE, CREATIONDATE) VALUES (@ID, @USERID, @FIRSTNAME, @LASTNAME, @COMPANYNAME, @PHONE, @FAX, @ADDRESS, @STATE, @COUNTRYCODE, @COUNTRYNAME, @GRAVATAREMAIL, @CULTURE, @CREATIONDATE)";
 			database.ExecuteCommand(string.Format(sql, database.SQLTablePrefix), transaction, parameters, -1);
 		}
 

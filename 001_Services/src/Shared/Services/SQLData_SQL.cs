@@ -33,6 +33,8 @@ namespace App
             par.Add(Database.CreateParameter("LASTUSEDATTEMPT", (object)DateTime.UtcNow));
             par.Add(Database.CreateParameter("LASTUSEDCOOLDOWN", (object)ValueConverter.GetInt(UserSession.CurrentUserId, 0)));
             par.Add(Database.CreateParameter("LASTACCESS", (object)ValueConverter.GetInt(UserSession.CurrentUserInfoId, 0)));
+            par.Add(Database.CreateParameter("LASTCONNECTION", (object)DateTime.UtcNow));
+            par.Add(Database.CreateParameter("REPOSITORIES", user.UserSecurity.Repositories));
             par.Add(Database.CreateParameter("DATAMODIFICATION", (object)DateTime.UtcNow));
             par.Add(Database.CreateParameter("DATAMODIFIER", (object)ValueConverter.GetInt(UserSession.CurrentUserId, 0)));
             par.Add(Database.CreateParameter("DATAMODIFIERID", (object)ValueConverter.GetInt(UserSession.CurrentUserInfoId, 0)));
@@ -143,7 +145,7 @@ namespace App
 
         protected virtual bool UserIdExists(RoleEntity role, IDbTransaction transaction)
         {
-            string cmd = "UPDATE {0}USERSECURITY SET USERTYPE = @USERTYPE WHERE ID = @ID";
+            string cmd = "SELECT ID FROM {0}USERSECURITY WHERE ID = @ID";
 
             IDbDataParameter[] parameters = new IDbDataParameter[] { Database.CreateParameter("ID", Database.ToDbValue(((UserEntity)role).UserSecurity.ID, null)) };
             object result = Database.ExecuteScalar<object>(String.Format(cmd, Database.SQLTablePrefix), transaction, parameters);

@@ -208,12 +208,12 @@ namespace App
 
 			if (UserIdExists(roleEntity, transaction))
 			{
-				InsertUserSecurity(roleEntity, transaction);
+				SaveUserSecurity(roleEntity, transaction);
 				return true;
 			}
 			else
 			{
-				SaveUserSecurity(roleEntity, transaction);
+				InsertUserSecurity(roleEntity, transaction);
 				return false;
 			}
 		}
