@@ -17,8 +17,11 @@ namespace Services.Tests
 	public class SQLiteDataSourceTests : IDisposable
 	{
 		private readonly string folder = Path.Combine(Path.GetTempPath(), "rdm-sqlite-" + Guid.NewGuid().ToString("N"));
+		private readonly ProgramFixture program;
+
 		public SQLiteDataSourceTests(ProgramFixture program)
 		{
+			this.program = program;
 			Directory.CreateDirectory(folder);
 		}
 
@@ -213,6 +216,22 @@ namespace Services.Tests
 			Assert.Equal(SaveDataRowResult.Saved, security.SaveRole(role, new[] { member }, SaveRoleElement.All));
 			Assert.False(security.IsUserMissing(role.ID));
 			Assert.Equal(SaveDataRowResult.Updated, security.SaveRole(role, new[] { member }, SaveRoleElement.All));
+		}
+
+		[Fact]
+		public void ConsoleCommandLoadsTheSQLiteDataSource()
+		{
+			program.Run("/bogus");
+			var dataSource = CreateDataSource();
+			var entry = SaveEntry(dataSource);
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
+
+			var (exitCode, output) = program.Run("/enterpriseDataSourceId:" + dataSource.ID, "/sessionId:" + Guid.NewGuid());
+
+			Assert.Equal(dataSource.ID, ConnectionService2.CurrentDataSource.ID);
+			Assert.True(ConnectionService2.AllConnections2.Any(c => c.ID == entry.ID), output);
+			Assert.Equal(0, exitCode);
 		}
 	}
 }

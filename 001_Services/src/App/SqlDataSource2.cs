@@ -16,6 +16,32 @@ namespace App
 		private string currentRepositoryId;
 
 		/// <summary>
+		/// Opens the data source: a SQL data source is open when a connection to its database opens (its
+		/// <see cref="IsLogged"/> only says so once the entries are loaded).
+		/// </summary>
+		/// <returns><c>true</c> when the database was reached.</returns>
+		public override bool Open()
+		{
+			ConnectionStatus = System.Data.ConnectionState.Connecting;
+			try
+			{
+				Login();
+				using (System.Data.IDbConnection connection = OpenConnection(null, false))
+				{
+					OpenConnection(connection);
+				}
+
+				ConnectionStatus = System.Data.ConnectionState.Open;
+				return true;
+			}
+			catch
+			{
+				ConnectionStatus = System.Data.ConnectionState.Broken;
+				throw;
+			}
+		}
+
+		/// <summary>
 		/// Identity of the database as last read (null until read).
 		/// </summary>
 		[XmlIgnore]
