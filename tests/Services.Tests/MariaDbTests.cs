@@ -152,6 +152,25 @@ namespace Services.Tests
 			Assert.Empty(dataSource.Handbook.GetPages(entry));
 		}
 
+		[Fact]
+		public void ConsoleCommandLoadsTheSavedEntries()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			var entry = new Connection { Name = "console01", ConnectionType = ConnectionType.SSHShell, Host = "console01" };
+			dataSource.SaveConnection(entry);
+			Assert.Contains(dataSource.GetConnections(), c => c.ID == entry.ID);
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
+
+			var (exitCode, output) = program.Run("/enterpriseDataSourceId:" + dataSource.ID, "/sessionId:" + entry.ID);
+
+			Assert.DoesNotContain(Messages.ConsoleManagerDataSourceNotFound, output);
+			Assert.Equal(dataSource.ID, ConnectionService2.CurrentDataSource.ID);
+			Assert.Contains(ConnectionService2.AllConnections2, c => c.ID == entry.ID && c.Name == "console01");
+			Assert.Equal(0, exitCode);
+		}
+
 		private static MariaDBConnectionDataSource upgraded;
 
 		/// <summary>A data source whose fresh database was created and brought to the last version by the program's upgrade.</summary>

@@ -1583,13 +1583,14 @@ namespace App
 		}
 
 		/// <summary>
-		/// Gets a value indicating whether the user is told when a repository is refused.
+		/// Gets a value indicating whether the user is told when a repository is refused
+		/// (the repository is read with the entries only when the audit is on).
 		/// </summary>
 		public virtual bool ShowPopupWhenUserHasNoPermission
 		{
 			get
 			{
-				return this.IsUserSecurityEnabled;
+				return this.IsUserSecurityEnabled && this.IsAuditEnabled;
 			}
 		}
 
