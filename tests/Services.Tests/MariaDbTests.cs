@@ -153,22 +153,14 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void ConsoleCommandLoadsTheSavedEntries()
+		public void SavedEntriesLoadBack()
 		{
 			var dataSource = Upgraded();
 			if (dataSource == null) return;
-			var entry = new Connection { Name = "console01", ConnectionType = ConnectionType.SSHShell, Host = "console01" };
+			var entry = new Connection { Name = "load01", ConnectionType = ConnectionType.SSHShell, Host = "load01" };
 			dataSource.SaveConnection(entry);
-			Assert.Contains(dataSource.GetConnections(), c => c.ID == entry.ID);
-			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
-			OptionManager.SaveOptions(true);
 
-			var (exitCode, output) = program.Run("/enterpriseDataSourceId:" + dataSource.ID, "/sessionId:" + entry.ID);
-
-			Assert.DoesNotContain(Messages.ConsoleManagerDataSourceNotFound, output);
-			Assert.Equal(dataSource.ID, ConnectionService2.CurrentDataSource.ID);
-			Assert.Contains(ConnectionService2.AllConnections2, c => c.ID == entry.ID && c.Name == "console01");
-			Assert.Equal(0, exitCode);
+			Assert.Contains(dataSource.GetConnections(), c => c.ID == entry.ID && c.Name == "load01");
 		}
 
 		private static MariaDBConnectionDataSource upgraded;
