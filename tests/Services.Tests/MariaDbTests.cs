@@ -1,9 +1,13 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Security;
 using App;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Connections;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using MySql.Data.MySqlClient;
 using Xunit;
 using Xunit.Abstractions;
@@ -161,6 +165,63 @@ namespace Services.Tests
 			dataSource.SaveConnection(entry);
 
 			Assert.Contains(dataSource.GetConnections(), c => c.ID == entry.ID && c.Name == "load01");
+		}
+
+		[Fact]
+		public void CreatesGrantsChangesThePasswordOfAndDeletesAMySqlUser()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			var users = (MySqlUserDataSource)dataSource.Security;
+			string name = "rdmu_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			var user = new UserEntity();
+			user.UserSecurity.Name = name;
+			user.UserSecurity.IsAdministrator = true;
+
+			Assert.Equal(SaveDataRowResult.Created, users.SaveUser(user, false, "first-pw", new RepositoryBase.IntegratedSaveUserOptions(), new Guid[0], SaveUserElement.All));
+			var grants = dataSource.ExecuteDataTable("SHOW GRANTS FOR '" + name + "'@'%'");
+			Assert.Contains(grants.Rows.Cast<System.Data.DataRow>(), r => ((string)r[0]).StartsWith("GRANT ALL PRIVILEGES ON *.*"));
+
+			var asUser = NewDataSource();
+			asUser.Database = dataSource.Database;
+			asUser.User = name;
+			asUser.Password = "first-pw";
+			var ownUser = (MySqlUserDataSource)asUser.Security;
+			string error;
+			Assert.False(ownUser.ChangePassword(user, Secure("wrong-pw"), Secure("second-pw"), out error));
+			Assert.True(ownUser.ChangePassword(user, Secure("first-pw"), Secure("second-pw"), out error));
+			Assert.Equal(string.Empty, MySqlSchemaExporter.TestConnection(asUser.ConnectionString));
+			Assert.True(ownUser.ValidateUserPassword(user, "second-pw"));
+
+			var duplicate = new UserEntity();
+			duplicate.UserSecurity.Name = name;
+			Assert.Contains(Messages.ThePasswordCantBeSetLoginAlreadyExistsButCreated, Captured(() => users.SaveUser(duplicate, false, "other-pw", new RepositoryBase.IntegratedSaveUserOptions(), new Guid[0], SaveUserElement.All)));
+
+			Assert.True(users.AddUser(user));
+			Assert.Empty(dataSource.ExecuteDataTable("SELECT User FROM mysql.user WHERE User = @User", new[] { dataSource.CreateParameter("@User", name) }).Rows);
+		}
+
+		private static SecureString Secure(string text)
+		{
+			var secure = new SecureString();
+			foreach (char c in text) secure.AppendChar(c);
+			return secure;
+		}
+
+		private static string Captured(Action action)
+		{
+			TextWriter stdout = Console.Out;
+			var writer = new StringWriter();
+			Console.SetOut(writer);
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Console.SetOut(stdout);
+			}
+			return writer.ToString();
 		}
 
 		private static MariaDBConnectionDataSource upgraded;

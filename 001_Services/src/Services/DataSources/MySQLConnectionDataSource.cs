@@ -1296,7 +1296,25 @@ CREATE TABLE IF NOT EXISTS PrivateAttachment (ID varchar(38) NOT NULL PRIMARY KE
 {0}
 CREATE TABLE IF NOT EXISTS druidatsessionshandbookpage (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Name varchar(255) NULL, Data longtext NULL, SortPriority int NULL, `Default` bit NULL, CreationDate datetime NULL, CreationUsername varchar(255) NULL, CreationLoggedUsername varchar(255) NULL, ModifiedDate datetime NULL, ModifiedUsername varchar(255) NULL, ModifiedLoggedUsername varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 {0}
-CREATE TABLE IF NOT EXISTS druidatsessionshandbookpagehistory (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Name varchar(255) NULL, Data longtext NULL, SortPriority int NULL, `Default` bit NULL, CreationDate datetime NULL, CreationUsername varchar(255) NULL, CreationLoggedUsername varchar(255) NULL, ModifiedDate datetime NULL, ModifiedUsername varchar(255) NULL, ModifiedLoggedUsername varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;", true, null);
+CREATE TABLE IF NOT EXISTS druidatsessionshandbookpagehistory (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Name varchar(255) NULL, Data longtext NULL, SortPriority int NULL, `Default` bit NULL, CreationDate datetime NULL, CreationUsername varchar(255) NULL, CreationLoggedUsername varchar(255) NULL, ModifiedDate datetime NULL, ModifiedUsername varchar(255) NULL, ModifiedLoggedUsername varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS UserAccount (ID varchar(38) NOT NULL PRIMARY KEY, FullName varchar(255) NULL, Email varchar(255) NULL, IsTemplate bit NULL DEFAULT 0, MetaData longtext NULL, MustChangePassword bit NULL DEFAULT 0, DataModification datetime NULL, DataModifier varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS UserSecurity (ID varchar(38) NOT NULL PRIMARY KEY, Name varchar(255) NOT NULL, UserType int NULL, IsAdmin bit NULL DEFAULT 0, IsEnabled bit NULL DEFAULT 1, CanAdd bit NULL DEFAULT 0, CanDelete bit NULL DEFAULT 0, CanEdit bit NULL DEFAULT 0, ProtectCustomSecurity bit NULL DEFAULT 0, SvrUserType int NULL, HasAccessRDM bit NULL DEFAULT 0, HasAccessPVM bit NULL DEFAULT 0, HasAccessWeb bit NULL DEFAULT 0, HasAccessWebLogin bit NULL DEFAULT 0, HasAccessLauncher bit NULL DEFAULT 0, DataModification datetime NULL, DataModifier varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS UserProfile (ID varchar(38) NOT NULL PRIMARY KEY, UserID varchar(38) NULL, FirstName varchar(255) NULL, LastName varchar(255) NULL, CompanyName varchar(255) NULL, Phone varchar(255) NULL, Fax varchar(255) NULL, Address varchar(1024) NULL, State varchar(255) NULL, CountryCode varchar(10) NULL, CountryName varchar(255) NULL, GravatarEmail varchar(255) NULL, Culture varchar(50) NULL, DataModification datetime NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS UserCustomRole (UserInfoID varchar(38) NOT NULL, Name varchar(255) NOT NULL, IsActive bit NULL DEFAULT 1, ModifiedDate datetime NULL, ID varchar(38) NULL, PRIMARY KEY (UserInfoID, Name)) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS RoleUserAssoc (ID varchar(38) NOT NULL PRIMARY KEY, RoleID varchar(38) NULL, UserID varchar(38) NULL, CreationDate datetime NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS rdmsecurity (ID varchar(38) NOT NULL PRIMARY KEY, Password varchar(255) NULL, PasswordFormat int NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS rdmuserconfig (ID varchar(38) NOT NULL PRIMARY KEY, ModifiedByUserInfoID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS rdmuserprofile (ID varchar(38) NOT NULL PRIMARY KEY) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS rdmdeleteduser (ID varchar(38) NOT NULL PRIMARY KEY, DeletedDate datetime NULL, DeletedBy varchar(255) NULL, DeletedByUserInfoID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;", true, null);
             AddStep("-- schema step 2", true, "QUERYOPTIMIZER");
             AddStep("-- schema step 3", false, null);
             AddStep("-- schema step 4", true, "GROUPNAME");
