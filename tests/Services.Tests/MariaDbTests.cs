@@ -201,6 +201,23 @@ namespace Services.Tests
 			Assert.Empty(dataSource.ExecuteDataTable("SELECT User FROM mysql.user WHERE User = @User", new[] { dataSource.CreateParameter("@User", name) }).Rows);
 		}
 
+		[Fact]
+		public void KeepsAttachmentsOfAnEntry()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			CryptoHelper.RotateMasterkey("attachments");
+			var entry = new Connection { Name = "server04", ConnectionType = ConnectionType.SSHShell };
+			var item = new AttachmentItem { ID = Guid.NewGuid(), ConnectionID = entry.ID };
+
+			dataSource.Attachment.Save(item, "notes.txt", new byte[] { 1, 2, 3 });
+
+			Assert.Equal("notes.txt", Assert.Single(dataSource.Attachment.GetByConnection(entry)).Filename);
+			Assert.Equal(new byte[] { 1, 2, 3 }, dataSource.Attachment.GetContent(item));
+			dataSource.Attachment.DeleteAttachment(item);
+			Assert.Empty(dataSource.Attachment.GetByConnection(entry));
+		}
+
 		private static SecureString Secure(string text)
 		{
 			var secure = new SecureString();

@@ -889,7 +889,7 @@ CREATE TABLE `tbl_group_comp` (
 
         /// <summary>
         /// Names the positional parameters ("?") of the shared SQL, unless the text names them the MySQL way
-        /// ("?Name"), then quotes its bracketed column (<c>[Group]</c>) the MySQL way.
+        /// ("?Name"), then quotes its bracketed names (<c>[Group]</c>, the shared attachment SQL's) the MySQL way.
         /// </summary>
         public override void ReplaceParameters(IDbCommand command)
         {
@@ -897,7 +897,7 @@ CREATE TABLE `tbl_group_comp` (
             {
                 base.ReplaceParameters(command);
             }
-            command.CommandText = command.CommandText.Replace("[Group]", "`Group`");
+            command.CommandText = System.Text.RegularExpressions.Regex.Replace(command.CommandText, @"\[(\w+)\]", "`$1`");
         }
 
         /// <summary>
@@ -1292,7 +1292,7 @@ CREATE OR REPLACE VIEW sv_connection AS SELECT * FROM Connection;
 {0}
 CREATE TABLE IF NOT EXISTS Todo (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Data longtext NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 {0}
-CREATE TABLE IF NOT EXISTS PrivateAttachment (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Filename varchar(1024) NULL, Description longtext NULL, AttachmentData longblob NULL, Data longtext NULL, AttachmentType varchar(255) NULL, Size bigint NULL, AttachmentFlags int NULL, IsPrivate bit NOT NULL DEFAULT 0, CreationDateTime datetime NULL, UserID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS PrivateAttachment (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Filename varchar(1024) NULL, Description longtext NULL, AttachmentData longblob NULL, Data longtext NULL, AttachmentType varchar(255) NULL, Size bigint NULL, AttachmentFlags int NULL, IsPrivate bit NOT NULL DEFAULT 0, CreationDateTime datetime NULL, UserID varchar(38) NULL, fCreationDateTime datetime NULL, fUpdateDateTime datetime NULL, fLastUpdateDateTime datetime NULL, LastUpdateDateTime datetime NULL, fUserID varchar(255) NULL, GroupName varchar(1024) NULL, SecurityGroup varchar(38) NULL, HistoryID varchar(38) NULL, PrivateSubType varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 {0}
 CREATE TABLE IF NOT EXISTS druidatsessionshandbookpage (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Name varchar(255) NULL, Data longtext NULL, SortPriority int NULL, `Default` bit NULL, CreationDate datetime NULL, CreationUsername varchar(255) NULL, CreationLoggedUsername varchar(255) NULL, ModifiedDate datetime NULL, ModifiedUsername varchar(255) NULL, ModifiedLoggedUsername varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 {0}
