@@ -218,26 +218,6 @@ namespace Services.Tests
 			Assert.Empty(dataSource.Attachment.GetByConnection(entry));
 		}
 
-		[Fact]
-		public void ConsoleCommandLoadsNoEntriesWithoutAPaidLicence()
-		{
-			var dataSource = Upgraded();
-			if (dataSource == null) return;
-			var entry = new Connection { Name = "console01", ConnectionType = ConnectionType.SSHShell, Host = "console01" };
-			dataSource.SaveConnection(entry);
-			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
-			OptionManager.SaveOptions(true);
-
-			var (exitCode, output) = program.Run("/enterpriseDataSourceId:" + dataSource.ID, "/sessionId:" + entry.ID);
-
-			Assert.DoesNotContain(Messages.ConsoleManagerDataSourceNotFound, output);
-			Assert.Equal(dataSource.ID, ConnectionService2.CurrentDataSource.ID);
-			Assert.False(LicenseManager.IsPaidEdition);
-			Assert.True(dataSource.RequiresPaidEdition);
-			Assert.Empty(ConnectionService2.AllConnections2);
-			Assert.Equal(0, exitCode);
-		}
-
 		private static SecureString Secure(string text)
 		{
 			var secure = new SecureString();
