@@ -1,9 +1,13 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Security;
 using App;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Connections;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using MySql.Data.MySqlClient;
 using Xunit;
 using Xunit.Abstractions;
@@ -150,6 +154,91 @@ namespace Services.Tests
 			Assert.Contains(dataSource.Handbook.SearchPages("Run"), p => p.ID == page.ID);
 			dataSource.Handbook.DeletePage(page);
 			Assert.Empty(dataSource.Handbook.GetPages(entry));
+		}
+
+		[Fact]
+		public void SavedEntriesLoadBack()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			var entry = new Connection { Name = "load01", ConnectionType = ConnectionType.SSHShell, Host = "load01" };
+			dataSource.SaveConnection(entry);
+
+			Assert.Contains(dataSource.GetConnections(), c => c.ID == entry.ID && c.Name == "load01");
+		}
+
+		[Fact]
+		public void CreatesGrantsChangesThePasswordOfAndDeletesAMySqlUser()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			var users = (MySqlUserDataSource)dataSource.Security;
+			string name = "rdmu_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			var user = new UserEntity();
+			user.UserSecurity.Name = name;
+			user.UserSecurity.IsAdministrator = true;
+
+			Assert.Equal(SaveDataRowResult.Created, users.SaveUser(user, false, "first-pw", new RepositoryBase.IntegratedSaveUserOptions(), new Guid[0], SaveUserElement.All));
+			var grants = dataSource.ExecuteDataTable("SHOW GRANTS FOR '" + name + "'@'%'");
+			Assert.Contains(grants.Rows.Cast<System.Data.DataRow>(), r => ((string)r[0]).StartsWith("GRANT ALL PRIVILEGES ON *.*"));
+
+			var asUser = NewDataSource();
+			asUser.Database = dataSource.Database;
+			asUser.User = name;
+			asUser.Password = "first-pw";
+			var ownUser = (MySqlUserDataSource)asUser.Security;
+			string error;
+			Assert.False(ownUser.ChangePassword(user, Secure("wrong-pw"), Secure("second-pw"), out error));
+			Assert.True(ownUser.ChangePassword(user, Secure("first-pw"), Secure("second-pw"), out error));
+			Assert.Equal(string.Empty, MySqlSchemaExporter.TestConnection(asUser.ConnectionString));
+			Assert.True(ownUser.ValidateUserPassword(user, "second-pw"));
+
+			var duplicate = new UserEntity();
+			duplicate.UserSecurity.Name = name;
+			Assert.Contains(Messages.ThePasswordCantBeSetLoginAlreadyExistsButCreated, Captured(() => users.SaveUser(duplicate, false, "other-pw", new RepositoryBase.IntegratedSaveUserOptions(), new Guid[0], SaveUserElement.All)));
+
+			Assert.True(users.AddUser(user));
+			Assert.Empty(dataSource.ExecuteDataTable("SELECT User FROM mysql.user WHERE User = @User", new[] { dataSource.CreateParameter("@User", name) }).Rows);
+		}
+
+		[Fact]
+		public void KeepsAttachmentsOfAnEntry()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			CryptoHelper.RotateMasterkey("attachments");
+			var entry = new Connection { Name = "server04", ConnectionType = ConnectionType.SSHShell };
+			var item = new AttachmentItem { ID = Guid.NewGuid(), ConnectionID = entry.ID };
+
+			dataSource.Attachment.Save(item, "notes.txt", new byte[] { 1, 2, 3 });
+
+			Assert.Equal("notes.txt", Assert.Single(dataSource.Attachment.GetByConnection(entry)).Filename);
+			Assert.Equal(new byte[] { 1, 2, 3 }, dataSource.Attachment.GetContent(item));
+			dataSource.Attachment.DeleteAttachment(item);
+			Assert.Empty(dataSource.Attachment.GetByConnection(entry));
+		}
+
+		private static SecureString Secure(string text)
+		{
+			var secure = new SecureString();
+			foreach (char c in text) secure.AppendChar(c);
+			return secure;
+		}
+
+		private static string Captured(Action action)
+		{
+			TextWriter stdout = Console.Out;
+			var writer = new StringWriter();
+			Console.SetOut(writer);
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Console.SetOut(stdout);
+			}
+			return writer.ToString();
 		}
 
 		private static MariaDBConnectionDataSource upgraded;

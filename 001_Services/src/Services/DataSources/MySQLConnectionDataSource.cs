@@ -889,7 +889,7 @@ CREATE TABLE `tbl_group_comp` (
 
         /// <summary>
         /// Names the positional parameters ("?") of the shared SQL, unless the text names them the MySQL way
-        /// ("?Name"), then quotes its bracketed column (<c>[Group]</c>) the MySQL way.
+        /// ("?Name"), then quotes its bracketed names (<c>[Group]</c>, the shared attachment SQL's) the MySQL way.
         /// </summary>
         public override void ReplaceParameters(IDbCommand command)
         {
@@ -897,7 +897,7 @@ CREATE TABLE `tbl_group_comp` (
             {
                 base.ReplaceParameters(command);
             }
-            command.CommandText = command.CommandText.Replace("[Group]", "`Group`");
+            command.CommandText = System.Text.RegularExpressions.Regex.Replace(command.CommandText, @"\[(\w+)\]", "`$1`");
         }
 
         /// <summary>
@@ -1292,11 +1292,29 @@ CREATE OR REPLACE VIEW sv_connection AS SELECT * FROM Connection;
 {0}
 CREATE TABLE IF NOT EXISTS Todo (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Data longtext NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 {0}
-CREATE TABLE IF NOT EXISTS PrivateAttachment (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Filename varchar(1024) NULL, Description longtext NULL, AttachmentData longblob NULL, Data longtext NULL, AttachmentType varchar(255) NULL, Size bigint NULL, AttachmentFlags int NULL, IsPrivate bit NOT NULL DEFAULT 0, CreationDateTime datetime NULL, UserID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS PrivateAttachment (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Filename varchar(1024) NULL, Description longtext NULL, AttachmentData longblob NULL, Data longtext NULL, AttachmentType varchar(255) NULL, Size bigint NULL, AttachmentFlags int NULL, IsPrivate bit NOT NULL DEFAULT 0, CreationDateTime datetime NULL, UserID varchar(38) NULL, fCreationDateTime datetime NULL, fUpdateDateTime datetime NULL, fLastUpdateDateTime datetime NULL, LastUpdateDateTime datetime NULL, fUserID varchar(255) NULL, GroupName varchar(1024) NULL, SecurityGroup varchar(38) NULL, HistoryID varchar(38) NULL, PrivateSubType varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 {0}
 CREATE TABLE IF NOT EXISTS druidatsessionshandbookpage (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Name varchar(255) NULL, Data longtext NULL, SortPriority int NULL, `Default` bit NULL, CreationDate datetime NULL, CreationUsername varchar(255) NULL, CreationLoggedUsername varchar(255) NULL, ModifiedDate datetime NULL, ModifiedUsername varchar(255) NULL, ModifiedLoggedUsername varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 {0}
-CREATE TABLE IF NOT EXISTS druidatsessionshandbookpagehistory (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Name varchar(255) NULL, Data longtext NULL, SortPriority int NULL, `Default` bit NULL, CreationDate datetime NULL, CreationUsername varchar(255) NULL, CreationLoggedUsername varchar(255) NULL, ModifiedDate datetime NULL, ModifiedUsername varchar(255) NULL, ModifiedLoggedUsername varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;", true, null);
+CREATE TABLE IF NOT EXISTS druidatsessionshandbookpagehistory (ID varchar(38) NOT NULL PRIMARY KEY, ConnectionID varchar(38) NULL, Name varchar(255) NULL, Data longtext NULL, SortPriority int NULL, `Default` bit NULL, CreationDate datetime NULL, CreationUsername varchar(255) NULL, CreationLoggedUsername varchar(255) NULL, ModifiedDate datetime NULL, ModifiedUsername varchar(255) NULL, ModifiedLoggedUsername varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS UserAccount (ID varchar(38) NOT NULL PRIMARY KEY, FullName varchar(255) NULL, Email varchar(255) NULL, IsTemplate bit NULL DEFAULT 0, MetaData longtext NULL, MustChangePassword bit NULL DEFAULT 0, DataModification datetime NULL, DataModifier varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS UserSecurity (ID varchar(38) NOT NULL PRIMARY KEY, Name varchar(255) NOT NULL, UserType int NULL, IsAdmin bit NULL DEFAULT 0, IsEnabled bit NULL DEFAULT 1, CanAdd bit NULL DEFAULT 0, CanDelete bit NULL DEFAULT 0, CanEdit bit NULL DEFAULT 0, ProtectCustomSecurity bit NULL DEFAULT 0, SvrUserType int NULL, HasAccessRDM bit NULL DEFAULT 0, HasAccessPVM bit NULL DEFAULT 0, HasAccessWeb bit NULL DEFAULT 0, HasAccessWebLogin bit NULL DEFAULT 0, HasAccessLauncher bit NULL DEFAULT 0, DataModification datetime NULL, DataModifier varchar(255) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS UserProfile (ID varchar(38) NOT NULL PRIMARY KEY, UserID varchar(38) NULL, FirstName varchar(255) NULL, LastName varchar(255) NULL, CompanyName varchar(255) NULL, Phone varchar(255) NULL, Fax varchar(255) NULL, Address varchar(1024) NULL, State varchar(255) NULL, CountryCode varchar(10) NULL, CountryName varchar(255) NULL, GravatarEmail varchar(255) NULL, Culture varchar(50) NULL, DataModification datetime NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS UserCustomRole (UserInfoID varchar(38) NOT NULL, Name varchar(255) NOT NULL, IsActive bit NULL DEFAULT 1, ModifiedDate datetime NULL, ID varchar(38) NULL, PRIMARY KEY (UserInfoID, Name)) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS RoleUserAssoc (ID varchar(38) NOT NULL PRIMARY KEY, RoleID varchar(38) NULL, UserID varchar(38) NULL, CreationDate datetime NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS rdmsecurity (ID varchar(38) NOT NULL PRIMARY KEY, Password varchar(255) NULL, PasswordFormat int NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS rdmuserconfig (ID varchar(38) NOT NULL PRIMARY KEY, ModifiedByUserInfoID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS rdmuserprofile (ID varchar(38) NOT NULL PRIMARY KEY) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+{0}
+CREATE TABLE IF NOT EXISTS rdmdeleteduser (ID varchar(38) NOT NULL PRIMARY KEY, DeletedDate datetime NULL, DeletedBy varchar(255) NULL, DeletedByUserInfoID varchar(38) NULL) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;", true, null);
             AddStep("-- schema step 2", true, "QUERYOPTIMIZER");
             AddStep("-- schema step 3", false, null);
             AddStep("-- schema step 4", true, "GROUPNAME");
