@@ -219,6 +219,22 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void RoamingSettingIsSavedAndReadBack()
+		{
+			var dataSource = CreateDataSource();
+			try
+			{
+				Assert.True(CurrentUser2.LoadUserInfo(dataSource));
+				dataSource.SaveRoamingSetting(UserRoamingSettingType.None, "ds01", "<settings/>");
+				Assert.Equal("<settings/>", dataSource.GetRoamingSetting(UserRoamingSettingType.None, "ds01"));
+			}
+			finally
+			{
+				CurrentUser2.Reset();
+			}
+		}
+
+		[Fact]
 		public void ConsoleCommandLoadsTheSQLiteDataSource()
 		{
 			program.Run("/bogus");

@@ -289,8 +289,7 @@ namespace App
             using (IDbConnection cnn = this.OpenConnection(null, false))
             {
                 this.OpenConnection(cnn);
-                string query = @"INSERT INTO {0}history (user_info_id, history_type, history_uuid) 
-                                         VALUES ({1}userInfoID, {1}type, {1}uuid)";
+                string query = @"SELECT Value FROM {0}UserRoamingSetting WHERE UserInfoID = {1}userInfoID AND SettingType = {1}type AND Name = {1}uuid";
 
                 List<IDbDataParameter> parameters = new List<IDbDataParameter>();
 
