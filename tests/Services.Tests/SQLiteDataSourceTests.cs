@@ -235,6 +235,27 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void RoleDataAccessSavesARoleOnTheCurrentDataSource()
+		{
+			program.Run("/bogus");
+			var previous = ConnectionService2.CurrentDataSource;
+			var dataSource = CreateDataSource();
+			ConnectionService2.CurrentDataSource = dataSource;
+			try
+			{
+				var role = new RoleEntity();
+				role.UserSecurity.Name = "Auditors";
+
+				Assert.Equal(SaveDataRowResult.Saved, new RoleDataAccess().SaveRole(role, new[] { Guid.NewGuid() }, SaveRoleElement.All));
+				Assert.False(((UserRepository)dataSource.Security).IsUserMissing(role.ID));
+			}
+			finally
+			{
+				ConnectionService2.CurrentDataSource = previous;
+			}
+		}
+
+		[Fact]
 		public void ConsoleCommandLoadsTheSQLiteDataSource()
 		{
 			program.Run("/bogus");
