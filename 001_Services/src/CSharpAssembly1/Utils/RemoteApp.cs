@@ -67,7 +67,7 @@ namespace App
             get { return UrlHelper.Text12 ; }
         }
 
-        public string LocalizedText
+        public string DisplayName
         {
             get { return StringTable.DecodeString(950289); }
         }

@@ -1,0 +1,11 @@
+namespace App
+{
+	/// <summary>
+	/// Something that can be refreshed.
+	/// </summary>
+	public interface IRefreshable
+	{
+		/// <summary>Refreshes.</summary>
+		void Refresh();
+	}
+}
