@@ -50,7 +50,7 @@ namespace App
 
         public string LabelProvider
         {
-            get { return AppDirectories.ApplicationDataFolder ; }
+            get { return AppDirectories.RoamingApplicationDataFolder ; }
         }
 
         public string LabelSource
@@ -78,7 +78,7 @@ namespace App
             get { return AppDirectories.OfflineIndexPath; }
         }
 
-        public string LocalizedText
+        public string DisplayName
         {
             get { return StringTable.DecodeString(950394); }
         }

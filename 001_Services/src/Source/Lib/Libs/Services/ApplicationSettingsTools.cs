@@ -804,7 +804,7 @@ namespace App
             get { return MonoUtils.FileUtils.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), ApplicationFolderName); }
         }
 
-        private static string RoamingApplicationDataFolder
+        internal static string RoamingApplicationDataFolder
         {
             get { return MonoUtils.FileUtils.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ApplicationFolderName); }
         }
