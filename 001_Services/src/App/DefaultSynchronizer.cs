@@ -11,6 +11,14 @@ namespace App
 	public sealed class DefaultSynchronizer : Synchronizer
 	{
 		/// <summary>
+		/// Initializes the synchronizer of the sub entries.
+		/// </summary>
+		public DefaultSynchronizer()
+			: base(SyncConnectionType.DaldevelCloud)
+		{
+		}
+
+		/// <summary>
 		/// Kind of synchronization handled.
 		/// </summary>
 		public override SyncConnectionType SynchronizationType => SyncConnectionType.DaldevelCloud;

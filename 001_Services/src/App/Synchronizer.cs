@@ -11,8 +11,16 @@ namespace App
 	/// gives and the data source lacks are added, entries the source no longer gives are deleted, and
 	/// entries moved out of the synchronized folder are reported as mismatched.
 	/// </summary>
-	public abstract class Synchronizer : ISubTypedDocumentHandler
+	public abstract class Synchronizer : ApplicationGroup, ISubTypedDocumentHandler
 	{
+		/// <summary>
+		/// Initializes a synchronizer of a kind of synchronization.
+		/// </summary>
+		protected Synchronizer(SyncConnectionType synchronizationType)
+			: base(synchronizationType, null, null)
+		{
+		}
+
 		/// <summary>
 		/// Kind of synchronization handled.
 		/// </summary>
@@ -92,11 +100,8 @@ namespace App
 		/// <summary>Sub type of synchronization handled (empty for the plain type).</summary>
 		public virtual string ConnectionSubType => string.Empty;
 
-		/// <summary>Whether the synchronizer was brought by an add-on.</summary>
-		public bool IsAddOn { get; set; }
-
 		/// <summary>Name of the synchronizer.</summary>
-		public virtual string Name => SynchronizationType.ToString();
+		public override string Name => SynchronizationType.ToString();
 
 		/// <summary>Sub type name.</summary>
 		public virtual string SubConnectionTypeName => ConnectionSubType;
@@ -108,12 +113,12 @@ namespace App
 		public virtual string VaultType => string.Empty;
 
 		/// <summary>Nothing is translated.</summary>
-		public virtual void RefreshControlsFromLanguage()
+		public override void RefreshControlsFromLanguage()
 		{
 		}
 
 		/// <summary>Name of the type of a synchronization entry.</summary>
-		public virtual string TypeName(Connection connection)
+		public override string TypeName(Connection connection)
 		{
 			return Name;
 		}

@@ -9,7 +9,7 @@ namespace App
 {
     public sealed class ConnectionTypeSync : ConnectionTypeFactory<SyncConnectionType, Synchronizer>, IConnectionTypeSync, IConnectionType, IConnectionTypeArraySource
     {
-        public ApplicationGroup[] ConnectionTypes
+        public ApplicationGroup[] ToolConnections
         {
             get
             {
@@ -17,11 +17,11 @@ namespace App
             }
         }
 
-        Synchronizer[] ConnectionTypeFactory<SyncConnectionType, Synchronizer>.ConnectionTypes
+        Synchronizer[] ConnectionTypeFactory<SyncConnectionType, Synchronizer>.Handlers
         {
             get
             {
-                return (Synchronizer[])(object)ConnectionTypes;
+                return (Synchronizer[])(object)ToolConnections;
             }
         }
 
@@ -29,7 +29,7 @@ namespace App
         {
             get
             {
-                return (Synchronizer[])(object)ConnectionTypes;
+                return (Synchronizer[])(object)ToolConnections;
             }
         }
 
