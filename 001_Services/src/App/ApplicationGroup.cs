@@ -133,6 +133,12 @@ namespace App
 			return string.Equals(SubTypeValue, subType ?? string.Empty, StringComparison.OrdinalIgnoreCase);
 		}
 
+		/// <summary>Gets whether the handler serves a kind value and sub type (the sub type compared case-insensitively).</summary>
+		public bool IsOfType(object kind, string subType)
+		{
+			return Serves(kind, subType);
+		}
+
 		/// <summary>Reloads the texts after the language has changed.</summary>
 		public virtual void RefreshControlsFromLanguage()
 		{

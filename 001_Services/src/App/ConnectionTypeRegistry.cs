@@ -31,6 +31,27 @@ namespace App
 		}
 
 		/// <summary>
+		/// Gets the shared instance of a service type given at run time.
+		/// </summary>
+		public static object GetInstance(Type type)
+		{
+			if (type == null)
+			{
+				throw new ArgumentNullException("type");
+			}
+			lock (sync)
+			{
+				object instance;
+				if (!instances.TryGetValue(type, out instance))
+				{
+					instance = Activator.CreateInstance(ImplementationOf(type), true);
+					instances[type] = instance;
+				}
+				return instance;
+			}
+		}
+
+		/// <summary>
 		/// Gets the type created for a service type: the provider of a family's
 		/// <see cref="ConnectionTypeFactory{TKey, THandler}"/> (a family's own provider, such as the session tools',
 		/// else one reading the family's registry), else the type itself.

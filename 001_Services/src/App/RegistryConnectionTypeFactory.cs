@@ -8,7 +8,7 @@ namespace App
 	/// The <see cref="ConnectionTypeFactory{TKey, THandler}"/> of a family of entry types with no provider of
 	/// its own: the list is read from the family's registry each time, so types added later (add-ons) are seen.
 	/// </summary>
-	public class RegistryConnectionTypeFactory<TKey, THandler> : ConnectionTypeFactory<TKey, THandler> where THandler : ApplicationGroup
+	public class RegistryConnectionTypeFactory<TKey, THandler> : ConnectionTypeFactory<TKey, THandler>, IConnectionTypeSync where THandler : ApplicationGroup
 	{
 		private readonly Func<IEnumerable<THandler>> source;
 
@@ -32,6 +32,12 @@ namespace App
 		public THandler[] Handlers
 		{
 			get { return (source() ?? Enumerable.Empty<THandler>()).ToArray(); }
+		}
+
+		/// <summary>Gets the handlers of the family, as entry-type handlers.</summary>
+		ApplicationGroup[] IConnectionTypeSync.ToolConnections
+		{
+			get { return Handlers; }
 		}
 	}
 }

@@ -96,6 +96,24 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public string SoftwareVersion { get; set; }
 
 		/// <summary>
+		/// The first kind of information the entry holds (the default kind when it holds none).
+		/// </summary>
+		public DataEntryConnectionType GetConnectionType()
+		{
+			var first = this.ConnectionTypeInfos.FirstOrDefault(info => info != null);
+			return first == null ? default(DataEntryConnectionType) : first.DataEntryConnectionType;
+		}
+
+		/// <summary>
+		/// The sub type of the first kind of information the entry holds (empty when it holds none).
+		/// </summary>
+		public string GetConnectionSubType()
+		{
+			var first = this.ConnectionTypeInfos.FirstOrDefault(info => info != null);
+			return first == null ? string.Empty : first.SubConnectionType ?? string.Empty;
+		}
+
+		/// <summary>
 		/// True when the first kind of the entry is the given one.
 		/// </summary>
 		public bool IsType(DataEntryConnectionType type)

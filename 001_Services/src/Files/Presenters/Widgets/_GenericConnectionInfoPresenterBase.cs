@@ -36,7 +36,7 @@ namespace App
         /// <summary>
         /// The connection items.
         /// </summary>
-        public virtual ApplicationGroup[] ConnectionItems
+        public virtual ApplicationGroup[] ToolConnections
         {
             get { return new ApplicationGroup[0]; }
         }
@@ -49,9 +49,9 @@ namespace App
             get { return StringTable.DecodeString(949899); }
         }
 
-        TConnectionTypeDescriptor[] ConnectionTypeFactory<ConfigValue, TConnectionTypeDescriptor>.ConnectionItems
+        TConnectionTypeDescriptor[] ConnectionTypeFactory<ConfigValue, TConnectionTypeDescriptor>.Handlers
         {
-            get { return ConnectionItems.Cast<TConnectionTypeDescriptor>().ToArray(); }
+            get { return ToolConnections.Cast<TConnectionTypeDescriptor>().ToArray(); }
         }
 
         public virtual TConnectionTypeDescriptor FindItem(ConfigValue item, string name)
@@ -64,7 +64,7 @@ namespace App
         /// </summary>
         public ApplicationGroup[] GetItemsForType(ConnectionType connectionType)
         {
-            return GetSource(connectionType).ConnectionItems;
+            return GetSource(connectionType).ToolConnections;
         }
 
         public virtual string GetHost(Connection connection)
@@ -368,7 +368,7 @@ namespace App
 
             public override Type KindType
             {
-                get { return typeof(Daldevel.RemoteDesktopManager.Business.DataEntryConnectionTypeDescriptor); }
+                get { return typeof(DataEntryConnectionTypeDescriptor); }
             }
 
             public override object KindValue
