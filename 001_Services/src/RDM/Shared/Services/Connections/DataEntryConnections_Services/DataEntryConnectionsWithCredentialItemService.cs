@@ -6,7 +6,7 @@ namespace App {
         public DataEntryConnectionTypeProvider() {
         }
 
-        public override ApplicationGroup[] ConnectionItems {
+        public override ApplicationGroup[] ToolConnections {
             get {
                 return DataEntryRegistry.Descriptors;
             }
