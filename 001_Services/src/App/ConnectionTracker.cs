@@ -415,5 +415,156 @@ namespace App
 		{
 			return value ?? string.Empty;
 		}
+
+		#region Methods / Folder type provider
+
+		/// <summary>Gets the folder types, as entry-type handlers.</summary>
+		public static ApplicationGroup[] ConnectionItems
+		{
+			get { return Descriptors; }
+		}
+
+		/// <summary>Finds the folder type of a kind and sub type.</summary>
+		public static GroupConnectionTypeDescriptor FindItem(GroupConnectionType type, string name)
+		{
+			return FindHandler(type, name);
+		}
+
+		/// <summary>Gets the key of a folder kind and sub type.</summary>
+		public static string GetFormattedName(GroupConnectionType type, string name)
+		{
+			return BuildTypeKey(type, name);
+		}
+
+		/// <summary>Gets the host of a folder entry.</summary>
+		public static string GetAddress(Connection connection)
+		{
+			return GetHostName(connection);
+		}
+
+		/// <summary>Sets the host of a folder entry.</summary>
+		public static void SetHost(Connection connection, string value)
+		{
+			SetHostName(connection, value);
+		}
+
+		/// <summary>Gets the domain of a folder entry.</summary>
+		public static string GetDomainName(Connection connection)
+		{
+			return GetDomain(connection);
+		}
+
+		/// <summary>Sets the password of a folder entry; false when there is no entry.</summary>
+		public static bool TrySetPassword(Connection connection, string password)
+		{
+			return SetPassword(connection, password);
+		}
+
+		/// <summary>Clears the host, user name, domain and password a folder entry holds.</summary>
+		public static void Reset(Connection connection)
+		{
+			if (connection == null)
+			{
+				return;
+			}
+			connection.Host = null;
+			connection.HostUserName = null;
+			connection.HostDomain = null;
+			connection.HostPassword = null;
+		}
+
+		/// <summary>Gets the folder path of an entry, without separators at its ends.</summary>
+		public static string GetPath(Connection connection)
+		{
+			return connection == null ? string.Empty : FormatPath(connection.Group);
+		}
+
+		/// <summary>Moves an entry to a folder path; true when its folder changed.</summary>
+		public static bool SetPath(Connection connection, string path)
+		{
+			if (connection == null)
+			{
+				return false;
+			}
+			var formatted = FormatPath(path);
+			if (string.Equals(FormatPath(connection.Group), formatted, StringComparison.Ordinal))
+			{
+				return false;
+			}
+			connection.Group = formatted;
+			return true;
+		}
+
+		/// <summary>Sets the folder of an entry from its levels.</summary>
+		public static void SetGroupNames(Connection connection, string[] groupNames)
+		{
+			connection.Group = string.Join(GroupLevelSeparator.ToString(), (groupNames ?? new string[0]).Where(n => !string.IsNullOrEmpty(n)).ToArray());
+		}
+
+		/// <summary>Gets a folder path without separators at its ends.</summary>
+		public static string FormatPath(string path)
+		{
+			return string.IsNullOrEmpty(path) ? string.Empty : path.Trim(GroupLevelSeparator);
+		}
+
+		/// <summary>Splits a folder path into its levels.</summary>
+		public static string[] ParseGroupNames(string groupName)
+		{
+			return SplitInformationGroup(groupName);
+		}
+
+		/// <summary>Gets the path of every level of a folder path, from the top ("A", "A\B", "A\B\C").</summary>
+		public static string[] GetGroupNames(string groupName)
+		{
+			var levels = SplitInformationGroup(groupName);
+			var result = new string[levels.Length];
+			for (int i = 0; i < levels.Length; i++)
+			{
+				result[i] = i == 0 ? levels[0] : result[i - 1] + GroupLevelSeparator + levels[i];
+			}
+			return result;
+		}
+
+		/// <summary>True when a folder path is not blank and none of its levels is blank.</summary>
+		public static bool IsValidGroupName(string groupName)
+		{
+			if (string.IsNullOrWhiteSpace(groupName))
+			{
+				return false;
+			}
+			return FormatPath(groupName).Split(GroupLevelSeparator).All(level => !string.IsNullOrWhiteSpace(level));
+		}
+
+		/// <summary>Gets the entries of the current data source in the folder of a folder entry.</summary>
+		public static Connection[] GetChildConnections(Connection connection, bool recursive, bool includeGroups)
+		{
+			if (connection == null)
+			{
+				return new Connection[0];
+			}
+			return FindConnections(GetPath(connection), recursive, includeGroups).Where(c => c != connection && c.ID != connection.ID).ToArray();
+		}
+
+		/// <summary>
+		/// Gets the entries of the current data source in a folder (and its sub folders when
+		/// <paramref name="recursive"/>); folder entries only when <paramref name="includeGroups"/>.
+		/// </summary>
+		public static Connection[] FindConnections(string groupName, bool recursive, bool includeGroups = false)
+		{
+			var dataSource = ConnectionService2.CurrentDataSource;
+			var all = (dataSource == null ? null : dataSource.GetConnections()) ?? new Connection[0];
+			var path = FormatPath(groupName);
+			return all.Where(c => c != null && (includeGroups || c.ConnectionType != ConnectionType.Group)).Where(c =>
+			{
+				var group = FormatPath(c.Group);
+				if (string.Equals(group, path, StringComparison.OrdinalIgnoreCase))
+				{
+					return true;
+				}
+				return recursive && (path.Length == 0 ? group.Length > 0 : group.StartsWith(path + GroupLevelSeparator, StringComparison.OrdinalIgnoreCase));
+			}).ToArray();
+		}
+
+		#endregion
 	}
 }

@@ -5,7 +5,7 @@ namespace App {
         public GroupConnectionTypeProvider() {
         }
 
-        public override ApplicationGroup[] ConnectionItems {
+        public override ApplicationGroup[] ToolConnections {
             get {
                 return ConnectionTracker.ConnectionItems;
             }
