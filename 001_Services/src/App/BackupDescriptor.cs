@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 
@@ -63,6 +65,22 @@ namespace App
 		public virtual Connection[] TryLoadConnections(string connectionId, string connectionType)
 		{
 			return null;
+		}
+
+		/// <summary>
+		/// Writes a backup file of a data source in its folder under <see cref="CurrentLocation"/>, named by the
+		/// time and the suffix, then removes the oldest files ending with <paramref name="extension"/> past the
+		/// <paramref name="kept"/> newest.
+		/// </summary>
+		protected void WriteBackupFile(DataSourceBase dataSource, string suffix, string extension, string content, int kept)
+		{
+			string folder = Path.Combine(this.CurrentLocation, dataSource.ID.ToString());
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd-HHmmss-fff") + suffix + extension), content);
+			foreach (FileInfo old in new DirectoryInfo(folder).GetFiles("*" + extension).OrderByDescending(f => f.Name).Skip(kept))
+			{
+				old.Delete();
+			}
 		}
 	}
 }

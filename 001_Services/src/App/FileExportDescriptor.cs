@@ -46,14 +46,7 @@ namespace App
             {
                 return false;
             }
-            string folder = Path.Combine(this.CurrentLocation, dataSource.ID.ToString());
-            Directory.CreateDirectory(folder);
-            string fileName = Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd-HHmmss-fff") + (manualBackup ? "-manual" : string.Empty) + Extension);
-            File.WriteAllText(fileName, connectionsXml);
-            foreach (FileInfo old in new DirectoryInfo(folder).GetFiles("*" + Extension).OrderByDescending(f => f.Name).Skip(KeptBackups))
-            {
-                old.Delete();
-            }
+            WriteBackupFile(dataSource, manualBackup ? "-manual" : string.Empty, Extension, connectionsXml, KeptBackups);
             return true;
         }
 

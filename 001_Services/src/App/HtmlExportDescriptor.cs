@@ -55,14 +55,7 @@ namespace App
             {
                 return false;
             }
-            string folder = Path.Combine(this.CurrentLocation, dataSource.ID.ToString());
-            Directory.CreateDirectory(folder);
-            string fileName = Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd-HHmmss-fff") + ".html");
-            File.WriteAllText(fileName, HtmlExporter.BuildHtmlDocument(connections.ToList(), dataSource.Name, this.Options));
-            foreach (FileInfo old in new DirectoryInfo(folder).GetFiles("*.html").OrderByDescending(f => f.Name).Skip(KeptBackups))
-            {
-                old.Delete();
-            }
+            WriteBackupFile(dataSource, string.Empty, ".html", HtmlExporter.BuildHtmlDocument(connections.ToList(), dataSource.Name, this.Options), KeptBackups);
             return true;
         }
     }
