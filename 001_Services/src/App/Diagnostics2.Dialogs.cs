@@ -1137,15 +1137,7 @@ namespace App
 			{
 				if (security == null || user == null)
 					return false;
-				string password = ReadLine("New password:", true);
-				if (string.IsNullOrEmpty(password))
-					return false;
-				if (ReadLine("Confirm password:", true) != password)
-				{
-					ShowError("The passwords do not match.");
-					return false;
-				}
-				return security.ChangeUserPassword(user, password);
+				return AskNewPassword(security, user);
 			}
 
 			/// <summary>Asks for a new password of a user that must change it; true when changed.</summary>
@@ -1155,6 +1147,12 @@ namespace App
 				UserEntity user = security == null ? null : security.GetUserById(userId);
 				if (user == null)
 					return false;
+				return AskNewPassword(security, user);
+			}
+
+			/// <summary>Asks a new password twice and sets it on the user; true when changed.</summary>
+			private bool AskNewPassword(RepositoryBase security, UserEntity user)
+			{
 				string password = ReadLine("New password:", true);
 				if (string.IsNullOrEmpty(password))
 					return false;
