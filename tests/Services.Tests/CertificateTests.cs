@@ -1,13 +1,10 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Security;
-using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
-using System.Threading.Tasks;
 using App;
 using Daldevel.Crypto;
 using Rebex.Net;
+using Rebex.Security.Certificates;
 using Xunit;
 
 namespace Services.Tests
@@ -71,40 +68,10 @@ namespace Services.Tests
 		}
 	
 
-		/// <summary>Runs the TLS handshake of a TlsSocket checked by the program's verifier against a local server.</summary>
-		private static void Handshake(X509Certificate2 serverCertificate)
+		/// <summary>What the program's TLS verifier answers for the chain a server presents with this certificate.</summary>
+		private static TlsCertificateAcceptance Verify(X509Certificate2 serverCertificate)
 		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			Task server = Task.Run(() =>
-			{
-				using (TcpClient client = listener.AcceptTcpClient())
-				using (var stream = new SslStream(client.GetStream()))
-				{
-					try
-					{
-						stream.AuthenticateAsServer(serverCertificate);
-					}
-					catch (Exception)
-					{
-					}
-				}
-			});
-			try
-			{
-				using (var socket = new TlsSocket())
-				{
-					socket.Parameters.CertificateVerifier = new TlsCertificateVerifier();
-					socket.Parameters.CommonName = "localhost";
-					socket.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
-					socket.Negotiate();
-				}
-			}
-			finally
-			{
-				server.Wait(10000);
-				listener.Stop();
-			}
+			return new TlsCertificateVerifier().Verify(null, "localhost", new CertificateChain(new Certificate(serverCertificate)));
 		}
 
 		[Fact]
@@ -112,19 +79,22 @@ namespace Services.Tests
 		{
 			X509Certificate2 trusted = CertificateHelper.CreateSelfSignedCertificate(new SelfSignedCertProperties { Name = "localhost", KeySize = CertificateKeySize.ck1024 });
 			X509Certificate2 expired = CertificateHelper.CreateSelfSignedCertificate(new SelfSignedCertProperties { Name = "localhost", KeySize = CertificateKeySize.ck1024, ValidFrom = DateTime.UtcNow.AddDays(-10), ValidTo = DateTime.UtcNow.AddDays(-1) });
-			var root = new X509Certificate2(trusted.RawData);
+			Assert.Equal(TlsCertificateAcceptance.Other, Verify(trusted));
+			X509Certificate2 root = new X509Certificate2(trusted.RawData), expiredRoot = new X509Certificate2(expired.RawData);
 			using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
 			{
 				store.Open(OpenFlags.ReadWrite);
 				store.Add(root);
+				store.Add(expiredRoot);
 				try
 				{
-					Handshake(trusted);
-					Assert.Throws<TlsException>(() => Handshake(expired));
+					Assert.Equal(TlsCertificateAcceptance.Accept, Verify(trusted));
+					Assert.Equal(TlsCertificateAcceptance.Other, Verify(expired));
 				}
 				finally
 				{
 					store.Remove(root);
+					store.Remove(expiredRoot);
 				}
 			}
 		}

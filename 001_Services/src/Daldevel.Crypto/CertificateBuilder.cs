@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -63,7 +64,7 @@ namespace Daldevel.Crypto
         private static byte[] Time(DateTime value)
         {
             value = value.ToUniversalTime();
-            string text = value.Year >= 1950 && value.Year < 2050 ? value.ToString("yyMMddHHmmss") + "Z" : value.ToString("yyyyMMddHHmmss") + "Z";
+            string text = value.Year >= 1950 && value.Year < 2050 ? value.ToString("yyMMddHHmmss", CultureInfo.InvariantCulture) + "Z" : value.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + "Z";
             return Tag(value.Year >= 1950 && value.Year < 2050 ? (byte)0x17 : (byte)0x18, System.Text.Encoding.ASCII.GetBytes(text));
         }
 
