@@ -168,6 +168,23 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void ConsoleCommandOpensTheMariaDbDataSourceUpToThePaidEditionCheck()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			var entry = new Connection { Name = "console01", ConnectionType = ConnectionType.SSHShell, Host = "console01" };
+			dataSource.SaveConnection(entry);
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
+
+			var (_, output) = program.Run("/enterpriseDataSourceId:" + dataSource.ID, "/sessionId:" + entry.ID);
+
+			Assert.Equal(dataSource.ID, ConnectionService2.CurrentDataSource.ID);
+			Assert.True(dataSource.RequiresPaidEdition);
+			Assert.False(ConnectionService2.AllConnections2.Any(c => c.ID == entry.ID), output);
+		}
+
+		[Fact]
 		public void CreatesGrantsChangesThePasswordOfAndDeletesAMySqlUser()
 		{
 			var dataSource = Upgraded();
