@@ -1,4 +1,5 @@
 using RemoteDesktopManager.AddOn;
+using Daldevel.RemoteDesktopManager.Business;
 
 namespace App
 {

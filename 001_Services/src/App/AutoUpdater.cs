@@ -35,6 +35,9 @@ namespace App
 			}
 		}
 
+		/// <summary>Raised when the state of the updater changes.</summary>
+		public static event Action<ObservableBase> StateChanged;
+
 		/// <summary>Raised every second.</summary>
 		public static event Action On1Second;
 

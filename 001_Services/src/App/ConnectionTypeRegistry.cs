@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
 
 namespace App
 {
@@ -48,6 +49,21 @@ namespace App
 					instances[type] = instance;
 				}
 				return instance;
+			}
+		}
+
+		/// <summary>
+		/// Registers the shared instance of a service type (a family's <see cref="ConnectionTypeFactory{TKey, THandler}"/>).
+		/// </summary>
+		public static void Register(Type type, object instance)
+		{
+			if (type == null)
+			{
+				throw new ArgumentNullException("type");
+			}
+			lock (sync)
+			{
+				instances[type] = instance;
 			}
 		}
 

@@ -4,10 +4,10 @@ using System.Net;
 using System.Text;
 using System.Xml;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Business;
+using App;
 using Daldevel.Utils;
 
-namespace App
+namespace Daldevel.RemoteDesktopManager.Business
 {
 	/// <summary>
 	/// Base of the data entry types (accounts, cards, notes ...): the fields a type shows, and their export to
