@@ -137,6 +137,8 @@ namespace Daldevel.RemoteDesktopManager
 		ExternalAppGateway = 203,
 		ExternalAppProxy = 204,
 		ExternalAppSSH = 205,
-		ExternalAppTelnet = 206
+		ExternalAppTelnet = 206,
+		CredentialEntryVault = 207,
+		SessionVault = 208
 	}
 }

@@ -31,6 +31,7 @@ namespace Daldevel.RemoteDesktopManager
 		TeamPass = 23,
 		TeamViewer = 24,
 		TrueKey = 25,
-		ZohoVault = 26
+		ZohoVault = 26,
+		CredentialEntryVault = 27
 	}
 }

@@ -16,6 +16,7 @@ namespace Daldevel.RemoteDesktopManager
 		Tabbed = 8,
 		Unsorted = 9,
 		VMware = 10,
-		XenServer = 11
+		XenServer = 11,
+		VaultFile = 12
 	}
 }

@@ -26,7 +26,7 @@ namespace App
             get { return ConnectionStringHelper.ServerKeys ; }
         }
 
-        public string LocalizedText
+        public string DisplayName
         {
             get { return StringTable.DecodeString(950347); }
         }

@@ -203,7 +203,7 @@ namespace App
 
             List<string> names = new List<string>();
 
-            var providers = dataSource.Providers.ForEach(provider => names.Add(provider.DisplayName));
+            dataSource?.Providers.ForEach(provider => names.Add(provider.DisplayName));
 
             return names.ToArray();
         }
@@ -442,7 +442,7 @@ namespace App
 
         private static string SetConnectionStringValue(string connectionString, string key, string value)
         {
-            if (string.IsNullOrEmpty(connectionString))
+            if (string.IsNullOrEmpty(connectionString) && string.IsNullOrEmpty(value))
                 return string.Empty;
 
             try
