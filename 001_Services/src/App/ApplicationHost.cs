@@ -195,6 +195,34 @@ namespace App
 			}
 
 			/// <summary>
+			/// Reads the shared-passphrase settings of a server's data source: true when the provider's passphrase
+			/// opens their master key; otherwise, with <paramref name="prompt"/>, the passphrase is asked.
+			/// </summary>
+			public static bool ReadServerSettings(ConnectionIdResolver securityProvider, ConnectionContext2 context, SharedPasswordSecurityProviderConfiguration configuration, bool prompt)
+			{
+				SharedPasswordSecurityProvider2 provider = securityProvider as SharedPasswordSecurityProvider2;
+				if (provider == null || configuration == null)
+					return false;
+				if (provider.VerifyMasterkey(configuration, provider.Passphrase, true))
+					return true;
+				return prompt && GetNewPasswordForSecurityProvider(provider, context, configuration, false);
+			}
+
+			/// <summary>
+			/// Reads the legacy shared-passphrase settings of a server's data source: true when the provider's
+			/// passphrase matches their stamp; otherwise, with <paramref name="prompt"/>, the passphrase is asked.
+			/// </summary>
+			public static bool ReadLegacyServerSettings(ConnectionIdResolver securityProvider, ConnectionContext2 context, SharedPasswordSecurityProviderConfigurationLegacy configuration, bool prompt)
+			{
+				SharedPasswordSecurityProvider provider = securityProvider as SharedPasswordSecurityProvider;
+				if (provider == null || configuration == null)
+					return false;
+				if (provider.Passphrase != null && SharedPasswordSecurityProvider.VerifyPassphrase(configuration.PassphraseStamp, provider.Passphrase))
+					return true;
+				return prompt && PromptPassphrase(provider, context, configuration, false);
+			}
+
+			/// <summary>
 			/// Sets up the certificate of a data source: asks the thumbprint of a certificate in the keychain
 			/// and encrypts a new key with it; null when cancelled or not found.
 			/// </summary>

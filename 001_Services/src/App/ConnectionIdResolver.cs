@@ -102,6 +102,16 @@ namespace App
 		}
 
 		/// <summary>
+		/// Reads the settings a server keeps for the provider; a provider that keeps none accepts them.
+		/// Returns false, with <see cref="LastErrorMessage"/> set, when they can't be used.
+		/// </summary>
+		public virtual bool ReadServerSettings(ConnectionContext2 context, string settings)
+		{
+			LastErrorMessage = null;
+			return true;
+		}
+
+		/// <summary>
 		/// Configures the provider for a data source; returns whether the entries must be encrypted again
 		/// (always, as the provider changes).
 		/// </summary>

@@ -37,6 +37,23 @@ namespace App
 			this.StartDateTimeUtc = this.EndDateTimeUtc.Value.AddSeconds(-Math.Max(0, activeTime));
 		}
 
+		/// <summary>
+		/// Initializes a new instance of the <see cref="ConnectionLogEntry"/> class for an administration event
+		/// (a folder, vault, role or user created, changed or deleted).
+		/// </summary>
+		/// <param name="dataSourceId">The data source.</param>
+		/// <param name="logMessage">The kind of event.</param>
+		/// <param name="name">The name of what changed.</param>
+		/// <param name="overrideName">The name logged instead of <paramref name="name"/>, when given.</param>
+		public ConnectionLogEntry(string dataSourceId, ConnectionLogMessage logMessage, string name, string overrideName)
+		{
+			this.DataSourceID = dataSourceId;
+			this.LogMessage = logMessage;
+			this.Name = string.IsNullOrEmpty(overrideName) ? name : overrideName;
+			this.StartDateTime = DateTime.Now;
+			this.StartDateTimeUtc = DateTime.UtcNow;
+		}
+
 		/// <summary>Gets or sets the kind of record.</summary>
 		public ConnectionLogMessage LogMessage { get; set; }
 

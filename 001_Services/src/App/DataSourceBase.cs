@@ -34,7 +34,7 @@ namespace App
 	[XmlInclude(typeof(WebConnectionDataSource))]
 	[XmlInclude(typeof(AddOnConnectionDataSource))]
 	[XmlInclude(typeof(DaldevelOnlineDriveConnectionDataSource))]
-	public abstract class DataSourceBase : IDisposable
+	public abstract class DataSourceBase : IDisposable, ConnectionContext2
 	{
 		#region Constants
 

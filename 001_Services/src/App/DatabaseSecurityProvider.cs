@@ -16,13 +16,24 @@ namespace App
 		public const string Windows = "Windows";
 
 		/// <summary>
+		/// Gets the name of the provider (its key in the data source settings).
+		/// </summary>
+		public static string ProviderName
+		{
+			get
+			{
+				return NONE_PROVIDER_KEY;
+			}
+		}
+
+		/// <summary>
 		/// Gets the name of the provider.
 		/// </summary>
 		public override string Name
 		{
 			get
 			{
-				return NONE_PROVIDER_KEY;
+				return ProviderName;
 			}
 		}
 	}

@@ -6,13 +6,24 @@ namespace App
 	public sealed class LocalSecurityProvider : SecurityProviderBase
 	{
 		/// <summary>
+		/// Gets the name of the provider (its key in the data source settings).
+		/// </summary>
+		public static string ProviderName
+		{
+			get
+			{
+				return "Local";
+			}
+		}
+
+		/// <summary>
 		/// Gets the name of the provider.
 		/// </summary>
 		public override string Name
 		{
 			get
 			{
-				return "Local";
+				return ProviderName;
 			}
 		}
 	}

@@ -355,6 +355,16 @@ namespace App
 		public static string DuplicateAddOnID => "The add-on {0} uses the id {1}, which is already used by another add-on.";
 
 		/// <summary>
+		/// Sign in to the server to review your account.
+		/// </summary>
+		public static string EmailNotificationUrlText => "Sign in to the server to review your account.";
+
+		/// <summary>
+		/// The encryption keys were exported to the file {0}.
+		/// </summary>
+		public static string EncryptionKeyExportedToFileX => "The encryption keys were exported to the file {0}.";
+
+		/// <summary>
 		/// Enterprise and Professional Remote Desktop Manager Online databases are only supported in the {0} edition.
 		/// </summary>
 		public static string EnterpriseAndProRDMODatabasesAreOnlySupportedInTheXEdition =>

@@ -15,7 +15,7 @@ namespace App
 	/// keeps no users: the person using it is its administrator and nothing can be saved; data sources
 	/// that keep users override what they support.
 	/// </summary>
-	public class RepositoryBase
+	public partial class RepositoryBase
 	{
 		#region Fields
 

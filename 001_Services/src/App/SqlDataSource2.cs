@@ -9,6 +9,22 @@ namespace App
 	public abstract partial class SqlDataSource2
 	{
 		/// <summary>
+		/// Gets the name of the table of the users' security (login, password, second factor).
+		/// </summary>
+		public string TableUserSecurity
+		{
+			get { return SQLTablePrefix + "UserSecurity"; }
+		}
+
+		/// <summary>
+		/// Gets the name of the table of the users' profiles.
+		/// </summary>
+		public string TableUserProfile
+		{
+			get { return SQLTablePrefix + "UserProfile"; }
+		}
+
+		/// <summary>
 		/// Latest version of a database that holds no entry yet (same as <see cref="DataSourceBase.EmptyVersion"/>).
 		/// </summary>
 		protected static readonly byte[] SwappedByteArray = new byte[8];

@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 	/// A user of a data source: its account, security and profile.
 	/// </summary>
 	[Serializable]
-	public class UserEntity
+	public class UserEntity : IUserSummary
 	{
 		/// <summary>
 		/// Initializes a new instance of the <see cref="UserEntity"/> class, empty (for the serializers).
@@ -53,6 +53,25 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
 		/// <summary>Gets or sets the identifiers of the groups (or roles) the user belongs to.</summary>
 		public string[] Groups { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether saving the user sends an invitation by e-mail.</summary>
+		[System.Xml.Serialization.XmlIgnore]
+		public bool SendEmailInvite { get; set; }
+
+		/// <inheritdoc />
+		string IUserSummary.Name => this.UserSecurity.Name;
+
+		/// <inheritdoc />
+		string IUserSummary.FullName => this.UserAccount.FullName;
+
+		/// <inheritdoc />
+		string IUserSummary.Email => this.UserAccount.Email;
+
+		/// <inheritdoc />
+		bool IUserSummary.IsAdministrator => this.UserSecurity.IsAdministrator;
+
+		/// <inheritdoc />
+		bool IUserSummary.IsEnabled => this.UserSecurity.IsEnabled;
 
 		/// <summary>
 		/// Creates a new user whose account, security and profile share one new identifier.

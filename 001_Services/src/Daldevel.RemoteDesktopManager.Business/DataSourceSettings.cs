@@ -279,6 +279,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public bool ForceApplicationPasswordWindows { get; set; }
 
 		/// <summary>
+		/// Setting "default two factor authentication": the second factor of users who chose none.
+		/// </summary>
+		public TwoFactorAuthenticationType DefaultTwoFactorAuthentication { get; set; }
+
+		/// <summary>
 		/// Setting "force data source two factor".
 		/// </summary>
 		public bool ForceDataSourceTwoFactor { get; set; }

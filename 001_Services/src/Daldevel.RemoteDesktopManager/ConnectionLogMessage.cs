@@ -87,6 +87,42 @@ namespace Daldevel.RemoteDesktopManager
 		SendShutdownSignal = 26,
 
 		/// <summary>Server application settings change.</summary>
-		ServerApplicationSettingsChange = 27
+		ServerApplicationSettingsChange = 27,
+
+		/// <summary>Folder created.</summary>
+		FolderCreate = 28,
+
+		/// <summary>Folder modified.</summary>
+		FolderModify = 29,
+
+		/// <summary>Folder deleted.</summary>
+		FolderDelete = 30,
+
+		/// <summary>Vault created.</summary>
+		VaultCreate = 31,
+
+		/// <summary>Vault modified.</summary>
+		VaultModify = 32,
+
+		/// <summary>Vault opened.</summary>
+		VaultOpenSession = 33,
+
+		/// <summary>Role created.</summary>
+		RoleCreate = 34,
+
+		/// <summary>Role modified.</summary>
+		RoleModify = 35,
+
+		/// <summary>Role deleted.</summary>
+		RoleDelete = 36,
+
+		/// <summary>User connection successful.</summary>
+		UserConnectionSuccessful = 37,
+
+		/// <summary>User connection failed.</summary>
+		UserConnectionFailed = 38,
+
+		/// <summary>Password recovery set.</summary>
+		PasswordRecoverySet = 39
 	}
 }

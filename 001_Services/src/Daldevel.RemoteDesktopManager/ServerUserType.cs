@@ -42,6 +42,15 @@ namespace Daldevel.RemoteDesktopManager
 		User = 10,
 
 		/// <summary>Web pending device activation user.</summary>
-		WebPendingDeviceActivationUser = 11
+		WebPendingDeviceActivationUser = 11,
+
+		/// <summary>Account of the server's machine.</summary>
+		Local = 12,
+
+		/// <summary>Account kept only in the server's database.</summary>
+		DatabaseOnly = 13,
+
+		/// <summary>Azure AD account.</summary>
+		AzureAD = 14
 	}
 }

@@ -213,6 +213,24 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
+		/// <summary>Adds a record to the connection log.</summary>
+		public void AddConnectionLog(ConnectionLogEntry entry)
+		{
+			WriteLog(entry);
+		}
+
+		/// <summary>Adds a message to the server log.</summary>
+		public void AddLogMessage(LogMessage message)
+		{
+			WriteLog(message);
+		}
+
+		/// <summary>Gets the messages of the server log that match a filter.</summary>
+		public LogMessageEntity[] GetServerLogMessages(LogServerFilter filter)
+		{
+			return GetLogMessages(filter);
+		}
+
 		/// <summary>Writes a log record.</summary>
 		protected virtual void WriteLog(ConnectionLogEntry entry)
 		{

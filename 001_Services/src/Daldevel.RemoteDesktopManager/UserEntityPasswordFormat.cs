@@ -18,6 +18,9 @@ namespace Daldevel.RemoteDesktopManager
 		BlowFish = 2,
 
 		/// <summary>PBKDF2 derived key.</summary>
-		Pbkdf2 = 3
+		Pbkdf2 = 3,
+
+		/// <summary>Not hashed: the server hashes it.</summary>
+		Clear = 4
 	}
 }

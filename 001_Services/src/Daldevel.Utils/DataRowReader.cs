@@ -57,6 +57,24 @@ namespace Daldevel.Utils
         }
 
         /// <summary>
+        /// A date column (date or text), null when missing or not a date.
+        /// </summary>
+        public static DateTime? GetDateTime(DataRow row, string column)
+        {
+            object value = GetValue(row, column);
+            if (value == null || value is DateTime)
+            {
+                return (DateTime?)value;
+            }
+            DateTime date;
+            if (DateTime.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+            {
+                return date;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// A GUID column, <see cref="Guid.Empty"/> when missing.
         /// </summary>
         public static Guid GetGuid(DataRow row, string column)
