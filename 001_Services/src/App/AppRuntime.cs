@@ -2,10 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security;
+using System.Security.Cryptography;
 using System.Threading;
 using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.Utils;
+using Newtonsoft.Json;
 
 namespace App
 {
@@ -29,6 +34,10 @@ namespace App
 		private static string offlineUserKey;
 		private static bool isSyncingChanges;
 		private static Timer monitor;
+		private static readonly List<AuditAction> pendingLogs = new List<AuditAction>();
+		private static OfflineSecurity offlineSecurity = OfflineSecurity.ReadWrite;
+		private static string offlinePassword;
+		private static string offlineFolder;
 
 		/// <summary>Raised when a data source was updated.</summary>
 		public static event SettingsChangedHandler DataSourceUpdated;
@@ -271,7 +280,7 @@ namespace App
 		/// <summary>Path of the offline cache file of a data source.</summary>
 		public static string GetCacheFilePath(DataSourceBase dataSource)
 		{
-			string folder = Path.Combine(AppDirectories.CachesDirectory, "Offline");
+			string folder = offlineFolder ?? Path.Combine(AppDirectories.CachesDirectory, "Offline");
 			return Path.Combine(folder, KeyOf(dataSource) + ".xml");
 		}
 
@@ -281,16 +290,28 @@ namespace App
 			return dataSource != null && File.Exists(GetCacheFilePath(dataSource));
 		}
 
-		/// <summary>Loads the entries of a data source's offline cache.</summary>
+		/// <summary>
+		/// Loads the entries of a data source's offline cache, decrypted with the offline password; throws
+		/// <see cref="CryptographicException"/> when the password is wrong.
+		/// </summary>
 		public static IEnumerable<Connection> LoadCachedConnections(DataSourceBase dataSource)
+		{
+			return ReadCache(dataSource, CacheKey);
+		}
+
+		/// <summary>The key of the offline cache: the offline password, else the offline user's key.</summary>
+		private static string CacheKey => string.IsNullOrEmpty(offlinePassword) ? OfflineUserKey : offlinePassword;
+
+		private static Connection[] ReadCache(DataSourceBase dataSource, string key)
 		{
 			string path = GetCacheFilePath(dataSource);
 			if (!File.Exists(path))
 				return new Connection[0];
 			lock (stateLock)
 			{
-				using (FileStream stream = File.OpenRead(path))
-					return (Connection[])new XmlSerializer(typeof(Connection[])).Deserialize(stream);
+				string xml = StringCipher.Decrypt(File.ReadAllText(path), key, OfflineUserKey);
+				using (StringReader reader = new StringReader(xml))
+					return (Connection[])new XmlSerializer(typeof(Connection[])).Deserialize(reader);
 			}
 		}
 
@@ -300,8 +321,11 @@ namespace App
 			lock (stateLock)
 			{
 				Directory.CreateDirectory(Path.GetDirectoryName(path));
-				using (FileStream stream = File.Create(path))
-					new XmlSerializer(typeof(Connection[])).Serialize(stream, connections.ToArray());
+				using (StringWriter writer = new StringWriter())
+				{
+					new XmlSerializer(typeof(Connection[])).Serialize(writer, connections.ToArray());
+					File.WriteAllText(path, StringCipher.Encrypt(writer.ToString(), CacheKey, OfflineUserKey));
+				}
 				dirtyCaches.Remove(KeyOf(dataSource));
 			}
 		}
@@ -514,6 +538,299 @@ namespace App
 		{
 			lock (stateLock)
 				return cachedPasswords.ContainsKey(userKey ?? string.Empty);
+		}
+
+		#endregion
+
+		#region Offline mode service
+
+		/// <summary>Whether the current data source may go offline (the policy and the offline security allow it).</summary>
+		public static bool IsOfflineAllowed => offlineSecurity != OfflineSecurity.Disabled && HasOfflineMode(ConnectionService2.CurrentDataSource, OfflineMode.Offline);
+
+		/// <summary>Whether the current data source is online.</summary>
+		public static bool IsOnline => !IsOffline;
+
+		/// <summary>Whether changes made offline are kept and sent back to the data source.</summary>
+		public static bool IsSyncEnabled => offlineSecurity == OfflineSecurity.ReadWrite && CanEditOffline;
+
+		/// <summary>Whether the offline cache is read-only.</summary>
+		public static bool IsReadOnly => offlineSecurity != OfflineSecurity.ReadWrite || IsRestricted;
+
+		/// <summary>The offline mode of the current data source.</summary>
+		public static OfflineMode Mode => GetOfflineMode(ConnectionService2.CurrentDataSource);
+
+		/// <summary>The password of the offline cache (null when the offline user's key is used).</summary>
+		public static SecureString Password => string.IsNullOrEmpty(offlinePassword) ? null : offlinePassword.ToSecureString();
+
+		/// <summary>Sets the current data source offline when the mode asks it and it can; true when it is offline.</summary>
+		public static bool EnterOfflineMode(OfflineMode mode)
+		{
+			if (mode == OfflineMode.Online || mode == OfflineMode.Disabled || !IsOfflineAllowed)
+				return false;
+			return TrySwitchToOffline();
+		}
+
+		/// <summary>
+		/// Sets what the offline cache may hold and its password. With <paramref name="save"/>, the cache of the
+		/// current data source is written again with the new password (deleted when the cache is disabled).
+		/// </summary>
+		public static void ApplyOfflineSecurity(OfflineSecurity security, string password, bool save)
+		{
+			string oldKey = CacheKey;
+			lock (stateLock)
+			{
+				offlineSecurity = security;
+				offlinePassword = password;
+			}
+			DataSourceBase dataSource = ConnectionService2.CurrentDataSource;
+			if (!save || !HasOfflineCache(dataSource))
+				return;
+			if (security == OfflineSecurity.Disabled)
+				File.Delete(GetCacheFilePath(dataSource));
+			else
+				WriteCache(dataSource, ReadCache(dataSource, oldKey));
+		}
+
+		/// <summary>Sets every data source back online and forgets the changes and logs kept offline.</summary>
+		public static void ClearOfflineState()
+		{
+			List<string> keys;
+			lock (stateLock)
+				keys = offlineSources.ToList();
+			foreach (DataSourceBase dataSource in DataSourceManager.DataSources ?? new DataSourceBase[0])
+				if (keys.Contains(KeyOf(dataSource)))
+					SetOfflineMode(dataSource, false);
+			lock (stateLock)
+				offlineSources.Clear();
+			ResetSyncState();
+		}
+
+		/// <summary>
+		/// Opens the offline cache of a data source and sets it offline. False, with a message, when it has no
+		/// cache or the offline password is wrong.
+		/// </summary>
+		public static bool TryOpenOfflineItem(DataSourceBase item, Action<string> onMessage)
+		{
+			if (!HasOfflineCache(item))
+			{
+				onMessage?.Invoke(string.Format("{0} has no offline cache.", GetItemDisplayName(item)));
+				return false;
+			}
+			try
+			{
+				LoadCachedConnections(item);
+			}
+			catch (CryptographicException)
+			{
+				onMessage?.Invoke(string.Format("The offline cache of {0} can't be opened: the password is wrong.", GetItemDisplayName(item)));
+				return false;
+			}
+			GoOffline(item, item == ConnectionService2.CurrentDataSource);
+			return true;
+		}
+
+		/// <summary>Writes the offline cache of a data source from its entries (nothing when the cache is disabled).</summary>
+		public static void RegisterOfflineItem(DataSourceBase item)
+		{
+			if (item == null || offlineSecurity == OfflineSecurity.Disabled)
+				return;
+			WriteCache(item, item.GetConnections() ?? new Connection[0]);
+		}
+
+		/// <summary>The file name of a data source's offline cache.</summary>
+		public static string GetOfflineItemName(DataSourceBase item)
+		{
+			return Path.GetFileName(GetCacheFilePath(item));
+		}
+
+		/// <summary>Whether a data source can go offline.</summary>
+		public static bool IsOfflineItemAvailable(DataSourceBase item)
+		{
+			return offlineSecurity != OfflineSecurity.Disabled && CanGoOffline(item);
+		}
+
+		/// <summary>Whether a data source has an offline cache.</summary>
+		public static bool IsItemCached(DataSourceBase item)
+		{
+			return HasOfflineCache(item);
+		}
+
+		/// <summary>Sets the credentials of an entry; it is kept in the offline cache and sent when back online.</summary>
+		public static void SetConnectionCredentials(Connection connection, string userName, string password)
+		{
+			if (connection == null)
+				return;
+			connection.UserName = userName;
+			connection.SetPassword(password);
+			DataSourceBase dataSource = ConnectionService2.CurrentDataSource;
+			if (RequiresConnection(dataSource))
+				KeepInCache(connection, dataSource);
+			else
+				MarkModified(connection, dataSource);
+		}
+
+		/// <summary>Writes the update of a connection log record, or keeps it while offline.</summary>
+		public static void ConfigureOfflineOptions(AuditAction action)
+		{
+			LogOrQueue(action);
+		}
+
+		/// <summary>Writes the result of a session, or keeps it while offline.</summary>
+		public static void ApplyConnectionOptions(ConnectionResultEntry options)
+		{
+			LogOrQueue(options);
+		}
+
+		/// <summary>Writes a detail request of an entry, or keeps it while offline.</summary>
+		public static void QueueOfflineData(ConnectionDetailLogRequest data)
+		{
+			LogOrQueue(data);
+		}
+
+		/// <summary>Writes a log request of an entry, or keeps it while offline.</summary>
+		public static void AddSyncItem(ConnectionLogRequest syncItem)
+		{
+			LogOrQueue(syncItem);
+		}
+
+		/// <summary>Writes the end of a session, or keeps it while offline.</summary>
+		public static void ApplySyncOptions(ConnectionEndEvent syncOptions)
+		{
+			LogOrQueue(syncOptions);
+		}
+
+		private static void LogOrQueue(AuditAction entry)
+		{
+			if (entry == null)
+				return;
+			if (RequiresConnection(ConnectionService2.CurrentDataSource))
+			{
+				WriteLog(ConnectionService2.CurrentDataSource, entry);
+				return;
+			}
+			lock (stateLock)
+				pendingLogs.Add(entry);
+		}
+
+		private static void WriteLog(DataSourceBase dataSource, AuditAction entry)
+		{
+			SqlConnectionLogProvider log = dataSource == null ? null : dataSource.Log;
+			if (log != null && log.CanSaveLogs)
+				log.UpdateConnectionLog(entry);
+			else
+				Logger.LogConnectionEntry(entry, false);
+		}
+
+		/// <summary>Calls back when a data source goes offline or online.</summary>
+		public static void RegisterCallback(OfflineCallback callback)
+		{
+			if (callback != null)
+				SessionChanged += dataSource => callback(dataSource, !RequiresConnection(dataSource));
+		}
+
+		/// <summary>The offline status of a data source.</summary>
+		public static OfflineStatus GetOfflineStatus(DataSourceBase item)
+		{
+			if (!RequiresConnection(item))
+			{
+				lock (stateLock)
+					return dirtyCaches.Contains(KeyOf(item)) ? OfflineStatus.Modified : OfflineStatus.Offline;
+			}
+			return HasOfflineCache(item) ? OfflineStatus.Cached : OfflineStatus.NotCached;
+		}
+
+		private static string RepositoriesPath(DataSourceBase dataSource)
+		{
+			return Path.ChangeExtension(GetCacheFilePath(dataSource), ".repositories");
+		}
+
+		/// <summary>The repositories of the current data source kept for offline use.</summary>
+		public static RepositoryEntity[] GetRepositoryEntries()
+		{
+			string path = RepositoriesPath(ConnectionService2.CurrentDataSource);
+			if (!File.Exists(path))
+				return new RepositoryEntity[0];
+			lock (stateLock)
+				return JsonConvert.DeserializeObject<RepositoryEntity[]>(StringCipher.Decrypt(File.ReadAllText(path), CacheKey, OfflineUserKey));
+		}
+
+		/// <summary>Keeps the repositories of the current data source allowed offline, encrypted beside its cache.</summary>
+		public static void ImportRepositoryEntries(RepositoryEntity[] entries)
+		{
+			string path = RepositoriesPath(ConnectionService2.CurrentDataSource);
+			RepositoryEntity[] kept = (entries ?? new RepositoryEntity[0]).Where(r => r != null && r.IsAllowedOffline).ToArray();
+			lock (stateLock)
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(path));
+				File.WriteAllText(path, StringCipher.Encrypt(JsonConvert.SerializeObject(kept), CacheKey, OfflineUserKey));
+			}
+		}
+
+		/// <summary>Sets a data source offline or online.</summary>
+		public static void MarkItemOffline(DataSourceBase item, bool offline)
+		{
+			SetOfflineMode(item, offline);
+		}
+
+		/// <summary>Whether entries or logs changed offline wait for the current data source.</summary>
+		public static bool HasPendingChanges()
+		{
+			lock (stateLock)
+				return pendingLogs.Count > 0 || dirtyCaches.Contains(KeyOf(ConnectionService2.CurrentDataSource));
+		}
+
+		/// <summary>Sends the entries and logs changed offline to the current data source, once it is online.</summary>
+		public static void FlushPendingChanges()
+		{
+			DataSourceBase dataSource = ConnectionService2.CurrentDataSource;
+			if (dataSource == null || !RequiresConnection(dataSource))
+				return;
+			SyncChanges(dataSource);
+			AuditAction[] logs;
+			lock (stateLock)
+			{
+				logs = pendingLogs.ToArray();
+				pendingLogs.Clear();
+			}
+			foreach (AuditAction log in logs)
+				WriteLog(dataSource, log);
+		}
+
+		/// <summary>Forgets the entries and logs changed offline.</summary>
+		public static void ResetSyncState()
+		{
+			lock (stateLock)
+			{
+				pendingLogs.Clear();
+				dirtyCaches.Clear();
+			}
+			isSyncingChanges = false;
+		}
+
+		/// <summary>The name of a data source, with "(offline)" when it is offline.</summary>
+		public static string GetItemDisplayName(DataSourceBase item)
+		{
+			if (item == null)
+				return string.Empty;
+			return RequiresConnection(item) ? item.Name : item.Name + " (offline)";
+		}
+
+		/// <summary>The size in bytes of a data source's offline cache.</summary>
+		public static long GetItemSize(DataSourceBase item)
+		{
+			return HasOfflineCache(item) ? new FileInfo(GetCacheFilePath(item)).Length : 0;
+		}
+
+		/// <summary>Whether a data source's offline cache is missing or older than its storage.</summary>
+		public static bool IsItemStale(DataSourceBase item)
+		{
+			return !HasOfflineCache(item) || item.IsCacheStale();
+		}
+
+		/// <summary>Sets the folder of the offline caches (null: the default one).</summary>
+		public static void SetOfflineFolder(string folder)
+		{
+			offlineFolder = string.IsNullOrEmpty(folder) ? null : folder;
 		}
 
 		#endregion

@@ -178,6 +178,21 @@ namespace App
 		public string PrivateVaultFileName { get; set; }
 
 		/// <summary>
+		/// Whether the private vault asks for its master key password.
+		/// </summary>
+		public bool PrivateVaultPromptForMasterKeyPassword { get; set; }
+
+		/// <summary>
+		/// How the private vault behaves when it can't reach its storage.
+		/// </summary>
+		public OfflineMode PrivateVaultConnectionMode { get; set; }
+
+		/// <summary>
+		/// Id of the data source keeping the user's personal (private vault) entries.
+		/// </summary>
+		public Guid PersonalDataSourceID { get; set; }
+
+		/// <summary>
 		/// Where the sessions are cached.
 		/// </summary>
 		public SessionCachingType CachingType { get; set; }

@@ -40,6 +40,16 @@ namespace App
 		public bool PromptForMasterKeyPassword { get; set; }
 
 		/// <summary>
+		/// How the data source behaves when it can't reach its storage (its offline mode).
+		/// </summary>
+		[XmlIgnore]
+		public OfflineMode ConnectionMode
+		{
+			get { return OfflineMode; }
+			set { OfflineMode = value; }
+		}
+
+		/// <summary>
 		/// Compresses the document.
 		/// </summary>
 		public bool CompressContent { get; set; }

@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 	/// </summary>
 	[Serializable]
 	[XmlRoot("Connection")]
-	public class Connection : BaseConnection, IDisposable
+	public class Connection : BaseConnection, IDisposable, IConnectionEntry
 	{
 		#region Constants
 

@@ -18,6 +18,7 @@ namespace Daldevel.RemoteDesktopManager
 		RestrictedOffline = 10,
 		SupportSessionCaching = 11,
 		UseMyLocalCache = 12,
-		WorkOffline = 13
+		WorkOffline = 13,
+		On = 14
 	}
 }

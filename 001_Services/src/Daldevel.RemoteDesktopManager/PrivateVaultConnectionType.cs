@@ -8,6 +8,8 @@ namespace Daldevel.RemoteDesktopManager
 		Cloud = 0,
 		File = 1,
 		GoogleDrive = 2,
-		OneDrive = 3
+		OneDrive = 3,
+		Local = 4,
+		Remote = 5
 	}
 }

@@ -60,7 +60,7 @@ namespace App
             }
         }
 
-        public string Platform
+        public string DisplayName
         {
             get
             {
