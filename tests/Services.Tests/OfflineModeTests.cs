@@ -71,6 +71,29 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void ChangesMadeOfflineWaitAndAreSentWhenBackOnline()
+		{
+			IOfflineModeService offline = new OfflineModeService();
+			var dataSource = NewDataSource("pending");
+			ConnectionService2.CurrentDataSource = dataSource;
+			offline.RegisterOfflineItem(dataSource);
+			Assert.True(offline.TryOpenOfflineItem(dataSource));
+			Connection web = ConnectionService2.AllConnections.Single(c => c.Name == "web01");
+
+			offline.SetConnectionCredentials(web, "operator", "secret");
+			offline.FlushPendingChanges();
+
+			Assert.True(offline.HasPendingChanges());
+			Assert.Equal(OfflineStatus.Modified, offline.GetOfflineStatus(dataSource));
+			Assert.Null(dataSource.GetConnections().Single(c => c.Name == "web01").UserName);
+
+			AppRuntime.KeepAliveGoOnline();
+
+			Assert.False(offline.HasPendingChanges());
+			Assert.Equal("operator", dataSource.GetConnections().Single(c => c.Name == "web01").UserName);
+		}
+
+		[Fact]
 		public void ADataSourceWithoutCacheDoesNotOpenOffline()
 		{
 			IOfflineModeService offline = new OfflineModeService();

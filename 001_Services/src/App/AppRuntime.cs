@@ -205,14 +205,14 @@ namespace App
 			return true;
 		}
 
-		/// <summary>Sets the current data source back online and sends the offline changes.</summary>
+		/// <summary>Sets the current data source back online and sends the entries and logs changed offline.</summary>
 		public static void KeepAliveGoOnline()
 		{
 			DataSourceBase dataSource = ConnectionService2.CurrentDataSource;
 			if (dataSource == null || RequiresConnection(dataSource))
 				return;
 			SetOfflineMode(dataSource, false);
-			SyncChanges(dataSource);
+			FlushPendingChanges();
 		}
 
 		/// <summary>Clears the state kept for a data source; with <paramref name="offline"/> it stays offline.</summary>
