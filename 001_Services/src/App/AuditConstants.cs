@@ -439,5 +439,124 @@ namespace App
 
 			return includeRelatedTypes || !IsRoot(connection, true);
 		}
+
+		/// <summary>
+		/// Id of the browser extension, under which its reads of the entries are told apart.
+		/// </summary>
+		public static readonly Guid BrowserId = new Guid("5d0ba1e4-3f6c-4c57-9a0e-8b2d6a41c7f3");
+
+		/// <summary>
+		/// Gets what the browser extension is told of an entry the user may see.
+		/// </summary>
+		/// <param name="connection">The entry.</param>
+		/// <returns>The entry's id, name, folder, address, user name and browser; null when the user may not see it.</returns>
+		public static BrowserExtensionMetaData GetMetaData(Connection connection)
+		{
+			if (connection == null || !RightsService.CanView(connection, false))
+			{
+				return null;
+			}
+
+			return new BrowserExtensionMetaData
+			{
+				ConnectionID = connection.ID,
+				Name = connection.Name,
+				Group = connection.Group,
+				Url = GetBrowserUrl(connection),
+				UserName = ConnectionHandlerRegistry.GetUserName(connection, true),
+				BrowserName = GetBrowserName(connection)
+			};
+		}
+
+		/// <summary>
+		/// Gets the address an entry opens in the browser (its url, else its host), variables resolved.
+		/// </summary>
+		/// <param name="connection">The entry.</param>
+		/// <returns>The address; null without entry or address.</returns>
+		public static string GetBrowserUrl(Connection connection)
+		{
+			if (connection == null || string.IsNullOrEmpty(connection.WebBrowserUrl))
+			{
+				return null;
+			}
+
+			return PathNormalizer.ResolveVariables(connection.WebBrowserUrl, connection, 0, true);
+		}
+
+		/// <summary>
+		/// Gets the name of the browser an entry opens in: its own, else the one of the options.
+		/// </summary>
+		/// <param name="connection">The entry.</param>
+		/// <returns>The name of the browser; null without entry.</returns>
+		public static string GetBrowserName(Connection connection)
+		{
+			if (connection == null)
+			{
+				return null;
+			}
+
+			var application = connection.WebBrowserApplication;
+			if (application == WebBrowserApplication.Default && OptionManager.CurrentOption != null)
+			{
+				application = OptionManager.CurrentOption.DefaultWebBrowserApplication;
+			}
+
+			return application.ToString();
+		}
+
+		/// <summary>Gets whether the user may open an entry; tells the user when not, unless silent.</summary>
+		public static bool CanOpen(Connection connection, bool silent)
+		{
+			return Allowed(connection != null && RightsService.CanOpen(connection), silent);
+		}
+
+		/// <summary>Gets whether the user may edit an entry; tells the user when not, unless silent.</summary>
+		public static bool CanEdit(Connection connection, bool silent)
+		{
+			return Allowed(connection != null && RightsService.CanView(connection, false) && RightsService.CanEdit(connection), silent);
+		}
+
+		/// <summary>Gets whether the user may delete an entry; tells the user when not, unless silent.</summary>
+		public static bool CanDelete(Connection connection, bool silent)
+		{
+			return Allowed(RightsService.CanDelete(connection, false), silent);
+		}
+
+		/// <summary>
+		/// Gets whether the user may copy an entry: to the clipboard when the user may see it, as a new entry
+		/// when the user may also add entries.
+		/// </summary>
+		public static bool CanCopy(Connection connection, bool forClipboard)
+		{
+			return forClipboard ? RightsService.CanView(connection, false) : connection != null && RightsService.CanCopy(connection, false);
+		}
+
+		/// <summary>Gets whether the user may share an entry (hand a copy of it); tells the user when not, unless silent.</summary>
+		public static bool CanShare(Connection connection, bool silent)
+		{
+			return Allowed(connection != null && RightsService.CanCopy(connection, false), silent);
+		}
+
+		/// <summary>Gets whether the user may run an entry; tells the user when not, unless silent.</summary>
+		public static bool CanRun(Connection connection, bool silent)
+		{
+			return Allowed(RightsService.CanRun(connection, false), silent);
+		}
+
+		/// <summary>Gets whether the user may synchronize an entry (which rewrites it); tells the user when not, unless silent.</summary>
+		public static bool CanSync(Connection connection, bool silent)
+		{
+			return CanEdit(connection, silent);
+		}
+
+		private static bool Allowed(bool allowed, bool silent)
+		{
+			if (!allowed && !silent)
+			{
+				global::AppHost.Dialogs.ShowWarning(Messages.AccessDenied, true);
+			}
+
+			return allowed;
+		}
 	}
 }

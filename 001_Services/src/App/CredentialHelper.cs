@@ -79,6 +79,12 @@ namespace App
 			get { return new List<CredentialItem>(items); }
 		}
 
+		/// <summary>Gets every kind of credential.</summary>
+		public static CredentialItem[] Resolvers
+		{
+			get { return items.ToArray(); }
+		}
+
 		#endregion
 
 		#region Methods / Kinds
@@ -263,6 +269,287 @@ namespace App
 				return null;
 			}
 			return source;
+		}
+
+		#endregion
+
+		#region Methods / Linked credentials
+
+		/// <summary>Finds the descriptor of a kind of credential and sub type (null when unknown).</summary>
+		public static CredentialItem ResolveCredentialByType(CredentialResolverConnectionType type, string subType)
+		{
+			return FindHandler(type, subType);
+		}
+
+		/// <summary>Gets the name of a kind of credential and sub type (null when unknown).</summary>
+		public static string GetCredentialValue(CredentialResolverConnectionType type, string subType)
+		{
+			CredentialItem item = FindHandler(type, subType);
+			return item == null ? null : item.Name;
+		}
+
+		/// <summary>
+		/// Finds the descriptor of the credential an entry uses: its own kind for a credential entry, else the
+		/// kind of the credential entry it links to; null when it links to none.
+		/// </summary>
+		public static CredentialItem ResolveCredential(Connection connection)
+		{
+			if (connection == null)
+			{
+				return null;
+			}
+			if (connection.ConnectionType == ConnectionType.Credential)
+			{
+				return FindDescriptor(connection);
+			}
+			Connection source = FindCredentialSource(connection, connection.CredentialConnectionID, connection.CredentialPrivateVaultSearchString);
+			return source != null && source.ConnectionType == ConnectionType.Credential ? FindDescriptor(source) : null;
+		}
+
+		/// <summary>Links an entry to the credential entry it takes its credentials from.</summary>
+		public static void BindConnections(Connection source, Connection target)
+		{
+			if (source == null || target == null || source.ID == target.ID)
+			{
+				return;
+			}
+			target.CredentialConnectionID = source.ID.ToString();
+		}
+
+		/// <summary>
+		/// Gets the folder an entry inherits its credentials from: the nearest folder above it.
+		/// </summary>
+		public static Connection GetParentConnection(Connection connection)
+		{
+			return ConnectionTracker.GetParentConnections(connection, true, false).FirstOrDefault();
+		}
+
+		/// <summary>
+		/// Tells how the credentials of a credential entry (or, without one, those an entry resolves to) match
+		/// a user name and domain; user names and domains are compared without case.
+		/// </summary>
+		public static CredentialMatch MatchCredentials(Connection connection, Connection source, string userName, string domain)
+		{
+			CredentialResolution resolution;
+			if (source != null && source.ConnectionType == ConnectionType.Credential)
+			{
+				resolution = CreateResolution(source.Credentials);
+			}
+			else
+			{
+				resolution = ResolveCredentials(connection, source == null ? connection == null ? null : connection.CredentialConnectionID : source.ID.ToString(), CredentialRepositoryDestination.Default, CredentialResolveMode.Resolve);
+			}
+			if (resolution == null || string.IsNullOrEmpty(userName) || !string.Equals(resolution.UserName, userName, StringComparison.OrdinalIgnoreCase))
+			{
+				return CredentialMatch.None;
+			}
+			return string.Equals(resolution.Domain ?? string.Empty, domain ?? string.Empty, StringComparison.OrdinalIgnoreCase) ? CredentialMatch.UserNameAndDomain : CredentialMatch.UserName;
+		}
+
+		/// <summary>
+		/// Gets the credentials an entry uses for a destination: those of the credential entry the destination
+		/// links to (looked for in the data source named, else the current one), else the entry's own.
+		/// </summary>
+		public static Daldevel.RemoteDesktopManager.AddOn.CredentialInfo GetCredentialInfo(Connection connection, string dataSourceName, CredentialRepositoryDestination destination, CredentialResolveMode mode)
+		{
+			Daldevel.RemoteDesktopManager.AddOn.CredentialInfo info = new Daldevel.RemoteDesktopManager.AddOn.CredentialInfo();
+			if (connection == null || mode == CredentialResolveMode.None)
+			{
+				return info;
+			}
+			string id = GetCredentialLink(connection, destination);
+			Connection source = FindLinkedEntry(connection, dataSourceName, id);
+			if (source != null)
+			{
+				CredentialResolution resolution = source.ConnectionType == ConnectionType.Credential ? CreateResolution(source.Credentials) : null;
+				info.UserName = resolution == null ? ConnectionHandlerRegistry.GetUserName(source, true) : resolution.UserName;
+				info.Domain = resolution == null ? ConnectionHandlerRegistry.GetDomain(source, true) : resolution.Domain;
+				info.Password = resolution == null ? ConnectionHandlerRegistry.GetPassword(source, true) : resolution.ResolvedPassword;
+				info.CredentialConnectionID = source.ID.ToString();
+				return info;
+			}
+			string[] own = GetOwnCredentials(connection, destination);
+			info.UserName = own[0];
+			info.Domain = own[1];
+			info.Password = own[2];
+			return info;
+		}
+
+		/// <summary>
+		/// Keeps the credentials an entry holds for a destination in a credential entry of the data source named
+		/// (else the current one), and links the destination to it: a new credential entry in the entry's folder,
+		/// or, with <see cref="CredentialResolveMode.UsePreviousCanCreate"/>, the one already linked.
+		/// </summary>
+		public static void StoreCredential(Connection connection, string dataSourceName, CredentialRepositoryDestination destination, string credentialName, CredentialResolveMode mode)
+		{
+			DataSourceBase dataSource = FindDataSource(dataSourceName);
+			if (connection == null || dataSource == null || mode == CredentialResolveMode.None)
+			{
+				return;
+			}
+			string name = string.IsNullOrEmpty(credentialName) ? connection.Name : credentialName;
+			if (!IsValidCredentialName(name, false))
+			{
+				return;
+			}
+			Connection credential = mode == CredentialResolveMode.UsePreviousCanCreate ? FindLinkedEntry(connection, dataSourceName, GetCredentialLink(connection, destination)) : null;
+			if (credential == null || credential.ConnectionType != ConnectionType.Credential)
+			{
+				credential = new Connection { ConnectionType = ConnectionType.Credential, Group = connection.Group };
+			}
+			string[] own = GetOwnCredentials(connection, destination);
+			credential.Name = name;
+			credential.Credentials.CredentialType = CredentialResolverConnectionType.Default;
+			credential.Credentials.UserName = own[0];
+			credential.Credentials.Domain = own[1];
+			credential.Credentials.Password = own[2];
+			if (dataSource.SaveConnection(credential) == null)
+			{
+				return;
+			}
+			SetCredentialLink(connection, destination, credential.ID.ToString());
+			dataSource.SaveConnection(connection);
+		}
+
+		/// <summary>
+		/// Unlinks a destination of an entry from its credential entry and saves the entry in the data source
+		/// named (else the current one); the credential entry stays, other entries may use it.
+		/// </summary>
+		public static void RemoveCredential(Connection connection, string dataSourceName, CredentialRepositoryDestination destination)
+		{
+			if (connection == null || string.IsNullOrEmpty(GetCredentialLink(connection, destination)))
+			{
+				return;
+			}
+			SetCredentialLink(connection, destination, null);
+			DataSourceBase dataSource = FindDataSource(dataSourceName);
+			if (dataSource != null)
+			{
+				dataSource.SaveConnection(connection);
+			}
+		}
+
+		/// <summary>
+		/// Resolves the credentials of the first entry for a destination, else those of the second (the entry
+		/// it stands for, such as its host); null when neither resolves to a user name or password.
+		/// </summary>
+		public static CredentialResolution ResolveCredentialPair(Connection first, Connection second, CredentialRepositoryDestination destination, CredentialResolveMode mode)
+		{
+			foreach (Connection connection in new[] { first, second })
+			{
+				if (connection == null)
+				{
+					continue;
+				}
+				CredentialResolution resolution = ResolveCredentials(connection, GetCredentialLink(connection, destination), destination, mode);
+				if (resolution != null && (!string.IsNullOrEmpty(resolution.UserName) || !string.IsNullOrEmpty(resolution.ResolvedPassword)))
+				{
+					return resolution;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Gets whether a name can be given to a credential entry: not blank, no folder separator, no control
+		/// character; an empty name only when allowed.
+		/// </summary>
+		public static bool IsValidCredentialName(string name, bool allowEmpty)
+		{
+			if (string.IsNullOrEmpty(name))
+			{
+				return allowEmpty;
+			}
+			return name.Trim().Length > 0 && name.IndexOf('\\') < 0 && !name.Any(char.IsControl);
+		}
+
+		private static DataSourceBase FindDataSource(string dataSourceName)
+		{
+			if (string.IsNullOrEmpty(dataSourceName))
+			{
+				return ConnectionService2.CurrentDataSource;
+			}
+			return (ConnectionService2.DataSources ?? new DataSourceBase[0]).FirstOrDefault(d => d != null && string.Equals(d.Name, dataSourceName, StringComparison.OrdinalIgnoreCase));
+		}
+
+		private static Connection FindLinkedEntry(Connection connection, string dataSourceName, string id)
+		{
+			Guid key;
+			if (string.IsNullOrEmpty(id) || !Guid.TryParse(id, out key) || key == Guid.Empty || key == connection.ID)
+			{
+				return null;
+			}
+			DataSourceBase dataSource = string.IsNullOrEmpty(dataSourceName) ? null : FindDataSource(dataSourceName);
+			if (dataSource != null && dataSource != ConnectionService2.CurrentDataSource)
+			{
+				return (dataSource.GetConnections() ?? new Connection[0]).FirstOrDefault(c => c != null && c.ID == key);
+			}
+			return ConnectionService2.FindConnection(key);
+		}
+
+		private static string GetCredentialLink(Connection connection, CredentialRepositoryDestination destination)
+		{
+			switch (destination)
+			{
+				case CredentialRepositoryDestination.VPN:
+					return connection.VPN == null ? null : connection.VPN.VPNCredentialConnectionID;
+				case CredentialRepositoryDestination.RDPGateway:
+				case CredentialRepositoryDestination.Gateway:
+					return connection.RDP == null ? null : connection.RDP.GatewayCredentialConnectionID;
+				case CredentialRepositoryDestination.PuttyProxy:
+					return connection.Putty == null ? null : connection.Putty.ProxyCredentialConnectionID;
+				case CredentialRepositoryDestination.DataEntryUsername:
+					return connection.DataEntry == null ? null : connection.DataEntry.CredentialConnectionID;
+				case CredentialRepositoryDestination.DataEntrySendKey:
+					return connection.DataEntry == null ? null : connection.DataEntry.SendKeyCredentialConnectionID;
+				default:
+					return connection.CredentialConnectionID;
+			}
+		}
+
+		private static void SetCredentialLink(Connection connection, CredentialRepositoryDestination destination, string id)
+		{
+			switch (destination)
+			{
+				case CredentialRepositoryDestination.VPN:
+					connection.VPN.VPNCredentialConnectionID = id;
+					break;
+				case CredentialRepositoryDestination.RDPGateway:
+				case CredentialRepositoryDestination.Gateway:
+					connection.RDP.GatewayCredentialConnectionID = id;
+					break;
+				case CredentialRepositoryDestination.PuttyProxy:
+					connection.Putty.ProxyCredentialConnectionID = id;
+					break;
+				case CredentialRepositoryDestination.DataEntryUsername:
+					connection.DataEntry.CredentialConnectionID = id;
+					break;
+				case CredentialRepositoryDestination.DataEntrySendKey:
+					connection.DataEntry.SendKeyCredentialConnectionID = id;
+					break;
+				default:
+					connection.CredentialConnectionID = id;
+					break;
+			}
+		}
+
+		/// <summary>Gets the user name, domain and password an entry holds itself for a destination.</summary>
+		private static string[] GetOwnCredentials(Connection connection, CredentialRepositoryDestination destination)
+		{
+			switch (destination)
+			{
+				case CredentialRepositoryDestination.RDPGateway:
+				case CredentialRepositoryDestination.Gateway:
+					return new[] { connection.RDP.GatewayUserName, connection.RDP.GatewayDomain, connection.RDP.GatewayPassword };
+				case CredentialRepositoryDestination.PuttyProxy:
+					return new[] { connection.Putty.ProxyUserName, null, connection.Putty.ProxyPassword };
+				default:
+					if (connection.ConnectionType == ConnectionType.Credential && connection.Credentials != null)
+					{
+						return new[] { connection.Credentials.UserName, connection.Credentials.Domain, connection.Credentials.Password };
+					}
+					return new[] { connection.HostUserName, connection.HostDomain, connection.HostPassword };
+			}
 		}
 
 		#endregion

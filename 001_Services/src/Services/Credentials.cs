@@ -6,21 +6,21 @@ namespace App
 {
     public sealed class CredentialResolverProxy : ConnectionTypeFactory<CredentialResolverConnectionType, CredentialItem>, IConnectionTypeSync, IConnectionType, ICredentialResolverList
     {
-        public ApplicationGroup[] Resolvers
+        public ApplicationGroup[] ToolConnections
         {
             get { return CredentialHelper.Resolvers; }
         }
 
         public string DisplayName { get { return StringTable.DecodeString(950160); } }
 
-        CredentialItem[] ConnectionTypeFactory<CredentialResolverConnectionType, CredentialItem>.Resolvers
+        CredentialItem[] ConnectionTypeFactory<CredentialResolverConnectionType, CredentialItem>.Handlers
         {
-            get { return Resolvers; }
+            get { return (CredentialItem[])ToolConnections; }
         }
 
         CredentialItem[] ICredentialResolverList.Resolvers
         {
-            get { return Resolvers; }
+            get { return (CredentialItem[])ToolConnections; }
         }
 
         public void BindConnections(Connection source, Connection target)
@@ -60,7 +60,7 @@ namespace App
 
         public void StoreCredential(Connection connection, string dataSourceName, CredentialRepositoryDestination repositoryDestination, string credentialName = null, CredentialResolveMode resolveMode = CredentialResolveMode.Default)
         {
-            CredentialHelper.StoreCredential(connection, dataSourceName, repositoryDestination, credentialName, CredentialResolveMode.Default);
+            CredentialHelper.StoreCredential(connection, dataSourceName, repositoryDestination, credentialName, resolveMode);
         }
 
         public void RemoveCredential(Connection connection, string dataSourceName, CredentialRepositoryDestination repositoryDestination)
