@@ -57,8 +57,9 @@ namespace Services.Tests
 		{
 			Connection credential = Credential("admin account", "admin", "corp", "s3cret");
 			var rdp = new Connection { Name = "rdp01", ConnectionType = ConnectionType.RDPConfigured, Host = "rdp01.example.com", Group = "Servers" };
+			var folder = new Connection { Name = "Servers", ConnectionType = ConnectionType.Group, Group = "Servers" };
 			Credentials().BindConnections(credential, rdp);
-			Load(credential, rdp);
+			Load(credential, folder, rdp);
 			Connection loaded = ConnectionService2.FindConnection(rdp.ID);
 			var family = ConnectionTypeRegistry.Resolve<ConnectionTypeFactory<CredentialResolverConnectionType, CredentialItem>>();
 			var credentials = Assert.IsType<CredentialResolverProxy>(family);
@@ -70,6 +71,7 @@ namespace Services.Tests
 			Assert.Equal(CredentialMatch.UserNameAndDomain, credentials.MatchCredentials(loaded, null, "ADMIN", "Corp"));
 			Assert.Equal(CredentialMatch.UserName, credentials.MatchCredentials(loaded, null, "admin", "other"));
 			Assert.Equal(CredentialMatch.None, credentials.MatchCredentials(loaded, null, "bob", "corp"));
+			Assert.Equal(folder.ID, credentials.GetParentConnection(loaded).ID);
 		}
 
 		[Fact]
@@ -86,23 +88,29 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void StoredCredentialBecomesALinkedCredentialEntryAndRemovingUnlinksIt()
+		public void StoredCredentialBecomesALinkedCredentialEntryAndRemovingUnlinksAndDeletesIt()
 		{
 			var ssh = new Connection { Name = "ssh01", ConnectionType = ConnectionType.SSHShell, Group = "Linux", HostUserName = "ops", HostPassword = "pw" };
-			XmlConnectionDataSource dataSource = Load(ssh);
+			XmlConnectionDataSource current = Load(ssh);
+			string vaultName = "Vault " + Guid.NewGuid().ToString("N");
+			var vault = new XmlConnectionDataSource { Name = vaultName, FileName = Path.Combine(program.Home, vaultName + ".xml") };
+			OptionManager.CurrentOption.DataSourceList.Add(vault);
 			var credentials = Credentials();
 
-			credentials.StoreCredential(ssh, null, CredentialRepositoryDestination.Local, "bad\\name");
+			credentials.StoreCredential(ssh, vaultName, CredentialRepositoryDestination.Local, "bad\\name");
 			Assert.Null(ssh.CredentialConnectionID);
-			credentials.StoreCredential(ssh, null, CredentialRepositoryDestination.Local, "ops account");
+			credentials.StoreCredential(ssh, vaultName, CredentialRepositoryDestination.Local, "ops account");
+			ssh.HostUserName = "ops2";
+			credentials.StoreCredential(ssh, vaultName, CredentialRepositoryDestination.Local, "ops account", CredentialResolveMode.UsePreviousCanCreate);
 
-			Connection[] saved = new XmlConnectionDataSource { FileName = dataSource.FileName }.GetConnections();
-			Connection stored = saved.Single(c => c.ConnectionType == ConnectionType.Credential);
-			Assert.Equal(new[] { "ops account", "ops", "Linux" }, new[] { stored.Name, stored.Credentials.UserName, stored.Group });
-			Assert.Equal(stored.ID.ToString(), saved.Single(c => c.ID == ssh.ID).CredentialConnectionID);
+			Connection stored = Assert.Single(vault.GetConnections());
+			Assert.Equal(new[] { "ops account", "ops2", "Linux" }, new[] { stored.Name, stored.Credentials.UserName, stored.Group });
+			Assert.Equal(stored.ID.ToString(), current.GetConnections().Single(c => c.ID == ssh.ID).CredentialConnectionID);
+			Assert.Equal("ops2", credentials.GetCredentialInfo(ssh, vaultName, CredentialRepositoryDestination.Local).UserName);
 
-			credentials.RemoveCredential(ssh, null, CredentialRepositoryDestination.Local);
-			Assert.Null(new XmlConnectionDataSource { FileName = dataSource.FileName }.GetConnections().Single(c => c.ID == ssh.ID).CredentialConnectionID);
+			credentials.RemoveCredential(ssh, vaultName, CredentialRepositoryDestination.Local);
+			Assert.Null(current.GetConnections().Single(c => c.ID == ssh.ID).CredentialConnectionID);
+			Assert.Empty(vault.GetConnections());
 			Assert.False(credentials.IsValidCredentialName(""));
 			Assert.True(credentials.IsValidCredentialName("", true));
 		}

@@ -377,8 +377,9 @@ namespace App
 
 		/// <summary>
 		/// Keeps the credentials an entry holds for a destination in a credential entry of the data source named
-		/// (else the current one), and links the destination to it: a new credential entry in the entry's folder,
-		/// or, with <see cref="CredentialResolveMode.UsePreviousCanCreate"/>, the one already linked.
+		/// (else the current one), links the destination to it and saves the entry in the current data source:
+		/// a new credential entry in the entry's folder, or, with
+		/// <see cref="CredentialResolveMode.UsePreviousCanCreate"/>, the one already linked.
 		/// </summary>
 		public static void StoreCredential(Connection connection, string dataSourceName, CredentialRepositoryDestination destination, string credentialName, CredentialResolveMode mode)
 		{
@@ -408,24 +409,40 @@ namespace App
 				return;
 			}
 			SetCredentialLink(connection, destination, credential.ID.ToString());
-			dataSource.SaveConnection(connection);
+			if (ConnectionService2.CurrentDataSource != null)
+			{
+				ConnectionService2.CurrentDataSource.SaveConnection(connection);
+			}
 		}
 
 		/// <summary>
-		/// Unlinks a destination of an entry from its credential entry and saves the entry in the data source
-		/// named (else the current one); the credential entry stays, other entries may use it.
+		/// Unlinks a destination of an entry from its credential entry and saves the entry in the current data
+		/// source; the credential entry is deleted from the data source named (else the current one) unless
+		/// another entry of it still uses it.
 		/// </summary>
 		public static void RemoveCredential(Connection connection, string dataSourceName, CredentialRepositoryDestination destination)
 		{
-			if (connection == null || string.IsNullOrEmpty(GetCredentialLink(connection, destination)))
+			string id = connection == null ? null : GetCredentialLink(connection, destination);
+			if (string.IsNullOrEmpty(id))
 			{
 				return;
 			}
+			Connection credential = FindLinkedEntry(connection, dataSourceName, id);
 			SetCredentialLink(connection, destination, null);
-			DataSourceBase dataSource = FindDataSource(dataSourceName);
-			if (dataSource != null)
+			if (ConnectionService2.CurrentDataSource != null)
 			{
-				dataSource.SaveConnection(connection);
+				ConnectionService2.CurrentDataSource.SaveConnection(connection);
+			}
+			DataSourceBase dataSource = FindDataSource(dataSourceName);
+			if (credential == null || dataSource == null || credential.ConnectionType != ConnectionType.Credential)
+			{
+				return;
+			}
+			CredentialRepositoryDestination[] destinations = (CredentialRepositoryDestination[])Enum.GetValues(typeof(CredentialRepositoryDestination));
+			Connection[] entries = dataSource.GetConnections() ?? new Connection[0];
+			if (!entries.Any(c => c != null && c.ID != connection.ID && destinations.Any(d => string.Equals(GetCredentialLink(c, d), id, StringComparison.OrdinalIgnoreCase))))
+			{
+				dataSource.DeleteConnection(credential);
 			}
 		}
 
@@ -479,12 +496,13 @@ namespace App
 			{
 				return null;
 			}
-			DataSourceBase dataSource = string.IsNullOrEmpty(dataSourceName) ? null : FindDataSource(dataSourceName);
-			if (dataSource != null && dataSource != ConnectionService2.CurrentDataSource)
+			DataSourceBase dataSource = FindDataSource(dataSourceName);
+			Connection found = dataSource == null || dataSource == ConnectionService2.CurrentDataSource ? ConnectionService2.FindConnection(key) : null;
+			if (found == null && dataSource != null)
 			{
-				return (dataSource.GetConnections() ?? new Connection[0]).FirstOrDefault(c => c != null && c.ID == key);
+				found = (dataSource.GetConnections() ?? new Connection[0]).FirstOrDefault(c => c != null && c.ID == key);
 			}
-			return ConnectionService2.FindConnection(key);
+			return found;
 		}
 
 		private static string GetCredentialLink(Connection connection, CredentialRepositoryDestination destination)
