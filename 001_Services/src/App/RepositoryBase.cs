@@ -101,13 +101,13 @@ namespace App
 		}
 
 		/// <summary>
-		/// Gets a value indicating whether the repository is in use (attached to a data source that keeps users).
+		/// Gets a value indicating whether the repository is in use (attached to a SQL data source whose tables keep the users).
 		/// </summary>
 		public bool IsActive
 		{
 			get
 			{
-				return this.IsUserSecurityEnabled;
+				return this.SqlParent != null;
 			}
 		}
 
@@ -2980,6 +2980,11 @@ namespace App
 			string sql = "INSERT INTO {0}USERSECURITY (ID, NAME, USERTYPE, ISADMIN, ISENABLED, CANADD, CANDELETE, CANEDIT, PROTECTCUSTOMSECURITY, SVRUSERTYPE, HASACCESSRDM, HASACCESSPVM, HASACCESSWEB, HASACCESSWEBLOGIN, HASACCESSLAUNCHER, DATAMODIFICATION, DATAMODIFIER) "
 				+ "VALUES (@ID, @NAME, @USERTYPE, @ISADMIN, @ISENABLED, @CANADD, @CANDELETE, @CANEDIT, @PROTECTCUSTOMSECURITY, @SVRUSERTYPE, @HASACCESSRDM, @HASACCESSPVM, @HASACCESSWEB, @HASACCESSWEBLOGIN, @HASACCESSLAUNCHER, @DATAMODIFICATION, @DATAMODIFIER)";
 			database.ExecuteCommand(string.Format(sql, database.SQLTablePrefix), transaction, this.CreateSecurityParameters(database, user), -1);
+			if (user is RoleEntity)
+			{
+				// the user queries tell roles (1) from users (0) by the account's type
+				database.ExecuteCommand(string.Format("UPDATE {0}UserInfo SET UserType = 1 WHERE ID = @ID", database.SQLTablePrefix), transaction, new IDbDataParameter[] { database.CreateParameter("ID", database.ToDbValue(user.ID, null)) }, -1);
+			}
 		}
 
 		/// <summary>

@@ -4,6 +4,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using App;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Security;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -383,6 +385,240 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public static void UpdateLastConnectedInformation(Connection connection)
 		{
 			LogMessage(connection, "last connected " + DateTime.Now, false);
+		}
+
+		#endregion
+
+		#region Activity and connection log
+
+		/// <summary>
+		/// Gets the connection log of the current data source when it keeps one (a paid feature on some data sources).
+		/// </summary>
+		private static SqlConnectionLogProvider ConnectionLog
+		{
+			get
+			{
+				var dataSource = ConnectionService2.CurrentDataSource;
+				var log = dataSource == null ? null : dataSource.Log;
+				return log != null && log.SupportsConnectionLog ? log : null;
+			}
+		}
+
+		/// <summary>Writes a record to the connection log of the current data source, if it keeps one.</summary>
+		private static void WriteConnectionLog(ConnectionEntry entry, ConnectionLogMessage kind)
+		{
+			var log = ConnectionLog;
+			if (log == null || entry == null)
+				return;
+			try
+			{
+				log.WriteConnectionLog(entry, kind);
+			}
+			catch (Exception ex)
+			{
+				HandleError(ex);
+			}
+		}
+
+		/// <summary>Writes an activity of an entry to the log and to the connection log.</summary>
+		private static void LogConnectionActivity(Connection connection, string message, string details, ConnectionLogMessage kind, DateTime? date, bool show)
+		{
+			LogMessage(connection, string.IsNullOrEmpty(details) ? message : message + " (" + details + ")", show);
+			if (connection == null)
+				return;
+			DateTime start = date ?? DateTime.Now;
+			WriteConnectionLog(new ConnectionEntry { Connection = connection, Message = message, Comment = details, StartDateTime = start, StartDateTimeUtc = start.ToUniversalTime() }, kind);
+		}
+
+		/// <summary>Formats a connection log record: {0} start, {1} entry, {2} message, {3} user, {4} machine, {5} end, {6} comment.</summary>
+		public static string FormatConnectionLog(ConnectionLogEntity log, string format, ConnectionLogGridDateKind dateKind)
+		{
+			if (log == null)
+				return string.Empty;
+			Func<DateTime?, DateTime?> toKind = d => d.HasValue && dateKind == ConnectionLogGridDateKind.Utc ? d.Value.ToUniversalTime() : d;
+			return string.Format(System.Globalization.CultureInfo.CurrentCulture, format ?? "{0:g} {1}: {2}", toKind(log.StartDateTime), log.ConnectionName, log.Message, log.Username, log.MachineName, toKind(log.EndDateTime), log.Comment);
+		}
+
+		/// <summary>Logs that an entry was added.</summary>
+		public static void LogConnectionAdded(Connection connection)
+		{
+			LogConnectionActivity(connection, "added", null, ConnectionLogMessage.Information, null, false);
+		}
+
+		/// <summary>Logs that an entry was edited.</summary>
+		public static void LogConnectionEdited(Connection connection)
+		{
+			LogConnectionActivity(connection, "edited", null, ConnectionLogMessage.Information, null, false);
+		}
+
+		/// <summary>Logs that an entry was deleted.</summary>
+		public static void LogConnectionDeleted(Connection connection, bool show)
+		{
+			LogConnectionActivity(connection, "deleted", null, ConnectionLogMessage.Information, null, show);
+		}
+
+		/// <summary>Logs that an entry changed, from its previous version.</summary>
+		public static void LogConnectionChanged(Connection connection, Connection previousConnection, bool isBatch)
+		{
+			string details = previousConnection != null && connection != null && previousConnection.Name != connection.Name ? "was " + previousConnection.Name : null;
+			LogConnectionActivity(connection, isBatch ? "changed by a batch" : "changed", details, ConnectionLogMessage.Information, null, false);
+		}
+
+		/// <summary>Logs that an entry was opened.</summary>
+		public static void LogConnectionOpened(Connection connection, string details, DateTime? date)
+		{
+			LogConnectionActivity(connection, "opened", details, ConnectionLogMessage.Open, date, false);
+		}
+
+		/// <summary>Logs a message about an entry.</summary>
+		public static void LogConnectionMessage(Connection connection, string message, bool show)
+		{
+			LogConnectionActivity(connection, message, null, ConnectionLogMessage.Information, null, show);
+		}
+
+		/// <summary>Logs an event of an entry.</summary>
+		public static void LogConnectionEvent(Connection connection, string message, string details, ConnectionLogMessage kind)
+		{
+			LogConnectionActivity(connection, message, details, kind, null, false);
+		}
+
+		/// <summary>Logs the result of a session; its record takes the result's identifier.</summary>
+		public static void LogConnectionResult(ConnectionResultEntry entry, bool show)
+		{
+			if (entry == null)
+				return;
+			LogMessage(entry.Connection, entry.Message, show);
+			WriteConnectionLog(entry, entry.ConnectionLogMessage);
+		}
+
+		/// <summary>Logs the detail of a session.</summary>
+		public static void LogConnectionChanged(ConnectionDetailLogRequest request)
+		{
+			WriteConnectionLog(request, ConnectionLogMessage.DetailRequest);
+		}
+
+		/// <summary>Logs a session request.</summary>
+		public static void LogConnectionRequest(ConnectionLogRequest request)
+		{
+			WriteConnectionLog(request, ConnectionLogMessage.LogRequest);
+		}
+
+		/// <summary>Logs the end of a session.</summary>
+		public static void LogConnectionEnd(ConnectionEndEvent endEvent)
+		{
+			WriteConnectionLog(endEvent, ConnectionLogMessage.ConnectionEnd);
+		}
+
+		/// <summary>Logs how and when a session closed, on its record of the connection log.</summary>
+		public static void LogAudit(AuditAction action, bool show)
+		{
+			var log = ConnectionLog;
+			if (log == null || !(action is ExtendedLogEntry))
+				return;
+			try
+			{
+				log.UpdateConnectionLog(action);
+			}
+			catch (Exception ex)
+			{
+				if (show)
+					ShowError(ex);
+				else
+					HandleError(ex);
+			}
+		}
+
+		/// <summary>Logs that a repository was added.</summary>
+		public static void LogRepositoryAdded(RepositoryEntity repository)
+		{
+			Log("Repository added: " + (repository == null ? null : repository.Name));
+		}
+
+		/// <summary>Logs that a repository was edited.</summary>
+		public static void LogRepositoryEdited(RepositoryEntity repository)
+		{
+			Log("Repository edited: " + (repository == null ? null : repository.Name));
+		}
+
+		/// <summary>Logs that a repository was deleted.</summary>
+		public static void LogRepositoryDeleted(RepositoryEntity repository)
+		{
+			Log("Repository deleted: " + (repository == null ? null : repository.Name));
+		}
+
+		/// <summary>Logs that a role was added.</summary>
+		public static void LogRoleAdded(RoleEntity role)
+		{
+			Log("Role added: " + (role == null ? null : role.UserSecurity.Name));
+		}
+
+		/// <summary>Logs that a role was edited.</summary>
+		public static void LogRoleEdited(RoleEntity role)
+		{
+			Log("Role edited: " + (role == null ? null : role.UserSecurity.Name));
+		}
+
+		/// <summary>Logs that a role was deleted.</summary>
+		public static void LogRoleDeleted(RoleEntity role)
+		{
+			Log("Role deleted: " + (role == null ? null : role.UserSecurity.Name));
+		}
+
+		/// <summary>Logs that a user was added.</summary>
+		public static void LogUserAdded(UserEntity user, string details)
+		{
+			Log("User added: " + (user == null ? null : user.UserSecurity.Name) + (string.IsNullOrEmpty(details) ? string.Empty : " (" + details + ")"));
+		}
+
+		/// <summary>Logs that a user was edited.</summary>
+		public static void LogUserEdited(UserEntity user)
+		{
+			Log("User edited: " + (user == null ? null : user.UserSecurity.Name));
+		}
+
+		/// <summary>Logs that a user was deleted.</summary>
+		public static void LogUserDeleted(UserEntity user)
+		{
+			Log("User deleted: " + (user == null ? null : user.UserSecurity.Name));
+		}
+
+		/// <summary>Writes an exception; returns true (it is handled).</summary>
+		public static bool IsHandled(Exception ex)
+		{
+			return HandleException(ex);
+		}
+
+		/// <summary>Writes an error message that is handled.</summary>
+		public static bool IsHandled(string message)
+		{
+			HandleError(message, DebugLevel.Error, false);
+			return true;
+		}
+
+		/// <summary>Whether an exception is a failure to reach a server.</summary>
+		public static bool IsConnectionError(Exception ex)
+		{
+			for (Exception e = ex; e != null; e = e.InnerException)
+			{
+				if (e is SocketException)
+					return true;
+				WebException web = e as WebException;
+				if (web != null && (web.Status == WebExceptionStatus.ConnectFailure || web.Status == WebExceptionStatus.NameResolutionFailure))
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>Writes a message under a category.</summary>
+		public static void LogCategory(string category, string message)
+		{
+			Log("[" + category + "] " + message);
+		}
+
+		/// <summary>Writes a debugging message.</summary>
+		public static void LogDebug(string title, string message)
+		{
+			Write(title + ": " + message, DebugLevel.Debug);
 		}
 
 		#endregion

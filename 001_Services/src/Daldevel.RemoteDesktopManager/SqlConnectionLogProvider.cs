@@ -188,6 +188,21 @@ namespace Daldevel.RemoteDesktopManager
 			}
 		}
 
+		/// <summary>Records an entry of the log by its kind: a session request, its detail, result or end, or else a message of a kind.</summary>
+		public void WriteConnectionLog(ConnectionEntry entry, ConnectionLogMessage messageType)
+		{
+			if (entry is ConnectionResultEntry)
+				LogConnectionMessage((ConnectionResultEntry)entry);
+			else if (entry is ConnectionEndEvent)
+				LogConnectionMessage((ConnectionEndEvent)entry);
+			else if (entry is ConnectionDetailLogRequest)
+				LogConnectionMessage((ConnectionDetailLogRequest)entry);
+			else if (entry is ConnectionLogRequest)
+				LogConnectionMessage((ConnectionLogRequest)entry);
+			else if (entry != null)
+				LogConnectionMessage(entry, messageType);
+		}
+
 		/// <summary>Records a session.</summary>
 		protected virtual void LogConnectionMessage(ConnectionLogRequest request)
 		{

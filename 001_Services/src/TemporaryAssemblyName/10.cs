@@ -9,7 +9,7 @@ using System;
 namespace App { 
 public sealed class LogService : global::Logger, IConnectionType
 {
-  public string Name
+  public string DisplayName
   {
     get
     {
