@@ -103,5 +103,20 @@ namespace Services.Tests
 
 			Assert.Empty(dataSource.Log.GetConnectionLogs(new LogFilter { ConnectionID = entry.ID }));
 		}
+
+		[Fact]
+		public void CredentialIsStoredOnceUnderItsNameInTheRepository()
+		{
+			var repository = new RepositoryAccess();
+
+			Assert.True(repository.StoreCredential("backup", "first-pw", null));
+			Assert.True(repository.StoreCredential("Backup", "second-pw", null));
+
+			var credential = Assert.Single(dataSource.GetConnections());
+			Assert.Equal(ConnectionType.Credential, credential.ConnectionType);
+			Assert.Equal("second-pw", ConnectionHandlerRegistry.GetPassword(credential, false));
+			Assert.True(repository.CheckPermission(Guid.Empty, dataSource.ID));
+			Assert.False(repository.CheckPermission(Guid.NewGuid(), null));
+		}
 	}
 }

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 
 namespace App
@@ -63,6 +65,47 @@ namespace App
 		public static string RepositoryName
 		{
 			get { return currentRepository == null ? string.Empty : currentRepository.Name ?? string.Empty; }
+		}
+
+		/// <summary>Gets the identifier of the current repository (empty for the default one).</summary>
+		public static Guid RepositoryId
+		{
+			get { return currentRepository == null ? Guid.Empty : currentRepository.ID; }
+		}
+
+		/// <summary>Gets the identifier of the data source the current repository belongs to.</summary>
+		public static Guid ParentId
+		{
+			get
+			{
+				if (currentDataSourceId.HasValue)
+				{
+					return currentDataSourceId.Value;
+				}
+				var dataSource = ConnectionService2.CurrentDataSource;
+				return dataSource == null ? Guid.Empty : dataSource.ID;
+			}
+		}
+
+		/// <summary>Gets the path of the current repository: its data source's name, then its own name.</summary>
+		public static string RepositoryPath
+		{
+			get
+			{
+				var dataSource = ConnectionService2.CurrentDataSource;
+				string dataSourceName = dataSource == null ? string.Empty : dataSource.Name ?? string.Empty;
+				return IsBlank(RepositoryName) ? dataSourceName : dataSourceName + "\\" + RepositoryName;
+			}
+		}
+
+		/// <summary>Gets whether the current repository can't be changed (its data source is read-only).</summary>
+		public static bool IsReadOnly
+		{
+			get
+			{
+				var dataSource = ConnectionService2.CurrentDataSource;
+				return dataSource == null || dataSource.IsReadOnly;
+			}
 		}
 
 		#endregion
@@ -163,6 +206,58 @@ namespace App
 			currentRepository = null;
 			repositories = null;
 			KeepOfflineMode = false;
+		}
+
+		/// <summary>Gets whether the user may work in a repository (the default one always) of a data source (the current one when none is given).</summary>
+		public static bool CheckPermission(Guid id, Guid? parentId)
+		{
+			if (parentId.HasValue && parentId.Value != ParentId)
+			{
+				return false;
+			}
+			return id == EmptyGuid || Repositories.Any(r => r != null && r.ID == id);
+		}
+
+		/// <summary>Gets every repository of the current data source.</summary>
+		public static RepositoryEntity[] GetAllEntities()
+		{
+			var dataSource = ConnectionService2.CurrentDataSource;
+			var all = dataSource == null || dataSource.Security == null ? null : dataSource.Security.GetRepositories(true);
+			return all ?? new RepositoryEntity[0];
+		}
+
+		/// <summary>Gets whether the current data source has a repository with this identifier.</summary>
+		public static bool ExistsEntity(Guid id)
+		{
+			return RepositoryExists(id.ToString(), GetAllEntities());
+		}
+
+		/// <summary>Stores a password under a name as a credential entry of the current data source (updated when one has the name).</summary>
+		public static bool StoreCredential(string name, string value, ISecurityFacade security)
+		{
+			var dataSource = ConnectionService2.CurrentDataSource;
+			if (dataSource == null || dataSource.IsReadOnly || IsBlank(name))
+			{
+				return false;
+			}
+
+			var entry = dataSource.GetConnections().FirstOrDefault(c => c.ConnectionType == ConnectionType.Credential && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase))
+				?? new Connection { Name = name, ConnectionType = ConnectionType.Credential };
+			entry.Credentials.Password = value;
+			return dataSource.SaveConnections(new[] { entry });
+		}
+
+		/// <summary>Saves a repository of the current data source.</summary>
+		public static SaveDataRowResult SaveEntity(RepositoryEntity entity)
+		{
+			var dataSource = ConnectionService2.CurrentDataSource;
+			if (dataSource == null || dataSource.Security == null || entity == null)
+			{
+				return SaveDataRowResult.Error;
+			}
+			var result = dataSource.Security.SaveRepository(entity);
+			RefreshRepositories(false);
+			return result;
 		}
 
 		#endregion
