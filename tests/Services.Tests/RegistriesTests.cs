@@ -10,7 +10,7 @@ using Xunit;
 namespace Services.Tests
 {
 	/// <summary>
-	/// The session tools' provider and the report registry.
+	/// The families of entry types registered at the start, the session tools' provider and the report registry.
 	/// </summary>
 	[Collection("Program")]
 	public class RegistriesTests
@@ -31,6 +31,17 @@ namespace Services.Tests
 			Assert.IsType<SessionToolProvider>(tools);
 			Assert.Equal(ToolRegistry.AllTools.Length, tools.Handlers.Length);
 			Assert.Equal("Ping (20 times)", ((ISessionTool)tools).GetToolConnection(SessionToolConnectionType.PingHost, "Continuous").Name);
+		}
+
+		[Fact]
+		public void StartRegistersTheFamiliesOfEntryTypes()
+		{
+			var sessions = ConnectionTypeRegistry.Resolve<ConnectionTypeFactory<ConnectionType, ConnectionHandler>>();
+
+			Assert.IsType<GenericConnectionTypeAdapter>(sessions);
+			Assert.NotEmpty(sessions.Handlers);
+			Assert.Equal(ConnectionHandlerRegistry.Handlers, sessions.Handlers);
+			Assert.IsType<CredentialResolverProxy>(ConnectionTypeRegistry.Resolve<ConnectionTypeFactory<CredentialResolverConnectionType, CredentialItem>>());
 		}
 
 		[Fact]

@@ -68,9 +68,8 @@ namespace App
 		}
 
 		/// <summary>
-		/// Gets the type created for a service type: the provider of a family's
-		/// <see cref="ConnectionTypeFactory{TKey, THandler}"/> (a family's own provider, such as the session tools',
-		/// else one reading the family's registry), else the type itself.
+		/// Gets the type created for a service type: for a family's <see cref="ConnectionTypeFactory{TKey, THandler}"/>
+		/// not registered at the start, one reading the family's registry; else the type itself.
 		/// </summary>
 		private static Type ImplementationOf(Type type)
 		{
@@ -78,23 +77,7 @@ namespace App
 			{
 				return type;
 			}
-			Type provider = ProgramTypes().FirstOrDefault(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters && type.IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null);
-			return provider ?? typeof(RegistryConnectionTypeFactory<,>).MakeGenericType(type.GetGenericArguments());
-		}
-
-		/// <summary>
-		/// Gets the program's types (those that could not be loaded left out).
-		/// </summary>
-		private static IEnumerable<Type> ProgramTypes()
-		{
-			try
-			{
-				return typeof(ConnectionTypeRegistry).Assembly.GetTypes();
-			}
-			catch (System.Reflection.ReflectionTypeLoadException e)
-			{
-				return e.Types.Where(t => t != null);
-			}
+			return typeof(RegistryConnectionTypeFactory<,>).MakeGenericType(type.GetGenericArguments());
 		}
 
 		/// <summary>

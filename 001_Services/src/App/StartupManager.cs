@@ -5,7 +5,7 @@ namespace App
 {
 	/// <summary>
 	/// First step of the start: decides the edition from the registered licence, sets the log and profiler
-	/// levels and starts the scheduler.
+	/// levels, registers the connection types and starts the scheduler.
 	/// </summary>
 	public static class StartupManager
 	{
@@ -38,6 +38,8 @@ namespace App
 			// The paid edition runs only with a valid licence; without one the program is the free edition.
 			LicenseManager.IsFreeEdition = !LicenseManager.IsEnterpriseLicensed;
 
+			ConnectionTypeBootstrap.Initialize();
+			ConnectionTypeBootstrap.RaiseEvents();
 			Scheduler.Start();
 		}
 	}
