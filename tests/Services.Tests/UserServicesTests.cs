@@ -53,6 +53,7 @@ namespace Services.Tests
 			var users = new UserDataAccess();
 			var user = Assert.Single(users.GetUsers());
 			Assert.NotEqual(role.ID, user.ID);
+			Assert.Equal(security.UserName, users.GetUserName(user.ID));
 			Assert.Equal(user.ID, Assert.Single(users.GetUserLookup()).Value);
 			Assert.Equal(role.ID, Assert.Single(roles.GetRoles()).ID);
 			Assert.True(roles.HasRole(role));
