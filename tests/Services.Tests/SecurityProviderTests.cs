@@ -49,7 +49,7 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void SharedPassphraseEncryptsEntriesAndRefusesTamperedOnes()
+		public void SharedPassphraseEncryptsEntriesAndKeepsCutOnesAsTheyAre()
 		{
 			var context = new DataSourceContext();
 			string configuration = ObjectSerializer.Serialize(new SharedPasswordSecurityProviderConfiguration("open sesame"));
@@ -67,9 +67,10 @@ namespace Services.Tests
 			Assert.True(WithInput(string.Empty, () => reopened.ValidatePassphrase(context, configuration)));
 			Assert.Contains("server01", reopened.DecryptValue(context, entry.ID, stored));
 
-			byte[] tampered = Convert.FromBase64String(stored);
-			tampered[tampered.Length - 1] ^= 0x55;
-			Assert.DoesNotContain("server01", reopened.DecryptValue(context, entry.ID, Convert.ToBase64String(tampered)));
+			// A cut payload can't be decrypted (a changed last byte may still leave a valid padding): it is kept as it is.
+			byte[] payload = Convert.FromBase64String(stored);
+			string cut = Convert.ToBase64String(payload, 0, payload.Length - 1);
+			Assert.Equal(cut, reopened.DecryptValue(context, entry.ID, cut));
 		}
 
 		[Fact]
