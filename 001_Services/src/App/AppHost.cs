@@ -38,11 +38,21 @@ public static class AppHost
 		/// <summary>Whether the licence is one of a beta version.</summary>
 		public static bool IsBetaLicense => LicenseManager.IsBeta;
 
+		/// <summary>Whether the licence runs the program in player mode (entries are only opened).</summary>
+		public static bool IsPlayerMode { get; set; }
+
 		/// <summary>Whether the free upgrade period of the licence still runs.</summary>
 		public static bool IsInUpgradePeriod()
 		{
 			return LicenseManager.IsUpgradeWithinPeriod();
 		}
+	}
+
+	/// <summary>The state of the session.</summary>
+	public static class SessionState
+	{
+		/// <summary>Whether the session runs in player mode (entries are only opened).</summary>
+		public static bool IsPlayerMode { get; set; }
 	}
 
 	/// <summary>Which client the program is.</summary>
@@ -101,6 +111,9 @@ public static class AppHost
 	public static class UpdatePreferences
 	{
 		private static RemoteCommandMode remoteCommandMode = RemoteCommandMode.DataSource;
+
+		/// <summary>Whether the instance is managed (its updates and settings come from an administrator).</summary>
+		public static bool IsManagedInstance { get; set; }
 
 		/// <summary>How remote commands run when the entry and data source leave it to the user.</summary>
 		public static RemoteCommandMode RemoteCommandMode

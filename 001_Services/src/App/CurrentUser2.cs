@@ -712,6 +712,317 @@ namespace App
 
 		#endregion
 
+		#region States and entry helpers of the current user
+
+		/// <summary>Gets a value indicating whether the user may edit entries (the user's own right).</summary>
+		public static bool CanEditEntries => IsAdministrator || (currentUser != null && currentUser.UserSecurity.CanEdit);
+
+		/// <summary>Gets a value indicating whether the user may see entries: an enabled user, or no user security.</summary>
+		public static bool CanViewEntries => UserHasAccess(currentUser, UserHasAccessMode.ReadOnly);
+
+		/// <summary>Gets a value indicating whether the user may delete entries.</summary>
+		public static bool CanDelete => IsAdministrator || (currentUser != null && currentUser.UserSecurity.CanDelete);
+
+		/// <summary>Gets a value indicating whether the user may open entries.</summary>
+		public static bool CanConnect => UserHasAccess(currentUser, UserHasAccessMode.Normal);
+
+		/// <summary>Gets a value indicating whether the user may import entries.</summary>
+		public static bool CanImport => IsAdministrator || (Security != null && Security.CanImportData);
+
+		/// <summary>Gets a value indicating whether the user may manage the users.</summary>
+		public static bool CanManageUsers => IsAdministrator || (Security != null && Security.CanEditUser);
+
+		/// <summary>Gets a value indicating whether the user may manage the user groups.</summary>
+		public static bool CanManageGroups => IsAdministrator || (Security != null && Security.CanEditGroup);
+
+		/// <summary>Gets a value indicating whether the user may manage the vaults (repositories).</summary>
+		public static bool CanManageVaults => IsAdministrator || (Security != null && Security.CanManageRepositories);
+
+		/// <summary>Gets a value indicating whether the user may manage the reports.</summary>
+		public static bool CanManageReports => IsAdministrator;
+
+		/// <summary>Gets a value indicating whether the user may manage the security.</summary>
+		public static bool CanManageSecurity => IsAdministrator || (Security != null && Security.CanManageSecurity);
+
+		/// <summary>Gets the security facade of the current data source, when it has one.</summary>
+		public static ISecurityFacade Permissions => ConnectionService2.CurrentDataSource as ISecurityFacade;
+
+		/// <summary>Gets the user security of the current data source.</summary>
+		public static RepositoryBase ConnectionOptions => Security;
+
+		/// <summary>Gets or sets the alias of the user.</summary>
+		public static string Alias { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the account is locked.</summary>
+		public static bool IsLocked { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether a second factor is required.</summary>
+		public static bool IsTwoFactorRequired { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the user may log on.</summary>
+		public static bool IsLoginAllowed { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the password has expired.</summary>
+		public static bool IsPasswordExpired { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the account is suspended.</summary>
+		public static bool IsSuspended { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the user only reads.</summary>
+		public static bool IsReadOnly { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the user is hidden.</summary>
+		public static bool IsHidden { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the account expires soon.</summary>
+		public static bool IsExpiring { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the user is a guest.</summary>
+		public static bool IsGuest { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the user is a domain user.</summary>
+		public static bool IsDomainUser { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether single sign-on is on.</summary>
+		public static bool IsSsoEnabled { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the user is enrolled in multi-factor authentication.</summary>
+		public static bool IsMfaEnrolled { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the user was invited.</summary>
+		public static bool IsInvited { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the user was approved.</summary>
+		public static bool IsApproved { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether an administrator disabled the user.</summary>
+		public static bool IsDisabledByAdmin { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether notifications are on.</summary>
+		public static bool IsNotificationsEnabled { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the user's actions are audited.</summary>
+		public static bool IsAuditEnabled { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the user logs on automatically.</summary>
+		public static bool IsAutoLogin { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether remote logon is allowed.</summary>
+		public static bool IsRemoteLoginAllowed { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the user comes from the cache.</summary>
+		public static bool IsCached { get; set; }
+
+		/// <summary>Gets an entry the user may see.</summary>
+		public static ConnectionResult GetConnectionHandle(Connection connection)
+		{
+			return new ConnectionResult(CanView(connection) ? connection : null);
+		}
+
+		/// <summary>Gets an entry, by name, that the user may see.</summary>
+		public static ConnectionResult FindConnectionHandle(string name)
+		{
+			return GetConnectionHandle(ConnectionService2.GetConnectionByName(name));
+		}
+
+		/// <summary>Gets the stored entry of an entry the user may see.</summary>
+		public static ConnectionResult ResolveConnection(Connection connection)
+		{
+			return GetConnectionHandle(connection == null ? null : ConnectionService2.FindConnection(connection.ID) ?? connection);
+		}
+
+		/// <summary>Checks that the user may see every entry.</summary>
+		public static bool ResolveConnection(Connection[] connections)
+		{
+			return connections != null && connections.All(c => ResolveConnection(c).Success);
+		}
+
+		/// <summary>Opens an entry, by name, that the user may open.</summary>
+		public static ConnectionResult OpenConnectionByName(string name)
+		{
+			Connection connection = FindConnectionHandle(name).Connection;
+			return new ConnectionResult(CanConnectTo(connection) && ConnectionService2.OpenConnection(connection, OpenConnectionMode.Default) != null ? connection : null);
+		}
+
+		/// <summary>Gets a copy of an entry the user may see.</summary>
+		public static ConnectionResult GetConnectionCopy(Connection connection)
+		{
+			return new ConnectionResult(CanView(connection) ? ConnectionService2.CloneConnection(connection, true) : null);
+		}
+
+		/// <summary>Gets a copy of an entry, by name, that the user may see.</summary>
+		public static ConnectionResult GetConnectionCopyByName(string name)
+		{
+			return GetConnectionCopy(ConnectionService2.GetConnectionByName(name));
+		}
+
+		/// <summary>Checks that the user may open an entry.</summary>
+		public static bool CanConnectTo(Connection connection)
+		{
+			return CanConnect && CanView(connection);
+		}
+
+		/// <summary>Records that the user opened (<c>true</c>) or closed an entry.</summary>
+		public static bool SetConnectionState(Connection connection, bool state)
+		{
+			DataSourceBase dataSource = ConnectionService2.CurrentDataSource;
+			if (connection == null || dataSource == null)
+			{
+				return false;
+			}
+
+			return state ? dataSource.State.SetConnectionStateAt(connection, UserName, DateTime.Now) : dataSource.State.MarkConnectionClosed(connection);
+		}
+
+		/// <summary>Checks that an entry is not private.</summary>
+		public static bool IsConnectionShared(Connection connection)
+		{
+			return connection != null && !connection.IsPrivate;
+		}
+
+		/// <summary>Checks that the user may see an entry.</summary>
+		public static bool IsConnectionReadable(Connection connection)
+		{
+			return CanView(connection);
+		}
+
+		/// <summary>Checks that a user is enabled.</summary>
+		public static bool IsUserActive(UserEntity user)
+		{
+			return user != null && user.UserSecurity.IsEnabled;
+		}
+
+		/// <summary>Gets the user loaded.</summary>
+		public static UserEntity GetCurrentUser()
+		{
+			return currentUser;
+		}
+
+		/// <summary>Gets the folder and name of an entry.</summary>
+		public static string GetConnectionPath(Connection connection)
+		{
+			return connection == null ? string.Empty : string.IsNullOrEmpty(connection.Group) ? connection.Name : connection.Group + "\\" + connection.Name;
+		}
+
+		/// <summary>Gets who created an entry.</summary>
+		public static string GetConnectionOwner(Connection connection)
+		{
+			return connection == null ? string.Empty : connection.CreatedBy;
+		}
+
+		/// <summary>Gets the name of a user group.</summary>
+		public static string BuildGroupPath(object groupId, GroupInfoEntity[] groups)
+		{
+			return GetSecurityGroupName(groupId, groups);
+		}
+
+		/// <summary>Joins the names of an entry and of the folders above it.</summary>
+		public static string JoinConnectionNames(Connection connection, string separator)
+		{
+			return GetConnectionPath(connection).Replace("\\", separator);
+		}
+
+		/// <summary>Gets the second-factor settings of a user.</summary>
+		public static TwoFactorInfo GetTwoFactorInfo(Guid userId)
+		{
+			return Security == null ? null : Security.GetTwoFactorHint(userId);
+		}
+
+		/// <summary>Gets the user groups and roles of a user.</summary>
+		public static Guid[] GetAccessibleIds(Guid userId, bool includeRoles)
+		{
+			return GetSecurityGroupIds(userId, includeRoles);
+		}
+
+		/// <summary>Gets the users as a table.</summary>
+		public static System.Data.DataTable GetUserDataTable()
+		{
+			return Security == null ? null : Security.GetUsersTable();
+		}
+
+		/// <summary>Gets the names of the users.</summary>
+		public static string[] GetUserNames()
+		{
+			return Security == null ? new string[0] : Security.GetUserNames();
+		}
+
+		/// <summary>Gets the description of an entry.</summary>
+		public static string GetConnectionDescription(Connection connection)
+		{
+			return connection == null ? string.Empty : connection.Description;
+		}
+
+		/// <summary>Checks that offline credentials are kept.</summary>
+		public static bool HasOfflineSession()
+		{
+			return !string.IsNullOrEmpty(OfflineHash);
+		}
+
+		/// <summary>Checks that a logon target is one of the items, ignoring case when asked.</summary>
+		public static bool ValidateLoginTarget(string target, bool ignoreCase, IEnumerable<string> items)
+		{
+			return items != null && items.Contains(target, ignoreCase ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal);
+		}
+
+		/// <summary>Checks a user's password.</summary>
+		public static bool VerifyUserPassword(UserEntity user, string password)
+		{
+			return user != null && Security != null && Security.ValidatePassword(user, password);
+		}
+
+		/// <summary>Checks a code against the second-factor settings.</summary>
+		public static bool VerifyTwoFactorCode(string code, TwoFactorInfo twoFactorInfo)
+		{
+			return twoFactorInfo != null && !string.IsNullOrEmpty(code) && code == twoFactorInfo.ValidationCode;
+		}
+
+		/// <summary>Keeps (or forgets) the offline credentials.</summary>
+		public static void UpdateOfflineState(string value, bool enabled)
+		{
+			OfflineHash = enabled ? value : null;
+		}
+
+		/// <summary>Gets the account kinds of the server's users.</summary>
+		public static ServerUserType[] GetServerUserTypes()
+		{
+			return Permissions.GetServerUserTypes();
+		}
+
+		/// <summary>Saves the users' logon names.</summary>
+		public static SaveDataRowResult SaveUserRows(string[] rows)
+		{
+			SecurityDataSourceFacade facade = Permissions as SecurityDataSourceFacade;
+			return facade == null ? SaveDataRowResult.Ignored : facade.SaveUserLogins(rows);
+		}
+
+		/// <summary>Checks that a user may log on.</summary>
+		public static bool CanUserLogin(UserEntity user)
+		{
+			return UserHasAccess(user, UserHasAccessMode.Normal);
+		}
+
+		/// <summary>Checks that a user may use the data source in a mode.</summary>
+		public static bool CheckUserAccess(UserEntity user, UserHasAccessMode mode)
+		{
+			return UserHasAccess(user, mode);
+		}
+
+		/// <summary>Enables or disables a user and sets whether it is an administrator.</summary>
+		public static bool TryUpdateUser(string userName, bool isEnabled, bool isAdministrator)
+		{
+			UserEntity user = Security == null ? null : Security.GetUsers().FirstOrDefault(u => string.Equals(u.UserSecurity.Name, userName, StringComparison.OrdinalIgnoreCase));
+			if (user == null)
+			{
+				return false;
+			}
+
+			user.UserSecurity.IsEnabled = isEnabled;
+			user.UserSecurity.IsAdministrator = isAdministrator;
+			return Security.SaveUser(user, false, null, null, null, SaveUserElement.All) != SaveDataRowResult.Error;
+		}
+
+		#endregion
+
 		#region Nested types
 
 		/// <summary>

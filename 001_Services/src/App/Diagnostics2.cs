@@ -109,6 +109,15 @@ namespace App
 			/// <summary>Whether the profiler times operations.</summary>
 			public static bool ProfilerEnabled => Profiler.Level != ProfilerLevel.None;
 
+			/// <summary>Whether memory use is profiled.</summary>
+			public static bool IsMemoryProfiling { get; set; }
+
+			/// <summary>Whether the profiler writes messages of a level.</summary>
+			public static bool IsLevelEnabled(ProfilerLevel level)
+			{
+				return level <= Profiler.Level;
+			}
+
 			/// <summary>Writes a profiler message when its level is on.</summary>
 			public static void HandleError(string message, ProfilerLevel level)
 			{

@@ -294,6 +294,11 @@ namespace App
 		public int HttpBrowserLinkerPVMPort { get; set; }
 
 		/// <summary>
+		/// Whether the browser extension link is not started.
+		/// </summary>
+		public bool DisableHttpLinker { get; set; }
+
+		/// <summary>
 		/// The filter only searches the favorites.
 		/// </summary>
 		public bool IncludeOnlyFavoriteOnlyInFilter { get; set; }

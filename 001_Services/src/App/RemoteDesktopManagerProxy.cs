@@ -1,110 +1,20 @@
-using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
-using Daldevel.RemoteDesktopManager;
-
 namespace App
 {
 	/// <summary>
-	/// The running program as seen by add-ons, and the local link for the browser extension: a small
-	/// listener on 127.0.0.1 (the configured browser-linker port) that tells the extension which
-	/// application answers.
+	/// The running program as seen by add-ons; it starts and stops the local link for the browser extension.
 	/// </summary>
 	public sealed class RemoteDesktopManagerProxy : IRemoteDesktopManagerProxy
 	{
-		private static readonly object listenerLock = new object();
-		private static TcpListener listener;
-		private static Thread acceptThread;
-
-		/// <summary>The port the link listens on, or 0 when stopped.</summary>
-		internal static int Port { get; private set; }
-
-		/// <summary>Starts the link on 127.0.0.1 and the configured port; a port in use is written to the log.</summary>
+		/// <summary>Starts the browser extension link (<see cref="HttpLinkerStartup"/>).</summary>
 		public static void Start()
 		{
-			lock (listenerLock)
-			{
-				if (listener != null)
-					return;
-				int port = AppEnvironment.AppInfo.HttpBrowserPort;
-				try
-				{
-					TcpListener newListener = new TcpListener(IPAddress.Loopback, port);
-					newListener.Start();
-					listener = newListener;
-					Port = ((IPEndPoint)newListener.LocalEndpoint).Port;
-					AppEnvironment.InitialHttpBrowserLinkerPort = Port;
-				}
-				catch (SocketException ex)
-				{
-					Logger.HandleError(string.Format("Browser link: port {0} unavailable ({1})", port, ex.Message), DebugLevel.Warning, false);
-					return;
-				}
-				acceptThread = new Thread(AcceptLoop) { IsBackground = true, Name = "BrowserLink" };
-				acceptThread.Start(listener);
-			}
+			HttpLinkerStartup.StartHttpLinker();
 		}
 
-		/// <summary>Stops the link.</summary>
+		/// <summary>Stops the browser extension link.</summary>
 		public static void Stop()
 		{
-			lock (listenerLock)
-			{
-				if (listener == null)
-					return;
-				listener.Stop();
-				listener = null;
-				Port = 0;
-			}
-		}
-
-		private static void AcceptLoop(object state)
-		{
-			TcpListener current = (TcpListener)state;
-			while (true)
-			{
-				TcpClient client;
-				try
-				{
-					client = current.AcceptTcpClient();
-				}
-				catch (Exception)
-				{
-					return;
-				}
-				ThreadPool.QueueUserWorkItem(_ => Answer(client));
-			}
-		}
-
-		/// <summary>Reads the request head and answers with the application's name and version.</summary>
-		private static void Answer(TcpClient client)
-		{
-			using (client)
-			{
-				try
-				{
-					client.ReceiveTimeout = 5000;
-					NetworkStream stream = client.GetStream();
-					StreamReader reader = new StreamReader(stream, Encoding.ASCII);
-					string line;
-					while (!string.IsNullOrEmpty(line = reader.ReadLine()))
-					{
-					}
-					string body = string.Format("{{\"name\":\"{0}\",\"version\":\"{1}\"}}", AppEnvironment.InstanceName, Diagnostics2.AppInfo.VersionText);
-					byte[] content = Encoding.UTF8.GetBytes(body);
-					string head = "HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n";
-					byte[] headBytes = Encoding.ASCII.GetBytes(head);
-					stream.Write(headBytes, 0, headBytes.Length);
-					stream.Write(content, 0, content.Length);
-				}
-				catch (Exception ex)
-				{
-					Logger.HandleError(ex.Message, DebugLevel.Debug, false);
-				}
-			}
+			HttpLinkerStartup.StopHttpLinker();
 		}
 	}
 }

@@ -13,10 +13,10 @@ namespace App
         {
         }
 
-        public bool CanEdit  { get { return CurrentUser2.CanEdit; } }
+        public bool CanEdit  { get { return CurrentUser2.CanEditEntries; } }
         public bool CanDelete  { get { return CurrentUser2.CanDelete; } }
         public bool CanConnect  { get { return CurrentUser2.CanConnect; } }
-        public bool CanView  { get { return CurrentUser2.CanView; } }
+        public bool CanView  { get { return CurrentUser2.CanViewEntries; } }
         public bool CanExport  { get { return CurrentUser2.CanExport; } }
         public bool CanImport  { get { return CurrentUser2.CanImport; } }
         public bool CanManageUsers  { get { return CurrentUser2.CanManageUsers; } }
@@ -24,7 +24,7 @@ namespace App
         public bool CanManageVaults  { get { return CurrentUser2.CanManageVaults; } }
         public bool CanManageReports  { get { return CurrentUser2.CanManageReports; } }
         public bool CanManageSecurity  { get { return CurrentUser2.CanManageSecurity; } }
-        public string SecurityName  { get { return ConnectionService2.CurrentDataSource == null ? string.Empty : ConnectionService2.CurrentDataSource.Security.SecurityName; } }
+        public string SecurityName  { get { return ConnectionService2.CurrentDataSource == null ? string.Empty : ConnectionService2.CurrentDataSource.Security.LocalizedName; } }
         public string Hostname  { get { return CurrentUser2.UserName2; } }
         public CustomSecurity SecurityPolicy  { get { return CurrentUser2.CustomSecurity; } }
         public ISecurityFacade Permissions  { get { return CurrentUser2.Permissions; } }
@@ -53,7 +53,7 @@ namespace App
         public string CachedOfflineUserName  { get { return CurrentUser2.OfflineUserName; } set { CurrentUser2.OfflineUserName = value; } }
         public bool IsCached  { get { return CurrentUser2.IsCached; } }
         public RepositoryBase ConnectionOptions  { get { return CurrentUser2.ConnectionOptions; } }
-        public string LocalizedTitle  { get { return StringTable.DecodeString(951313); } }
+        public string DisplayName  { get { return StringTable.DecodeString(951313); } }
         public Guid? UserKey  { get { return CurrentUser2.UserInfoID; } }
         public string Alias  { get { return CurrentUser2.Alias; } }
 
@@ -198,7 +198,7 @@ namespace App
         {
         }
 
-        public string LocalizedTitle  { get { return StringTable.DecodeString(951344); } }
+        public string DisplayName  { get { return StringTable.DecodeString(951344); } }
 
         public void ExecuteOnConnection(Connection connection)
         {

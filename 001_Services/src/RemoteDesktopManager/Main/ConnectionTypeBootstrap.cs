@@ -87,6 +87,9 @@ namespace App
 			ConnectionTypeRegistry.Register(typeof(ConnectionTypeFactory<ContactConnectionType, ContactConnectionTypeDescriptor>), new ContactConnectionProvider());
 			ConnectionTypeRegistry.Register(typeof(ConnectionTypeFactory<SessionToolConnectionType, SessionToolConnectionTypeDescriptor>), new SessionToolProvider());
 			ConnectionTypeRegistry.Register(typeof(ConnectionTypeFactory<VPNApplication, VpnApplicationDescriptor>), new VpnApplicationProvider());
+			ConnectionTypeRegistry.Register(typeof(IProfilerService), new ProfilerService());
+			ConnectionTypeRegistry.Register(typeof(IUserSession), new CurrentUserProxy());
+			ConnectionTypeRegistry.Register(typeof(IConnectionAction), new ConnectionActionProxy());
 		}
 	}
 }

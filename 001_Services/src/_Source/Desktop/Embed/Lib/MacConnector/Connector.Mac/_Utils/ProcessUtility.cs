@@ -85,7 +85,7 @@ namespace App {
             }
         }
 
-        public string Platform
+        public string DisplayName
         {
             get
             {
