@@ -133,6 +133,14 @@ namespace App
 		}
 
 		/// <summary>
+		/// Opens the data source: connects to the storage of the document, then logs on.
+		/// </summary>
+		public override bool Open()
+		{
+			return Connect() && base.Open();
+		}
+
+		/// <summary>
 		/// Gives a new definition its default values.
 		/// </summary>
 		public virtual void SetDefaults()

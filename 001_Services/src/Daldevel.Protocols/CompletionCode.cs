@@ -7,6 +7,6 @@ namespace Daldevel.Protocols
 	{
 		Success = 0,
 		CCCancel = 1,
-		CCSuccess = 2
+		CCSuccess = Success
 	}
 }

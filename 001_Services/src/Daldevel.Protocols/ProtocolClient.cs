@@ -3,7 +3,7 @@ using System;
 namespace Daldevel.Protocols
 {
     /// <summary>
-    /// FTP/FTPS client for file exchange: listing a folder, downloading and uploading, with the end of each
+    /// WebDAV client for file exchange: listing a folder, downloading and uploading, with the end of each
     /// operation reported by <see cref="ResultReceived"/> (read it with <see cref="GetResults"/>).
     /// </summary>
     public class ProtocolClient
@@ -13,7 +13,7 @@ namespace Daldevel.Protocols
         /// <summary>Creates a disconnected client.</summary>
         public ProtocolClient()
         {
-            this.core = new ClientCore("ProtocolClient", s => new FtpTransport(s));
+            this.core = new ClientCore("ProtocolClient", s => new WebDavTransport(s));
             this.core.Connected = () => this.Connected?.Invoke(this, EventArgs.Empty);
             this.core.ResultSink = r => this.ResultReceived?.Invoke(this, EventArgs.Empty);
             this.core.LogSink = (t, m) => this.LogReceived?.Invoke(this, t, m);
@@ -31,7 +31,7 @@ namespace Daldevel.Protocols
         /// <summary>Server host.</summary>
         public string Host { set { this.core.Settings.Host = value; } }
 
-        /// <summary>Server port (21 when 0).</summary>
+        /// <summary>Server port (80, or 443 with TLS, when 0).</summary>
         public int Port { set { this.core.Settings.Port = value; } }
 
         /// <summary>User name.</summary>
@@ -40,7 +40,7 @@ namespace Daldevel.Protocols
         /// <summary>Password.</summary>
         public AuthorizationResponse Password { set { this.core.Settings.Password = value; } }
 
-        /// <summary>True for FTPS (explicit TLS).</summary>
+        /// <summary>True for HTTPS.</summary>
         public bool UseSsl { set { this.core.Settings.UseSsl = value; } }
 
         /// <summary>True to raise <see cref="LogReceived"/> for commands and replies.</summary>
