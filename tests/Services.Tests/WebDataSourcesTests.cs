@@ -126,6 +126,18 @@ namespace Services.Tests
 			}
 		}
 
+		/// <summary>Runs the console command on the data source; checks that it became current with the entries.</summary>
+		private void AssertLoadedFromTheStart(DataSourceBase dataSource, Connection[] entries)
+		{
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
+
+			var (_, output) = program.Run("/enterpriseDataSourceId:" + dataSource.ID, "/sessionId:" + Guid.NewGuid());
+
+			Assert.Equal(dataSource.ID, ConnectionService2.CurrentDataSource.ID);
+			Assert.All(entries, e => Assert.Contains(ConnectionService2.AllConnections2, c => c.ID == e.ID));
+		}
+
 		[Fact]
 		public void ConsoleCommandLoadsTheWebUrlDataSource()
 		{
@@ -133,14 +145,8 @@ namespace Services.Tests
 			{
 				Connection[] entries = ThreeEntries("console");
 				server.Write("secure/entries.json", entries);
-				var dataSource = new WebConnectionDataSource { Name = "Web", FileName = server.Address + "secure/entries.json", UserName = "reader", Password = "web-pw" };
-				OptionManager.CurrentOption.DataSourceList.Add(dataSource);
-				OptionManager.SaveOptions(true);
 
-				var (_, output) = program.Run("/enterpriseDataSourceId:" + dataSource.ID, "/sessionId:" + Guid.NewGuid());
-
-				Assert.Equal(dataSource.ID, ConnectionService2.CurrentDataSource.ID);
-				Assert.All(entries, e => Assert.Contains(ConnectionService2.AllConnections2, c => c.ID == e.ID));
+				AssertLoadedFromTheStart(new WebConnectionDataSource { Name = "Web", FileName = server.Address + "secure/entries.json", UserName = "reader", Password = "web-pw" }, entries);
 			}
 		}
 
@@ -170,6 +176,21 @@ namespace Services.Tests
 			var other = NewWebDav(directory);
 			Assert.True(other.Connect());
 			AssertSameEntries(new[] { entries[0], entries[2] }, other.LoadConnections());
+		}
+
+		[Fact]
+		public void ConsoleCommandLoadsTheWebDavDataSource()
+		{
+			string directory = "rdm-" + Guid.NewGuid().ToString("N");
+			var dataSource = NewWebDav(directory);
+			if (dataSource == null) return;
+			Connection[] entries = ThreeEntries("davconsole");
+			Assert.True(dataSource.Connect());
+			foreach (var entry in entries)
+				dataSource.SaveConnection(entry);
+			dataSource.LoadConnections();
+
+			AssertLoadedFromTheStart(NewWebDav(directory), entries);
 		}
 
 		[Fact]
@@ -213,6 +234,7 @@ namespace Services.Tests
 				Assert.True(File.Exists(Path.Combine(folder, "rdm", "connections.xml")));
 				AssertSameEntries(entries, new DropBoxConnectionDataSource { Mode = DropboxMode.Online, Directory = "RDM", FileName = "connections.xml", UserToken = "good-token" }.GetConnections());
 				Assert.Throws<MaintenanceException>(() => new DropBoxConnectionDataSource { Mode = DropboxMode.Online, Directory = "RDM", FileName = "connections.xml", UserToken = "bad-token" }.GetConnections());
+				AssertLoadedFromTheStart(new DropBoxConnectionDataSource { Name = "Dropbox", Mode = DropboxMode.Online, Directory = "RDM", FileName = "connections.xml", UserToken = "good-token" }, entries);
 			}
 		}
 	}

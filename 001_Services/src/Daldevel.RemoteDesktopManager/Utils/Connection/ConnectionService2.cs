@@ -184,7 +184,7 @@ namespace App
 				Logger.HandleError(Profiler.Format("dsManager.IsOfflineMode: {0}", AppRuntime.IsOfflineMode), DebugLevel.Notice, false);
 				Logger.HandleError(Profiler.Format("forceOfflineMode: {0}", CurrentDataSource.OfflineMode), DebugLevel.Notice, false);
 				Logger.HandleError(Profiler.Format("dsManager_local: {0}", Settings == null ? string.Empty : Settings.OfflineMode.ToString()), DebugLevel.Notice, false);
-				Logger.HandleError(Profiler.Format("ModifiedOffline: {0}", CurrentUser2.CustomSecurity.OfflineMode), DebugLevel.Notice, false);
+				Logger.HandleError(Profiler.Format("ModifiedOffline: {0}", CurrentUser2.CustomSecurity?.OfflineMode), DebugLevel.Notice, false);
 			}
 		}
 
