@@ -160,7 +160,7 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void WebDavSavesRemovesAndLoadsEntriesThroughANewDataSource()
+		public void WebDavSavesRemovesAndLoadsEntriesThroughANewDataSourceAndFromTheStart()
 		{
 			string directory = "rdm-" + Guid.NewGuid().ToString("N");
 			var dataSource = NewWebDav(directory);
@@ -176,21 +176,7 @@ namespace Services.Tests
 			var other = NewWebDav(directory);
 			Assert.True(other.Connect());
 			AssertSameEntries(new[] { entries[0], entries[2] }, other.LoadConnections());
-		}
-
-		[Fact]
-		public void ConsoleCommandLoadsTheWebDavDataSource()
-		{
-			string directory = "rdm-" + Guid.NewGuid().ToString("N");
-			var dataSource = NewWebDav(directory);
-			if (dataSource == null) return;
-			Connection[] entries = ThreeEntries("davconsole");
-			Assert.True(dataSource.Connect());
-			foreach (var entry in entries)
-				dataSource.SaveConnection(entry);
-			dataSource.LoadConnections();
-
-			AssertLoadedFromTheStart(NewWebDav(directory), entries);
+			AssertLoadedFromTheStart(NewWebDav(directory), new[] { entries[0], entries[2] });
 		}
 
 		[Fact]
