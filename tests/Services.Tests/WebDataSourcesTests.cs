@@ -189,14 +189,16 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void DropboxLocalFolderSavesAndLoadsEntries()
+		public void DropboxLocalFolderSavesEntriesFromTheEntryServiceAndLoadsThem()
 		{
 			string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rdm-dropbox-" + Guid.NewGuid().ToString("N"), "RDM")).Parent.FullName;
 			Connection[] entries = ThreeEntries("local");
-			var dataSource = new DropBoxConnectionDataSource { Mode = DropboxMode.Local, LocalPath = folder, Directory = "RDM", FileName = "connections.xml" };
+			var dataSource = new DropBoxConnectionDataSource { Name = "Synced Dropbox", Mode = DropboxMode.Local, LocalPath = folder, Directory = "RDM", FileName = "connections.xml" };
+			Assert.Equal(true, dataSource.AddConnection(entries[0]));
+			AssertLoadedFromTheStart(dataSource, entries.Take(1).ToArray());
 
-			foreach (var entry in entries)
-				Assert.Equal(true, dataSource.AddConnection(entry));
+			Assert.True(ConnectionService2.SaveConnection(ConnectionService2.CurrentDataSource, entries[1], ConnectionDataSourceDestination.Both));
+			Assert.True(ConnectionService2.SaveConnection(ConnectionService2.CurrentDataSource, entries[2], ConnectionDataSourceDestination.Both));
 
 			AssertSameEntries(entries, new DropBoxConnectionDataSource { Mode = DropboxMode.Local, LocalPath = folder, Directory = "RDM", FileName = "connections.xml" }.GetConnections());
 			Assert.Equal(false, new DropBoxConnectionDataSource { Mode = DropboxMode.Local, LocalPath = folder, Directory = "Missing", FileName = "connections.xml" }.AddConnection(entries[0]));

@@ -508,6 +508,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
+        public override Boolean? SaveConnection(Connection conn)
+        {
+            return this.AddConnection(conn);
+        }
+
         public override Boolean? AddConnection(Connection conn)
         {
 
