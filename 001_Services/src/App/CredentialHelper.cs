@@ -173,14 +173,14 @@ namespace App
 
 		#region Methods / Resolution
 
-		/// <summary>Creates the resolution of stored credentials.</summary>
+		/// <summary>Creates the resolution of stored credentials, read from the outside vault of their kind if any.</summary>
 		public static CredentialResolution CreateResolution(CredentialsConnection credentials)
 		{
 			if (credentials == null)
 			{
 				return null;
 			}
-			return new CredentialResolution(credentials);
+			return ExternalCredentialResolution.IsExternal(credentials.CredentialType) ? new ExternalCredentialResolution(credentials) : new CredentialResolution(credentials);
 		}
 
 		/// <summary>
@@ -209,7 +209,7 @@ namespace App
 			}
 			if (source.ConnectionType == ConnectionType.Credential && source.Credentials != null)
 			{
-				return new CredentialResolution(source.Credentials);
+				return CreateResolution(source.Credentials);
 			}
 			CredentialsConnection taken = new CredentialsConnection();
 			taken.UserName = ConnectionHandlerRegistry.GetUserName(source, true);

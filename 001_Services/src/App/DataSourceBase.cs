@@ -452,9 +452,9 @@ namespace App
 		public bool IsTwoFactorEnabled => IsTwoFactorConfigured;
 
 		/// <summary>
-		/// Settings of the current user on this data source.
+		/// Settings of the current user on this data source (kept with the options when the data source has
+		/// no security of its own).
 		/// </summary>
-		[XmlIgnore]
 		public DataSourceUserSettings UserSettings
 		{
 			get { return _userSettings ?? (_userSettings = new DataSourceUserSettings()); }

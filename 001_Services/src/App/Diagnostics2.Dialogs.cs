@@ -26,7 +26,7 @@ namespace App
 		/// (errors to standard error) and a question reads its answer from standard input; a closed or
 		/// empty input answers "cancel" or "no".
 		/// </summary>
-		public sealed class ConsoleDialogs
+		public sealed partial class ConsoleDialogs
 		{
 			internal ConsoleDialogs()
 			{

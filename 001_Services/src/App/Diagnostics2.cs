@@ -96,6 +96,12 @@ namespace App
 				Logger.HandleError(ex);
 			}
 
+			/// <summary>Writes an exception.</summary>
+			public void WriteLine(Exception ex)
+			{
+				Logger.HandleError(ex);
+			}
+
 			/// <summary>Whether an exception is fatal (the program cannot go on).</summary>
 			public bool IsFatal(Exception ex)
 			{
@@ -233,6 +239,9 @@ namespace App
 
 			/// <summary>Key of the user's data (user and machine).</summary>
 			public static string DataKey => Environment.UserName + "@" + Environment.MachineName;
+
+			/// <summary>The reason given to a password server for reading a password: the program and its user.</summary>
+			public static string AccessReason => ApplicationName + " (" + DataKey + ")";
 
 			/// <summary>Whether the online features are on (not in offline mode).</summary>
 			public static bool HasOnlineFeatures => !AppRuntime.IsOffline;

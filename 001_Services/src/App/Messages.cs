@@ -30,6 +30,11 @@ namespace App
 			"A database upgrade is required. If you don't upgrade, the data source will not be available. Upgrade now?";
 
 		/// <summary>
+		/// An unexpected error has occurred, please check the execution log.
+		/// </summary>
+		public static string AnUnexpectedErrorHasOccuredPleaseCheckTheExecutionLog => "An unexpected error has occurred, please check the execution log.";
+
+		/// <summary>
 		/// A SQL Server login exists for this user. Do you want to delete the SQL login {0}?
 		/// </summary>
 		public static string ASqlServerLoginExistsForThisUserDoWantTodeleteSqlLoginX => "A SQL Server login exists for this user. Do you want to delete the SQL login {0}?";
@@ -623,6 +628,26 @@ namespace App
 		public static string OverwriteTheFile => "Overwrite the file";
 
 		/// <summary>
+		/// The PasswordBox log on failed for an unknown reason.
+		/// </summary>
+		public static string PasswordBoxExceptionMessage_FailedForAnUnknownReason => "The PasswordBox log on failed for an unknown reason.";
+
+		/// <summary>
+		/// PasswordBox refused the e-mail or password.
+		/// </summary>
+		public static string PasswordBoxExceptionMessage_InvalidCredentials => "PasswordBox refused the e-mail or password.";
+
+		/// <summary>
+		/// PasswordBox gave an invalid response.
+		/// </summary>
+		public static string PasswordBoxExceptionMessage_InvalidResponse => "PasswordBox gave an invalid response.";
+
+		/// <summary>
+		/// The PasswordBox vault is not open.
+		/// </summary>
+		public static string PasswordBoxIsNotRunning => "The PasswordBox vault is not open.";
+
+		/// <summary>
 		/// Password filled in.
 		/// </summary>
 		public static string PasswordFilledIn => "Password filled in.";
@@ -956,6 +981,11 @@ namespace App
 		public static string TheUserNameMustBeAValidEmail => "The user name must be a valid email.";
 
 		/// <summary>
+		/// The item {0} was not found in the vault.
+		/// </summary>
+		public static string TheVaultItemWasNotFound => "The item {0} was not found in the vault.";
+
+		/// <summary>
 		/// This play list name already exists. Overwrite it?
 		/// </summary>
 		public static string ThisPlayListNameAlreadyExistsOverwriteIt => "This play list name already exists. Overwrite it?";
@@ -1179,6 +1209,11 @@ namespace App
 		/// Unable to load the option file.
 		/// </summary>
 		public static string UnableToLoadOptionFile => "Unable to load the option file.";
+
+		/// <summary>
+		/// Unable to load the PasswordBox entry, has it been deleted?
+		/// </summary>
+		public static string UnableToLoadPasswordBoxEntryHasItBeenDeleted => "Unable to load the PasswordBox entry, has it been deleted?";
 
 		/// <summary>
 		/// Unable to load the data.

@@ -33,6 +33,20 @@ namespace App
         }
 
         /// <summary>
+        /// The address of a web server with its port put in (the address as given when the port is not positive).
+        /// </summary>
+        public static string BuildUrl(string url, int port)
+        {
+            url = StringUtils.NullToEmpty(url).Trim();
+            Uri uri;
+            if (port <= 0 || !Uri.TryCreate(url.Contains("://") ? url : "https://" + url, UriKind.Absolute, out uri))
+            {
+                return url;
+            }
+            return new UriBuilder(uri) { Port = port }.Uri.ToString();
+        }
+
+        /// <summary>
         /// Joins two path parts with one separator between them; when the second part is a port number, gives
         /// "address:port" as <see cref="Join(string, int)"/> does.
         /// </summary>

@@ -52,5 +52,90 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// True when the password is asked for.
 		/// </summary>
 		public bool PromptForPassword { get; set; }
+
+		/// <summary>
+		/// PasswordBox: the member's e-mail.
+		/// </summary>
+		public string PasswordBoxAccountName { get; set; }
+
+		/// <summary>
+		/// PasswordBox: the member's password.
+		/// </summary>
+		public string PasswordBoxPassword { get; set; }
+
+		/// <summary>
+		/// PasswordBox: true when the member's password is asked for.
+		/// </summary>
+		public bool PasswordBoxAlwaysPromptForPassword { get; set; }
+
+		/// <summary>
+		/// PasswordBox: id of the chosen item.
+		/// </summary>
+		public string PasswordBoxUuId { get; set; }
+
+		/// <summary>
+		/// PasswordBox: name of the chosen item.
+		/// </summary>
+		public string PasswordBoxName { get; set; }
+
+		/// <summary>
+		/// Password Manager Pro: address of the server.
+		/// </summary>
+		public string PMProWebUrl { get; set; }
+
+		/// <summary>
+		/// Password Manager Pro: port of the server.
+		/// </summary>
+		public int PMProPort { get; set; }
+
+		/// <summary>
+		/// Password Manager Pro: auth token.
+		/// </summary>
+		public string PMProAuthToken { get; set; }
+
+		/// <summary>
+		/// Password Manager Pro: id of the chosen resource.
+		/// </summary>
+		public string PMProResourceID { get; set; }
+
+		/// <summary>
+		/// Password Manager Pro: id of the chosen account of the resource.
+		/// </summary>
+		public string PMProAccountID { get; set; }
+
+		/// <summary>
+		/// Zoho Vault: address of the vault's server.
+		/// </summary>
+		public string ZohoVaultApiUrl { get; set; }
+
+		/// <summary>
+		/// Zoho Vault: the user (Zoho login).
+		/// </summary>
+		public string ZohoVaultUserName { get; set; }
+
+		/// <summary>
+		/// Zoho Vault: the user's auth token.
+		/// </summary>
+		public string ZohoVaultAuthToken { get; set; }
+
+		/// <summary>
+		/// Zoho Vault: id of the chosen secret.
+		/// </summary>
+		public string ZohoVaultSecretId { get; set; }
+
+		/// <summary>
+		/// TeamPass: address of the server.
+		/// </summary>
+		public string TeamPassUrl { get; set; }
+
+		/// <summary>
+		/// TeamPass: API key.
+		/// </summary>
+		public string TeamPassApiKey { get; set; }
+
+		/// <summary>
+		/// TeamPass: id of the chosen item.
+		/// </summary>
+		public string TeamPassItemId { get; set; }
 	}
 }

@@ -28,6 +28,7 @@ namespace Daldevel.RemoteDesktopManager
 		DebugDB = 18,
 		Verbose = 19,
 		FullDebug = 20,
-		GenerateCredentialsProfileDefaultFile = 21
+		GenerateCredentialsProfileDefaultFile = 21,
+		Critical = 22
 	}
 }
