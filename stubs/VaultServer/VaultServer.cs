@@ -47,6 +47,9 @@ namespace Daldevel.VaultServer
 			get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
 		}
 
+		/// <summary>Gets or sets where each request line and answer status is written (nowhere when null).</summary>
+		public TextWriter Log { get; set; }
+
 		/// <summary>
 		/// Adds an account of a vendor: a PasswordBox member (e-mail and password), a Zoho Vault auth token
 		/// (and the login it belongs to), a Password Manager Pro auth token or a TeamPass API key.
@@ -81,6 +84,7 @@ namespace Daldevel.VaultServer
 						account.Items.Add(new VaultItem { Id = f[1], Name = f[2], Login = f[3], Password = f[4], Resource = f.Length > 5 ? f[5] : null });
 				}
 				Console.WriteLine(server.Port);
+				server.Log = Console.Out;
 				Console.In.ReadToEnd();
 			}
 		}
@@ -176,6 +180,7 @@ namespace Daldevel.VaultServer
 				answer = new JObject(new JProperty("message", "Not found"));
 			}
 
+			Log?.WriteLine(requestLine[0] + " " + path + " -> " + status + " " + answer.ToString(Newtonsoft.Json.Formatting.None));
 			byte[] content = Encoding.UTF8.GetBytes(answer.ToString(Newtonsoft.Json.Formatting.None));
 			string head = "HTTP/1.1 " + status + (status == 200 ? " OK" : status == 401 ? " Unauthorized" : " Not Found") + "\r\nContent-Type: application/json\r\nContent-Length: " + content.Length +
 				(setCookie == null ? string.Empty : "\r\nSet-Cookie: " + setCookie + "; path=/") + "\r\nConnection: close\r\n\r\n";
