@@ -62,10 +62,13 @@ namespace Services.Tests
 			var server = new VaultServer();
 			VaultAccount member = server.Add("passwordbox", "ann@example.com", "box-pw");
 			member.Items.Add(new VaultItem { Id = "a1", Name = "rdp01", Login = "ann", Password = "rdp-pw" });
-			var proxy = OptionManager.CurrentOption.DefaultProxy;
-			proxy.ProxySettingType = ProxySettingType.Custom;
-			proxy.Address = "127.0.0.1";
-			proxy.Port = server.Port;
+			Action<ProxySettingType, int> proxy = (type, port) =>
+			{
+				OptionManager.CurrentOption.DefaultProxy.ProxySettingType = type;
+				OptionManager.CurrentOption.DefaultProxy.Address = "127.0.0.1";
+				OptionManager.CurrentOption.DefaultProxy.Port = port;
+			};
+			proxy(ProxySettingType.Custom, server.Port);
 			Action<CredentialsConnection> account = c => { c.PasswordBoxAccountName = "ann@example.com"; c.PasswordBoxPassword = "box-pw"; c.PasswordBoxUuId = "a1"; };
 			try
 			{
@@ -86,15 +89,22 @@ namespace Services.Tests
 				PasswordBoxCache.Reset();
 				Assert.Equal(new string[2], Resolve(credentials));
 				server = new VaultServer();
-				server.Add("passwordbox", "ann@example.com", "other-pw");
-				proxy.Port = server.Port;
+				server.Add("passwordbox", "ann@example.com", "other-pw").Items.AddRange(member.Items);
+				proxy(ProxySettingType.Custom, server.Port);
 				Assert.Equal(new string[2], Resolve(credentials));
 				Assert.False(PasswordBoxCache.IsVaultLoaded);
+
+				// Without a stored password the member's password is asked for and kept in memory.
+				credentials.PasswordBoxPassword = null;
+				Console.SetIn(new StringReader("other-pw\n"));
+				Assert.Equal(new[] { "ann", "rdp-pw" }, Resolve(credentials));
+				Assert.True(PasswordBoxCache.HasPassword("ann@example.com"));
 			}
 			finally
 			{
+				Console.SetIn(new StringReader(string.Empty));
 				server.Dispose();
-				proxy.ProxySettingType = ProxySettingType.NoProxy;
+				proxy(ProxySettingType.NoProxy, 0);
 				OptionManager.SaveOptions(false);
 				PasswordBoxCache.Reset();
 			}
