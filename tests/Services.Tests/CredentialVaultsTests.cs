@@ -99,6 +99,12 @@ namespace Services.Tests
 				Console.SetIn(new StringReader("other-pw\n"));
 				Assert.Equal(new[] { "ann", "rdp-pw" }, Resolve(credentials));
 				Assert.True(PasswordBoxCache.HasPassword("ann@example.com"));
+
+				// The item picker lists the vault's items; the entry keeps the one picked.
+				Console.SetIn(new StringReader("1\n"));
+				var picked = new CredentialsConnection { PasswordBoxAccountName = "ann@example.com" };
+				Assert.Equal("a1", new PasswordBoxAdapter().GetAccount(picked).Id);
+				Assert.Equal(new[] { "a1", "rdp01" }, new[] { picked.PasswordBoxUuId, picked.PasswordBoxName });
 			}
 			finally
 			{
