@@ -1844,17 +1844,12 @@ namespace App
 		}
 
 		/// <summary>
-		/// Removes the entry with the id of <paramref name="connection"/> and puts <paramref name="connection"/> in its place.
-		/// True when it replaced one.
+		/// Removes the entry with the id of <paramref name="connection"/>, to delete it or to make room for its new
+		/// version (which the caller adds). True when one was there.
 		/// </summary>
 		protected bool ReplaceAndRemoveConnection(List<Connection> connections, Connection connection)
 		{
-			var existed = RemoveConnection(connections, connection);
-			if (connections != null && connection != null)
-			{
-				connections.Add(connection);
-			}
-			return existed;
+			return RemoveConnection(connections, connection);
 		}
 
 		#endregion

@@ -109,7 +109,7 @@ namespace App
             }
             catch (StorageException e)
             {
-                if (e.RequestInformation.ExtendedErrorInformation.ErrorCode == StorageErrorCodeStrings.ResourceNotFound)
+                if (e.RequestInformation.HttpStatusCode == 404)
                 {
                     return false;
                 }
