@@ -4,6 +4,8 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using App;
+using Daldevel.GoogleDriveServer;
+using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -12,8 +14,8 @@ using Xunit;
 namespace Services.Tests
 {
 	/// <summary>
-	/// Files and entries kept in cloud storage: Azure Blob (Azurite, named by RDM_TEST_AZURITE) and Amazon S3
-	/// (a local S3 server and its bucket, named by RDM_TEST_S3).
+	/// Files and entries kept in cloud storage: Azure Blob (Azurite, named by RDM_TEST_AZURITE), Amazon S3
+	/// (a local S3 server and its bucket, named by RDM_TEST_S3) and Google Drive (the stand-in Drive server).
 	/// </summary>
 	[Collection("Program")]
 	public class CloudStorageTests
@@ -76,6 +78,19 @@ namespace Services.Tests
 				SecretAccessKey = "S3RVER"
 			};
 			return dataSource;
+		}
+
+		/// <summary>Starts a Drive server that knows the refresh token "drive-token" and points the Drive client at it.</summary>
+		private GoogleDriveServer StartDrive()
+		{
+			var server = new GoogleDriveServer(Path.Combine(program.Home, "drive-" + Guid.NewGuid().ToString("N")), "drive-token");
+			GoogleDriveClient.ApiBaseAddress = server.Address;
+			return server;
+		}
+
+		private static GoogleDriveConnectionDataSource NewDriveDataSource(string fileName, string refreshToken)
+		{
+			return new GoogleDriveConnectionDataSource { Name = "Drive", Filename = fileName, GoogleDriveConnection = { RefreshToken = refreshToken } };
 		}
 
 		private sealed class Undo : IDisposable
@@ -147,6 +162,45 @@ namespace Services.Tests
 			Assert.Contains(Messages.PleaseCheckTheProvidedAWSCredentials, Errors(() => Assert.Empty(wrong.LoadConnections())));
 			Assert.Contains(Messages.S3BucketNotFound, Errors(() => Assert.Empty(noBucket.LoadConnections())));
 			Assert.Empty(noFile.LoadConnections());
+		}
+
+		[Fact]
+		public void ConsoleCommandLoadsTheEntriesSavedOnGoogleDrive()
+		{
+			using (StartDrive())
+			{
+				var dataSource = NewDriveDataSource("RDM/entries.json", "drive-token");
+				Assert.True(dataSource.Connect());
+				Connection first = NewEntry("drive-01"), second = NewEntry("drive-02"), third = NewEntry("drive-03"), gone = NewEntry("drive-gone");
+				foreach (var entry in new[] { first, second, third, gone })
+					Assert.True(dataSource.SaveConnection(entry));
+				Assert.True(dataSource.DeleteConnection(gone));
+				program.Run("/bogus");
+				OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+				OptionManager.SaveOptions(true);
+
+				var (exitCode, output) = program.Run("/enterpriseDataSourceId:" + dataSource.ID, "/sessionId:" + Guid.NewGuid());
+
+				Assert.Equal(dataSource.ID, ConnectionService2.CurrentDataSource.ID);
+				Assert.Equal(new[] { "drive-01", "drive-02", "drive-03" }, ConnectionService2.AllConnections2.Select(c => c.Name).OrderBy(n => n));
+				Assert.Equal(0, exitCode);
+			}
+		}
+
+		[Fact]
+		public void GoogleDriveRefusesAWrongTokenAndFindsNoEntriesInAMissingFile()
+		{
+			using (StartDrive())
+			{
+				var dataSource = NewDriveDataSource("RDM/missing.json", "not-the-token");
+				Assert.False(dataSource.Connect());
+				dataSource.GoogleDriveConnection.RefreshToken = "drive-token";
+
+				Assert.True(dataSource.Connect());
+				Assert.Empty(dataSource.LoadConnections());
+				dataSource.Filename = null;
+				Assert.Throws<DataSourceException>(() => dataSource.LoadConnections());
+			}
 		}
 	}
 }

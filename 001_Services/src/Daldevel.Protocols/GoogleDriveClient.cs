@@ -30,6 +30,12 @@ namespace Daldevel.Protocols
             this.queue = new OperationQueue("GoogleDriveClient", ex => this.Log(LogType.Error, ex.Message));
         }
 
+        /// <summary>
+        /// Full base address that replaces <see cref="Host"/> when set (GOOGLE_DRIVE_API_URL): a local Drive server,
+        /// whose token endpoint is "{base}/token".
+        /// </summary>
+        public static string ApiBaseAddress { get; set; } = Environment.GetEnvironmentVariable("GOOGLE_DRIVE_API_URL");
+
         /// <summary>Token endpoint used when <see cref="Host"/> is a plain host name.</summary>
         public static string TokenEndpoint { get; set; } = Environment.GetEnvironmentVariable("GOOGLE_OAUTH_TOKEN_URL") ?? "https://oauth2.googleapis.com/token";
 
@@ -94,14 +100,14 @@ namespace Daldevel.Protocols
         {
             get
             {
-                string host = (this.Host ?? "www.googleapis.com").TrimEnd('/');
+                string host = (ApiBaseAddress ?? this.Host ?? "www.googleapis.com").TrimEnd('/');
                 return host.Contains("://") ? host : "https://" + host;
             }
         }
 
         private string TokenAddress
         {
-            get { return (this.Host ?? string.Empty).Contains("://") ? this.BaseAddress + "/token" : TokenEndpoint; }
+            get { return (ApiBaseAddress ?? this.Host ?? string.Empty).Contains("://") ? this.BaseAddress + "/token" : TokenEndpoint; }
         }
 
         private void Log(LogType type, string message)

@@ -233,6 +233,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             Initialize();
             if (client == null || canceled)
             {
+                canceled = false;
+                connectionResult = null;
                 client = new GoogleDriveClient
                 {
                     Host = @"www.googleapis.com",
@@ -473,7 +475,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             var parentPath = StringUtils.NullToEmpty(GetParentPath(fullPath));
             splittedPath.AddRange(parentPath.Split(Separators, StringSplitOptions.RemoveEmptyEntries));
 
-            if (splittedPath.Count < 2)
+            if (splittedPath.Count < 1)
             {
                 return new CommandReply.DriveItem();
             }
