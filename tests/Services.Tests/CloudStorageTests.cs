@@ -38,10 +38,12 @@ namespace Services.Tests
 			settings.ProxySettingType = ProxySettingType.Custom;
 			settings.Address = server.Host;
 			settings.Port = server.Port;
+			OptionManager.SaveOptions(false);
 			OptionManager.ApplyRuntimeSettings();
 			return new Undo(() =>
 			{
-				settings.ProxySettingType = ProxySettingType.NoProxy;
+				OptionManager.CurrentOption.DefaultProxy.ProxySettingType = ProxySettingType.NoProxy;
+				OptionManager.SaveOptions(false);
 				WebRequest.DefaultWebProxy = previous;
 			});
 		}
