@@ -29,25 +29,6 @@ namespace Services.Tests
 			this.program = program;
 		}
 
-		/// <summary>Points the program's proxy option at a local server; undone when disposed.</summary>
-		private IDisposable ProxyTo(Uri server)
-		{
-			program.Run("/bogus");
-			IWebProxy previous = WebRequest.DefaultWebProxy;
-			var settings = OptionManager.CurrentOption.DefaultProxy;
-			settings.ProxySettingType = ProxySettingType.Custom;
-			settings.Address = server.Host;
-			settings.Port = server.Port;
-			OptionManager.SaveOptions(false);
-			OptionManager.ApplyRuntimeSettings();
-			return new Undo(() =>
-			{
-				OptionManager.CurrentOption.DefaultProxy.ProxySettingType = ProxySettingType.NoProxy;
-				OptionManager.SaveOptions(false);
-				WebRequest.DefaultWebProxy = previous;
-			});
-		}
-
 		/// <summary>Runs an action; returns what it wrote to the log (standard error).</summary>
 		private static string Errors(Action action)
 		{
@@ -69,7 +50,7 @@ namespace Services.Tests
 			string server = Environment.GetEnvironmentVariable("RDM_TEST_S3");
 			if (string.IsNullOrEmpty(server)) return null;
 			var address = new Uri(server);
-			var dataSource = new S3ConnectionDataSource
+			return new S3ConnectionDataSource
 			{
 				Name = "S3",
 				S3Provider = S3ProviderType.S3Compliant,
@@ -79,7 +60,6 @@ namespace Services.Tests
 				AccessKeyId = accessKeyId,
 				SecretAccessKey = "S3RVER"
 			};
-			return dataSource;
 		}
 
 		/// <summary>Starts a Drive server that knows the refresh token "drive-token" and points the Drive client at it.</summary>
@@ -95,21 +75,22 @@ namespace Services.Tests
 			return new GoogleDriveConnectionDataSource { Name = "Drive", Filename = fileName, GoogleDriveConnection = { RefreshToken = refreshToken } };
 		}
 
-		private sealed class Undo : IDisposable
-		{
-			private readonly Action action;
-			public Undo(Action action) { this.action = action; }
-			public void Dispose() { action(); }
-		}
-
 		[Fact]
 		public void BlobsAreStoredListedReadBackAndDeletedWithTheAccountKey()
 		{
 			string azurite = Environment.GetEnvironmentVariable("RDM_TEST_AZURITE");
 			if (string.IsNullOrEmpty(azurite)) return;
-			var account = new Uri(azurite).AbsolutePath.Trim('/');
-			string container = "rdm" + Guid.NewGuid().ToString("N");
-			using (ProxyTo(new Uri(azurite)))
+			var server = new Uri(azurite);
+			string account = server.AbsolutePath.Trim('/'), container = "rdm" + Guid.NewGuid().ToString("N");
+			program.Run("/bogus");
+			IWebProxy previous = WebRequest.DefaultWebProxy;
+			var proxy = OptionManager.CurrentOption.DefaultProxy;
+			proxy.ProxySettingType = ProxySettingType.Custom;
+			proxy.Address = server.Host;
+			proxy.Port = server.Port;
+			OptionManager.SaveOptions(false);
+			OptionManager.ApplyRuntimeSettings();
+			try
 			{
 				var creds = new BlobStorageHelper.StorageAccountSettings(account, AzuriteKey, false, false);
 				Assert.True(BlobStorageHelper.TestConnection(creds));
@@ -129,6 +110,12 @@ namespace Services.Tests
 				Assert.Null(BlobStorageHelper.DownloadBlobBytes(again, "missing" + container, "b.txt"));
 				Assert.False(BlobStorageHelper.TestConnection(new BlobStorageHelper.StorageAccountSettings(account, Convert.ToBase64String(new byte[64]), false, false)));
 				Assert.True(BlobStorageHelper.DeleteContainer(again, container));
+			}
+			finally
+			{
+				OptionManager.CurrentOption.DefaultProxy.ProxySettingType = ProxySettingType.NoProxy;
+				OptionManager.SaveOptions(false);
+				WebRequest.DefaultWebProxy = previous;
 			}
 		}
 
