@@ -21,7 +21,7 @@ namespace Services.Tests
 
 		public string Home { get; }
 
-		/// <summary>Runs the program's entry point with the given arguments; returns its exit code and output.</summary>
+		/// <summary>Runs the program's entry point with the given arguments, as a new process would (no proxy until the options set one); returns its exit code and output.</summary>
 		public (int ExitCode, string Output) Run(params string[] args)
 		{
 			TextWriter stdout = Console.Out, stderr = Console.Error;
@@ -33,6 +33,7 @@ namespace Services.Tests
 			try
 			{
 				App.CommandLineHandler.ResetCommandLine();
+				System.Net.WebRequest.DefaultWebProxy = null;
 				return (App.Program.Main(args), output.ToString());
 			}
 			finally
