@@ -35,6 +35,9 @@ public static class AppHost
 	/// <summary>The state of the licence.</summary>
 	public static class LicenseState
 	{
+		/// <summary>Whether a paid licence is registered.</summary>
+		public static bool IsActive => LicenseManager.IsEnterpriseLicensed;
+
 		/// <summary>Whether the licence is one of a beta version.</summary>
 		public static bool IsBetaLicense => LicenseManager.IsBeta;
 

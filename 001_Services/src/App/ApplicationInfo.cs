@@ -120,19 +120,19 @@ namespace App
 		#region Icons (blank placeholders)
 
 		/// <summary>Icon of an empty entry.</summary>
-		public ImageResource EmptyIcon => emptyIcon ?? (emptyIcon = new ImageResource { Tag = nameof(EmptyIcon) });
+		public ImageResource EmptyIcon => emptyIcon ?? (emptyIcon = new TaggedImage { Tag = nameof(EmptyIcon) });
 
 		/// <summary>Icon of an entry in error.</summary>
-		public ImageResource ErrorIcon => errorIcon ?? (errorIcon = new ImageResource { Tag = nameof(ErrorIcon) });
+		public ImageResource ErrorIcon => errorIcon ?? (errorIcon = new TaggedImage { Tag = nameof(ErrorIcon) });
 
 		/// <summary>Icon of an entry being loaded.</summary>
-		public ImageResource LoadingIcon => loadingIcon ?? (loadingIcon = new ImageResource { Tag = nameof(LoadingIcon) });
+		public ImageResource LoadingIcon => loadingIcon ?? (loadingIcon = new TaggedImage { Tag = nameof(LoadingIcon) });
 
 		/// <summary>Icon shown until an entry's own icon is there.</summary>
-		public ImageResource PlaceholderIcon => placeholderIcon ?? (placeholderIcon = new ImageResource { Tag = nameof(PlaceholderIcon) });
+		public ImageResource PlaceholderIcon => placeholderIcon ?? (placeholderIcon = new TaggedImage { Tag = nameof(PlaceholderIcon) });
 
 		/// <summary>Icon of an entry of an unknown type.</summary>
-		public ImageResource UnknownConnectionIcon => unknownConnectionIcon ?? (unknownConnectionIcon = new ImageResource { Tag = nameof(UnknownConnectionIcon) });
+		public ImageResource UnknownConnectionIcon => unknownConnectionIcon ?? (unknownConnectionIcon = new TaggedImage { Tag = nameof(UnknownConnectionIcon) });
 
 		#endregion
 	}

@@ -425,6 +425,15 @@ namespace App
 				Write(message);
 			}
 
+			/// <summary>Checks the browser extensions and shows the state of each.</summary>
+			public void RunExtensionCheck()
+			{
+				Write("Chrome: " + ExtensionDetector.GetChromeExtensionStatus());
+				Write("Edge: " + ExtensionDetector.GetEdgeExtensionStatus());
+				Write("Safari: " + ExtensionDetector.GetSafariExtensionStatus());
+				Write(ExtensionDetector.BrowserName + ": " + ExtensionDetector.GetFirefoxExtensionStatus());
+			}
+
 			/// <summary>Shows a message, as a warning when asked.</summary>
 			public void ShowMessage(string message, bool isWarning)
 			{

@@ -132,7 +132,7 @@ namespace App
 				StringBuilder report = new StringBuilder();
 				report.AppendLine(AppInfo.ApplicationName + " " + AppInfo.VersionText);
 				report.AppendLine("Runtime: " + RuntimeInfo.Version);
-				report.AppendLine("OS: " + Environment.OSVersion);
+				report.AppendLine("OS: " + ConnectionTypeRegistry.Resolve<IPlatformInfo>().OperatingSystemDescription);
 				report.AppendLine("64-bit: " + Environment.Is64BitProcess);
 				report.AppendLine("Culture: " + System.Globalization.CultureInfo.CurrentCulture.Name);
 				report.AppendLine("Memory: " + (Environment.WorkingSet / (1024 * 1024)) + " MB");
@@ -581,63 +581,23 @@ namespace App
 
 		#region Images
 
-		private static readonly IImageFactory imageDecoder = new ImageFactory();
-
-		/// <summary>Decodes and resizes images.</summary>
-		public static IImageFactory ImageDecoder => imageDecoder;
-
-		/// <summary>Decodes images with <see cref="ImageReader"/>; resizing re-encodes them as PNG when the system can draw.</summary>
-		private sealed class ImageFactory : IImageFactory
-		{
-			public IImageSource LoadFromFile(Stream stream)
-			{
-				return ImageReader.FromStream(stream);
-			}
-
-			public IImageSource LoadFromFile(IImageSource image, int width, int height)
-			{
-				return ImageResizer.Resize(image, width, height);
-			}
-		}
+		/// <summary>Decodes and resizes images: the factory registered at the start.</summary>
+		public static IImageFactory ImageDecoder => ConnectionTypeRegistry.Resolve<IImageFactory>();
 
 		/// <summary>Resizes and encodes images.</summary>
 		public static class ImageResizer
 		{
-			internal static IImageSource Resize(IImageSource image, int width, int height)
-			{
-				if (image == null)
-					return null;
-				try
-				{
-					using (MemoryStream input = new MemoryStream(image.Data))
-					using (System.Drawing.Image source = System.Drawing.Image.FromStream(input))
-					using (System.Drawing.Bitmap result = new System.Drawing.Bitmap(width, height))
-					using (MemoryStream output = new MemoryStream())
-					{
-						using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(result))
-							graphics.DrawImage(source, 0, 0, width, height);
-						result.Save(output, System.Drawing.Imaging.ImageFormat.Png);
-						return new IImageSource(output.ToArray(), width, height);
-					}
-				}
-				catch (Exception ex)
-				{
-					Logger.HandleError("Image not resized: " + ex.Message, DebugLevel.Debug, false);
-					return new IImageSource(image.Data, width, height);
-				}
-			}
-
 			/// <summary>Returns the image at the given size (a placeholder image stays as is).</summary>
 			public static ImageResource ResizeImage(ImageResource image, int width, int height)
 			{
 				IImageSource source = image as IImageSource;
-				return source == null ? image : Resize(source, width, height);
+				return source == null ? image : (ImageResource)ImageDecoder.Create(source, width, height);
 			}
 
 			/// <summary>Encodes an image as base64 (empty for a placeholder image).</summary>
 			public static string ToBase64String(ImageResource image, System.Drawing.Imaging.ImageFormat format)
 			{
-				IImageSource source = image as IImageSource;
+				EncodedImage source = image as EncodedImage ?? (image is IIconProvider ? ImageReader.FromStream(new MemoryStream(FrameworkExtensions.ToPngBytes(FrameworkExtensions.ToNSImage(image)))) : null);
 				if (source == null)
 					return string.Empty;
 				if (format == null || format.Equals(System.Drawing.Imaging.ImageFormat.Png))

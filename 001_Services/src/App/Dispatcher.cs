@@ -11,6 +11,16 @@ namespace App
 	/// </summary>
 	public static class Dispatcher
 	{
+		/// <summary>Runs work on the main thread of the user interface.</summary>
+		public interface IThreadDispatcher
+		{
+			/// <summary>Whether the calling thread is the main thread.</summary>
+			bool IsMainThread { get; }
+
+			/// <summary>Runs an action on the main thread.</summary>
+			void RunOnMainThread(Action action);
+		}
+
 		/// <summary>Whether a failed login may be tried again (not while the program closes).</summary>
 		public static bool IsRetryAllowed => !AppEnvironment.IsClosing;
 

@@ -5,7 +5,5 @@ namespace App
 	/// </summary>
 	public interface IConnectionType
 	{
-		/// <summary>Gets the display name.</summary>
-		string DisplayName { get; }
 	}
 }

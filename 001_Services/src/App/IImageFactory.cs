@@ -10,11 +10,11 @@ namespace App
 		/// <summary>
 		/// Decodes the image held by <paramref name="stream"/>.
 		/// </summary>
-		IImageSource LoadFromFile(Stream stream);
+		IImageSource Create(Stream stream);
 
 		/// <summary>
 		/// Returns <paramref name="image"/> resized to <paramref name="width"/> x <paramref name="height"/> pixels.
 		/// </summary>
-		IImageSource LoadFromFile(IImageSource image, int width, int height);
+		IImageSource Create(IImageSource image, int width, int height);
 	}
 }

@@ -1,33 +1,18 @@
 namespace App
 {
 	/// <summary>
-	/// An image decoded from data (an entry's own icon): its encoded bytes and its size in pixels.
+	/// An image with a size in pixels.
 	/// </summary>
-	public class IImageSource : ImageResource
+	public interface IImageSource : ImageResource
 	{
-		/// <summary>
-		/// Creates an image from its encoded bytes and its size.
-		/// </summary>
-		public IImageSource(byte[] data, int width, int height)
-		{
-			this.Data = data ?? new byte[0];
-			this.Width = width;
-			this.Height = height;
-		}
-
-		/// <summary>
-		/// The encoded image.
-		/// </summary>
-		public byte[] Data { get; private set; }
-
 		/// <summary>
 		/// The width in pixels.
 		/// </summary>
-		public int Width { get; private set; }
+		int Width { get; }
 
 		/// <summary>
 		/// The height in pixels.
 		/// </summary>
-		public int Height { get; private set; }
+		int Height { get; }
 	}
 }

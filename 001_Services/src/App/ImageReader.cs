@@ -12,7 +12,7 @@ namespace App
 		/// <summary>
 		/// Reads the whole stream as an image.
 		/// </summary>
-		public static IImageSource FromStream(Stream stream)
+		public static EncodedImage FromStream(Stream stream)
 		{
 			if (stream == null)
 			{
@@ -28,7 +28,7 @@ namespace App
 
 			int width, height;
 			ReadSize(data, out width, out height);
-			return new IImageSource(data, width, height);
+			return new EncodedImage(data, width, height);
 		}
 
 		/// <summary>

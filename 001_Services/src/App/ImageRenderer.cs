@@ -33,7 +33,7 @@ namespace App
 				return null;
 			}
 
-			var copy = image.Copy();
+			var copy = image.Clone();
 			if (tag != null)
 			{
 				copy.Tag = tag;

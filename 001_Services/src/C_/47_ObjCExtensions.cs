@@ -102,7 +102,7 @@ namespace App
 
             using (var ms = new MemoryStream(image.ToPngBytes()))
             {
-                imageResult = Diagnostics2.ImageDecoder.LoadFromFile(ms);
+                imageResult = Diagnostics2.ImageDecoder.Create(ms);
             }
 
             return imageResult;

@@ -12,6 +12,20 @@ namespace Daldevel.NativeHelper
     public static class NativeHelper
     {
         /// <summary>
+        /// The serial ports: the name of each terminal device under /dev (ttyS0, ttyUSB0 ...) and its path.
+        /// </summary>
+        public static NSDictionary SerialPorts
+        {
+            get
+            {
+                var result = new NSMutableDictionary();
+                foreach (string path in Directory.Exists("/dev") ? Directory.GetFiles("/dev", "tty*") : new string[0])
+                    result.Add(new NSString(Path.GetFileName(path)), new NSString(path));
+                return result;
+            }
+        }
+
+        /// <summary>
         /// The on-screen windows as an array of dictionaries (owner, title, bounds); empty where the system gives none.
         /// </summary>
         public static NSArray GetWindowInfo()

@@ -5,6 +5,9 @@ namespace Daldevel.RemoteDesktopManager
 	/// </summary>
 	public enum WebBrowserApplication
 	{
-		Default = 0
+		Default = 0,
+		Chrome,
+		Edge,
+		Opera
 	}
 }

@@ -10,6 +10,14 @@ namespace Daldevel.Utils
     public static class ArchiveExtractor
     {
         /// <summary>
+        /// The text of a file read in an encoding (by name, "utf-8" ...); null when the file is missing.
+        /// </summary>
+        public static string ReadFileText(string path, string encodingName)
+        {
+            return File.Exists(path) ? File.ReadAllText(path, Encoding.GetEncoding(encodingName)) : null;
+        }
+
+        /// <summary>
         /// Writes a zip archive holding one text file. With a password, the file is encrypted in the archive
         /// (WinZip AES-256, readable by the usual archive tools).
         /// </summary>

@@ -9,6 +9,18 @@ namespace Daldevel.Utils
     public static class StreamUtils
     {
         /// <summary>
+        /// The text of a web page, fetched through the program's proxy settings.
+        /// </summary>
+        public static string ReadFileContentFromWeb(string url)
+        {
+            using (System.Net.WebClient client = new System.Net.WebClient())
+            {
+                App.ProxyHelper.ApplyProxySettings(client);
+                return client.DownloadString(url);
+            }
+        }
+
+        /// <summary>
         /// Copies the rest of <paramref name="source"/> into <paramref name="destination"/>.
         /// </summary>
         public static void Copy(this Stream source, Stream destination)

@@ -150,8 +150,8 @@ namespace App
 
 			if (useMissingImage)
 			{
-				ImageLarge = addOnInfo.ImageLarge.Copy();
-				ImageSmall = addOnInfo.ImageSmall.Copy();
+				ImageLarge = addOnInfo.ImageLarge.Clone();
+				ImageSmall = addOnInfo.ImageSmall.Clone();
 			}
 			else
 			{
@@ -812,10 +812,10 @@ namespace App
 			else
 			{
 				IImageFactory instance = Diagnostics2.ImageDecoder;
-				IImageSource nSImage = instance.LoadFromFile(new MemoryStream(connection.Image));
+				IImageSource nSImage = instance.Create(new MemoryStream(connection.Image));
 				if (nSImage.Width > 32 || nSImage.Height > 32)
 				{
-					return instance.LoadFromFile(instance.LoadFromFile(new MemoryStream(connection.Image)), 32, 32);
+					return instance.Create(instance.Create(new MemoryStream(connection.Image)), 32, 32);
 				}
 				return nSImage;
 			}
@@ -901,10 +901,10 @@ namespace App
 			else
 			{
 				IImageFactory instance = Diagnostics2.ImageDecoder;
-				IImageSource nSImage = instance.LoadFromFile(new MemoryStream(connection.Image));
+				IImageSource nSImage = instance.Create(new MemoryStream(connection.Image));
 				if (nSImage.Width != 16 || nSImage.Height != 16)
 				{
-					return instance.LoadFromFile(instance.LoadFromFile(new MemoryStream(connection.Image)), 16, 16);
+					return instance.Create(instance.Create(new MemoryStream(connection.Image)), 16, 16);
 				}
 				return nSImage;
 			}
@@ -1043,7 +1043,7 @@ namespace App
 						{
 							using (MemoryStream memoryStream = new MemoryStream(cur.Image))
 							{
-								IImageSource instance = Diagnostics2.ImageDecoder.LoadFromFile(memoryStream);
+								IImageSource instance = Diagnostics2.ImageDecoder.Create(memoryStream);
 								AddToImageLists(instance, instance, cur.ImageMD5, false);
 							}
 						}
@@ -1091,7 +1091,7 @@ namespace App
 				}
 				if (connection.HasImage)
 				{
-					IImageSource instance = Diagnostics2.ImageDecoder.LoadFromFile(new MemoryStream(connection.Image));
+					IImageSource instance = Diagnostics2.ImageDecoder.Create(new MemoryStream(connection.Image));
 					AddUniqueToImageLists(instance, instance, connection.ImageMD5, false);
 				}
 				else if (!string.IsNullOrEmpty(connection.ImageName))
@@ -1125,8 +1125,8 @@ namespace App
 				generatedImageId = generatedImageId + "_EMPTY";
 				if (!imageList.ContainsKey(generatedImageId))
 				{
-					ImageResource nSImage = smallImage.Copy();
-					ImageResource copy = largeImage.Copy();
+					ImageResource nSImage = smallImage.Clone();
+					ImageResource copy = largeImage.Clone();
 
 					smallIconList.Add(nSImage);
 					largeIconList.Add(copy);
@@ -1159,8 +1159,8 @@ namespace App
 				generatedImageId = generatedImageId + "_EMPTY";
 				if (!imageList.ContainsKey(generatedImageId))
 				{
-					ImageResource nSImage = smallImage.Copy();
-					ImageResource copy = largeImage.Copy();
+					ImageResource nSImage = smallImage.Clone();
+					ImageResource copy = largeImage.Clone();
 
 					smallIconList.Add(nSImage);
 					largeIconList.Add(copy);

@@ -17,6 +17,25 @@ namespace AppKit
 		internal NSBitmapImageRep(Bitmap bitmap)
 		{
 			this.bitmap = bitmap;
+			Size = new CoreGraphics.CGSize(bitmap.Width, bitmap.Height);
+		}
+
+		/// <summary>
+		/// A representation of the pixels of a bitmap image.
+		/// </summary>
+		public NSBitmapImageRep(CoreGraphics.CGImage cgImage) : this(new Bitmap(cgImage.Bitmap))
+		{
+		}
+
+		internal Bitmap Bitmap
+		{
+			get { return bitmap; }
+		}
+
+		/// <inheritdoc/>
+		public override bool DrawInRect(CoreGraphics.CGRect rect)
+		{
+			return NSImage.DrawInFocus(bitmap, rect);
 		}
 
 		/// <summary>

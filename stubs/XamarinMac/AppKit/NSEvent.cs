@@ -14,6 +14,16 @@ namespace AppKit
 		}
 
 		/// <summary>
+		/// The virtual key code of a key event.
+		/// </summary>
+		public ushort KeyCode { get; private set; }
+
+		/// <summary>
+		/// The modifier keys held when the event happened.
+		/// </summary>
+		public NSEventModifierMask ModifierFlags { get; private set; }
+
+		/// <summary>
 		/// The modifier keys held now.
 		/// </summary>
 		public static NSEventModifierMask CurrentModifierFlags

@@ -11,5 +11,7 @@ namespace AppKit
 	{
 		ShiftKeyMask = 1 << 17,
 		ControlKeyMask = 1 << 18,
+		AlternateKeyMask = 1 << 19,
+		CommandKeyMask = 1 << 20,
 	}
 }

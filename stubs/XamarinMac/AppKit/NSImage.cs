@@ -18,6 +18,10 @@ namespace AppKit
 		static readonly string[] imageExtensions = { "", ".png", ".tiff", ".tif", ".jpg", ".jpeg", ".gif", ".bmp", ".ico" };
 		static readonly Dictionary<string, NSImage> named = new Dictionary<string, NSImage>(StringComparer.Ordinal);
 
+		[ThreadStatic]
+		static Bitmap focusCanvas;
+
+		readonly List<NSImageRep> representations = new List<NSImageRep>();
 		byte[] data;
 
 		public NSImage()
@@ -61,6 +65,100 @@ namespace AppKit
 		public CGSize Size { get; set; }
 
 		/// <summary>
+		/// The name of the image.
+		/// </summary>
+		public string Name { get; set; }
+
+		/// <summary>
+		/// The image's pixels: its data, else its largest bitmap representation; null when it has none.
+		/// </summary>
+		public CGImage CGImage
+		{
+			get
+			{
+				var rep = BestRepresentation(new CGRect(0, 0, Size.Width, Size.Height), null, null) as NSBitmapImageRep;
+				return rep == null ? null : new CGImage(new Bitmap(rep.Bitmap));
+			}
+		}
+
+		/// <summary>
+		/// The image read from a stream; null when the data is not an image.
+		/// </summary>
+		public static NSImage FromStream(Stream stream)
+		{
+			using (var buffer = new MemoryStream())
+			{
+				stream.CopyTo(buffer);
+				var image = new NSImage(buffer.ToArray());
+				return image.data == null ? null : image;
+			}
+		}
+
+		/// <summary>
+		/// Adds a representation (a rendition at another resolution ...).
+		/// </summary>
+		public void AddRepresentation(NSImageRep imageRep)
+		{
+			representations.Add(imageRep);
+		}
+
+		/// <summary>
+		/// The representations added to the image.
+		/// </summary>
+		public NSImageRep[] Representations()
+		{
+			return representations.ToArray();
+		}
+
+		/// <summary>
+		/// The representation to draw in a rectangle: the one with the most pixels (of the image data when no
+		/// representation was added); null when the image has no content.
+		/// </summary>
+		public NSImageRep BestRepresentation(CGRect rect, NSGraphicsContext referenceContext, NSDictionary hints)
+		{
+			NSImageRep best = null;
+			foreach (var rep in representations)
+			{
+				var bitmap = rep as NSBitmapImageRep;
+				var bestBitmap = best as NSBitmapImageRep;
+				if (best == null || (bitmap != null && (bestBitmap == null || bitmap.Bitmap.Width * bitmap.Bitmap.Height > bestBitmap.Bitmap.Width * bestBitmap.Bitmap.Height)))
+					best = rep;
+			}
+			return best ?? (data == null ? null : NSImageRep.ImageRepFromData(NSData.FromArray(data)));
+		}
+
+		/// <summary>
+		/// Makes the image the destination of drawing, on a blank canvas of its size.
+		/// </summary>
+		public void LockFocus()
+		{
+			focusCanvas = new Bitmap(Math.Max(1, (int)Size.Width), Math.Max(1, (int)Size.Height));
+		}
+
+		/// <summary>
+		/// Ends drawing: what was drawn becomes the image's content.
+		/// </summary>
+		public void UnlockFocus()
+		{
+			using (var canvas = focusCanvas)
+			using (var output = new MemoryStream())
+			{
+				focusCanvas = null;
+				canvas.Save(output, ImageFormat.Png);
+				data = output.ToArray();
+			}
+		}
+
+		internal static bool DrawInFocus(Bitmap bitmap, CGRect rect)
+		{
+			if (focusCanvas == null)
+				return false;
+			using (var graphics = Graphics.FromImage(focusCanvas))
+				graphics.DrawImage(bitmap, (float)rect.X, (float)rect.Y, (float)rect.Width, (float)rect.Height);
+			return true;
+		}
+
+		/// <summary>
 		/// The image of a name: a picture file of that name in the main bundle's resources; null when there is none.
 		/// </summary>
 		public static NSImage ImageNamed(string name)
@@ -95,8 +193,9 @@ namespace AppKit
 		/// </summary>
 		public NSObject Copy()
 		{
-			var copy = new NSImage { Size = Size };
+			var copy = new NSImage { Size = Size, Name = Name };
 			copy.data = data;
+			copy.representations.AddRange(representations);
 			return copy;
 		}
 
@@ -105,12 +204,13 @@ namespace AppKit
 		/// </summary>
 		public NSData AsTiff()
 		{
-			if (data == null)
+			var rep = data == null ? BestRepresentation(CGRect.Empty, null, null) as NSBitmapImageRep : null;
+			if (data == null && rep == null)
 				return null;
 			try
 			{
-				using (var input = new MemoryStream(data))
-				using (var image = Image.FromStream(input))
+				using (var input = new MemoryStream(data ?? new byte[0]))
+				using (var image = rep != null ? new Bitmap(rep.Bitmap) : Image.FromStream(input))
 				using (var output = new MemoryStream())
 				{
 					image.Save(output, ImageFormat.Tiff);

@@ -16,6 +16,19 @@ namespace AppKit
 		}
 
 		/// <summary>
+		/// The size in points.
+		/// </summary>
+		public CoreGraphics.CGSize Size { get; set; }
+
+		/// <summary>
+		/// Draws the representation into a rectangle of the image that has the focus; false when none has it.
+		/// </summary>
+		public virtual bool DrawInRect(CoreGraphics.CGRect rect)
+		{
+			return false;
+		}
+
+		/// <summary>
 		/// A bitmap representation of image data (TIFF, PNG, JPEG, GIF, BMP); null when the data is not an image.
 		/// </summary>
 		public static NSImageRep ImageRepFromData(NSData data)

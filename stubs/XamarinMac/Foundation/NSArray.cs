@@ -29,6 +29,14 @@ namespace Foundation
 		}
 
 		/// <summary>
+		/// An array of the given objects.
+		/// </summary>
+		public static NSArray FromNSObjects(params NSObject[] items)
+		{
+			return new NSArray(items);
+		}
+
+		/// <summary>
 		/// The number of items.
 		/// </summary>
 		public int Count

@@ -33,6 +33,14 @@ namespace Foundation
 		}
 
 		/// <summary>
+		/// A date in the distant past (year 1).
+		/// </summary>
+		public static NSDate DistantPast
+		{
+			get { return new NSDate(-63113904000); }
+		}
+
+		/// <summary>
 		/// Seconds since 2001-01-01 00:00:00 UTC.
 		/// </summary>
 		public double SecondsSinceReferenceDate

@@ -9,7 +9,7 @@ namespace Foundation
 	/// <summary>
 	/// A collection of objects by key.
 	/// </summary>
-	public class NSDictionary : NSObject
+	public class NSDictionary : NSObject, IEnumerable<KeyValuePair<NSObject, NSObject>>
 	{
 		internal readonly Dictionary<NSObject, NSObject> Entries = new Dictionary<NSObject, NSObject>();
 
@@ -98,6 +98,19 @@ namespace Foundation
 				throw new ArgumentNullException("key");
 			NSObject value;
 			return Entries.TryGetValue(key, out value) ? value : null;
+		}
+
+		/// <summary>
+		/// The entries.
+		/// </summary>
+		public IEnumerator<KeyValuePair<NSObject, NSObject>> GetEnumerator()
+		{
+			return Entries.GetEnumerator();
+		}
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+		{
+			return GetEnumerator();
 		}
 
 		/// <summary>

@@ -26,6 +26,37 @@ namespace Foundation
 		}
 
 		/// <summary>
+		/// The file URLs of the mounted volumes (from /proc/mounts), each with the requested resource values
+		/// (NSURLVolumeNameKey: the mount point's folder name, "/" for the root); with
+		/// <see cref="NSVolumeEnumerationOptions.SkipHiddenVolumes"/> the system's virtual file systems are left out.
+		/// </summary>
+		public NSUrl[] GetMountedVolumes(NSArray properties, NSVolumeEnumerationOptions options)
+		{
+			var result = new System.Collections.Generic.List<NSUrl>();
+			if (!File.Exists("/proc/mounts"))
+				return result.ToArray();
+			foreach (var line in File.ReadAllLines("/proc/mounts"))
+			{
+				var fields = line.Split(' ');
+				if (fields.Length < 3)
+					continue;
+				var mountPoint = fields[1].Replace("\\040", " ");
+				var hidden = !fields[0].StartsWith("/", StringComparison.Ordinal) && fields[2] != "overlay" && fields[2] != "nfs" && fields[2] != "cifs";
+				if (!Directory.Exists(mountPoint) || ((options & NSVolumeEnumerationOptions.SkipHiddenVolumes) != 0 && hidden))
+					continue;
+				var url = new NSUrl(new Uri(mountPoint).AbsoluteUri);
+				var name = mountPoint == "/" ? "/" : Path.GetFileName(mountPoint);
+				foreach (var key in properties == null ? new System.Collections.Generic.List<NSObject>() : properties.Items)
+				{
+					if (key.ToString() == "NSURLVolumeNameKey")
+						url.Resources[key] = new NSString(name);
+				}
+				result.Add(url);
+			}
+			return result.ToArray();
+		}
+
+		/// <summary>
 		/// Copies a file or a directory tree; fails when the source is missing, the destination already exists or
 		/// its folder does not.
 		/// </summary>

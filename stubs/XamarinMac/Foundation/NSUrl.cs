@@ -38,6 +38,16 @@ namespace Foundation
 			return !invalidPattern.IsMatch(s);
 		}
 
+		internal readonly System.Collections.Generic.Dictionary<NSObject, NSObject> Resources = new System.Collections.Generic.Dictionary<NSObject, NSObject>();
+
+		/// <summary>
+		/// Reads a resource value (a volume's name ...) of a file URL; false when the URL has none.
+		/// </summary>
+		public bool TryGetResource(NSString key, out NSObject value)
+		{
+			return Resources.TryGetValue(key, out value);
+		}
+
 		/// <summary>
 		/// The scheme, e.g. "https"; null for a relative URL.
 		/// </summary>

@@ -23,6 +23,8 @@ namespace App
             this.name = name;
         }
 
+        public object Tag { get; set; }
+
         public string Name
         {
             get

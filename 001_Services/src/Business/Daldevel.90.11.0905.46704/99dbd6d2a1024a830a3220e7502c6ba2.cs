@@ -64,6 +64,8 @@ namespace App
             }
         }
 
+        public object Tag { get; set; }
+
         public string Name
         {
             get

@@ -39,7 +39,7 @@ namespace App
             var p = Process.Start(new ProcessStartInfo()
             {
                 FileName = "/usr/bin/openssl",
-                Arguments = String.Format("rsa -in \"{0}\" -passin file:\"{1}\" -out \"{2}\"", EscapeArgument(pemFilePath), EscapeArgument(passphrase)),
+                Arguments = String.Format("rsa -in \"{0}\" -passin pass:\"{1}\" -out \"{2}\"", EscapeArgument(pemFilePath), EscapeArgument(passphrase), EscapeArgument(commonName)),
                 UseShellExecute = false,
                 WorkingDirectory = directoryPath
             });
@@ -62,7 +62,7 @@ namespace App
             var openssl = Process.Start(new ProcessStartInfo()
             {
                 FileName = "/usr/bin/openssl",
-                Arguments = String.Format("rsa -in \"{0}\" -passin file:\"{1}\" -noout -text", EscapeArgument(pemFilePath), EscapeArgument(passphrase)),
+                Arguments = String.Format("rsa -in \"{0}\" -passin pass:\"{1}\" -noout -text", EscapeArgument(pemFilePath), EscapeArgument(passphrase)),
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             });

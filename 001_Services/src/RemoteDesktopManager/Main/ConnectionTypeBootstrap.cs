@@ -87,6 +87,11 @@ namespace App
 			ConnectionTypeRegistry.Register(typeof(ConnectionTypeFactory<ContactConnectionType, ContactConnectionTypeDescriptor>), new ContactConnectionProvider());
 			ConnectionTypeRegistry.Register(typeof(ConnectionTypeFactory<SessionToolConnectionType, SessionToolConnectionTypeDescriptor>), new SessionToolProvider());
 			ConnectionTypeRegistry.Register(typeof(ConnectionTypeFactory<VPNApplication, VpnApplicationDescriptor>), new VpnApplicationProvider());
+			ConnectionTypeRegistry.Register(typeof(IImageFactory), new NativeImageFactory());
+			ConnectionTypeRegistry.Register(typeof(IPlatformInfo), new MacPlatformInfo());
+			ConnectionTypeRegistry.Register(typeof(IConnectionTypeSource), new ConnectionTypeGateway());
+			ConnectionTypeRegistry.Register(typeof(IDescribable), new ServiceProvider());
+			ConnectionTypeRegistry.Register(typeof(Dispatcher.IThreadDispatcher), new MainThreadDispatcher());
 		}
 	}
 }
