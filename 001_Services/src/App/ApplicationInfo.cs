@@ -34,6 +34,9 @@ namespace App
 		/// <summary>The tag of the application (its short name).</summary>
 		public string ApplicationTag => Application.ShortName;
 
+		/// <summary>The bundle identifier of the application.</summary>
+		public string BundleIdentifier => Foundation.NSBundle.MainBundle.BundleIdentifier;
+
 		/// <summary>The application's version.</summary>
 		public string ApplicationVersion => Diagnostics2.AppInfo.VersionText;
 

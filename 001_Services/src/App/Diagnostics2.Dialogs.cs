@@ -692,9 +692,14 @@ namespace App
 				messageShown = false;
 			}
 
-			/// <summary>The lock screen: asks the application password (three tries) until it matches the version stamp, then unlocks.</summary>
+			/// <summary>
+			/// The lock screen: with Touch ID chosen, the device is asked first; else, or when it does not recognise
+			/// the owner, asks the application password (three tries) until it matches the version stamp, then unlocks.
+			/// </summary>
 			public void ShowLockScreen()
 			{
+				if (LockManager.UsesFingerprint && BiometricAuthenticator.AuthenticateUser(true, "Unlock " + AppInfo.ApplicationName, "Enter Password").IsSuccess)
+					LockManager.IsLocked = false;
 				for (int attempt = 0; attempt < 3 && LockManager.IsLocked; attempt++)
 				{
 					string password = ReadLine("Locked. Application password:", true);
@@ -1544,6 +1549,16 @@ namespace App
 			public string AskAppleScript()
 			{
 				return ReadLine(LabelSource.mnuCustomAppleScript + ":");
+			}
+
+			/// <summary>Asks for the value of a credential entry given when it is used; not connected when none is given.</summary>
+			public CredentialSession GetCredentialSession(CredentialsConnection connection)
+			{
+				string value = ReadLine("Value:", true);
+				var session = new CredentialSession { IsConnected = value != null };
+				session.CredentialDynamicParameter.Result = !string.IsNullOrEmpty(value);
+				session.CredentialDynamicParameter.Value = value;
+				return session;
 			}
 
 			/// <summary>Runs a command of an action.</summary>

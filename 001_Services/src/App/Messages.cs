@@ -295,6 +295,16 @@ namespace App
 		public static string ConsoleManagerUnableToFindTheTemplate => "Unable to find the template.";
 
 		/// <summary>
+		/// Could not find the controls of the logon form.
+		/// </summary>
+		public static string CouldNotFindTheControls => "Could not find the controls of the logon form.";
+
+		/// <summary>
+		/// Could not load the HTML document.
+		/// </summary>
+		public static string CouldNotLoadTheHTMLDocument => "Could not load the HTML document.";
+
+		/// <summary>
 		/// Daldevel Server is not responding.
 		/// </summary>
 		public static string DVLSNotResponding => "Daldevel Server is not responding.";
@@ -358,6 +368,11 @@ namespace App
 		/// Sign in to the server to review your account.
 		/// </summary>
 		public static string EmailNotificationUrlText => "Sign in to the server to review your account.";
+
+		/// <summary>
+		/// The entry has no web address.
+		/// </summary>
+		public static string EmptyWebBrowserURL => "The entry has no web address.";
 
 		/// <summary>
 		/// The encryption keys were exported to the file {0}.

@@ -11,6 +11,46 @@ namespace Daldevel.NativeHelper
     /// </summary>
     public static class KeychainHelper
     {
+        /// <summary>
+        /// The attributes of the keychain's generic passwords, a dictionary each (svce: service, acct: account,
+        /// labl: label); null when there is none.
+        /// </summary>
+        public static NSArray AllPasswordsAttributes
+        {
+            get
+            {
+                SecStatusCode status;
+                SecRecord[] records = SecKeyChain.QueryAsRecord(new SecRecord(SecKind.GenericPassword), int.MaxValue, out status);
+                if (status != SecStatusCode.Success)
+                {
+                    return null;
+                }
+                return NSArray.FromNSObjects(Array.ConvertAll(records, record =>
+                {
+                    var attributes = new NSMutableDictionary();
+                    attributes.Add(new NSString("svce"), new NSString(record.Service ?? string.Empty));
+                    attributes.Add(new NSString("acct"), new NSString(record.Account ?? string.Empty));
+                    attributes.Add(new NSString("labl"), new NSString(record.Label ?? string.Empty));
+                    return (NSObject)attributes;
+                }));
+            }
+        }
+
+        /// <summary>
+        /// Whether the keychain holds a password of a key: a generic password labelled with it or an internet
+        /// password of that server.
+        /// </summary>
+        public static bool ContainsPassword(string key)
+        {
+            SecStatusCode status;
+            SecKeyChain.QueryAsRecord(new SecRecord(SecKind.GenericPassword) { Label = key }, out status);
+            if (status != SecStatusCode.Success)
+            {
+                SecKeyChain.QueryAsRecord(new SecRecord(SecKind.InternetPassword) { Server = key }, out status);
+            }
+            return status == SecStatusCode.Success;
+        }
+
         private static bool Matches(X509Certificate2 certificate, string name)
         {
             return string.Equals(certificate.Thumbprint, name.Replace(" ", string.Empty), StringComparison.OrdinalIgnoreCase)

@@ -66,6 +66,18 @@ namespace Foundation
 			}
 		}
 
+		/// <summary>
+		/// The reason of the failure from the user info; null when it gives none.
+		/// </summary>
+		public string LocalizedFailureReason
+		{
+			get
+			{
+				var reason = UserInfo.ValueForKey(new NSString("NSLocalizedFailureReason"));
+				return reason != null ? reason.ToString() : null;
+			}
+		}
+
 		/// <inheritdoc/>
 		public override string Description
 		{

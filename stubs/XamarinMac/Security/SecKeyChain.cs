@@ -71,6 +71,10 @@ namespace Security
 						updated.Service = newAttributes.Service;
 					if (newAttributes.Account != null)
 						updated.Account = newAttributes.Account;
+					if (newAttributes.Label != null)
+						updated.Label = newAttributes.Label;
+					if (newAttributes.Comment != null)
+						updated.Comment = newAttributes.Comment;
 					if (newAttributes.ValueData != null)
 						updated.ValueData = NSData.FromArray(newAttributes.ValueData.ToArray());
 					if (updated.Service != item.Service || updated.Account != item.Account)
@@ -118,13 +122,53 @@ namespace Security
 		}
 
 		/// <summary>
+		/// The first item matching the query, with its attributes and secret; null with
+		/// <see cref="SecStatusCode.ItemNotFound"/> when there is none.
+		/// </summary>
+		public static SecRecord QueryAsRecord(SecRecord query, out SecStatusCode result)
+		{
+			var found = QueryAsRecord(query, 1, out result);
+			return found == null ? null : found[0];
+		}
+
+		/// <summary>
+		/// The items matching the query, at most <paramref name="max"/>; null with
+		/// <see cref="SecStatusCode.ItemNotFound"/> when there is none.
+		/// </summary>
+		public static SecRecord[] QueryAsRecord(SecRecord query, int max, out SecStatusCode result)
+		{
+			lock (sync)
+			{
+				var found = items.FindAll(item => Matches(item, query)).ConvertAll(item => item.Clone());
+				if (found.Count > max)
+					found.RemoveRange(max, found.Count - max);
+				result = found.Count == 0 ? SecStatusCode.ItemNotFound : SecStatusCode.Success;
+				return found.Count == 0 ? null : found.ToArray();
+			}
+		}
+
+		/// <summary>
+		/// Removes the items matching the query; <see cref="SecStatusCode.ItemNotFound"/> when none matches.
+		/// </summary>
+		public static SecStatusCode Remove(SecRecord query)
+		{
+			if (query == null)
+				return SecStatusCode.Param;
+			lock (sync)
+				return items.RemoveAll(item => Matches(item, query)) == 0 ? SecStatusCode.ItemNotFound : SecStatusCode.Success;
+		}
+
+		/// <summary>
 		/// An item matches a query when it has every attribute the query sets.
 		/// </summary>
 		static bool Matches(SecRecord item, SecRecord query)
 		{
 			return item.Kind == query.Kind
 				&& (query.Service == null || item.Service == query.Service)
-				&& (query.Account == null || item.Account == query.Account);
+				&& (query.Account == null || item.Account == query.Account)
+				&& (query.Label == null || item.Label == query.Label)
+				&& (query.Server == null || item.Server == query.Server)
+				&& (query.ApplicationLabel == null || item.ApplicationLabel == query.ApplicationLabel);
 		}
 	}
 }

@@ -7,6 +7,7 @@ namespace Security
 	public enum SecKind
 	{
 		GenericPassword,
+		InternetPassword,
 		Identity,
 	}
 }

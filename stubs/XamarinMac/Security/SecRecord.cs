@@ -44,13 +44,33 @@ namespace Security
 		public string Account { get; set; }
 
 		/// <summary>
+		/// The label shown for the item.
+		/// </summary>
+		public string Label { get; set; }
+
+		/// <summary>
+		/// The label of the application that made the item.
+		/// </summary>
+		public string ApplicationLabel { get; set; }
+
+		/// <summary>
+		/// A comment.
+		/// </summary>
+		public string Comment { get; set; }
+
+		/// <summary>
+		/// The server of an internet password.
+		/// </summary>
+		public string Server { get; set; }
+
+		/// <summary>
 		/// The secret (the password bytes).
 		/// </summary>
 		public NSData ValueData { get; set; }
 
 		internal SecRecord Clone()
 		{
-			return new SecRecord(Kind) { Identity = Identity, Service = Service, Account = Account, ValueData = ValueData == null ? null : NSData.FromArray(ValueData.ToArray()) };
+			return new SecRecord(Kind) { Identity = Identity, Service = Service, Account = Account, Label = Label, ApplicationLabel = ApplicationLabel, Comment = Comment, Server = Server, ValueData = ValueData == null ? null : NSData.FromArray(ValueData.ToArray()) };
 		}
 	}
 }

@@ -37,6 +37,26 @@ namespace WebKit
 		}
 
 		/// <summary>
+		/// The body element.
+		/// </summary>
+		public DomHtmlElement body
+		{
+			get { return Body; }
+		}
+
+		/// <summary>
+		/// The host name of the document's address; empty when it has none.
+		/// </summary>
+		public string Domain
+		{
+			get
+			{
+				Uri uri;
+				return Url != null && Uri.TryCreate(Url, UriKind.Absolute, out uri) ? uri.Host : string.Empty;
+			}
+		}
+
+		/// <summary>
 		/// A new element of this document, of the class its tag implies (input, button, form, other HTML).
 		/// </summary>
 		public DomElement CreateElement(string tagName)

@@ -28,6 +28,14 @@ namespace WebKit
 		public DomNode ParentNode { get; private set; }
 
 		/// <summary>
+		/// The parent element; null when the parent is not an element.
+		/// </summary>
+		public DomElement ParentElement
+		{
+			get { return ParentNode as DomElement; }
+		}
+
+		/// <summary>
 		/// The child nodes, in document order.
 		/// </summary>
 		public DomNode[] ChildNodes

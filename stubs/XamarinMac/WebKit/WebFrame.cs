@@ -43,13 +43,42 @@ namespace WebKit
 		public DomDocument DomDocument { get; private set; }
 
 		/// <summary>
-		/// Navigates to a URL: the frame shows a new, empty document at that address (the stand-in does not
-		/// fetch pages) and drops its subframes.
+		/// Navigates to a URL and drops the subframes: the frame shows the elements of the page fetched from an
+		/// http, https or file address (parsed with HtmlAgilityPack); an empty document when the page can not be
+		/// had. Scripts are not run.
 		/// </summary>
 		internal void Load(string url)
 		{
 			childFrames.Clear();
 			DomDocument = new DomDocument(this, url);
+			Uri uri;
+			if (url == null || !Uri.TryCreate(url, UriKind.Absolute, out uri) || !(uri.Scheme == "http" || uri.Scheme == "https" || uri.IsFile))
+				return;
+			var page = new HtmlAgilityPack.HtmlDocument();
+			try
+			{
+				using (var client = new System.Net.WebClient())
+					page.LoadHtml(client.DownloadString(uri));
+			}
+			catch (System.Net.WebException)
+			{
+				return;
+			}
+			var body = page.DocumentNode.SelectSingleNode("//body") ?? page.DocumentNode;
+			Append(DomDocument.Body, body);
+		}
+
+		void Append(DomNode parent, HtmlAgilityPack.HtmlNode source)
+		{
+			foreach (var child in source.ChildNodes)
+			{
+				if (child.NodeType != HtmlAgilityPack.HtmlNodeType.Element)
+					continue;
+				var element = DomDocument.CreateElement(child.Name);
+				foreach (var attribute in child.Attributes)
+					element.SetAttribute(attribute.Name, attribute.DeEntitizeValue);
+				Append(parent.AppendChild(element), child);
+			}
 		}
 	}
 }

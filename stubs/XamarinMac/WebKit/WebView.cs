@@ -1,5 +1,5 @@
-// Stand-in for macOS WebKit: a web view is a plain view holding its main frame. Navigation records the
-// address and shows an empty document; scripts of the form document.getElementById('id').click() are run
+// Stand-in for macOS WebKit: a web view is a plain view holding its main frame. Navigation fetches the
+// page and shows its elements; scripts of the form document.getElementById('id').click() are run
 // against the DOM tree, other scripts are not run and give "" like a failing script.
 using System;
 using System.Linq;

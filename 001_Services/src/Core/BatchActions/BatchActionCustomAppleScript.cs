@@ -103,7 +103,7 @@ namespace App
         {
 
             StringBuilder script = new StringBuilder();
-            StringBuilder s1 = script.AppendLine("tell application \"Terminal\" to set current settings of window id " + connection.ID + "\"");
+            StringBuilder s1 = script.AppendLine("tell application \"Terminal\" to set current settings of window id \"" + connection.ID + "\"");
             StringBuilder s2 = script.AppendLine();
             StringBuilder s3 = script.AppendLine(parameter.Script);
 

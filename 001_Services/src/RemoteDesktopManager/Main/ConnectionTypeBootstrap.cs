@@ -92,6 +92,8 @@ namespace App
 			ConnectionTypeRegistry.Register(typeof(IConnectionTypeSource), new ConnectionTypeGateway());
 			ConnectionTypeRegistry.Register(typeof(IDescribable), new ServiceProvider());
 			ConnectionTypeRegistry.Register(typeof(Dispatcher.IThreadDispatcher), new MainThreadDispatcher());
+			ConnectionTypeRegistry.Register(typeof(ICredentialSource), new CredentialProvider());
+			ConnectionTypeRegistry.Register(typeof(IProxyProvider), new ProxyAdapter());
 		}
 	}
 }

@@ -104,7 +104,7 @@ namespace App
                     ApplicationLabel = AppEnvironment.AppInfo.BundleIdentifier,
                     Label = key,
                     Service = key,
-                    Account = string.Empty,
+                    Account = username ?? string.Empty,
                     Comment = comment,
                     ValueData = NSData.FromString (password)
                 };
@@ -115,6 +115,7 @@ namespace App
             }
 
             record.ValueData = NSData.FromString (password);
+            record.Account = username ?? string.Empty;
             SecStatusCode statusCode2 = SecKeyChain.Update(genericSearchRecord, record);
             return true;
         }
