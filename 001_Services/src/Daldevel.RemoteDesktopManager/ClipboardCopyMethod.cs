@@ -5,6 +5,7 @@ namespace Daldevel.RemoteDesktopManager
 	/// </summary>
 	public enum ClipboardCopyMethod
 	{
-		SingleLineFormat = 0
+		SingleLineFormat = 0,
+		SecureCopy = 1
 	}
 }
