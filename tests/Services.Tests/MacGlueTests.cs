@@ -70,6 +70,13 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void SystemInfoListsVolumesAndSerialPorts()
+		{
+			Assert.Contains("/", SystemInfo.GetVolumeNames());
+			Assert.Equal(Directory.GetFiles("/dev", "tty*").Length, SystemInfo.GetSerialPorts().Count);
+		}
+
+		[Fact]
 		public void ExtensionKeyIsDecryptedWithOpenssl()
 		{
 			string folder = Path.Combine(program.Home, "keys");

@@ -44,7 +44,7 @@ namespace Foundation
 				var hidden = !fields[0].StartsWith("/", StringComparison.Ordinal) && fields[2] != "overlay" && fields[2] != "nfs" && fields[2] != "cifs";
 				if (!Directory.Exists(mountPoint) || ((options & NSVolumeEnumerationOptions.SkipHiddenVolumes) != 0 && hidden))
 					continue;
-				var url = new NSUrl(new Uri(mountPoint).AbsoluteUri);
+				var url = new NSUrl("file://" + string.Join("/", Array.ConvertAll(mountPoint.TrimEnd('/').Split('/'), Uri.EscapeDataString)) + "/");
 				var name = mountPoint == "/" ? "/" : Path.GetFileName(mountPoint);
 				foreach (var key in properties == null ? new System.Collections.Generic.List<NSObject>() : properties.Items)
 				{
