@@ -79,6 +79,13 @@ namespace App
 
 		private static void RegisterTypes()
 		{
+			ConnectionTypeRegistry.Register(typeof(IImageFactory), new NativeImageFactory());
+			ConnectionTypeRegistry.Register(typeof(IPlatformInfo), new MacPlatformInfo());
+			ConnectionTypeRegistry.Register(typeof(IConnectionTypeSource), new ConnectionTypeGateway());
+			ConnectionTypeRegistry.Register(typeof(IDescribable), new ServiceProvider());
+			ConnectionTypeRegistry.Register(typeof(Dispatcher.IThreadDispatcher), new MainThreadDispatcher());
+			ConnectionTypeRegistry.Register(typeof(ICredentialSource), new CredentialProvider());
+			ConnectionTypeRegistry.Register(typeof(IProxyProvider), new ProxyAdapter());
 			ConnectionTypeRegistry.Register(typeof(ConnectionTypeFactory<ConnectionType, ConnectionHandler>), new GenericConnectionTypeAdapter());
 			ConnectionTypeRegistry.Register(typeof(ConnectionTypeFactory<DocumentConnectionType, DocumentConnectionTypeDescriptor>), new DocumentConnectionTypeAdapter());
 			ConnectionTypeRegistry.Register(typeof(ConnectionTypeFactory<DataEntryConnectionType, Daldevel.RemoteDesktopManager.Business.DataEntryConnectionTypeDescriptor>), new DataEntryConnectionTypeProvider());
@@ -87,13 +94,6 @@ namespace App
 			ConnectionTypeRegistry.Register(typeof(ConnectionTypeFactory<ContactConnectionType, ContactConnectionTypeDescriptor>), new ContactConnectionProvider());
 			ConnectionTypeRegistry.Register(typeof(ConnectionTypeFactory<SessionToolConnectionType, SessionToolConnectionTypeDescriptor>), new SessionToolProvider());
 			ConnectionTypeRegistry.Register(typeof(ConnectionTypeFactory<VPNApplication, VpnApplicationDescriptor>), new VpnApplicationProvider());
-			ConnectionTypeRegistry.Register(typeof(IImageFactory), new NativeImageFactory());
-			ConnectionTypeRegistry.Register(typeof(IPlatformInfo), new MacPlatformInfo());
-			ConnectionTypeRegistry.Register(typeof(IConnectionTypeSource), new ConnectionTypeGateway());
-			ConnectionTypeRegistry.Register(typeof(IDescribable), new ServiceProvider());
-			ConnectionTypeRegistry.Register(typeof(Dispatcher.IThreadDispatcher), new MainThreadDispatcher());
-			ConnectionTypeRegistry.Register(typeof(ICredentialSource), new CredentialProvider());
-			ConnectionTypeRegistry.Register(typeof(IProxyProvider), new ProxyAdapter());
 		}
 	}
 }
