@@ -34,6 +34,9 @@ namespace App
 		/// <summary>Gets the running-since text.</summary>
 		string SessionName { get; }
 
+		/// <summary>Gets the platform name.</summary>
+		string Platform { get; }
+
 		/// <summary>Gets whether profiling may start (not in player mode, not a managed instance).</summary>
 		bool CanStartProfiling { get; }
 

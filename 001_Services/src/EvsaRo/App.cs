@@ -53,7 +53,7 @@ namespace App
         public string CachedOfflineUserName  { get { return CurrentUser2.OfflineUserName; } set { CurrentUser2.OfflineUserName = value; } }
         public bool IsCached  { get { return CurrentUser2.IsCached; } }
         public RepositoryBase ConnectionOptions  { get { return CurrentUser2.ConnectionOptions; } }
-        public string DisplayName  { get { return StringTable.DecodeString(951313); } }
+        public string LocalizedTitle  { get { return StringTable.DecodeString(951313); } }
         public Guid? UserKey  { get { return CurrentUser2.UserInfoID; } }
         public string Alias  { get { return CurrentUser2.Alias; } }
 
@@ -198,7 +198,7 @@ namespace App
         {
         }
 
-        public string DisplayName  { get { return StringTable.DecodeString(951344); } }
+        public string LocalizedTitle  { get { return StringTable.DecodeString(951344); } }
 
         public void ExecuteOnConnection(Connection connection)
         {

@@ -85,7 +85,7 @@ namespace App {
             }
         }
 
-        public string DisplayName
+        public string Platform
         {
             get
             {
