@@ -13,6 +13,9 @@ using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 /// </summary>
 public static class AppHost
 {
+	/// <summary>The entry the session view works on.</summary>
+	public static IConnectionHandler ActiveSession { get; } = new ConnectionHandler2();
+
 	/// <summary>The entry types.</summary>
 	public static object ConnectionTypes => ConnectionTypeRegistry.Resolve<ConnectionCollection<ConnectionType, ConnectionNode>>();
 
@@ -200,7 +203,10 @@ public static class AppHost
 		{
 			OpenResult result = ConnectionService2.OpenConnection(connection, mode);
 			if (result != null)
+			{
 				SessionManager.Add(connection, result);
+				ActiveSession.Attach(connection);
+			}
 			return result;
 		}
 

@@ -15,6 +15,12 @@ namespace App
 		{
 		}
 
+		/// <summary>Gets whether an entry without a host keeps its address in its URL (an .rdp file's "full address").</summary>
+		protected override bool AddressInUrl
+		{
+			get { return true; }
+		}
+
 		/// <summary>Gets whether the session has a console (admin) mode.</summary>
 		public override bool SupportConsole
 		{

@@ -14,5 +14,11 @@ namespace App
 			: base(ConnectionType.RemoteDesktop, "Microsoft Remote Desktop", 3389, "xfreerdp /v:{Host}:{Port} [/u:{UserName}] [/d:{Domain}]")
 		{
 		}
+
+		/// <summary>Gets whether an entry without a host keeps its address in its URL (an .rdp file's "full address").</summary>
+		protected override bool AddressInUrl
+		{
+			get { return true; }
+		}
 	}
 }

@@ -93,7 +93,7 @@ namespace App
 		#region Methods
 
 		/// <summary>
-		/// Gets the event run before the session (null when none is set); the message may be included.
+		/// Gets the event run before the session (one of type None when none is set); the message may be included.
 		/// </summary>
 		public ConnectionEvent GetBeforeConnectionEvent(bool includePrompt)
 		{
@@ -103,7 +103,7 @@ namespace App
 				{
 					return new ConnectionEvent { EventType = ConnectionEventType.PromptMessage, PromptMessage = BeforeConnectionPromptMessage };
 				}
-				return null;
+				return BeforeConnectionEvent ?? new ConnectionEvent();
 			}
 			return BeforeConnectionEvent;
 		}

@@ -610,10 +610,36 @@ namespace App
 
 		#region Methods / Values
 
+		/// <summary>
+		/// Gets whether an entry without a host keeps its address ("host:port") in its URL, as .rdp files give it.
+		/// </summary>
+		protected virtual bool AddressInUrl
+		{
+			get { return false; }
+		}
+
 		/// <summary>Gets the host of an entry.</summary>
 		public virtual string GetHostName(Connection connection)
 		{
-			return connection == null ? string.Empty : connection.Host ?? string.Empty;
+			int port;
+			if (connection == null)
+			{
+				return string.Empty;
+			}
+			return string.IsNullOrEmpty(connection.Host) ? GetUrlAddress(connection, out port) : connection.Host;
+		}
+
+		/// <summary>Gets the host and port of the address an entry keeps in its URL (empty when it keeps none).</summary>
+		private string GetUrlAddress(Connection connection, out int port)
+		{
+			port = 0;
+			string address = AddressInUrl && string.IsNullOrEmpty(connection.Host) ? PathJoiner.ToFullAddress(connection.Url) : string.Empty;
+			int index = address.LastIndexOf(':');
+			if (index > 0 && address.IndexOf(':') == index && int.TryParse(address.Substring(index + 1), out port))
+			{
+				return address.Substring(0, index);
+			}
+			return address;
 		}
 
 		/// <summary>Sets the host of an entry.</summary>
@@ -629,7 +655,9 @@ namespace App
 			{
 				return 0;
 			}
-			return connection.HostPort > 0 ? connection.HostPort : defaultPort;
+			int port;
+			GetUrlAddress(connection, out port);
+			return port > 0 ? port : connection.HostPort > 0 ? connection.HostPort : defaultPort;
 		}
 
 		/// <summary>Sets the port of an entry.</summary>

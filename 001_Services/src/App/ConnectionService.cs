@@ -59,6 +59,52 @@ namespace App
 		/// <summary>Gets the entry whose changes are followed.</summary>
 		internal static Connection Tracked { get; private set; }
 
+		/// <summary>Gets or sets the entry worked on: the selected one, or the session last opened.</summary>
+		public static Connection ActiveConnection
+		{
+			get { return Selected; }
+			set { Selected = value; }
+		}
+
+		/// <summary>Gets whether the entry worked on can be opened.</summary>
+		public static bool IsEnabled
+		{
+			get { return Selected != null && ConnectionHandlerRegistry.CanOpen(Selected); }
+		}
+
+		/// <summary>Gets whether the entry worked on is locked.</summary>
+		public static bool IsLocked
+		{
+			get { return Selected != null && ConnectionRestrictions.IsLocked(Selected); }
+		}
+
+		/// <summary>Gets whether the entry worked on can't be edited.</summary>
+		public static bool IsReadOnly
+		{
+			get { return Selected == null || !ConnectionHandlerRegistry.CanEdit(Selected); }
+		}
+
+		/// <summary>Gets whether there is an entry worked on.</summary>
+		public static bool IsVisible
+		{
+			get { return Selected != null; }
+		}
+
+		/// <summary>Opens the entry worked on.</summary>
+		public static void Connect()
+		{
+			if (IsEnabled)
+			{
+				AppHost.SessionRecorder.OpenConnection(Selected, OpenConnectionMode.Default);
+			}
+		}
+
+		/// <summary>Takes an opened entry as the one worked on.</summary>
+		public static void Attach(Connection connection)
+		{
+			Selected = connection;
+		}
+
 		/// <summary>Forgets the special entries (when a data source is loaded).</summary>
 		public static void Clear()
 		{

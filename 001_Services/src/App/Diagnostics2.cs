@@ -301,22 +301,13 @@ namespace App
 		/// <summary>Finds installed applications.</summary>
 		public static class RegistryAccess
 		{
-			private static readonly string[] applicationFolders = { "/Applications", "/usr/bin", "/usr/local/bin", "/opt" };
+			/// <summary>Finds the installed applications.</summary>
+			public static readonly IAppLookupSource Applications = new MacOsApplicationProvider();
 
 			/// <summary>Path of an installed application, or null.</summary>
 			public static string GetApplicationPath(string applicationName)
 			{
-				if (string.IsNullOrEmpty(applicationName))
-					return null;
-				foreach (string folder in applicationFolders)
-				{
-					foreach (string candidate in new[] { Path.Combine(folder, applicationName + ".app"), Path.Combine(folder, applicationName) })
-					{
-						if (File.Exists(candidate) || Directory.Exists(candidate))
-							return candidate;
-					}
-				}
-				return null;
+				return string.IsNullOrEmpty(applicationName) ? null : Applications.GetApplicationPath(applicationName);
 			}
 
 			/// <summary>Folder of an installed application, or null.</summary>

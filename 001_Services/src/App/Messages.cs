@@ -1371,6 +1371,11 @@ namespace App
 		public static string UnableToValidateYourYubikey => "Unable to validate your YubiKey.";
 
 		/// <summary>
+		/// Unknown error
+		/// </summary>
+		public static string UnknownError => "Unknown error";
+
+		/// <summary>
 		/// Upgrading the database...
 		/// </summary>
 		public static string UpgradingDatabase => "Upgrading the database...";

@@ -320,11 +320,21 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		#region Entry activity
 
-		/// <summary>Writes the activity entry of an opened session.</summary>
+		/// <summary>
+		/// Writes that a session opened: to the log and, for an opened entry, to the session log file and the
+		/// connection log of the current data source.
+		/// </summary>
 		public static void LogConnectionEntry(object entry, bool show)
 		{
-			if (entry != null)
-				HandleError("Opened: " + entry, DebugLevel.Information, show);
+			if (entry == null)
+				return;
+			HandleError("Opened: " + entry, DebugLevel.Information, show);
+			var result = entry as ConnectionResultEntry;
+			if (result == null || result.Connection == null)
+				return;
+			AppendToFile(AppDirectories.SessionLogFilePath, string.Format("{0:yyyy-MM-dd HH:mm:ss} {1}: {2} {3} {4}", DateTime.Now, result.Message,
+				result.Connection.Name, ConnectionHandlerRegistry.GetHostAddress(result.Connection), result.ConnectionUserName).TrimEnd());
+			WriteConnectionLog(result, result.ConnectionLogMessage);
 		}
 
 		/// <summary>Writes that a session ended.</summary>

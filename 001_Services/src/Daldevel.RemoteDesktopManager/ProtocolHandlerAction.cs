@@ -10,8 +10,8 @@ namespace Daldevel.RemoteDesktopManager
 		Duplicate = 2,
 		Edit = 3,
 		Download = 4,
-		Launch = 5,
-		Open = 6,
+		Launch = Connect,
+		Open = Connect,
 		Quick = 7
 	}
 }
