@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using App;
 using Daldevel.RemoteDesktopManager;
@@ -70,6 +73,86 @@ namespace Services.Tests
 			Assert.Equal(0, exitCode);
 			Assert.Equal(new[] { "ssh -p 2222 alice@127.0.0.1" }, RecordedCalls(1));
 			Assert.Contains("Open session: web01 127.0.0.1:2222 alice", File.ReadAllText(AppDirectories.SessionLogFilePath));
+		}
+		[Fact]
+		public void RdpFileArgumentGivesItsHostAndPortToTheClient()
+		{
+			program.Run("/bogus");
+			string file = Path.Combine(program.Home, "server.rdp");
+			File.WriteAllText(file, "full address:s:127.0.0.1:3390\r\nusername:s:alice\r\n");
+
+			var (exitCode, _) = program.Run(file);
+
+			Assert.Equal(0, exitCode);
+			Assert.Equal(new[] { "xfreerdp /v:127.0.0.1:3390 /u:alice" }, RecordedCalls(1));
+		}
+
+		[Fact]
+		public void EventsRunAroundTheClientAndTheMacroIsTyped()
+		{
+			var entry = new Connection { Name = "desk01", ConnectionType = ConnectionType.RdpConnection, Host = "127.0.0.1", HostPort = 3390, HostUserName = "alice" };
+			entry.Events.BeforeConnectionEvent = new ConnectionEvent { EventType = ConnectionEventType.ExecuteExternalCommandlet, CommandLine = "touch before", WaitForExit = true };
+			entry.Events.AfterConnectionEvent = new ConnectionEvent { EventType = ConnectionEventType.ExecuteExternalCommandlet, CommandLine = "touch after", WaitForExit = true };
+			entry.Events.BeforeConnectionPromptMessage = "Maintenance tonight";
+			entry.Events.AfterConnectionTypingMacroEnabled = true;
+			entry.Events.AfterConnectionTypingMacro = "ls{ENTER}";
+			XmlConnectionDataSource dataSource = SaveEntries(entry);
+			int posted = CoreGraphics.CGEvent.Posted.Length;
+
+			var (_, output) = program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+
+			Assert.Contains("Maintenance tonight", output);
+			string[] calls = RecordedCalls(3);
+			Assert.Equal("touch before", calls[0]);
+			Assert.Contains("xfreerdp /v:127.0.0.1:3390 /u:alice", calls);
+			Assert.Contains("touch after", calls);
+			for (int i = 0; i < 50 && CoreGraphics.CGEvent.Posted.Length < posted + 6; i++)
+				Thread.Sleep(100);
+			var keys = CoreGraphics.CGEvent.Posted.Skip(posted).Where(e => e.KeyDown).Select(e => e.GetUnicodeString() == string.Empty ? "#" + e.VirtualKey : e.GetUnicodeString());
+			Assert.Equal(new[] { "l", "s", "#36" }, keys);
+		}
+
+		[Fact]
+		public void UnreachablePortIsReportedAfterTheWakeOnLanPacketAndNoClientStarts()
+		{
+			var closed = new TcpListener(IPAddress.Loopback, 0);
+			closed.Start();
+			int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+			closed.Stop();
+			using (var wakeOnLan = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+			{
+				Connection entry = SshEntry("nas01", port);
+				entry.MetaInformation.MAC = "00:11:22:33:44:55";
+				entry.WakeOnLANBroadcastIPAddress = "127.0.0.1";
+				entry.WakeOnLANPort = ((IPEndPoint)wakeOnLan.Client.LocalEndPoint).Port;
+				entry.Events.BeforeConnectionPowerOnMode = BeforeConnectionPowerOnMode.PowerOnAfterPromptMessage;
+				entry.Events.BeforeConnectionWOLRetryCount = 0;
+				entry.Events.BeforeConnectionWOLPortScanTimeout = 1;
+				XmlConnectionDataSource dataSource = SaveEntries(entry);
+				wakeOnLan.Client.ReceiveTimeout = 5000;
+
+				var (_, output) = program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+
+				IPEndPoint from = null;
+				byte[] packet = wakeOnLan.Receive(ref from);
+				Assert.Equal(102, packet.Length);
+				Assert.Equal(new byte[] { 0x00, 0x11, 0x22, 0x33, 0x44, 0x55 }, packet.Skip(96).ToArray());
+				Assert.Contains(string.Format(Messages.TheHostIsUnreachableOnPortX, port), output);
+				Assert.Empty(RecordedCalls(0));
+			}
+		}
+
+		[Fact]
+		public void VpnOfTheEntryStartsBeforeItsClient()
+		{
+			Connection entry = SshEntry("intra01", 2222);
+			entry.VPN.Enabled = true;
+			entry.VPN.Application = VPNApplication.OpenVPN;
+			entry.VPN.VPNName = "office.ovpn";
+			XmlConnectionDataSource dataSource = SaveEntries(entry);
+
+			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+			Assert.Equal(new[] { "openvpn --config office.ovpn", "ssh -p 2222 alice@127.0.0.1" }, RecordedCalls(2));
 		}
 	}
 }

@@ -1,49 +1,60 @@
-using System.Collections.Generic;
+using CoreGraphics;
 using Daldevel.RemoteDesktopManager;
 
 namespace App
 {
 	/// <summary>
-	/// Sends key strokes to the active session window. The console program has no window to type into:
-	/// the strokes are kept in order (see <see cref="Sent"/>) and written to the log.
+	/// Sends key strokes to the active session window as Quartz keyboard events (a key down and a key up each).
 	/// </summary>
 	public class KeyboardSender
 	{
-		private readonly List<string> sent = new List<string>();
-
-		/// <summary>The strokes sent so far, in order.</summary>
-		internal IReadOnlyList<string> Sent => sent;
-
-		private void Record(string stroke)
+		private static void Post(VirtualKeyCode key, CGEventFlags flags, string text)
 		{
-			lock (sent)
-				sent.Add(stroke);
-			Logger.HandleError("Key: " + stroke, DebugLevel.Debug, false);
+			Logger.HandleError("Key: " + (text ?? flags + " " + key), DebugLevel.Debug, false);
+			foreach (bool keyDown in new[] { true, false })
+			{
+				CGEvent keyEvent = new CGEvent(null, (ushort)key, keyDown) { Flags = flags };
+				if (text != null)
+					keyEvent.SetUnicodeString(text);
+				CGEvent.Post(keyEvent, CGEventTapLocation.HID);
+			}
 		}
 
 		/// <summary>Presses and releases a key.</summary>
 		public void DoKeyPress(VirtualKeyCode key)
 		{
-			Record(key.ToString());
+			Post(key, 0, null);
 		}
 
 		/// <summary>Presses a key while holding the modifier keys.</summary>
 		public void DoKeyPress(VirtualKeyCode[] modifiers, VirtualKeyCode key)
 		{
-			Record((modifiers == null ? string.Empty : string.Join("+", modifiers) + "+") + key);
+			CGEventFlags flags = 0;
+			foreach (VirtualKeyCode modifier in modifiers ?? new VirtualKeyCode[0])
+			{
+				switch (modifier)
+				{
+					case VirtualKeyCode.COMMAND: flags |= CGEventFlags.Command; break;
+					case VirtualKeyCode.SHIFT: flags |= CGEventFlags.Shift; break;
+					case VirtualKeyCode.MENU: flags |= CGEventFlags.Alternate; break;
+					case VirtualKeyCode.CONTROL:
+					case VirtualKeyCode.RCONTROL: flags |= CGEventFlags.Control; break;
+				}
+			}
+			Post(key, flags, null);
 		}
 
 		/// <summary>Sends a key.</summary>
 		public void SendKey(VirtualKeyCode key)
 		{
-			Record(key.ToString());
+			Post(key, 0, null);
 		}
 
-		/// <summary>Types text.</summary>
+		/// <summary>Types text, one character a key stroke.</summary>
 		public void TypeCharacters(string text)
 		{
-			if (!string.IsNullOrEmpty(text))
-				Record("\"" + text + "\"");
+			foreach (char c in text ?? string.Empty)
+				Post(0, 0, c.ToString());
 		}
 	}
 }

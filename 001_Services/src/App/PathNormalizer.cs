@@ -149,12 +149,21 @@ namespace App
         }
 
         /// <summary>
-        /// Resolves the variables of a text and escapes the characters that keystroke sending treats as commands
-        /// (+ ^ % ~ ( ) { } [ ]), so the text is typed as is.
+        /// Resolves the variables of a macro and escapes, in the values put in their place, the characters that
+        /// keystroke sending treats as commands (+ ^ % ~ ( ) { } [ ]), so the values are typed as they are; the
+        /// macro's own keys ({ENTER}, +, ...) stay commands.
         /// </summary>
         public static string EncodeSpecialCharacters(string text, Connection connection, int depth, bool expandEnvironment)
         {
-            string resolved = Resolve(text, connection, false, expandEnvironment, depth);
+            if (string.IsNullOrEmpty(text))
+            {
+                return text ?? string.Empty;
+            }
+            return VariablePattern.Replace(text, match => EncodeSpecialCharacters(Resolve(match.Value, connection, false, expandEnvironment, depth)));
+        }
+
+        private static string EncodeSpecialCharacters(string resolved)
+        {
             StringBuilder sb = new StringBuilder(resolved.Length + 8);
             foreach (char c in resolved)
             {

@@ -68,10 +68,10 @@ namespace App
 			get { return GetSmallIcon(null); }
 		}
 
-		/// <summary>Gets whether the VPN of an entry can be closed by the program.</summary>
+		/// <summary>Gets whether the VPN of an entry is open (its client runs), so the program can close it.</summary>
 		public virtual bool CanDisconnect(Connection connection)
 		{
-			return connection != null;
+			return connection != null && VpnClient.IsRunning(connection.VPN);
 		}
 
 		/// <summary>Gets the VPN profiles the application knows on this machine.</summary>

@@ -14,6 +14,7 @@ namespace App
 		private readonly Func<Connection, ProcessStartInfo> connect;
 		private readonly Func<string, Connection, ProcessStartInfo> disconnect;
 		private readonly Dictionary<string, Process> running = new Dictionary<string, Process>(StringComparer.OrdinalIgnoreCase);
+		private static readonly List<VpnClient> clients = new List<VpnClient>();
 
 		/// <summary>
 		/// Initializes a client.
@@ -28,6 +29,10 @@ namespace App
 			ApplicationSubType = applicationSubType ?? string.Empty;
 			this.connect = connect;
 			this.disconnect = disconnect;
+			lock (clients)
+			{
+				clients.Add(this);
+			}
 		}
 
 		/// <summary>Gets the VPN application.</summary>
@@ -120,6 +125,15 @@ namespace App
 			{
 				Process process;
 				return !string.IsNullOrEmpty(vpnName) && running.TryGetValue(vpnName, out process) && !HasExited(process);
+			}
+		}
+
+		/// <summary>Gets whether a VPN was opened by a client of its application and still runs.</summary>
+		internal static bool IsRunning(VPNConnection vpn)
+		{
+			lock (clients)
+			{
+				return clients.Exists(c => c.Application == vpn.Application && c.ApplicationSubType == (vpn.ApplicationSubType ?? string.Empty) && c.IsRunning(vpn.VPNName));
 			}
 		}
 
