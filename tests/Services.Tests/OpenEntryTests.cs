@@ -143,16 +143,35 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void VpnOfTheEntryStartsBeforeItsClient()
+		public void VpnOfTheEntryStartsBeforeItsClientAndClosesWithTheSession()
 		{
 			Connection entry = SshEntry("intra01", 2222);
 			entry.VPN.Enabled = true;
 			entry.VPN.Application = VPNApplication.OpenVPN;
 			entry.VPN.VPNName = "office.ovpn";
 			XmlConnectionDataSource dataSource = SaveEntries(entry);
+			Environment.SetEnvironmentVariable("RDM_CLIENT_WAIT", "60");
+			TextReader stdin = Console.In;
+			try
+			{
+				program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
 
-			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
-			Assert.Equal(new[] { "openvpn --config office.ovpn", "ssh -p 2222 alice@127.0.0.1" }, RecordedCalls(2));
+				Assert.Equal(new[] { "openvpn --config office.ovpn", "ssh -p 2222 alice@127.0.0.1" }, RecordedCalls(2));
+				Assert.True(OpenedConnectionTracker.IsConnectionOpen(entry) && VpnManager.CanDisconnect(entry));
+
+				Assert.Equal(0, program.Run("/closevpn", "/sessionId:" + entry.ID).ExitCode);
+
+				Console.SetIn(new StringReader("y\n"));
+				for (int i = 0; i < 100 && VpnManager.CanDisconnect(entry); i++)
+					Thread.Sleep(100);
+				Assert.False(OpenedConnectionTracker.IsConnectionOpen(entry));
+				Assert.False(VpnManager.CanDisconnect(entry));
+			}
+			finally
+			{
+				Console.SetIn(stdin);
+				Environment.SetEnvironmentVariable("RDM_CLIENT_WAIT", null);
+			}
 		}
 	}
 }
