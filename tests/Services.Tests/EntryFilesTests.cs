@@ -90,6 +90,7 @@ namespace Services.Tests
 
 			Assert.Null(CommandLineHandler.RunCommandLine(new[] { path }));
 			Assert.Equal(entry.ID, QuickConnect.Connection.ID);
+			QuickConnect.Connection = null;
 		}
 
 		[Fact]

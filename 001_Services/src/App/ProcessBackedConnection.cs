@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace App
@@ -15,6 +16,29 @@ namespace App
 			: base(connection)
 		{
 			Process = process;
+		}
+
+		private bool endLogged;
+
+		/// <summary>
+		/// Gets whether the session has ended; a Remote Desktop client that ended on an error has its connect
+		/// error written to the log.
+		/// </summary>
+		public override bool IsClosed
+		{
+			get
+			{
+				bool closed = base.IsClosed;
+				if (closed && !endLogged && Process != null && (ConnectionType == ConnectionType.RdpConnection || ConnectionType == ConnectionType.RemoteDesktop))
+				{
+					endLogged = true;
+					if (Process.ExitCode != 0)
+					{
+						Logger.HandleError(Connection.Name + ": " + ConnectErrors.GetErrorMessage(Process.ExitCode), DebugLevel.Warning, false);
+					}
+				}
+				return closed;
+			}
 		}
 
 		/// <summary>Gets whether the client program has ended.</summary>
