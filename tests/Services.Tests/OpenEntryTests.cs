@@ -143,6 +143,32 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void AlternateHostThatAnswersIsOpened()
+		{
+			var closed = new TcpListener(IPAddress.Loopback, 0);
+			closed.Start();
+			closed.Stop();
+			var open = new TcpListener(IPAddress.Loopback, 0);
+			open.Start();
+			try
+			{
+				int openPort = ((IPEndPoint)open.LocalEndpoint).Port;
+				Connection entry = SshEntry("app01", ((IPEndPoint)closed.LocalEndpoint).Port);
+				entry.AlternateHostList = new[] { "127.0.0.1:" + openPort };
+				entry.AlternateHostMode = AlternateHostMode.TryOriginalDefinedBeforeAndEvaluateFaster;
+				XmlConnectionDataSource dataSource = SaveEntries(entry);
+
+				program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+
+				Assert.Equal(new[] { "ssh -p " + openPort + " alice@127.0.0.1" }, RecordedCalls(1));
+			}
+			finally
+			{
+				open.Stop();
+			}
+		}
+
+		[Fact]
 		public void VpnOfTheEntryStartsBeforeItsClientAndClosesWithTheSession()
 		{
 			Connection entry = SshEntry("intra01", 2222);

@@ -8,9 +8,9 @@ namespace Daldevel.RemoteDesktopManager
 		Http = 0,
 		IcmpHighPacket = 1,
 		Ping = 2,
-		PortScan = 3,
 		Scan = 4,
-		Tcp = 5,
-		TCP_PORT = 6
+		PortScan = Scan,
+		Tcp = Scan,
+		TCP_PORT = Scan
 	}
 }
