@@ -75,6 +75,21 @@ namespace Services.Tests
 			Assert.Contains("Open session: web01 127.0.0.1:2222 alice", File.ReadAllText(AppDirectories.SessionLogFilePath));
 		}
 		[Fact]
+		public void LinkedCredentialEntryGivesTheUser()
+		{
+			var credential = new Connection { Name = "ops account", ConnectionType = ConnectionType.Credential };
+			credential.Credentials.UserName = "ops";
+			Connection entry = SshEntry("log01", 2224);
+			entry.HostUserName = string.Empty;
+			entry.CredentialConnectionID = credential.ID.ToString();
+			XmlConnectionDataSource dataSource = SaveEntries(credential, entry);
+
+			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+
+			Assert.Equal(new[] { "ssh -p 2224 ops@127.0.0.1" }, RecordedCalls(1));
+		}
+
+		[Fact]
 		public void RdpFileArgumentGivesItsHostAndPortToTheClient()
 		{
 			program.Run("/bogus");

@@ -20,5 +20,19 @@ namespace App
 		/// Add-on that opens the entries.
 		/// </summary>
 		public RemoteDesktopManager.AddOn.ISessionAddOn SessionAddOn { get; private set; }
+
+		/// <summary>Gets whether the add-on opens entries in an external program.</summary>
+		public override bool SupportOpen
+		{
+			get { return SessionAddOn.SupportExternal; }
+		}
+
+		/// <summary>
+		/// Starts the session of an entry through its add-on, with the add-on settings the entry keeps.
+		/// </summary>
+		protected internal override System.Diagnostics.Process StartClient(Daldevel.RemoteDesktopManager.Business.Connection connection, ConnectionOpenContext context)
+		{
+			return SessionAddOn.ConnectExternal(connection.AddOn == null ? null : connection.AddOn.Properties);
+		}
 	}
 }
