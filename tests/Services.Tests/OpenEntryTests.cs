@@ -184,6 +184,32 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void NetworkChecksAnswerForLocalListeners()
+		{
+			var listener = new HttpListener();
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			try
+			{
+				listener.BeginGetContext(r => { var context = listener.EndGetContext(r); context.Response.StatusCode = 200; context.Response.Close(); }, null);
+
+				Assert.True(ConnectionChecker.TryTcpConnect("127.0.0.1", port, 2));
+				Assert.True(ConnectionChecker.IsUrlReachable("http://127.0.0.1:" + port + "/"));
+				Assert.Contains(IPAddress.Loopback, ConnectionChecker.ResolveHostAddresses("localhost", false));
+			}
+			finally
+			{
+				listener.Stop();
+			}
+			Assert.False(ConnectionChecker.TryTcpConnect("127.0.0.1", port, 2));
+			Assert.False(ConnectionChecker.IsUrlReachable("http://127.0.0.1:" + port + "/"));
+		}
+
+		[Fact]
 		public void VpnOfTheEntryStartsBeforeItsClientAndClosesWithTheSession()
 		{
 			Connection entry = SshEntry("intra01", 2222);
