@@ -96,6 +96,12 @@ namespace App
 				Logger.HandleError(ex);
 			}
 
+			/// <summary>Writes an exception.</summary>
+			public void WriteLine(Exception ex)
+			{
+				Logger.HandleError(ex);
+			}
+
 			/// <summary>Whether an exception is fatal (the program cannot go on).</summary>
 			public bool IsFatal(Exception ex)
 			{
@@ -108,6 +114,15 @@ namespace App
 		{
 			/// <summary>Whether the profiler times operations.</summary>
 			public static bool ProfilerEnabled => Profiler.Level != ProfilerLevel.None;
+
+			/// <summary>Whether memory use is profiled.</summary>
+			public static bool IsMemoryProfiling { get; set; }
+
+			/// <summary>Whether the profiler writes messages of a level.</summary>
+			public static bool IsLevelEnabled(ProfilerLevel level)
+			{
+				return level <= Profiler.Level;
+			}
 
 			/// <summary>Writes a profiler message when its level is on.</summary>
 			public static void HandleError(string message, ProfilerLevel level)
@@ -233,6 +248,9 @@ namespace App
 
 			/// <summary>Key of the user's data (user and machine).</summary>
 			public static string DataKey => Environment.UserName + "@" + Environment.MachineName;
+
+			/// <summary>The reason given to a password server for reading a password: the program and its user.</summary>
+			public static string AccessReason => ApplicationName + " (" + DataKey + ")";
 
 			/// <summary>Whether the online features are on (not in offline mode).</summary>
 			public static bool HasOnlineFeatures => !AppRuntime.IsOffline;
