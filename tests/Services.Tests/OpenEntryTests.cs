@@ -68,12 +68,13 @@ namespace Services.Tests
 			Connection entry = SshEntry("web01", 2222);
 			XmlConnectionDataSource dataSource = SaveEntries(SshEntry("db01", 2201), entry, SshEntry("mail01", 2203));
 
-			var (exitCode, output) = program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+			var (exitCode, _) = program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
 
 			Assert.Equal(0, exitCode);
 			Assert.Equal(new[] { "ssh -p 2222 alice@127.0.0.1" }, RecordedCalls(1));
 			Assert.Contains("Open session: web01 127.0.0.1:2222 alice", File.ReadAllText(AppDirectories.SessionLogFilePath));
 		}
+
 		[Fact]
 		public void LinkedCredentialEntryGivesTheUser()
 		{
@@ -153,7 +154,8 @@ namespace Services.Tests
 				Assert.Equal(102, packet.Length);
 				Assert.Equal(new byte[] { 0x00, 0x11, 0x22, 0x33, 0x44, 0x55 }, packet.Skip(96).ToArray());
 				Assert.Contains(string.Format(Messages.TheHostIsUnreachableOnPortX, port), output);
-				Assert.Empty(RecordedCalls(0));
+				Thread.Sleep(500);
+				Assert.False(File.Exists(clientLog));
 			}
 		}
 
