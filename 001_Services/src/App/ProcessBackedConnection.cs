@@ -9,6 +9,8 @@ namespace App
 	/// </summary>
 	public class ProcessBackedConnection : OpenResult
 	{
+		private bool endLogged;
+
 		/// <summary>
 		/// Initializes a session for an entry and the process that shows it.
 		/// </summary>
@@ -17,8 +19,6 @@ namespace App
 		{
 			Process = process;
 		}
-
-		private bool endLogged;
 
 		/// <summary>
 		/// Gets whether the session has ended; a Remote Desktop client that ended on an error has its connect
@@ -29,12 +29,18 @@ namespace App
 			get
 			{
 				bool closed = base.IsClosed;
-				if (closed && !endLogged && Process != null && (ConnectionType == ConnectionType.RdpConnection || ConnectionType == ConnectionType.RemoteDesktop))
+				if (closed && !endLogged && (ConnectionType == ConnectionType.RdpConnection || ConnectionType == ConnectionType.RemoteDesktop))
 				{
 					endLogged = true;
-					if (Process.ExitCode != 0)
+					try
 					{
-						Logger.HandleError(Connection.Name + ": " + ConnectErrors.GetErrorMessage(Process.ExitCode), DebugLevel.Warning, false);
+						if (Process.ExitCode != 0)
+						{
+							Logger.HandleError(Connection.Name + ": " + ConnectErrors.GetErrorMessage(Process.ExitCode), DebugLevel.Warning, false);
+						}
+					}
+					catch (System.InvalidOperationException)
+					{
 					}
 				}
 				return closed;
