@@ -1,0 +1,246 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using App;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Xunit;
+
+namespace Services.Tests
+{
+	/// <summary>
+	/// Opening entries from the program's start: the client program (a recording script on PATH) gets the
+	/// entry's host, port and user.
+	/// </summary>
+	[Collection("Program")]
+	public class OpenEntryTests
+	{
+		private readonly ProgramFixture program;
+		private readonly string clientLog;
+
+		public OpenEntryTests(ProgramFixture program)
+		{
+			this.program = program;
+			string bin = Path.Combine(program.Home, "bin-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(bin);
+			string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientPrograms", "client.sh");
+			foreach (string name in new[] { "ssh", "xfreerdp", "openvpn", "touch" })
+			{
+				File.Copy(script, Path.Combine(bin, name));
+				Process.Start("chmod", "+x " + Path.Combine(bin, name)).WaitForExit();
+			}
+			clientLog = Path.Combine(bin, "clients.log");
+			Environment.SetEnvironmentVariable("RDM_CLIENT_LOG", clientLog);
+			Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+		}
+
+		private XmlConnectionDataSource SaveEntries(params Connection[] entries)
+		{
+			program.Run("/bogus");
+			var dataSource = new XmlConnectionDataSource { Name = "Servers", FileName = Path.Combine(program.Home, Guid.NewGuid() + ".xml") };
+			foreach (Connection entry in entries)
+				Assert.NotNull(dataSource.SaveConnection(entry));
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
+			return dataSource;
+		}
+
+		private string[] RecordedCalls(int count)
+		{
+			for (int i = 0; i < 100 && (!File.Exists(clientLog) || File.ReadAllLines(clientLog).Length < count); i++)
+				Thread.Sleep(100);
+			return File.Exists(clientLog) ? File.ReadAllLines(clientLog) : new string[0];
+		}
+
+		private static Connection SshEntry(string name, int port)
+		{
+			return new Connection { Name = name, ConnectionType = ConnectionType.SshShell, Host = "127.0.0.1", HostPort = port, HostUserName = "alice" };
+		}
+
+		[Fact]
+		public void RdmUrlLinkOpensTheSshEntryAndLogsIt()
+		{
+			Connection entry = SshEntry("web01", 2222);
+			XmlConnectionDataSource dataSource = SaveEntries(SshEntry("db01", 2201), entry, SshEntry("mail01", 2203));
+
+			var (exitCode, _) = program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+
+			Assert.Equal(0, exitCode);
+			Assert.Equal(new[] { "ssh -p 2222 alice@127.0.0.1" }, RecordedCalls(1));
+			Assert.Contains("Open session: web01 127.0.0.1:2222 alice", File.ReadAllText(AppDirectories.SessionLogFilePath));
+		}
+
+		[Fact]
+		public void LinkedCredentialEntryGivesTheUser()
+		{
+			var credential = new Connection { Name = "ops account", ConnectionType = ConnectionType.Credential };
+			credential.Credentials.UserName = "ops";
+			Connection entry = SshEntry("log01", 2224);
+			entry.HostUserName = string.Empty;
+			entry.CredentialConnectionID = credential.ID.ToString();
+			XmlConnectionDataSource dataSource = SaveEntries(credential, entry);
+
+			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+
+			Assert.Equal(new[] { "ssh -p 2224 ops@127.0.0.1" }, RecordedCalls(1));
+		}
+
+		[Fact]
+		public void RdpFileArgumentGivesItsHostAndPortToTheClient()
+		{
+			program.Run("/bogus");
+			string file = Path.Combine(program.Home, "server.rdp");
+			File.WriteAllText(file, "full address:s:127.0.0.1:3390\r\nusername:s:alice\r\n");
+
+			var (exitCode, _) = program.Run(file);
+
+			Assert.Equal(0, exitCode);
+			Assert.Equal(new[] { "xfreerdp /v:127.0.0.1:3390 /u:alice" }, RecordedCalls(1));
+		}
+
+		[Fact]
+		public void EventsRunAroundTheClientAndTheMacroIsTyped()
+		{
+			var entry = new Connection { Name = "desk01", ConnectionType = ConnectionType.RdpConnection, Host = "127.0.0.1", HostPort = 3390, HostUserName = "alice" };
+			entry.Events.BeforeConnectionEvent = new ConnectionEvent { EventType = ConnectionEventType.ExecuteExternalCommandlet, CommandLine = "touch before", WaitForExit = true };
+			entry.Events.AfterConnectionEvent = new ConnectionEvent { EventType = ConnectionEventType.ExecuteExternalCommandlet, CommandLine = "touch after", WaitForExit = true };
+			entry.Events.BeforeConnectionPromptMessage = "Maintenance tonight";
+			entry.Events.AfterConnectionTypingMacroEnabled = true;
+			entry.Events.AfterConnectionTypingMacro = "ls{ENTER}";
+			XmlConnectionDataSource dataSource = SaveEntries(entry);
+			int posted = CoreGraphics.CGEvent.Posted.Length;
+
+			var (_, output) = program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+
+			Assert.Contains("Maintenance tonight", output);
+			string[] calls = RecordedCalls(3);
+			Assert.Equal("touch before", calls[0]);
+			Assert.Contains("xfreerdp /v:127.0.0.1:3390 /u:alice", calls);
+			Assert.Contains("touch after", calls);
+			for (int i = 0; i < 50 && CoreGraphics.CGEvent.Posted.Length < posted + 6; i++)
+				Thread.Sleep(100);
+			var keys = CoreGraphics.CGEvent.Posted.Skip(posted).Where(e => e.KeyDown).Select(e => e.GetUnicodeString() == string.Empty ? "#" + e.VirtualKey : e.GetUnicodeString());
+			Assert.Equal(new[] { "l", "s", "#36" }, keys);
+		}
+
+		[Fact]
+		public void UnreachablePortIsReportedAfterTheWakeOnLanPacketAndNoClientStarts()
+		{
+			var closed = new TcpListener(IPAddress.Loopback, 0);
+			closed.Start();
+			int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+			closed.Stop();
+			using (var wakeOnLan = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+			{
+				Connection entry = SshEntry("nas01", port);
+				entry.MetaInformation.MAC = "00:11:22:33:44:55";
+				entry.WakeOnLANBroadcastIPAddress = "127.0.0.1";
+				entry.WakeOnLANPort = ((IPEndPoint)wakeOnLan.Client.LocalEndPoint).Port;
+				entry.Events.BeforeConnectionPowerOnMode = BeforeConnectionPowerOnMode.PowerOnAfterPromptMessage;
+				entry.Events.BeforeConnectionWOLRetryCount = 0;
+				entry.Events.BeforeConnectionWOLPortScanTimeout = 1;
+				XmlConnectionDataSource dataSource = SaveEntries(entry);
+				wakeOnLan.Client.ReceiveTimeout = 5000;
+
+				var (_, output) = program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+
+				IPEndPoint from = null;
+				byte[] packet = wakeOnLan.Receive(ref from);
+				Assert.Equal(102, packet.Length);
+				Assert.Equal(new byte[] { 0x00, 0x11, 0x22, 0x33, 0x44, 0x55 }, packet.Skip(96).ToArray());
+				Assert.Contains(string.Format(Messages.TheHostIsUnreachableOnPortX, port), output);
+				Thread.Sleep(500);
+				Assert.False(File.Exists(clientLog));
+			}
+		}
+
+		[Fact]
+		public void AlternateHostThatAnswersIsOpened()
+		{
+			var closed = new TcpListener(IPAddress.Loopback, 0);
+			closed.Start();
+			closed.Stop();
+			var open = new TcpListener(IPAddress.Loopback, 0);
+			open.Start();
+			try
+			{
+				int openPort = ((IPEndPoint)open.LocalEndpoint).Port;
+				Connection entry = SshEntry("app01", ((IPEndPoint)closed.LocalEndpoint).Port);
+				entry.AlternateHostList = new[] { "127.0.0.1:" + openPort };
+				entry.AlternateHostMode = AlternateHostMode.TryOriginalDefinedBeforeAndEvaluateFaster;
+				XmlConnectionDataSource dataSource = SaveEntries(entry);
+
+				program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+
+				Assert.Equal(new[] { "ssh -p " + openPort + " alice@127.0.0.1" }, RecordedCalls(1));
+			}
+			finally
+			{
+				open.Stop();
+			}
+		}
+
+		[Fact]
+		public void NetworkChecksAnswerForLocalListeners()
+		{
+			var listener = new HttpListener();
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			try
+			{
+				listener.BeginGetContext(r => { var context = listener.EndGetContext(r); context.Response.StatusCode = 200; context.Response.Close(); }, null);
+
+				Assert.True(ConnectionChecker.TryTcpConnect("127.0.0.1", port, 2));
+				Assert.True(ConnectionChecker.IsUrlReachable("http://127.0.0.1:" + port + "/"));
+				Assert.Contains(IPAddress.Loopback, ConnectionChecker.ResolveHostAddresses("localhost", false));
+			}
+			finally
+			{
+				listener.Stop();
+			}
+			Assert.False(ConnectionChecker.TryTcpConnect("127.0.0.1", port, 2));
+			Assert.False(ConnectionChecker.IsUrlReachable("http://127.0.0.1:" + port + "/"));
+		}
+
+		[Fact]
+		public void VpnOfTheEntryStartsBeforeItsClientAndClosesWithTheSession()
+		{
+			Connection entry = SshEntry("intra01", 2222);
+			entry.VPN.Enabled = true;
+			entry.VPN.Application = VPNApplication.OpenVPN;
+			entry.VPN.VPNName = "office.ovpn";
+			XmlConnectionDataSource dataSource = SaveEntries(entry);
+			Environment.SetEnvironmentVariable("RDM_CLIENT_WAIT", "60");
+			TextReader stdin = Console.In;
+			try
+			{
+				program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+
+				Assert.Equal(new[] { "openvpn --config office.ovpn", "ssh -p 2222 alice@127.0.0.1" }, RecordedCalls(2));
+				Assert.True(OpenedConnectionTracker.IsConnectionOpen(entry) && VpnManager.CanDisconnect(entry));
+
+				Assert.Equal(0, program.Run("/closevpn", "/sessionId:" + entry.ID).ExitCode);
+
+				Console.SetIn(new StringReader("y\n"));
+				for (int i = 0; i < 100 && VpnManager.CanDisconnect(entry); i++)
+					Thread.Sleep(100);
+				Assert.False(OpenedConnectionTracker.IsConnectionOpen(entry));
+				Assert.False(VpnManager.CanDisconnect(entry));
+			}
+			finally
+			{
+				Console.SetIn(stdin);
+				Environment.SetEnvironmentVariable("RDM_CLIENT_WAIT", null);
+			}
+		}
+	}
+}
