@@ -726,27 +726,27 @@ namespace App
 		}
 
 		/// <summary>
-		/// Public keys of the server.
+		/// Server call <c>GetAllBinaryBlobs</c>, run by the client implementation.
 		/// </summary>
 		public byte[][] GetAllBinaryBlobs()
 		{
-			return CallArray<byte[]>("GetAllBinaryBlobs", new object[0]);
+			return this.Implementation.GetAllBinaryBlobs();
 		}
 
 		/// <summary>
-		/// History of every entry.
+		/// Server call <c>GetAllConnectionHistory</c>, run by the client implementation.
 		/// </summary>
 		public ConnectionHistoryEntity[] GetAllConnectionHistory()
 		{
-			return CallArray<ConnectionHistoryEntity>("GetAllConnectionHistory", new object[0]);
+			return this.Implementation.GetAllConnectionHistory();
 		}
 
 		/// <summary>
-		/// User groups.
+		/// Server call <c>GetAllGroups</c>, run by the client implementation.
 		/// </summary>
 		public GroupInfoEntity[] GetAllGroups()
 		{
-			return CallArray<GroupInfoEntity>("GetAllGroups", new object[0]);
+			return this.Implementation.GetAllGroups();
 		}
 
 		/// <summary>
@@ -758,11 +758,11 @@ namespace App
 		}
 
 		/// <summary>
-		/// History of an entry.
+		/// Server call <c>GetConnectionHistory</c>, run by the client implementation.
 		/// </summary>
 		public ConnectionHistoryEntity[] GetConnectionHistory(Guid connectionId)
 		{
-			return CallArray<ConnectionHistoryEntity>("GetConnectionHistory", new object[] { connectionId });
+			return this.Implementation.GetConnectionHistory(connectionId);
 		}
 
 		/// <summary>
@@ -806,19 +806,19 @@ namespace App
 		}
 
 		/// <summary>
-		/// Whether the session on the server is opened.
+		/// Server call <c>GetFlag</c>, run by the client implementation.
 		/// </summary>
 		public bool GetFlag()
 		{
-			return CallData<bool>("GetFlag", new object[0]);
+			return this.Implementation.GetFlag();
 		}
 
 		/// <summary>
-		/// History of a user group.
+		/// Server call <c>GetGroupHistory</c>, run by the client implementation.
 		/// </summary>
 		public GroupInfoHistoryEntity[] GetGroupHistory(Guid groupId)
 		{
-			return CallArray<GroupInfoHistoryEntity>("GetGroupHistory", new object[] { groupId });
+			return this.Implementation.GetGroupHistory(groupId);
 		}
 
 		/// <summary>
@@ -846,11 +846,11 @@ namespace App
 		}
 
 		/// <summary>
-		/// Version stamp of the entries on the server.
+		/// Server call <c>GetIconBytes</c>, run by the client implementation.
 		/// </summary>
 		public byte[] GetIconBytes(Guid dataSourceId)
 		{
-			return CallData<byte[]>("GetIconBytes", new object[] { dataSourceId });
+			return this.Implementation.GetIconBytes(dataSourceId);
 		}
 
 		/// <summary>
@@ -870,11 +870,11 @@ namespace App
 		}
 
 		/// <summary>
-		/// Login attempts matching a filter.
+		/// Server call <c>GetLoginAttempts</c>, run by the client implementation.
 		/// </summary>
 		public LoginAttemptEntity[] GetLoginAttempts(LoginAttemptFilterEntity filter)
 		{
-			return CallArray<LoginAttemptEntity>("GetLoginAttempts", new object[] { filter });
+			return this.Implementation.GetLoginAttempts(filter);
 		}
 
 		/// <summary>
@@ -902,19 +902,19 @@ namespace App
 		}
 
 		/// <summary>
-		/// Repositories.
+		/// Server call <c>GetRepositories</c>, run by the client implementation.
 		/// </summary>
 		public RepositoryEntity[] GetRepositories()
 		{
-			return CallArray<RepositoryEntity>("GetRepositories", new object[0]);
+			return this.Implementation.GetRepositories();
 		}
 
 		/// <summary>
-		/// Repositories of a user or role.
+		/// Server call <c>GetRepositoryAssignments</c>, run by the client implementation.
 		/// </summary>
 		public RepositoryAssignmentEntity[] GetRepositoryAssignments(Guid principalId)
 		{
-			return CallArray<RepositoryAssignmentEntity>("GetRepositoryAssignments", new object[] { principalId });
+			return this.Implementation.GetRepositoryAssignments(principalId);
 		}
 
 		/// <summary>
@@ -926,11 +926,11 @@ namespace App
 		}
 
 		/// <summary>
-		/// Name of a repository.
+		/// Server call <c>GetRepositoryName</c>, run by the client implementation.
 		/// </summary>
 		public string GetRepositoryName(Guid repositoryId)
 		{
-			return CallData<string>("GetRepositoryName", new object[] { repositoryId });
+			return this.Implementation.GetRepositoryName(repositoryId);
 		}
 
 		/// <summary>
@@ -950,27 +950,27 @@ namespace App
 		}
 
 		/// <summary>
-		/// Members of a role.
+		/// Server call <c>GetRoleAssignments</c>, run by the client implementation.
 		/// </summary>
 		public RoleAssignment[] GetRoleAssignments(Guid ownerId)
 		{
-			return CallArray<RoleAssignment>("GetRoleAssignments", new object[] { ownerId });
+			return this.Implementation.GetRoleAssignments(ownerId);
 		}
 
 		/// <summary>
-		/// Roles.
+		/// Server call <c>GetRoles</c>, run by the client implementation.
 		/// </summary>
 		public RoleEntity[] GetRoles()
 		{
-			return CallArray<RoleEntity>("GetRoles", new object[0]);
+			return this.Implementation.GetRoles();
 		}
 
 		/// <summary>
-		/// Members of a security group.
+		/// Server call <c>GetSecurityGroupAssignments</c>, run by the client implementation.
 		/// </summary>
 		public SecurityGroupAssignment[] GetSecurityGroupAssignments(Guid securityGroupId)
 		{
-			return CallArray<SecurityGroupAssignment>("GetSecurityGroupAssignments", new object[] { securityGroupId });
+			return this.Implementation.GetSecurityGroupAssignments(securityGroupId);
 		}
 
 		/// <summary>
@@ -1158,11 +1158,11 @@ namespace App
 		}
 
 		/// <summary>
-		/// Time of the server (UTC).
+		/// Server call <c>ReadEncodedTimestamp</c>, run by the client implementation.
 		/// </summary>
 		public DateTime? ReadEncodedTimestamp()
 		{
-			return CallData<DateTime?>("ReadEncodedTimestamp", new object[0]);
+			return this.Implementation.ReadEncodedTimestamp();
 		}
 
 		/// <summary>

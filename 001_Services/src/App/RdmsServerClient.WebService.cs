@@ -6,6 +6,13 @@ namespace App
 	public sealed partial class RdmsServerClient
 	{
 		/// <summary>
+		/// A call to the server, run (and run again on failure) by the client.
+		/// </summary>
+		/// <typeparam name="T">The type of the answer.</typeparam>
+		/// <returns>The answer of the server.</returns>
+		public delegate T DataRequest<T>();
+
+		/// <summary>
 		/// The web API client of the server, logged on first when needed (null when offline).
 		/// </summary>
 		internal RDMSWebClient WebService

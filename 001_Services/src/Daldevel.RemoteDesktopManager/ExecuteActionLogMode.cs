@@ -12,6 +12,7 @@ namespace Daldevel.RemoteDesktopManager
 		ShowError = 4,
 		Silent = 5,
 		Verbose = 6,
-		Warning = 7
+		Warning = 7,
+		None = 8
 	}
 }
