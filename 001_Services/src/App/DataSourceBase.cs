@@ -494,7 +494,7 @@ namespace App
 			{
 				if (_handbook == null)
 				{
-					_handbook = CreateHandbookProvider();
+					_handbook = CreateHandbookProvider() ?? CreateSecurityModel();
 					if (_handbook != null)
 					{
 						_handbook.Parent = this;
@@ -1662,15 +1662,15 @@ namespace App
 		/// </summary>
 		public virtual bool? SaveConnection(Connection connection)
 		{
-			return null;
+			return SaveConnectionEntry(connection);
 		}
 
 		/// <summary>
-		/// Saves one entry record.
+		/// Saves one entry record (a data source saving its entries one record at a time); null when nothing was done.
 		/// </summary>
 		public virtual bool? SaveConnectionEntry(Connection connection)
 		{
-			return SaveConnection(connection);
+			return null;
 		}
 
 		/// <summary>

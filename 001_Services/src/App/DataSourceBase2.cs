@@ -29,13 +29,22 @@ namespace App
 		/// </summary>
 		protected internal T Invoke<T>(string method, object[] args)
 		{
-			var webClient = this.Implementation.CurrentWebClient;
+			var webClient = this.Implementation.SessionWebClient;
 			if (webClient == null)
 			{
 				return default(T);
 			}
 
 			return webClient.Invoke<T>(method, args);
+		}
+
+		/// <summary>
+		/// Asks the server about the session as it stands (without logging on first).
+		/// </summary>
+		protected internal T Probe<T>(string method)
+		{
+			var webClient = this.Implementation.CurrentWebClient;
+			return webClient == null ? default(T) : webClient.Invoke<T>(method, new object[0]);
 		}
 
 		private BaseResultEntity CallResult(string method, object[] args)
@@ -74,7 +83,7 @@ namespace App
 		/// </summary>
 		protected InfoDataEntity<bool> CheckConnectionAlive()
 		{
-			return Invoke<InfoDataEntity<bool>>("IsConnectionAlive", new object[0]);
+			return Probe<InfoDataEntity<bool>>("IsConnectionAlive");
 		}
 
 		/// <summary>
@@ -1106,7 +1115,8 @@ namespace App
 		/// </summary>
 		public bool IsSessionExpired()
 		{
-			return CallData<bool>("IsSessionExpired", new object[0]);
+			var result = Probe<InfoDataEntity<bool>>("IsSessionExpired");
+			return result != null && result.Data;
 		}
 
 		/// <summary>

@@ -13,7 +13,7 @@ namespace App
 	public sealed partial class RdmsServerClient
 	{
 		/// <summary>Whether the session on the server is opened.</summary>
-		private InfoDataEntity<bool> QueryFlag() => this.Invoke<InfoDataEntity<bool>>("GetFlag", new object[0]);
+		private InfoDataEntity<bool> QueryFlag() => this.Probe<InfoDataEntity<bool>>("GetFlag");
 
 		/// <summary>The user groups.</summary>
 		private InfoMultipleDataEntity<GroupInfoEntity> QueryAllGroups() => this.Invoke<InfoMultipleDataEntity<GroupInfoEntity>>("GetAllGroups", new object[0]);

@@ -1078,6 +1078,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return this.Client.SaveBackupJob(jobEntity);
         }
 
+        public override bool DeleteConnection(Connection connection)
+        {
+            return this.clientWebApi.DeletePasswordEntry(connection);
+        }
+
         public override bool? SaveConnectionEntry(Connection connection)
         {
             using (Profiler.Begin(StringTable.DecodeString(852779), true, ProfilerLevel.Verbose))
