@@ -30,6 +30,9 @@ namespace Daldevel.RdmsServer
 		private const int SaveOk = 0, SaveError = 3;
 		private const int Authenticator = 1;
 
+		// The version of the server whose web API this stands in for.
+		private const string Version = "2021.1.0.0";
+
 		private readonly HttpListener listener = new HttpListener();
 		private readonly Thread thread;
 		private readonly Dictionary<string, Func<JToken, JObject, object>> calls;
@@ -202,7 +205,7 @@ namespace Daldevel.RdmsServer
 				{ "GetFlag", (a, u) => Data(u != null) },
 				{ "IsConnectionAlive", (a, u) => Data(u != null) },
 				{ "IsSessionExpired", (a, u) => Data(u == null) },
-				{ "GetServerVersion", (a, u) => Data(typeof(RdmsServer).Assembly.GetName().Version.ToString()) },
+				{ "GetServerVersion", (a, u) => Data(Version) },
 				{ "GetDataSourceInfo", (a, u) => Data(new { ID = serverId, Name = "RDMS", IsEnabled = true, AllowAttachments = true, AllowConnectionLogs = true, ConnectionCount = Table("entries").Count, UserCount = users.Count }) },
 				{ "GetCacheValues", (a, u) => Data(new { Version = BitConverter.GetBytes(version), ConnectionCacheID = CacheId, IntelligentCacheID = CacheId }) },
 
@@ -406,7 +409,7 @@ namespace Daldevel.RdmsServer
 		private JObject ServerInfo()
 		{
 			bool twoFactor = users.Values.Any(user => user["TwoFactor"] != null);
-			return new JObject { ["DatabaseVersion"] = 1, ["TwoFactorDefault"] = "Google", ["TwoFactorUsageType"] = twoFactor ? "Mandatory" : "None", ["SupportsRoleAssignment"] = true };
+			return new JObject { ["DatabaseVersion"] = 1, ["TwoFactorDefault"] = "Google", ["TwoFactorUsageType"] = twoFactor ? "Mandatory" : "None", ["SupportsRoleAssignment"] = true, ["Version"] = Version };
 		}
 
 		private string ServerInfoXml()

@@ -67,6 +67,7 @@ namespace Services.Tests
 		{
 			var dataSource = LoggedOn();
 			Assert.True(dataSource.IsLogged);
+			Assert.True(dataSource.IsServerVersionAtLeast("4.7", false));
 			var entries = new[] { "rdms01", "rdms02", "rdms03" }.Select(name => NewEntry(dataSource, name)).ToArray();
 			dataSource.SaveDataSourceSettings(new DataSourceSettings { AllowOfflineMode = true });
 

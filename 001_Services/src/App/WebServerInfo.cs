@@ -77,5 +77,8 @@ namespace App
 
 		/// <summary>Gets or sets a value indicating whether the new data source settings calls are supported.</summary>
 		public bool SupportsNewDataSourceSettingsAPI { get; set; }
+
+		/// <summary>Gets or sets the version of the server.</summary>
+		public string Version { get; set; }
 	}
 }

@@ -41,6 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 			this.User = user;
 			this.ServerInfo = serverInfo;
 			this.DatabaseVersion = databaseVersion;
+			this.ServerVersion = serverInfo == null ? null : serverInfo.Version;
 		}
 
 		/// <summary>Gets or sets the result.</summary>
