@@ -79,6 +79,9 @@ namespace Daldevel.RdmsServer
 			get { return "http://127.0.0.1:" + Port; }
 		}
 
+		/// <summary>Gets or sets a value indicating whether the name of each call received is written to the console.</summary>
+		public bool Echo { get; set; }
+
 		/// <summary>Gets the names of the calls received, in order.</summary>
 		public string[] Calls
 		{
@@ -102,6 +105,7 @@ namespace Daldevel.RdmsServer
 			using (var server = new RdmsServer(Setting(1, "RDMS_USER", "admin"), Setting(2, "RDMS_PASSWORD", "admin"), int.Parse(Setting(0, "RDMS_PORT", "8303"))))
 			{
 				Console.WriteLine("RDMS stand-in listening on " + server.Address);
+				server.Echo = true;
 				while (Console.ReadLine() != null)
 				{
 				}
@@ -156,6 +160,10 @@ namespace Daldevel.RdmsServer
 					{
 						string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
 						received.Add(call);
+						if (Echo)
+						{
+							Console.WriteLine(call);
+						}
 						JToken args = string.IsNullOrWhiteSpace(body) ? new JObject() : JToken.Parse(body);
 						string key = context.Request.Headers["X-Session-Key"];
 						JObject user = key != null && sessions.TryGetValue(key, out string name) && users.ContainsKey(name) ? users[name] : null;
