@@ -87,7 +87,7 @@ namespace Services.Tests
 		[Fact]
 		public void WrongPasswordAndUnreachableServerAreRefused()
 		{
-			Assert.Throws<LicenseException>(() => LoggedOn(password: "not-the-password"));
+			Assert.False(NewDataSource(password: "not-the-password").Open());
 
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();

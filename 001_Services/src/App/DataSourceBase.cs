@@ -1010,6 +1010,12 @@ namespace App
 				ConnectionStatus = IsLogged ? ConnectionState.Open : ConnectionState.Closed;
 				return IsLogged;
 			}
+			catch (LicenseException)
+			{
+				// logon refused (user name, password, licence of the server), as the data source reported
+				ConnectionStatus = ConnectionState.Broken;
+				return false;
+			}
 			catch
 			{
 				ConnectionStatus = ConnectionState.Broken;
