@@ -1010,9 +1010,9 @@ namespace App
 				ConnectionStatus = IsLogged ? ConnectionState.Open : ConnectionState.Closed;
 				return IsLogged;
 			}
-			catch (LicenseException)
+			catch (Exception ex) when (ex is LicenseException || ex is DataSourceException && !(ex is GoOfflineException))
 			{
-				// logon refused (user name, password, licence of the server), as the data source reported
+				// logon refused or given up (user name, password, second factor, server), as the data source reported
 				ConnectionStatus = ConnectionState.Broken;
 				return false;
 			}

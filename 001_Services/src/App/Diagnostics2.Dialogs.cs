@@ -1264,10 +1264,8 @@ namespace App
 			}
 
 			/// <summary>Asks for a two-factor code; "offline" goes offline instead, an empty answer cancels.</summary>
-			public TwoFactorPromptResult PromptTwoFactorCode(TwoFactorInfo info, bool allowOffline, bool googleAuthenticator, bool lastTry)
+			public TwoFactorPromptResult PromptTwoFactorCode(TwoFactorInfo info, bool allowOffline, bool googleAuthenticator, bool firstTry)
 			{
-				if (lastTry)
-					Write("Last try.");
 				string code = ReadLine(googleAuthenticator ? "Authenticator code:" : "Two-factor code:");
 				if (string.IsNullOrWhiteSpace(code))
 					return new TwoFactorPromptResult { Canceled = true };
