@@ -494,7 +494,7 @@ namespace App
 			{
 				if (_handbook == null)
 				{
-					_handbook = CreateHandbookProvider();
+					_handbook = CreateHandbookProvider() ?? CreateSecurityModel();
 					if (_handbook != null)
 					{
 						_handbook.Parent = this;
@@ -1009,6 +1009,12 @@ namespace App
 				Login();
 				ConnectionStatus = IsLogged ? ConnectionState.Open : ConnectionState.Closed;
 				return IsLogged;
+			}
+			catch (Exception ex) when (ex is LicenseException || ex is DataSourceException && !(ex is GoOfflineException))
+			{
+				// logon refused or given up (user name, password, second factor, server), as the data source reported
+				ConnectionStatus = ConnectionState.Broken;
+				return false;
 			}
 			catch
 			{
@@ -1662,15 +1668,15 @@ namespace App
 		/// </summary>
 		public virtual bool? SaveConnection(Connection connection)
 		{
-			return null;
+			return SaveConnectionEntry(connection);
 		}
 
 		/// <summary>
-		/// Saves one entry record.
+		/// Saves one entry record (a data source saving its entries one record at a time); null when nothing was done.
 		/// </summary>
 		public virtual bool? SaveConnectionEntry(Connection connection)
 		{
-			return SaveConnection(connection);
+			return null;
 		}
 
 		/// <summary>
