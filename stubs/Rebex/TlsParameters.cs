@@ -23,5 +23,27 @@ namespace Rebex.Net
 
         /// <summary>The name the server certificate must be issued to (the host name when not set).</summary>
         public string CommonName { get; set; }
+
+        /// <summary>The cipher suites allowed (the system chooses among its own).</summary>
+        public TlsCipherSuite AllowedSuites { get; set; } = TlsCipherSuite.All;
+
+        /// <summary>The protocol versions allowed.</summary>
+        public TlsVersion Version { get; set; } = TlsVersion.TLS10;
+
+        internal SslProtocols GetProtocols()
+        {
+            SslProtocols protocols = SslProtocols.None;
+            if ((this.Version & TlsVersion.SSL30) != 0)
+            {
+#pragma warning disable CS0618
+                protocols |= SslProtocols.Ssl3;
+#pragma warning restore CS0618
+            }
+            if ((this.Version & TlsVersion.TLS10) != 0)
+            {
+                protocols |= SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12;
+            }
+            return protocols;
+        }
     }
 }

@@ -72,6 +72,18 @@ public static class AppHost
 		{
 			App.Logger.HandleError(exception);
 		}
+
+		/// <summary>Writes an error (as <see cref="Log(string)"/>).</summary>
+		public static void HandleException(string message)
+		{
+			Log(message);
+		}
+
+		/// <summary>Writes an exception (as <see cref="Log(Exception)"/>).</summary>
+		public static void HandleException(Exception exception)
+		{
+			Log(exception);
+		}
 	}
 
 	/// <summary>The data sources.</summary>

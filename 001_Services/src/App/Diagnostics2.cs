@@ -90,6 +90,12 @@ namespace App
 				Logger.HandleError(ex);
 			}
 
+			/// <summary>Writes an error message.</summary>
+			public void LogError(string message)
+			{
+				HandleError(message, DebugLevel.Error, false);
+			}
+
 			/// <summary>Writes an exception.</summary>
 			public new void LogException(Exception ex)
 			{

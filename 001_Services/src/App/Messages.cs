@@ -152,6 +152,11 @@ namespace App
 		public static string ConnectionFailed => "The connection failed.";
 
 		/// <summary>
+		/// The connection was lost, attempting to reestablish the connection.
+		/// </summary>
+		public static string ConnectionLostAttemptingReestablishConnection => "The connection was lost, attempting to reestablish the connection.";
+
+		/// <summary>
 		/// The connection failed due to a mismatch of users during the authentication process (requested: {0}, returne...
 		/// </summary>
 		public static string ConnectionFailedDueToMismatchOfUsersDuringTheAuthenticationProcess =>
@@ -1004,6 +1009,11 @@ namespace App
 		/// Unable to complete the operation: a restart is pending.
 		/// </summary>
 		public static string UnableToCompleteOperationPendingRestart => "Unable to complete the operation: a restart is pending.";
+
+		/// <summary>
+		/// Unable to connect, verify your settings.
+		/// </summary>
+		public static string UnableToConnectVerifyYourSettings => "Unable to connect, verify your settings.";
 
 		/// <summary>
 		/// Unable to connect the Cisco VPN.

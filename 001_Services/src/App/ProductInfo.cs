@@ -26,6 +26,15 @@ namespace App
 			public static string Name => name ?? (name = Environment.OSVersion.VersionString);
 		}
 
+		/// <summary>
+		/// Lets pending work of the user interface run while a caller waits; the console program has no message loop,
+		/// so the waiting thread gives way to the others.
+		/// </summary>
+		public static void DoEvents()
+		{
+			System.Threading.Thread.Yield();
+		}
+
 		/// <summary>Forgets the kept names so they are read again.</summary>
 		public static void Reset2()
 		{

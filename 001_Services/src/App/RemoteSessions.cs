@@ -18,6 +18,26 @@ namespace App
 		}
 
 		/// <summary>
+		/// Reads the private key of a session: its saved content, else its file; null (the error logged) when it can't be read.
+		/// </summary>
+		/// <param name="fileName">The key file.</param>
+		/// <param name="data">The key content (OpenSSH or PEM text).</param>
+		/// <param name="passPhrase">The pass phrase of an encrypted key.</param>
+		/// <returns>The key, or null.</returns>
+		public static Rebex.Net.SshPrivateKey LoadPrivateKey(string fileName, string data, string passPhrase)
+		{
+			try
+			{
+				return string.IsNullOrEmpty(data) ? new Rebex.Net.SshPrivateKey(fileName, passPhrase) : new Rebex.Net.SshPrivateKey(System.Text.Encoding.UTF8.GetBytes(data), passPhrase);
+			}
+			catch (System.Exception ex)
+			{
+				Diagnostics2.DebugLogger.LogError(ex);
+				return null;
+			}
+		}
+
+		/// <summary>
 		/// Types lines of text into the terminal session of an entry (pasted into the terminal).
 		/// </summary>
 		/// <param name="connection">The entry.</param>

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using App;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.Protocols
 {
@@ -28,6 +30,33 @@ namespace Daldevel.Protocols
         public AuthorizationResponse SshKeyPassword;
         public Action<LogType, string> Log;
         public Func<SshServerAuthenticationCode, string, SshServerAuthenticationResponse> AuthenticateServer;
+
+        /// <summary>The server settings as the program's FTP and SFTP sessions read them.</summary>
+        public FtpConnection ToFtpConnection(int defaultPort)
+        {
+            FtpConnection connection = new FtpConnection
+            {
+                Host = this.Host,
+                Port = this.Port > 0 ? this.Port : defaultPort,
+                UserName = this.User,
+                Anonymous = string.IsNullOrEmpty(this.User),
+                Password = AuthorizationResponse.Reveal(this.Password),
+                PrivateKeyData = this.SshKeyData,
+                PrivateKeyFileName = this.SshKeyPath,
+                PrivateKeyPassPhrase = AuthorizationResponse.Reveal(this.SshKeyPassword)
+            };
+            FtpProxyType proxyType;
+            if (!string.IsNullOrEmpty(this.ProxyHost) && Enum.TryParse(this.ProxyType == ProxyType.Https ? "Http" : this.ProxyType.ToString(), out proxyType) && proxyType != FtpProxyType.None)
+            {
+                connection.UseProxy = true;
+                connection.ProxyType = proxyType;
+                connection.ProxyUrl = this.ProxyHost;
+                connection.ProxyPort = this.ProxyPort;
+                connection.ProxyUserName = this.ProxyUser ?? string.Empty;
+                connection.ProxyPassword = AuthorizationResponse.Reveal(this.ProxyPassword) ?? string.Empty;
+            }
+            return connection;
+        }
     }
 
     /// <summary>
@@ -103,12 +132,13 @@ namespace Daldevel.Protocols
     }
 
     /// <summary>
-    /// FTP and FTPS (explicit TLS) through FluentFTP.
+    /// FTP and FTPS (explicit TLS, asked for when the server offers it) through the program's FTP sessions
+    /// (<see cref="FtpConnector"/>), whose TLS certificate check is the program's own.
     /// </summary>
     internal sealed class FtpTransport : IRemoteTransport
     {
         private readonly TransportSettings settings;
-        private FluentFTP.FtpClient client;
+        private Rebex.Net.Ftp ftp;
 
         public FtpTransport(TransportSettings settings)
         {
@@ -117,152 +147,99 @@ namespace Daldevel.Protocols
 
         public bool IsConnected
         {
-            get { return this.client != null && this.client.IsConnected; }
+            get { return this.ftp != null && this.ftp.IsAuthenticated; }
         }
 
         public void Connect()
         {
             this.Disconnect();
-            int port = this.settings.Port > 0 ? this.settings.Port : 21;
-            NetworkCredential credential = new NetworkCredential(string.IsNullOrEmpty(this.settings.User) ? "anonymous" : this.settings.User, AuthorizationResponse.Reveal(this.settings.Password));
-            FluentFTP.FtpClient ftp;
-            if (this.settings.ProxyType != ProxyType.None && !string.IsNullOrEmpty(this.settings.ProxyHost))
+            FtpConnection connection = this.settings.ToFtpConnection(21);
+            connection.SecurityType = this.settings.UseSsl || OffersTls(connection) ? FtpSecurityType.Explicit : FtpSecurityType.None;
+            this.settings.Log?.Invoke(LogType.Info, string.Format("Connecting to ftp{0}://{1}:{2}", connection.SecurityType == FtpSecurityType.None ? string.Empty : "s", connection.Host, connection.Port));
+            this.ftp = FtpConnector.EnsureConnected(connection, null);
+            if (!this.IsConnected)
             {
-                FluentFTP.FtpProxyProfile proxy = new FluentFTP.FtpProxyProfile
-                {
-                    ProxyHost = this.settings.ProxyHost,
-                    ProxyPort = this.settings.ProxyPort > 0 ? this.settings.ProxyPort : 1080,
-                    ProxyCredentials = string.IsNullOrEmpty(this.settings.ProxyUser) ? null : new NetworkCredential(this.settings.ProxyUser, AuthorizationResponse.Reveal(this.settings.ProxyPassword)),
-                    FtpHost = this.settings.Host,
-                    FtpPort = port,
-                    FtpCredentials = credential
-                };
-                switch (this.settings.ProxyType)
-                {
-                    case ProxyType.Http:
-                    case ProxyType.Https:
-                        ftp = new FluentFTP.Proxy.SyncProxy.FtpClientHttp11Proxy(proxy);
-                        break;
-                    case ProxyType.Socks4:
-                        ftp = new FluentFTP.Proxy.SyncProxy.FtpClientSocks4Proxy(proxy);
-                        break;
-                    case ProxyType.Socks4A:
-                        ftp = new FluentFTP.Proxy.SyncProxy.FtpClientSocks4aProxy(proxy);
-                        break;
-                    case ProxyType.Socks5:
-                        ftp = new FluentFTP.Proxy.SyncProxy.FtpClientSocks5Proxy(proxy);
-                        break;
-                    default:
-                        // An SSH gateway cannot carry FTP's separate data connections; the server is reached directly.
-                        this.settings.Log?.Invoke(LogType.Warning, string.Format("Proxy type {0} is not supported for FTP; connecting directly.", this.settings.ProxyType));
-                        ftp = new FluentFTP.FtpClient();
-                        break;
-                }
+                throw new IOException(string.Format("Unable to connect or log in to {0}:{1}.", connection.Host, connection.Port));
             }
-            else
-            {
-                ftp = new FluentFTP.FtpClient();
-            }
-            ftp.Host = this.settings.Host;
-            ftp.Port = port;
-            ftp.Credentials = credential;
-            ftp.Config.DataConnectionType = FluentFTP.FtpDataConnectionType.AutoPassive;
-            if (this.settings.UseSsl)
-            {
-                ftp.Config.EncryptionMode = FluentFTP.FtpEncryptionMode.Explicit;
-                ftp.ValidateCertificate += this.OnValidateCertificate;
-            }
-            this.settings.Log?.Invoke(LogType.Info, string.Format("Connecting to ftp{0}://{1}:{2}", this.settings.UseSsl ? "s" : string.Empty, this.settings.Host, port));
-            ftp.Connect();
-            this.client = ftp;
             this.settings.Log?.Invoke(LogType.Info, "Connected.");
         }
 
-        private void OnValidateCertificate(FluentFTP.Client.BaseClient.BaseFtpClient control, FluentFTP.FtpSslValidationEventArgs e)
+        /// <summary>Whether the server lists AUTH TLS among its features (asked before logging in).</summary>
+        private static bool OffersTls(FtpConnection connection)
         {
-            if (e.PolicyErrors == System.Net.Security.SslPolicyErrors.None)
+            if (connection.UseProxy)
             {
-                e.Accept = true;
-                return;
+                return false;
             }
-            string fingerprint = e.Certificate == null ? string.Empty : e.Certificate.GetCertHashString();
-            SshServerAuthenticationResponse? answer = this.settings.AuthenticateServer?.Invoke(SshServerAuthenticationCode.FingerprintMismatch, fingerprint);
-            e.Accept = answer.HasValue && (answer.Value == SshServerAuthenticationResponse.Allow || answer.Value == SshServerAuthenticationResponse.KeyAcceptedOnce);
+            try
+            {
+                using (TcpClient tcp = new TcpClient(connection.Host, connection.Port) { ReceiveTimeout = 10000 })
+                using (StreamReader reader = new StreamReader(tcp.GetStream()))
+                using (StreamWriter writer = new StreamWriter(tcp.GetStream()) { NewLine = "\r\n", AutoFlush = true })
+                {
+                    ReadReply(reader);
+                    writer.WriteLine("FEAT");
+                    bool tls = ReadReply(reader).Any(l => l.Trim().StartsWith("AUTH", StringComparison.OrdinalIgnoreCase) && l.IndexOf("TLS", StringComparison.OrdinalIgnoreCase) >= 0);
+                    writer.WriteLine("QUIT");
+                    return tls;
+                }
+            }
+            catch (Exception ex) when (ex is IOException || ex is SocketException)
+            {
+                return false;
+            }
+        }
+
+        private static System.Collections.Generic.List<string> ReadReply(StreamReader reader)
+        {
+            System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
+            string line;
+            do
+            {
+                line = reader.ReadLine() ?? throw new IOException("The server closed the connection.");
+                lines.Add(line);
+            }
+            while (line.Length < 4 || line[3] != ' ' || !char.IsDigit(line[0]));
+            return lines;
         }
 
         public void Disconnect()
         {
-            if (this.client != null)
+            if (this.ftp != null)
             {
-                try
-                {
-                    if (this.client.IsConnected)
-                    {
-                        this.client.Disconnect();
-                    }
-                }
-                finally
-                {
-                    this.client.Dispose();
-                    this.client = null;
-                }
+                this.ftp.Dispose();
+                this.ftp = null;
             }
-        }
-
-        private FluentFTP.FtpClient Client
-        {
-            get
-            {
-                if (this.client == null)
-                {
-                    throw new InvalidOperationException("The FTP client is not connected.");
-                }
-                return this.client;
-            }
-        }
-
-        private static RemoteFileInfo ToInfo(FluentFTP.FtpListItem item)
-        {
-            return new RemoteFileInfo
-            {
-                Name = item.Name,
-                FullName = item.FullName,
-                Size = item.Size,
-                IsDirectory = item.Type == FluentFTP.FtpObjectType.Directory,
-                Modified = item.Modified
-            };
         }
 
         public RemoteFileInfo Stat(string path)
         {
-            if (!this.Client.FileExists(path))
+            if (!this.ftp.FileExists(path))
             {
                 return null;
             }
-            long size = this.Client.GetFileSize(path, -1);
-            return new RemoteFileInfo { Name = Path.GetFileName(path), FullName = path, Size = size < 0 ? 0 : size, Modified = this.Client.GetModifiedTime(path) };
+            return new RemoteFileInfo { Name = Path.GetFileName(path), FullName = path, Size = this.ftp.GetFileLength(path), Modified = this.ftp.GetFileDateTime(path) };
         }
 
         public RemoteFileInfo[] List(string path)
         {
-            return this.Client.GetListing(path).Select(ToInfo).ToArray();
+            return this.ftp.GetList(path).Select(i => new RemoteFileInfo { Name = i.Name, FullName = i.FullName, Size = i.Size, IsDirectory = i.Type == FluentFTP.FtpObjectType.Directory, Modified = i.Modified }).ToArray();
         }
 
         public byte[] Read(string path)
         {
-            byte[] data;
-            if (!this.Client.DownloadBytes(out data, path, 0, null, 0))
+            MemoryStream data = FtpConnector.DownloadFile(path, this.ftp);
+            if (data == null)
             {
                 throw new IOException("Download of " + path + " failed.");
             }
             this.settings.Log?.Invoke(LogType.Info, string.Format("Downloaded {0} ({1} bytes).", path, data.Length));
-            return data;
+            return data.ToArray();
         }
 
         public void Write(string path, byte[] data)
         {
-            FluentFTP.FtpStatus status = this.Client.UploadBytes(data, path, FluentFTP.FtpRemoteExists.Overwrite, true, null);
-            if (status == FluentFTP.FtpStatus.Failed)
+            if (!FtpConnector.UploadFile(new MemoryStream(data ?? new byte[0]), path, this.ftp))
             {
                 throw new IOException("Upload of " + path + " failed.");
             }
@@ -271,7 +248,7 @@ namespace Daldevel.Protocols
 
         public void CreateDirectory(string path)
         {
-            this.Client.CreateDirectory(path, true);
+            this.ftp.CreateDirectory(path);
         }
 
         public void Dispose()
@@ -281,12 +258,13 @@ namespace Daldevel.Protocols
     }
 
     /// <summary>
-    /// SFTP through SSH.NET.
+    /// SFTP through the program's SFTP sessions (<see cref="SftpHelper"/>); the server's host key fingerprint goes to
+    /// <see cref="TransportSettings.AuthenticateServer"/> before the login.
     /// </summary>
     internal sealed class SftpTransport : IRemoteTransport
     {
         private readonly TransportSettings settings;
-        private Renci.SshNet.SftpClient client;
+        private Rebex.Net.Sftp sftp;
 
         public SftpTransport(TransportSettings settings)
         {
@@ -295,170 +273,83 @@ namespace Daldevel.Protocols
 
         public bool IsConnected
         {
-            get { return this.client != null && this.client.IsConnected; }
+            get { return this.sftp != null && this.sftp.IsAuthenticated; }
         }
 
         public void Connect()
         {
             this.Disconnect();
-            int port = this.settings.Port > 0 ? this.settings.Port : 22;
-            string user = this.settings.User ?? string.Empty;
-            System.Collections.Generic.List<Renci.SshNet.AuthenticationMethod> methods = new System.Collections.Generic.List<Renci.SshNet.AuthenticationMethod>();
-            Renci.SshNet.PrivateKeyFile key = this.LoadKey();
-            if (key != null)
+            FtpConnection connection = this.settings.ToFtpConnection(22);
+            this.settings.Log?.Invoke(LogType.Info, string.Format("Connecting to sftp://{0}:{1}", connection.Host, connection.Port));
+            this.sftp = SftpHelper.EnsureConnected(connection, null, string.Empty, null, this.OnStateChanged, null, null);
+            if (!this.IsConnected)
             {
-                methods.Add(new Renci.SshNet.PrivateKeyAuthenticationMethod(user, key));
+                throw new IOException(string.Format("Unable to connect or log in to {0}:{1}.", connection.Host, connection.Port));
             }
-            string password = AuthorizationResponse.Reveal(this.settings.Password);
-            methods.Add(new Renci.SshNet.PasswordAuthenticationMethod(user, password));
-            Renci.SshNet.KeyboardInteractiveAuthenticationMethod interactive = new Renci.SshNet.KeyboardInteractiveAuthenticationMethod(user);
-            interactive.AuthenticationPrompt += (sender, e) =>
-            {
-                foreach (Renci.SshNet.Common.AuthenticationPrompt prompt in e.Prompts)
-                {
-                    prompt.Response = password;
-                }
-            };
-            methods.Add(interactive);
-            Renci.SshNet.ConnectionInfo info;
-            Renci.SshNet.ProxyTypes proxyType = ToProxyType(this.settings.ProxyType);
-            if (proxyType != Renci.SshNet.ProxyTypes.None && !string.IsNullOrEmpty(this.settings.ProxyHost))
-            {
-                info = new Renci.SshNet.ConnectionInfo(this.settings.Host, port, user, proxyType, this.settings.ProxyHost, this.settings.ProxyPort, this.settings.ProxyUser ?? string.Empty, AuthorizationResponse.Reveal(this.settings.ProxyPassword), methods.ToArray());
-            }
-            else
-            {
-                info = new Renci.SshNet.ConnectionInfo(this.settings.Host, port, user, methods.ToArray());
-            }
-            Renci.SshNet.SftpClient sftp = new Renci.SshNet.SftpClient(info);
-            sftp.HostKeyReceived += this.OnHostKeyReceived;
-            this.settings.Log?.Invoke(LogType.Info, string.Format("Connecting to sftp://{0}:{1}", this.settings.Host, port));
-            sftp.Connect();
-            this.client = sftp;
             this.settings.Log?.Invoke(LogType.Info, "Connected.");
         }
 
-        private Renci.SshNet.PrivateKeyFile LoadKey()
+        private void OnStateChanged(object sender, Rebex.Net.SftpStateChangedEventArgs e)
         {
-            string passphrase = AuthorizationResponse.Reveal(this.settings.SshKeyPassword);
-            if (!string.IsNullOrEmpty(this.settings.SshKeyData))
+            Rebex.Net.Sftp session = (Rebex.Net.Sftp)sender;
+            if (e.NewState != Rebex.Net.SftpState.Connected || this.settings.AuthenticateServer == null)
             {
-                MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(this.settings.SshKeyData));
-                return string.IsNullOrEmpty(passphrase) ? new Renci.SshNet.PrivateKeyFile(stream) : new Renci.SshNet.PrivateKeyFile(stream, passphrase);
-            }
-            if (!string.IsNullOrEmpty(this.settings.SshKeyPath) && File.Exists(this.settings.SshKeyPath))
-            {
-                return string.IsNullOrEmpty(passphrase) ? new Renci.SshNet.PrivateKeyFile(this.settings.SshKeyPath) : new Renci.SshNet.PrivateKeyFile(this.settings.SshKeyPath, passphrase);
-            }
-            return null;
-        }
-
-        private static Renci.SshNet.ProxyTypes ToProxyType(ProxyType type)
-        {
-            switch (type)
-            {
-                case ProxyType.Http:
-                case ProxyType.Https:
-                    return Renci.SshNet.ProxyTypes.Http;
-                case ProxyType.Socks4:
-                case ProxyType.Socks4A:
-                    return Renci.SshNet.ProxyTypes.Socks4;
-                case ProxyType.Socks5:
-                    return Renci.SshNet.ProxyTypes.Socks5;
-                default:
-                    return Renci.SshNet.ProxyTypes.None;
-            }
-        }
-
-        private void OnHostKeyReceived(object sender, Renci.SshNet.Common.HostKeyEventArgs e)
-        {
-            string fingerprint = string.Join(":", e.FingerPrint.Select(b => b.ToString("x2")));
-            if (this.settings.AuthenticateServer == null)
-            {
-                e.CanTrust = true;
                 return;
             }
-            SshServerAuthenticationResponse answer = this.settings.AuthenticateServer(SshServerAuthenticationCode.FingerprintNotFound, fingerprint);
-            e.CanTrust = answer == SshServerAuthenticationResponse.Allow || answer == SshServerAuthenticationResponse.KeyAcceptedOnce;
+            SshServerAuthenticationResponse answer = this.settings.AuthenticateServer(SshServerAuthenticationCode.FingerprintNotFound, session.Fingerprint.ToString());
+            if (answer != SshServerAuthenticationResponse.Allow && answer != SshServerAuthenticationResponse.KeyAcceptedOnce)
+            {
+                this.settings.Log?.Invoke(LogType.Error, "The server's host key was refused.");
+                session.Disconnect();
+            }
         }
 
         public void Disconnect()
         {
-            if (this.client != null)
+            if (this.sftp != null)
             {
-                try
-                {
-                    if (this.client.IsConnected)
-                    {
-                        this.client.Disconnect();
-                    }
-                }
-                finally
-                {
-                    this.client.Dispose();
-                    this.client = null;
-                }
+                this.sftp.Dispose();
+                this.sftp = null;
             }
-        }
-
-        private Renci.SshNet.SftpClient Client
-        {
-            get
-            {
-                if (this.client == null)
-                {
-                    throw new InvalidOperationException("The SFTP client is not connected.");
-                }
-                return this.client;
-            }
-        }
-
-        private static RemoteFileInfo ToInfo(Renci.SshNet.Sftp.ISftpFile file)
-        {
-            return new RemoteFileInfo { Name = file.Name, FullName = file.FullName, Size = file.Length, IsDirectory = file.IsDirectory, Modified = file.LastWriteTime };
         }
 
         public RemoteFileInfo Stat(string path)
         {
-            if (!this.Client.Exists(path))
+            if (!this.sftp.FileExists(path))
             {
                 return null;
             }
-            return ToInfo(this.Client.Get(path));
+            return new RemoteFileInfo { Name = Path.GetFileName(path), FullName = path, Size = this.sftp.GetFileLength(path), Modified = this.sftp.GetFileDateTime(path) };
         }
 
         public RemoteFileInfo[] List(string path)
         {
-            return this.Client.ListDirectory(path).Where(f => f.Name != "." && f.Name != "..").Select(ToInfo).ToArray();
+            return this.sftp.GetList(path).Select(f => new RemoteFileInfo { Name = f.Name, FullName = f.FullName, Size = f.Length, IsDirectory = f.IsDirectory, Modified = f.LastWriteTime }).ToArray();
         }
 
         public byte[] Read(string path)
         {
-            byte[] data = this.Client.ReadAllBytes(path);
+            MemoryStream data = SftpHelper.DownloadToMemory(path, this.sftp);
+            if (data == null)
+            {
+                throw new IOException("Download of " + path + " failed.");
+            }
             this.settings.Log?.Invoke(LogType.Info, string.Format("Downloaded {0} ({1} bytes).", path, data.Length));
-            return data;
+            return data.ToArray();
         }
 
         public void Write(string path, byte[] data)
         {
-            using (MemoryStream stream = new MemoryStream(data ?? new byte[0]))
+            if (!SftpHelper.UploadFromMemory(new MemoryStream(data ?? new byte[0]), path, this.sftp))
             {
-                this.Client.UploadFile(stream, path, true);
+                throw new IOException("Upload of " + path + " failed.");
             }
             this.settings.Log?.Invoke(LogType.Info, string.Format("Uploaded {0} ({1} bytes).", path, data.Length));
         }
 
         public void CreateDirectory(string path)
         {
-            string current = path.StartsWith("/", StringComparison.Ordinal) ? "/" : string.Empty;
-            foreach (string part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                current = current.Length == 0 || current.EndsWith("/", StringComparison.Ordinal) ? current + part : current + "/" + part;
-                if (!this.Client.Exists(current))
-                {
-                    this.Client.CreateDirectory(current);
-                }
-            }
+            this.sftp.CreateDirectory(path);
         }
 
         public void Dispose()

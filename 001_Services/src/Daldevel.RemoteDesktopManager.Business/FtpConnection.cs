@@ -129,6 +129,124 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public bool PrivateKeyPromptForPassPhrase { get; set; }
 
 		/// <summary>
+		/// True for passive data connections.
+		/// </summary>
+		public bool PassiveMode { get; set; } = true;
+
+		/// <summary>
+		/// Download speed limit in KB/s (0: none).
+		/// </summary>
+		public int MaxDownloadSpeed { get; set; }
+
+		/// <summary>
+		/// Upload speed limit in KB/s (0: none).
+		/// </summary>
+		public int MaxUploadSpeed { get; set; }
+
+		/// <summary>
+		/// True for larger transfer buffers.
+		/// </summary>
+		public bool UseLargeBuffers { get; set; }
+
+		/// <summary>
+		/// ASCII or binary transfers.
+		/// </summary>
+		public FtpTransferType TransferType { get; set; }
+
+		/// <summary>
+		/// True for zlib-compressed transfers (MODE Z).
+		/// </summary>
+		public bool ModeZ { get; set; }
+
+		/// <summary>
+		/// TLS of the server: none, implicit or explicit.
+		/// </summary>
+		public FtpSecurityType SecurityType { get; set; }
+
+		/// <summary>
+		/// True to allow TLS.
+		/// </summary>
+		public bool TLS { get; set; } = true;
+
+		/// <summary>
+		/// True to allow SSL 3.0.
+		/// </summary>
+		public bool SSL { get; set; }
+
+		/// <summary>
+		/// Cipher suites allowed.
+		/// </summary>
+		public FtpAllowedSuite AllowedSuite { get; set; }
+
+		/// <summary>
+		/// Client certificate file (.pfx) sent when the server asks for one.
+		/// </summary>
+		public string CertificatePath { get; set; }
+
+		/// <summary>
+		/// True to protect the data connections with TLS too.
+		/// </summary>
+		public bool SecureTransfers { get; set; }
+
+		/// <summary>
+		/// True to turn TLS off on the command channel after the login (CCC).
+		/// </summary>
+		public bool ClearCommandChannel { get; set; }
+
+		/// <summary>
+		/// True for an anonymous login.
+		/// </summary>
+		public bool Anonymous { get; set; }
+
+		/// <summary>
+		/// True when the password is asked for at each connection.
+		/// </summary>
+		public bool AlwaysAskForPassword { get; set; }
+
+		/// <summary>
+		/// True when the SSH tunnel password is asked for at each connection.
+		/// </summary>
+		public bool FtpSshAlwaysAskForPassword { get; set; }
+
+		/// <summary>
+		/// Domain of the proxy user.
+		/// </summary>
+		public string ProxyDomain { get; set; }
+
+		/// <summary>
+		/// How the proxy login is made.
+		/// </summary>
+		public ProxyAuthenticationType ProxyAuthentication { get; set; }
+
+		/// <summary>
+		/// True to reach local servers without the proxy.
+		/// </summary>
+		public bool ProxyBypassOnLocal { get; set; }
+
+		/// <summary>
+		/// Password typed for the current session (not saved).
+		/// </summary>
+		[System.Xml.Serialization.XmlIgnore]
+		public string SessionPassword { get; set; }
+
+		/// <summary>
+		/// TLS parameters of the current session (not saved).
+		/// </summary>
+		[System.Xml.Serialization.XmlIgnore]
+		public object TlsParameters { get; set; }
+
+		/// <summary>
+		/// SSH tunnel of the current session (not saved).
+		/// </summary>
+		[System.Xml.Serialization.XmlIgnore]
+		public object SshSession { get; set; }
+
+		/// <summary>
+		/// Private key content of the tunnel, as saved (<see cref="PrivateKeyData"/>).
+		/// </summary>
+		public string SafePrivateKeyData => this.PrivateKeyData;
+
+		/// <summary>
 		/// Copy of the settings.
 		/// </summary>
 		public FtpConnection Clone()

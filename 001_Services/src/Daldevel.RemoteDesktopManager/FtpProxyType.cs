@@ -9,6 +9,11 @@ namespace Daldevel.RemoteDesktopManager
 		Http,
 		Socks4,
 		Socks4A,
-		Socks5
+		Socks5,
+		FtpSite,
+		FtpUser,
+		FtpOpen,
+		Socks4a = Socks4A,
+		HttpConnect = Http
 	}
 }

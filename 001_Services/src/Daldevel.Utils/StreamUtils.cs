@@ -47,6 +47,14 @@ namespace Daldevel.Utils
         }
 
         /// <summary>
+        /// All the bytes of a stream (as <see cref="ToArray"/>).
+        /// </summary>
+        public static byte[] ReadFully(Stream stream)
+        {
+            return ToArray(stream);
+        }
+
+        /// <summary>
         /// A new memory stream, positioned at its start, holding the GZip compression of <paramref name="source"/>.
         /// </summary>
         public static Stream GetCompressedGZipStream(Stream source)

@@ -25,6 +25,12 @@ namespace Rebex.Security.Certificates
             get { return this.certificates.Count == 0 ? null : this.certificates[0]; }
         }
 
+        /// <summary>Loads a certificate with its private key from a PKCS #12 (.pfx) file.</summary>
+        public static CertificateChain LoadPfx(string path, string password)
+        {
+            return new CertificateChain(new Certificate(new X509Certificate2(path, password, X509KeyStorageFlags.Exportable)));
+        }
+
         internal static CertificateChain FromServer(X509Certificate certificate, X509Chain chain)
         {
             CertificateChain result = new CertificateChain(new Certificate(new X509Certificate2(certificate)));

@@ -603,7 +603,7 @@ namespace App
 
             try
             {
-                return ftp.PutFile(shrinkedFile, remotePath) == 0;
+                return ftp.PutFile(shrinkedFile, remotePath) == shrinkedFile.Length;
             }
             catch (Exception ex)
             {

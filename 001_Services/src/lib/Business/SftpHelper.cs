@@ -8,6 +8,8 @@ using System.Net;
 using System.Threading;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager;
+using FtpProxyType = Daldevel.RemoteDesktopManager.FtpProxyType;
+using FtpTransferType = Daldevel.RemoteDesktopManager.FtpTransferType;
 
 namespace App
 {
@@ -150,7 +152,7 @@ namespace App
 			}
 			try
 			{
-				return sftp.PutFile(stream, remotePath) == 0;
+				return sftp.PutFile(stream, remotePath) == stream.Length;
 			}
 			catch (Exception e)
 			{

@@ -1,0 +1,21 @@
+// Stands in for Rebex.Net.TlsVersion of the Rebex TLS library (paid licence, not used), for the TLS parameters stand-in (TlsParameters.cs).
+using System;
+
+namespace Rebex.Net
+{
+    /// <summary>
+    /// Protocol versions a TLS connection may use.
+    /// </summary>
+    [Flags]
+    public enum TlsVersion
+    {
+        /// <summary>None chosen: the system's.</summary>
+        None = 0,
+
+        /// <summary>SSL 3.0.</summary>
+        SSL30 = 1,
+
+        /// <summary>TLS (1.0 and the later versions the system offers).</summary>
+        TLS10 = 2,
+    }
+}
