@@ -104,37 +104,28 @@ namespace Rebex.Net
             throw new NotSupportedException("FTP through an SSH tunnel is not supported: FTP opens separate data connections.");
         }
 
-        /// <summary>Connects to a server, with TLS as <paramref name="security"/> says; returns the kind of server software.</summary>
+        /// <summary>
+        /// Sets the server up, with TLS as <paramref name="security"/> says; the connection opens with the login (the FTP
+        /// library logs in as it connects). Returns the server's name.
+        /// </summary>
         public string Connect(string serverName, int serverPort, TlsParameters parameters, FtpSecurity security)
         {
             this.Disconnect();
             this.serverName = serverName;
             this.tlsParameters = parameters ?? new TlsParameters();
             this.client = this.CreateClient(serverName, serverPort);
-            this.client.Credentials = null;
             this.client.Config.ConnectTimeout = this.client.Config.ReadTimeout = this.client.Config.DataConnectionConnectTimeout = this.client.Config.DataConnectionReadTimeout = this.Timeout;
             this.client.Config.DataConnectionType = this.Passive ? FluentFTP.FtpDataConnectionType.AutoPassive : FluentFTP.FtpDataConnectionType.AutoActive;
             this.client.Config.UploadRateLimit = (uint)Math.Max(0, this.MaxUploadSpeed);
             this.client.Config.DownloadRateLimit = (uint)Math.Max(0, this.MaxDownloadSpeed);
-            this.client.Config.DataConnectionEncryption = false;
             if (security != FtpSecurity.Unsecure)
             {
                 this.client.Config.EncryptionMode = security == FtpSecurity.Implicit ? FluentFTP.FtpEncryptionMode.Implicit : FluentFTP.FtpEncryptionMode.Explicit;
                 this.client.Config.SslProtocols = this.tlsParameters.GetProtocols();
                 this.client.ValidateCertificate += this.OnValidateCertificate;
             }
-            this.SetState(FtpState.Connecting);
-            try
-            {
-                this.client.Connect();
-            }
-            catch (Exception ex)
-            {
-                this.SetState(FtpState.Disconnected);
-                throw Wrap(ex);
-            }
             this.SetState(FtpState.Ready);
-            return this.client.ServerType.ToString();
+            return serverName;
         }
 
         private FluentFTP.FtpClient CreateClient(string host, int port)
@@ -175,27 +166,27 @@ namespace Rebex.Net
                 : chain.Validate(commonName, ValidationOptions.None).Valid;
         }
 
-        /// <summary>Logs in; throws <see cref="FtpException"/> with the server's reply when it is refused.</summary>
+        /// <summary>
+        /// Connects and logs in; throws <see cref="FtpException"/> with the server's reply when the server can't be reached
+        /// or refuses the login, <see cref="TlsException"/> when its certificate is refused.
+        /// </summary>
         public string Login(string userName, string password)
         {
             this.SetState(FtpState.Authenticating);
-            FluentFTP.FtpReply reply = this.client.Execute("USER " + userName);
-            if (reply.Code == "331")
+            this.client.Credentials = new NetworkCredential(userName, password);
+            this.client.Config.DataConnectionEncryption = this.secureTransfers;
+            try
             {
-                reply = this.client.Execute("PASS " + password);
+                this.client.Connect();
             }
-            if (!reply.Success)
+            catch (Exception ex)
             {
-                this.SetState(FtpState.Ready);
-                throw new FtpException(reply.Code + " " + reply.Message);
+                this.SetState(FtpState.Disconnected);
+                throw Wrap(ex);
             }
             this.authenticated = true;
-            if (this.client.IsEncrypted)
-            {
-                this.ApplyDataProtection();
-            }
             this.SetState(FtpState.Ready);
-            return reply.Message;
+            return this.client.ServerType.ToString();
         }
 
         private void ApplyDataProtection()

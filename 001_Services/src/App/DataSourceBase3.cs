@@ -133,6 +133,14 @@ namespace App
 		}
 
 		/// <summary>
+		/// Logs on: connects to the storage of the document.
+		/// </summary>
+		public override void Login()
+		{
+			IsLogged = Connect();
+		}
+
+		/// <summary>
 		/// Gives a new definition its default values.
 		/// </summary>
 		public virtual void SetDefaults()

@@ -227,6 +227,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
 
             var funcSave = client.PutItem(connectionsBytes, Filename);
+            var wait = saveConnectionsWaitHandle.WaitOne(5000);
             
             return canSaveConnection;
         }
