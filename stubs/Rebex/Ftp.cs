@@ -301,7 +301,7 @@ namespace Rebex.Net
 
         private void OnTransferred(string path, long bytes)
         {
-            this.TransferProgress?.Invoke(this, new FtpTransferProgressEventArgs(path, bytes));
+            this.TransferProgress?.Invoke(this, new TransferProgressEventArgs(path, bytes));
         }
 
         private T Run<T>(Func<T> operation)

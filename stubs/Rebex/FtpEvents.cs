@@ -5,7 +5,7 @@ using System;
 namespace Rebex.Net
 {
     /// <summary>Handles <see cref="Ftp.TransferProgress"/>.</summary>
-    public delegate void FtpTransferProgressEventHandler(object sender, FtpTransferProgressEventArgs e);
+    public delegate void FtpTransferProgressEventHandler(object sender, TransferProgressEventArgs e);
 
     /// <summary>Handles <see cref="Ftp.StateChanged"/>.</summary>
     public delegate void FtpStateChangedEventHandler(object sender, FtpStateChangedEventArgs e);
@@ -16,10 +16,10 @@ namespace Rebex.Net
     /// <summary>Handles <see cref="Ftp.BatchTransferProblemDetected"/>.</summary>
     public delegate void FtpBatchTransferProblemDetectedEventHandler(object sender, EventArgs e);
 
-    /// <summary>A transfer that moved bytes.</summary>
-    public class FtpTransferProgressEventArgs : EventArgs
+    /// <summary>A transfer that moved bytes (of an FTP or SFTP session).</summary>
+    public class TransferProgressEventArgs : EventArgs
     {
-        internal FtpTransferProgressEventArgs(string remotePath, long bytesTransferred)
+        internal TransferProgressEventArgs(string remotePath, long bytesTransferred)
         {
             this.RemotePath = remotePath;
             this.BytesTransferred = bytesTransferred;

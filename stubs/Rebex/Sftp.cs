@@ -140,7 +140,7 @@ namespace Rebex.Net
         public Stream GetDownloadStream(string remotePath)
         {
             byte[] data = this.Run(() => this.client.ReadAllBytes(remotePath));
-            this.TransferProgress?.Invoke(this, new SftpTransferProgressEventArgs(remotePath, data.Length));
+            this.TransferProgress?.Invoke(this, new TransferProgressEventArgs(remotePath, data.Length));
             return new MemoryStream(data);
         }
 
@@ -149,7 +149,7 @@ namespace Rebex.Net
         {
             long length = sourceStream.Length - sourceStream.Position;
             this.Run(() => this.client.UploadFile(sourceStream, remotePath, true));
-            this.TransferProgress?.Invoke(this, new SftpTransferProgressEventArgs(remotePath, length));
+            this.TransferProgress?.Invoke(this, new TransferProgressEventArgs(remotePath, length));
             return length;
         }
 

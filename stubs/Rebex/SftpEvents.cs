@@ -5,7 +5,7 @@ using System;
 namespace Rebex.Net
 {
     /// <summary>Handles <see cref="Sftp.TransferProgress"/>.</summary>
-    public delegate void SftpTransferProgressEventHandler(object sender, SftpTransferProgressEventArgs e);
+    public delegate void SftpTransferProgressEventHandler(object sender, TransferProgressEventArgs e);
 
     /// <summary>Handles <see cref="Sftp.StateChanged"/>.</summary>
     public delegate void SftpStateChangedEventHandler(object sender, SftpStateChangedEventArgs e);
@@ -15,22 +15,6 @@ namespace Rebex.Net
 
     /// <summary>Handles <see cref="Sftp.BatchTransferProblemDetected"/>.</summary>
     public delegate void SftpBatchTransferProblemDetectedEventHandler(object sender, EventArgs e);
-
-    /// <summary>A transfer that moved bytes.</summary>
-    public class SftpTransferProgressEventArgs : EventArgs
-    {
-        internal SftpTransferProgressEventArgs(string remotePath, long bytesTransferred)
-        {
-            this.RemotePath = remotePath;
-            this.BytesTransferred = bytesTransferred;
-        }
-
-        /// <summary>The remote file.</summary>
-        public string RemotePath { get; private set; }
-
-        /// <summary>Bytes moved.</summary>
-        public long BytesTransferred { get; private set; }
-    }
 
     /// <summary>A change of the session state.</summary>
     public class SftpStateChangedEventArgs : EventArgs

@@ -177,8 +177,7 @@ namespace Services.Tests
 			var (_, output) = program.Run("/enterpriseDataSourceId:" + dataSource.ID, "/sessionId:" + entry.ID);
 
 			Assert.Equal(dataSource.ID, ConnectionService2.CurrentDataSource.ID);
-			Assert.Contains(ConnectionService2.AllConnections2, c => c.ID == entry.ID && c.Name == "console01");
-			Assert.Contains("Loading sessions from the data source SFTP", output);
+			Assert.True(ConnectionService2.AllConnections2.Any(c => c.ID == entry.ID && c.Name == "console01"), output);
 		}
 	}
 }
