@@ -57,6 +57,17 @@ namespace Daldevel.Protocols
             }
             return connection;
         }
+
+        /// <summary>
+        /// Reports, as the program's FTP sessions do, that the server of <paramref name="connection"/> could not be reached
+        /// or refused the login; returns the error to throw.
+        /// </summary>
+        public IOException Refused(FtpConnection connection)
+        {
+            string server = string.Format("{0}:{1}", connection.Host, connection.Port);
+            AppHost.Dialogs.ShowWarning(Messages.UnableToConnectVerifyYourSettings + Environment.NewLine + server, false);
+            return new IOException("Unable to connect or log in to " + server + ".");
+        }
     }
 
     /// <summary>
@@ -159,7 +170,7 @@ namespace Daldevel.Protocols
             this.ftp = FtpConnector.EnsureConnected(connection, null);
             if (!this.IsConnected)
             {
-                throw new IOException(string.Format("Unable to connect or log in to {0}:{1}.", connection.Host, connection.Port));
+                throw this.settings.Refused(connection);
             }
             this.settings.Log?.Invoke(LogType.Info, "Connected.");
         }
@@ -284,7 +295,7 @@ namespace Daldevel.Protocols
             this.sftp = SftpHelper.EnsureConnected(connection, null, string.Empty, null, this.OnStateChanged, null, null);
             if (!this.IsConnected)
             {
-                throw new IOException(string.Format("Unable to connect or log in to {0}:{1}.", connection.Host, connection.Port));
+                throw this.settings.Refused(connection);
             }
             this.settings.Log?.Invoke(LogType.Info, "Connected.");
         }
