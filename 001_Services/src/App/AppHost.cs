@@ -328,6 +328,24 @@ public static class AppHost
 			Diagnostics2.Dialogs.ShowError(message);
 		}
 
+		/// <summary>
+		/// Asks the user to sign in at <paramref name="authUrl"/> and to give the authorization code the
+		/// sign-in hands to <paramref name="redirectUri"/>; null when cancelled.
+		/// </summary>
+		public static string ShowAuthorizationDialog(string secret, string account, bool showBrowser, string redirectUri, string authUrl)
+		{
+			Diagnostics2.Dialogs.ShowMessage("Sign in to " + account + " at " + authUrl);
+			string code = Diagnostics2.Dialogs.ReadText("Authorization code:");
+			return string.IsNullOrWhiteSpace(code) ? null : code.Trim();
+		}
+
+		/// <summary>Asks the password of a support session; null when cancelled.</summary>
+		public static string GetSessionPassword(string companyId, string accessToken)
+		{
+			string password = Diagnostics2.Dialogs.ReadText("Session password:");
+			return string.IsNullOrEmpty(password) ? null : password;
+		}
+
 		/// <summary>Shows an error; <paramref name="log"/> also writes it to the log.</summary>
 		public static void ShowError(string message, bool log)
 		{

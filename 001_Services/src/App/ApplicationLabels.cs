@@ -122,6 +122,21 @@ namespace App
 		public static string InstallationPathApplicationsGroup => "Applications";
 
 		/// <summary>
+		/// Duo Security
+		/// </summary>
+		public static string LastPassTwoFactorAuthenticationType_Duo => "Duo Security";
+
+		/// <summary>
+		/// LastPass Authenticator
+		/// </summary>
+		public static string LastPassTwoFactorAuthenticationType_LastPassAuthenticator => "LastPass Authenticator";
+
+		/// <summary>
+		/// Toopher
+		/// </summary>
+		public static string LastPassTwoFactorAuthenticationType_Toopher => "Toopher";
+
+		/// <summary>
 		/// Copied the domain to the clipboard
 		/// </summary>
 		public static string LogMessage_CopiedDomainToClipboard => "Copied the domain to the clipboard";

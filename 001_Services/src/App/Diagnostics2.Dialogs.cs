@@ -358,15 +358,14 @@ namespace App
 
 			/// <summary>
 			/// Runs an action while a wait message is shown; the message is written when the action lasts
-			/// longer than the wait delay. The completion action runs afterwards.
+			/// longer than the wait delay.
 			/// </summary>
-			public void ShowWaitProgress(string message, Action action, Action completed)
+			public void ShowWaitProgress(string message, Action action, WaitProgressOptions options)
 			{
 				using (Timer timer = new Timer(_ => { if (!string.IsNullOrEmpty(message)) Write(message); }, null, waitProgressDelay, Timeout.Infinite))
 				{
 					action?.Invoke();
 				}
-				completed?.Invoke();
 			}
 
 			/// <summary>
@@ -762,6 +761,55 @@ namespace App
 				if (choice < 0)
 					return DialogResult.Cancel;
 				return choice == 0 ? DialogResult.Yes : DialogResult.No;
+			}
+
+			/// <summary>Writes an alert.</summary>
+			public void ShowAlert(string message)
+			{
+				Write(message, true);
+			}
+
+			/// <summary>Asks the master password of a vault account.</summary>
+			public PassphrasePromptResult PromptForPassword(string accountName)
+			{
+				string password = ReadLine("Master password of " + accountName + ":", true);
+				return new PassphrasePromptResult { Canceled = string.IsNullOrEmpty(password), Passphrase = password };
+			}
+
+			/// <summary>Asks the master password of a 1Password data folder.</summary>
+			public PassphrasePromptResult PromptMasterPassword(string dataFolder)
+			{
+				return PromptForPassword(dataFolder);
+			}
+
+			/// <summary>Lets the user pick a LastPass item; an empty answer takes the item the entry names.</summary>
+			public ItemPromptResult SelectLastPassEntry(CredentialsConnection connection)
+			{
+				List<Daldevel.LastPassManagement.Account> accounts = (LastPassSession.GetAccounts() ?? Enumerable.Empty<Daldevel.LastPassManagement.Account>()).ToList();
+				int choice = ReadChoice("LastPass item:", accounts.Select(a => a.Name).ToList());
+				Daldevel.LastPassManagement.Account account = choice >= 0 ? accounts[choice] : accounts.FirstOrDefault(a => a.Name == connection.LastPassName);
+				return new ItemPromptResult { Canceled = account == null, UuId = account == null ? null : account.Id };
+			}
+
+			/// <summary>Asks the id of a 1Password item; an empty answer takes the item the entry names.</summary>
+			public ItemPromptResult PromptOnePasswordItem(CredentialsConnection connection)
+			{
+				string uuid = ReadLine("1Password item id:");
+				uuid = string.IsNullOrWhiteSpace(uuid) ? connection.OnePasswordID : uuid.Trim();
+				return new ItemPromptResult { Canceled = string.IsNullOrEmpty(uuid), UuId = uuid };
+			}
+
+			/// <summary>Asks the user to approve the log-on on another device; true when approved.</summary>
+			public bool ConfirmOutOfBandApproval(string method)
+			{
+				return ReadYesNo("Approve the log-on with " + method + ", then answer yes.") ?? false;
+			}
+
+			/// <summary>Asks the code of a second factor.</summary>
+			public SecondFactorPromptResult PromptForSecondFactor(Daldevel.LastPassManagement.Ui.SecondFactorMethod method)
+			{
+				string code = ReadLine(method + " code:");
+				return new SecondFactorPromptResult { Canceled = string.IsNullOrWhiteSpace(code), Key = code == null ? null : code.Trim() };
 			}
 
 			/// <summary>Asks for a confirmation; true when confirmed.</summary>

@@ -60,6 +60,12 @@ namespace App
 				HandleError(message, DebugLevel.Information, false);
 			}
 
+			/// <summary>Writes an exception.</summary>
+			public void Log(Exception ex)
+			{
+				Logger.HandleError(ex);
+			}
+
 			/// <summary>Writes a trace message.</summary>
 			public void Trace(string message)
 			{

@@ -30,6 +30,12 @@ namespace App
 			"A database upgrade is required. If you don't upgrade, the data source will not be available. Upgrade now?";
 
 		/// <summary>
+		/// An unexpected error has occurred, please check the execution log.
+		/// </summary>
+		public static string AnUnexpectedErrorHasOccuredPleaseCheckTheExecutionLog =>
+			"An unexpected error has occurred, please check the execution log.";
+
+		/// <summary>
 		/// A SQL Server login exists for this user. Do you want to delete the SQL login {0}?
 		/// </summary>
 		public static string ASqlServerLoginExistsForThisUserDoWantTodeleteSqlLoginX => "A SQL Server login exists for this user. Do you want to delete the SQL login {0}?";
@@ -483,6 +489,12 @@ namespace App
 		public static string InitializingDataSource => "Initializing the data source...";
 
 		/// <summary>
+		/// Intel AMT: sending the command X...
+		/// </summary>
+		public static string IntelAMTSendingCommand =>
+			"Intel AMT: sending the command {0}...";
+
+		/// <summary>
 		/// Internet is not available.
 		/// </summary>
 		public static string InternetIsNotAvailable => "Internet is not available.";
@@ -506,6 +518,78 @@ namespace App
 		/// Invalid user name or password, please verify your credentials.
 		/// </summary>
 		public static string InvalidUserNameOrPasswordPleaseVerifyYourCredentials => "Invalid user name or password, please verify your credentials.";
+
+		/// <summary>
+		/// Invalid Google Authenticator code.
+		/// </summary>
+		public static string LastPassExceptionMessage_InvalidGoogleAuthenticatorCode =>
+			"Invalid Google Authenticator code.";
+
+		/// <summary>
+		/// Invalid LastPass password.
+		/// </summary>
+		public static string LastPassExceptionMessage_InvalidPasword =>
+			"Invalid LastPass password.";
+
+		/// <summary>
+		/// LastPass returned an invalid response.
+		/// </summary>
+		public static string LastPassExceptionMessage_InvalidResponse =>
+			"LastPass returned an invalid response.";
+
+		/// <summary>
+		/// Invalid LastPass user name.
+		/// </summary>
+		public static string LastPassExceptionMessage_InvalidUserName =>
+			"Invalid LastPass user name.";
+
+		/// <summary>
+		/// Invalid YubiKey code.
+		/// </summary>
+		public static string LastPassExceptionMessage_InvalidYubikeyCode =>
+			"Invalid YubiKey code.";
+
+		/// <summary>
+		/// LastPass returned an error.
+		/// </summary>
+		public static string LastPassExceptionMessage_OtherError =>
+			"LastPass returned an error.";
+
+		/// <summary>
+		/// Out-of-band authentication failed.
+		/// </summary>
+		public static string LastPassExceptionMessage_OutOfBandAuthenticationFailed =>
+			"Out-of-band authentication failed.";
+
+		/// <summary>
+		/// Out-of-band authentication is required.
+		/// </summary>
+		public static string LastPassExceptionMessage_OutOfBandAuthenticationRequired =>
+			"Out-of-band authentication is required.";
+
+		/// <summary>
+		/// LastPass returned an unknown error.
+		/// </summary>
+		public static string LastPassExceptionMessage_UnknownError =>
+			"LastPass returned an unknown error.";
+
+		/// <summary>
+		/// LastPass returned an unknown response.
+		/// </summary>
+		public static string LastPassExceptionMessage_UnknownResponseSchema =>
+			"LastPass returned an unknown response.";
+
+		/// <summary>
+		/// This LastPass feature is not supported.
+		/// </summary>
+		public static string LastPassExceptionMessage_UnsupportedFeature =>
+			"This LastPass feature is not supported.";
+
+		/// <summary>
+		/// Unable to reach the LastPass server.
+		/// </summary>
+		public static string LastPassExceptionMessage_WebException =>
+			"Unable to reach the LastPass server.";
 
 		/// <summary>
 		/// Do you want to link to the RDP file or import its content?
@@ -563,6 +647,12 @@ namespace App
 		public static string NewVersionAvailableGetInformation => "A new version is available. Do you want to get more information?";
 
 		/// <summary>
+		/// No companies found.
+		/// </summary>
+		public static string NoCompaniesFound =>
+			"No companies found.";
+
+		/// <summary>
 		/// No data source configuration found to import.
 		/// </summary>
 		public static string NoDataSourceConfigurationFoundToImport => "No data source configuration found to import.";
@@ -576,6 +666,12 @@ namespace App
 		/// No logon form was found on the page.
 		/// </summary>
 		public static string NoLogonFormFound => "No logon form was found on the page.";
+
+		/// <summary>
+		/// No machines found.
+		/// </summary>
+		public static string NoMachinesFound =>
+			"No machines found.";
 
 		/// <summary>
 		/// No new computer found.
@@ -886,6 +982,12 @@ namespace App
 		public static string TheHostIsUnreachableOnPortX => "The host is unreachable on port {0}.";
 
 		/// <summary>
+		/// Intel AMT is only available in the X.
+		/// </summary>
+		public static string TheIntelAMTIsOnlyAvailableInTheXEdition =>
+			"Intel AMT is only available in the {0}.";
+
+		/// <summary>
 		/// The name &quot;{0}&quot; already exists. Do you want to override it?
 		/// </summary>
 		public static string TheNameXAlreadyExistsDoYouWantToOverrideIt => "The name \"{0}\" already exists. Do you want to override it?";
@@ -1176,6 +1278,18 @@ namespace App
 		public static string UnableToInitializeTheSecurityProvider => "Unable to initialize the security provider.";
 
 		/// <summary>
+		/// Unable to load the LastPass entry. Has it been deleted?
+		/// </summary>
+		public static string UnableToLoadLastPassEntryHasItBeenDeleted =>
+			"Unable to load the LastPass entry. Has it been deleted?";
+
+		/// <summary>
+		/// Unable to load the 1Password entry. Has it been deleted?
+		/// </summary>
+		public static string UnableToLoadOnePasswordEntryHasItBeenDeleted =>
+			"Unable to load the 1Password entry. Has it been deleted?";
+
+		/// <summary>
 		/// Unable to load the option file.
 		/// </summary>
 		public static string UnableToLoadOptionFile => "Unable to load the option file.";
@@ -1199,6 +1313,12 @@ namespace App
 		/// Unable to open the encrypted file.
 		/// </summary>
 		public static string UnableToOpenEncryptedFile => "Unable to open the encrypted file.";
+
+		/// <summary>
+		/// Unable to open the 1Password data folder.
+		/// </summary>
+		public static string UnableToOpenOnePasswordDataFolder =>
+			"Unable to open the 1Password data folder.";
 
 		/// <summary>
 		/// Unable to open the URL.

@@ -299,6 +299,16 @@ namespace App
 		public bool DisableHttpLinker { get; set; }
 
 		/// <summary>
+		/// Whether LastPass sees the program as a desktop client (else as a mobile one).
+		/// </summary>
+		public bool LastPassIsDesktopMode { get; set; }
+
+		/// <summary>
+		/// Whether the Intel AMT web interface is reached over HTTP or HTTPS.
+		/// </summary>
+		public IntelAMTWebSecurityType AMTWebSecurityType { get; set; }
+
+		/// <summary>
 		/// The filter only searches the favorites.
 		/// </summary>
 		public bool IncludeOnlyFavoriteOnlyInFilter { get; set; }

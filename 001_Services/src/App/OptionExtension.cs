@@ -100,6 +100,30 @@ namespace App
 		public bool UUIDRegistered { get; set; }
 
 		/// <summary>
+		/// The device id this installation gives LastPass.
+		/// </summary>
+		public string MobPortID { get; set; }
+
+		/// <summary>
+		/// The GoTo refresh tokens, one "entry id=token" a line.
+		/// </summary>
+		public List<string> RefreshTokens { get; set; } = new List<string>();
+
+		/// <summary>
+		/// Keeps the GoTo refresh token of an entry and saves the data.
+		/// </summary>
+		public void SaveRefreshToken(Guid connectionId, string refreshToken)
+		{
+			string prefix = connectionId + "=";
+			RefreshTokens.RemoveAll(t => t.StartsWith(prefix, StringComparison.Ordinal));
+			if (!string.IsNullOrEmpty(refreshToken))
+			{
+				RefreshTokens.Add(prefix + refreshToken);
+			}
+			OptionManager.SaveOptionExtension();
+		}
+
+		/// <summary>
 		/// Starts a batch of changes: nothing is saved until <see cref="EndUpdate"/>.
 		/// </summary>
 		public void BeginUpdate()

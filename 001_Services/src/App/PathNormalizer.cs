@@ -271,6 +271,15 @@ namespace App
         }
 
         /// <summary>
+        /// The folder of a 1Password vault: the path expanded, without a trailing separator or "default" profile folder.
+        /// </summary>
+        public static string OnePasswordFixPath(string path)
+        {
+            string folder = ExpandPath(path).TrimEnd('/', '\\');
+            return string.Equals(System.IO.Path.GetFileName(folder), "default", StringComparison.Ordinal) ? System.IO.Path.GetDirectoryName(folder) : folder;
+        }
+
+        /// <summary>
         /// Same as <see cref="ExpandPath"/>.
         /// </summary>
         public static string Expand(string path)

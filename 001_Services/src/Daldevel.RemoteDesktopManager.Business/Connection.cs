@@ -80,6 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			this.Terminal = new TerminalConnection();
 			this.Ftp = new FtpConnection();
 			this.Document = new DocumentConnection();
+			this.Intel = new IntelConnection();
 			this.DataEntry = new DataEntryConnection();
 			this.Credentials = new CredentialsConnection();
 			this.GroupDetails = new GroupConnection();
@@ -1231,6 +1232,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// Document settings.
 		/// </summary>
 		public DocumentConnection Document { get; set; }
+
+		/// <summary>
+		/// Intel AMT settings.
+		/// </summary>
+		public IntelConnection Intel { get; set; }
 
 		/// <summary>
 		/// Information entry settings.

@@ -52,5 +52,38 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// True when the password is asked for.
 		/// </summary>
 		public bool PromptForPassword { get; set; }
+
+		/// <summary>Gets or sets the LastPass account (e-mail).</summary>
+		public string LastPassAccountName { get; set; }
+
+		/// <summary>Gets or sets the LastPass master password.</summary>
+		public string LastPassPassword { get; set; }
+
+		/// <summary>Gets or sets the name of the chosen LastPass item.</summary>
+		public string LastPassName { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the LastPass master password is always asked.</summary>
+		public bool LastPassAlwaysPromptForPassword { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether an asked LastPass password opens the vault anew.</summary>
+		public bool LastPassForceResetPasswordOnAlwaysAsk { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether LastPass trusts this device.</summary>
+		public bool LastPassTrustThisDevice { get; set; }
+
+		/// <summary>Gets or sets the 1Password data folder.</summary>
+		public string OnePasswordDatabase { get; set; }
+
+		/// <summary>Gets or sets the 1Password master password.</summary>
+		public string OnePasswordDatabasePassword { get; set; }
+
+		/// <summary>Gets or sets a value indicating whether the 1Password master password is always asked.</summary>
+		public bool OnePasswordAlwaysPromptForPassword { get; set; }
+
+		/// <summary>Gets or sets the id of the chosen 1Password item.</summary>
+		public string OnePasswordID { get; set; }
+
+		/// <summary>Gets or sets the name of the chosen 1Password item.</summary>
+		public string OnePasswordName { get; set; }
 	}
 }

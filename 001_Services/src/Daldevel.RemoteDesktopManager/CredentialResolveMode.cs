@@ -13,6 +13,8 @@ namespace Daldevel.RemoteDesktopManager
 		None = 5,
 		Normal = 6,
 		UsePreviousCanCreate = 7,
+		Always = 8,
+		Dynamic = 9,
 		NORMAL = Normal
 	}
 }

@@ -261,7 +261,7 @@ namespace Daldevel.Utils
         /// <summary>
         /// Same as <see cref="FromSecureString"/>.
         /// </summary>
-        public static string SecureStringToString(SecureString value)
+        public static string SecureStringToString(this SecureString value)
         {
             return FromSecureString(value);
         }

@@ -1,6 +1,7 @@
 using Daldevel.LastPassManagement;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.Utils;
 using System.Collections.Generic;
 
 namespace App

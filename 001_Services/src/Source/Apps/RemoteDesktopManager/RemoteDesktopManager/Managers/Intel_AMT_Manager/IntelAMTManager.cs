@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using PowerState = Daldevel.RemoteDesktopManager.Managers.PowerState;
 using System.Net;
 using System.IO;
 
