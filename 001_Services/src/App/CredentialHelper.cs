@@ -209,7 +209,8 @@ namespace App
 			}
 			if (source.ConnectionType == ConnectionType.Credential && source.Credentials != null)
 			{
-				return new CredentialResolution(source.Credentials);
+				CredentialsConnection held = FromVault(source.Credentials);
+				return held == null ? null : new CredentialResolution(held);
 			}
 			CredentialsConnection taken = new CredentialsConnection();
 			taken.UserName = ConnectionHandlerRegistry.GetUserName(source, true);
@@ -246,6 +247,25 @@ namespace App
 				connection.HostPassword = resolution.ResolvedPassword;
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// The user name and password an outside vault (LastPass, 1Password) holds for a credential entry of its
+		/// kind, null when the vault gives none; the entry's own credentials for the other kinds.
+		/// </summary>
+		private static CredentialsConnection FromVault(CredentialsConnection credentials)
+		{
+			switch (credentials.CredentialType)
+			{
+				case CredentialResolverConnectionType.LastPass:
+					Daldevel.LastPassManagement.Account account = ConnectionTypeRegistry.Resolve<ILastPassProvider>().FindAccount(credentials);
+					return account == null ? null : new CredentialsConnection { UserName = account.Username, Password = account.Password };
+				case CredentialResolverConnectionType.OnePassword:
+					OnePassword.KeychainItem item = OnePasswordVaultCache.GetKeychainItem(credentials);
+					return item == null ? null : new CredentialsConnection { UserName = item.UserName, Password = item.Password };
+				default:
+					return credentials;
+			}
 		}
 
 		private static Connection FindCredentialSource(Connection connection, string credentialConnectionId, string privateVaultSearchString)

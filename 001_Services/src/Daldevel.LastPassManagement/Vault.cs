@@ -131,11 +131,23 @@ namespace Daldevel.LastPassManagement
 			}
 		}
 
+		/// <summary>PBKDF2 with HMAC-SHA256, one 32-byte block (any salt length, as LastPass uses).</summary>
 		private static byte[] Derive(byte[] password, byte[] salt, int iterations)
 		{
-			using (var pbkdf2 = new Rfc2898DeriveBytes(password, salt, iterations, HashAlgorithmName.SHA256))
+			using (var hmac = new HMACSHA256(password))
 			{
-				return pbkdf2.GetBytes(32);
+				byte[] block = hmac.ComputeHash(salt.Concat(new byte[] { 0, 0, 0, 1 }).ToArray());
+				byte[] result = (byte[])block.Clone();
+				for (int i = 1; i < iterations; i++)
+				{
+					block = hmac.ComputeHash(block);
+					for (int j = 0; j < result.Length; j++)
+					{
+						result[j] ^= block[j];
+					}
+				}
+
+				return result;
 			}
 		}
 

@@ -90,6 +90,9 @@ namespace App
 			ConnectionTypeRegistry.Register(typeof(IProfilerService), new ProfilerService());
 			ConnectionTypeRegistry.Register(typeof(IUserSession), new CurrentUserProxy());
 			ConnectionTypeRegistry.Register(typeof(IConnectionAction), new ConnectionActionProxy());
+			ConnectionTypeRegistry.Register(typeof(ILastPassProvider), new LastPassAccountProvider());
+			ConnectionTypeRegistry.Register(typeof(ICredentialProvider2), new CredentialProvider2());
+			ConnectionTypeRegistry.Register(typeof(IConnectionValidator), new ConnectionValidator());
 		}
 	}
 }

@@ -214,13 +214,13 @@ namespace App {
 			string user = userName ?? string.Empty;
 			string pass = password ?? string.Empty;
 			var guid = System.Guid.NewGuid();
-			var userToken = guid.ToString(StringTable.DecodeString(106693));
+			var userToken = guid.ToString("D");
 			string userSegment = userToken.Substring(9, 4);
 			int userLength = user.Length;
 			string userLengthText = userLength.ToString(StringTable.DecodeString(926221));
 			string userMarker = userToken.Replace(userSegment, userLengthText);
 			guid = System.Guid.NewGuid();
-			string passToken = guid.ToString(StringTable.DecodeString(106693));
+			string passToken = guid.ToString("D");
 			string passSegment = passToken.Substring(9, 4);
 			int passLength = pass.Length;
 			string passLengthText = passLength.ToString(StringTable.DecodeString(926221));
