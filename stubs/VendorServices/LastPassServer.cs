@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using System.Web;
 using Newtonsoft.Json.Linq;
 
 namespace VendorServices
@@ -42,8 +43,9 @@ namespace VendorServices
 		}
 
 		/// <inheritdoc />
-		protected override string Answer(HttpListenerRequest request, NameValueCollection form, HttpListenerResponse response)
+		protected override string Answer(HttpListenerRequest request, string body, HttpListenerResponse response)
 		{
+			NameValueCollection form = HttpUtility.ParseQueryString(body);
 			lock (this.passwords)
 			{
 				switch (request.Url.AbsolutePath)

@@ -1,13 +1,11 @@
 // Base of the vendor stand-ins: an HTTP server on 127.0.0.1 (a free port, or the one given) that hands each
 // request to the stand-in and writes its answer.
 using System;
-using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Web;
 
 namespace VendorServices
 {
@@ -51,8 +49,8 @@ namespace VendorServices
 			this.listener.Close();
 		}
 
-		/// <summary>Answers a request: the status and the body.</summary>
-		protected abstract string Answer(HttpListenerRequest request, NameValueCollection form, HttpListenerResponse response);
+		/// <summary>Answers a request (its body given as text): sets the status and headers, returns the body.</summary>
+		protected abstract string Answer(HttpListenerRequest request, string body, HttpListenerResponse response);
 
 		private void Serve()
 		{
@@ -71,7 +69,7 @@ namespace VendorServices
 				try
 				{
 					string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-					string answer = this.Answer(context.Request, HttpUtility.ParseQueryString(body), context.Response) ?? string.Empty;
+					string answer = this.Answer(context.Request, body, context.Response) ?? string.Empty;
 					byte[] bytes = Encoding.UTF8.GetBytes(answer);
 					context.Response.ContentLength64 = bytes.Length;
 					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
