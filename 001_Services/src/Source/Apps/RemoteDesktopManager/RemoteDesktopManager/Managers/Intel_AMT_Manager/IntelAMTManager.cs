@@ -181,6 +181,7 @@ namespace App
                 }
 
                 test = str.ToString();
+                s.Close();
             }
             catch (WebException ex)
             {

@@ -19,11 +19,11 @@ namespace Services.Tests
 	/// service's stand-in) and a 1Password data folder the test writes.
 	/// </summary>
 	[Collection("Program")]
-	public class CredentialVaultsTests
+	public class LastPassOnePasswordTests
 	{
 		private readonly ProgramFixture program;
 
-		public CredentialVaultsTests(ProgramFixture program)
+		public LastPassOnePasswordTests(ProgramFixture program)
 		{
 			this.program = program;
 			program.Run("/bogus");
