@@ -173,14 +173,14 @@ namespace App
 
 		#region Methods / Resolution
 
-		/// <summary>Creates the resolution of stored credentials.</summary>
+		/// <summary>Creates the resolution of stored credentials, read from the outside vault of their kind if any.</summary>
 		public static CredentialResolution CreateResolution(CredentialsConnection credentials)
 		{
 			if (credentials == null)
 			{
 				return null;
 			}
-			return new CredentialResolution(credentials);
+			return ExternalCredentialResolution.IsExternal(credentials.CredentialType) ? new ExternalCredentialResolution(credentials) : new CredentialResolution(credentials);
 		}
 
 		/// <summary>
@@ -209,8 +209,7 @@ namespace App
 			}
 			if (source.ConnectionType == ConnectionType.Credential && source.Credentials != null)
 			{
-				CredentialsConnection held = FromVault(source.Credentials);
-				return held == null ? null : new CredentialResolution(held);
+				return CreateResolution(source.Credentials);
 			}
 			CredentialsConnection taken = new CredentialsConnection();
 			taken.UserName = ConnectionHandlerRegistry.GetUserName(source, true);
@@ -247,25 +246,6 @@ namespace App
 				connection.HostPassword = resolution.ResolvedPassword;
 			}
 			return true;
-		}
-
-		/// <summary>
-		/// The user name and password an outside vault (LastPass, 1Password) holds for a credential entry of its
-		/// kind, null when the vault gives none; the entry's own credentials for the other kinds.
-		/// </summary>
-		private static CredentialsConnection FromVault(CredentialsConnection credentials)
-		{
-			switch (credentials.CredentialType)
-			{
-				case CredentialResolverConnectionType.LastPass:
-					Daldevel.LastPassManagement.Account account = ConnectionTypeRegistry.Resolve<ILastPassProvider>().FindAccount(credentials);
-					return account == null ? null : new CredentialsConnection { UserName = account.Username, Password = account.Password };
-				case CredentialResolverConnectionType.OnePassword:
-					OnePassword.KeychainItem item = OnePasswordVaultCache.GetKeychainItem(credentials);
-					return item == null ? null : new CredentialsConnection { UserName = item.UserName, Password = item.Password };
-				default:
-					return credentials;
-			}
 		}
 
 		private static Connection FindCredentialSource(Connection connection, string credentialConnectionId, string privateVaultSearchString)

@@ -1,14 +1,14 @@
 namespace App
 {
 	/// <summary>
-	/// The answer to a master password question.
+	/// The answer to a passphrase prompt.
 	/// </summary>
-	public sealed class PassphrasePromptResult
+	public class PassphrasePromptResult
 	{
-		/// <summary>Gets or sets a value indicating whether the question was cancelled.</summary>
+		/// <summary>Gets or sets whether the prompt was cancelled.</summary>
 		public bool Canceled { get; set; }
 
-		/// <summary>Gets or sets the password given.</summary>
+		/// <summary>Gets or sets the passphrase.</summary>
 		public string Passphrase { get; set; }
 	}
 }
