@@ -133,11 +133,11 @@ namespace App
 		}
 
 		/// <summary>
-		/// Opens the data source: connects to the storage of the document, then logs on.
+		/// Logs on: connects to the storage of the document.
 		/// </summary>
-		public override bool Open()
+		public override void Login()
 		{
-			return Connect() && base.Open();
+			IsLogged = Connect();
 		}
 
 		/// <summary>
