@@ -5,7 +5,8 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// The credentials of a credential entry that takes them from an outside vault: the vault of the account
+	/// The credentials of a credential entry that takes them from an outside vault (PasswordBox, Zoho Vault,
+	/// Password Manager Pro, TeamPass, LastPass, 1Password): the vault of the account
 	/// the entry holds is opened (or its open session reused) and the user name and password of the item the
 	/// entry chose are read from it. When the vault refuses the account, cannot be reached or no longer holds
 	/// the item, the resolution has no credentials.
@@ -44,6 +45,8 @@ namespace App
 				case CredentialResolverConnectionType.ZohoVault:
 				case CredentialResolverConnectionType.PasswordManagerPro:
 				case CredentialResolverConnectionType.TeamPass:
+				case CredentialResolverConnectionType.LastPass:
+				case CredentialResolverConnectionType.OnePassword:
 					return true;
 				default:
 					return false;
@@ -93,6 +96,24 @@ namespace App
 					string[,] login = teamPass.GetLoginCredentials(credentials.TeamPassUrl, credentials.TeamPassApiKey, credentials.TeamPassItemId);
 					UserName = login[0, 0];
 					ResolvedPassword = login[0, 1];
+					break;
+
+				case CredentialResolverConnectionType.LastPass:
+					Daldevel.LastPassManagement.Account account = ConnectionTypeRegistry.Resolve<ILastPassProvider>().FindAccount(credentials);
+					if (account != null)
+					{
+						UserName = account.Username;
+						ResolvedPassword = account.Password;
+					}
+					break;
+
+				case CredentialResolverConnectionType.OnePassword:
+					OnePassword.KeychainItem keychainItem = OnePasswordVaultCache.GetKeychainItem(credentials);
+					if (keychainItem != null)
+					{
+						UserName = keychainItem.UserName;
+						ResolvedPassword = keychainItem.Password;
+					}
 					break;
 			}
 		}
