@@ -101,13 +101,13 @@ namespace App {
             }
         }
         public bool ValidateCredentials(string host, int port, bool useSsl, string userName, string password, string sender, string recipient, string message) {
-            return global::App.EmailNotifier.SendValidationCode(host, port, useSsl, userName, password, sender, recipient, message);
+            return global::App.EmailNotifier.SendValidationCode(host, port, useSsl, userName, password, message, recipient, sender);
         }
         public global::TwoFactorResult CreateTwoFactorRequest(string sessionId, string deviceId, string machineName, global::Daldevel.RemoteDesktopManager.Business.TwoFactorInfo info) {
             return global::App.EmailNotifier.BuildTwoFactorResult(sessionId, deviceId, machineName, info);
         }
         public bool ValidateCredentialsWithPolicy(string host, int port, bool useSsl, string userName, string password, string sender, string recipient, string message, bool useDefaultCredentials) {
-            return global::App.EmailNotifier.SendLocalizedEmail(host, port, useSsl, userName, password, sender, recipient, message, useDefaultCredentials);
+            return global::App.EmailNotifier.SendLocalizedEmail(host, port, useSsl, userName, password, message, recipient, sender, useDefaultCredentials);
         }
     }
     public sealed class NetworkFacade : global::INetworkFacade, global::IAdapter {
