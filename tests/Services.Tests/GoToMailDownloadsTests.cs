@@ -10,12 +10,15 @@ using System.Text;
 using System.Threading;
 using App;
 using Daldevel.RemoteDesktopManager;
+using Daldevel.Crypto;
 using Daldevel.RemoteDesktopManager.Business;
+using VendorServices;
 using Xunit;
 
 namespace Services.Tests
 {
 	/// <summary>
+	/// H1: a GoTo Assist session opened from the account's token (the services' stand-in behind the proxy option);
 	/// H2: the validation code mailed through an SMTP server; H4: documents and site images downloaded over HTTP.
 	/// </summary>
 	[Collection("Program")]
@@ -64,6 +67,62 @@ namespace Services.Tests
 				}
 			}) { IsBackground = true }.Start();
 			return listener;
+		}
+
+		[Fact]
+		public void GoToAssistSessionOpensFromTheAccountsToken()
+		{
+			const string Account = "helpdesk@corp.example";
+			var certificates = new[] { "authentication.logmeininc.com", "api.goto.com", "assist.stream" }.ToDictionary(h => h, h => CertificateHelper.CreateSelfSignedCertificate(new SelfSignedCertProperties { Name = h, KeySize = CertificateKeySize.ck2048 }));
+			string bin = Path.Combine(program.Home, "bin"), opened = Path.Combine(program.Home, "opened.txt"), path = Environment.GetEnvironmentVariable("PATH");
+			Directory.CreateDirectory(bin);
+			File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> " + opened + "\n");
+			Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+			IWebProxy proxy = WebRequest.DefaultWebProxy;
+			// Mono's TLS trusts the roots of the user's new-format store (the one cert-sync fills), not X509Store's Root.
+			object roots = Type.GetType("Mono.Security.X509.X509StoreManager, Mono.Security").GetProperty("NewCurrentUser").GetValue(null);
+			roots = roots.GetType().GetProperty("TrustedRoot").GetValue(roots);
+			Type monoCertificate = Type.GetType("Mono.Security.X509.X509Certificate, Mono.Security");
+			var trusted = certificates.Values.Select(c => Activator.CreateInstance(monoCertificate, c.RawData)).ToList();
+			using (var server = new GoToServer(h => certificates[h]))
+			{
+				trusted.ForEach(c => roots.GetType().GetMethod("Import", new[] { monoCertificate }).Invoke(roots, new[] { c }));
+				var settings = OptionManager.CurrentOption.DefaultProxy;
+				settings.ProxySettingType = ProxySettingType.Custom;
+				settings.Address = "127.0.0.1";
+				settings.Port = server.Port;
+				Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+				try
+				{
+					OptionManager.ApplyRuntimeSettings();
+					server.AddAccount("rt-first", Account, "c-100", "Corp", "pc-1", "pc-2", "pc-3");
+					var entry = Guid.NewGuid();
+
+					string accessToken = GoToAssistService.GetAccessToken("secret", Account, "rt-first", entry);
+					Assert.NotEmpty(accessToken);
+					Assert.Contains(entry + "=" + server.RefreshTokenOf(Account), OptionManager.CurrentOptionExtension.RefreshTokens);
+					Assert.Equal("Corp", GoToAssistService.GetCompanies(accessToken).Single().CompanyName);
+					Assert.Equal(new[] { "pc-1", "pc-2", "pc-3" }, GoToAssistService.GetMachines("c-100", accessToken).Select(m => m.MachineName));
+
+					Console.SetIn(new StringReader("session-pw\n"));
+					GoToAssistService.OpenAssistSession("secret", Account, "c-100", GoToAssistOpenSessionModes.OpenSession, server.RefreshTokenOf(Account), entry);
+					for (int i = 0; i < 50 && !File.Exists(opened); i++)
+						Thread.Sleep(100);
+					string session = server.Sessions.Single(s => s.Value == "session-pw").Key;
+					Assert.Equal(session, File.ReadAllLines(opened)[0]);
+
+					Console.SetIn(new StringReader(string.Empty));
+					Assert.Empty(GoToAssistService.GetAccessToken("secret", Account, "rt-first", entry));
+					Assert.Empty(GoToAssistService.GetCompanies("not-a-token"));
+				}
+				finally
+				{
+					Environment.SetEnvironmentVariable("PATH", path);
+					settings.ProxySettingType = ProxySettingType.NoProxy;
+					WebRequest.DefaultWebProxy = proxy;
+					trusted.ForEach(c => roots.GetType().GetMethod("Remove", new[] { monoCertificate }).Invoke(roots, new[] { c }));
+				}
+			}
 		}
 
 		[Fact]

@@ -30,7 +30,7 @@ namespace Daldevel.Crypto
             serial[0] |= 0x01;
             byte[] publicKey = Tag(0x30, Integer(key.Modulus), Integer(key.Exponent));
             byte[] publicKeyInfo = Tag(0x30, Tag(0x30, RsaEncryption), BitString(publicKey));
-            byte[] keyUsage = Tag(0x30, KeyUsageOid, Tag(0x04, BitString(new byte[] { 0xB0 })));
+            byte[] keyUsage = Tag(0x30, KeyUsageOid, Tag(0x04, BitString(new byte[] { 0xB4 })));
             byte[] tbs = Tag(0x30,
                 Tag(0xA0, Tag(0x02, new byte[] { 0x02 })),
                 Tag(0x02, serial),

@@ -344,7 +344,7 @@ namespace App
 
                 if (gmOpenSession == GoToAssistOpenSessionModes.OpenLoginWebSite)
                 {
-                    var p = Process.Start(GetDefaultOpenWebSitePath(shortAccessToken, string.Empty));
+                    var p = ClientLauncher.OpenUrl(GetDefaultOpenWebSitePath(shortAccessToken, string.Empty));
                 }
                 else
                 {
@@ -352,7 +352,7 @@ namespace App
 
                     if (!string.IsNullOrEmpty(password))
                     {                        
-                        var p = Process.Start(GetDefaultOpenWebSitePath(shortAccessToken, password));
+                        var p = ClientLauncher.OpenUrl(GetDefaultOpenWebSitePath(shortAccessToken, password));
                     }
                 }
 
@@ -368,7 +368,7 @@ namespace App
         {
             try
             {
-                var p = Process.Start(GetDefaultOpenWebSitePath(GetAccessToken(secret, account, refreshToken, sessionId), password));
+                var p = ClientLauncher.OpenUrl(GetDefaultOpenWebSitePath(GetAccessToken(secret, account, refreshToken, sessionId), password));
                 var p2 = Process.Start(FileUtils.Combine(AppDirectories.CachesDirectory, "AssistPWD", ".txt"));
             }
             catch (Exception ex)
