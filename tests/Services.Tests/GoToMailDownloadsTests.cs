@@ -91,6 +91,7 @@ namespace Services.Tests
 				settings.ProxySettingType = ProxySettingType.Custom;
 				settings.Address = "127.0.0.1";
 				settings.Port = server.Port;
+				OptionManager.SaveOptions(false);
 				Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
 				try
 				{
@@ -118,7 +119,8 @@ namespace Services.Tests
 				finally
 				{
 					Environment.SetEnvironmentVariable("PATH", path);
-					settings.ProxySettingType = ProxySettingType.NoProxy;
+					OptionManager.CurrentOption.DefaultProxy.ProxySettingType = ProxySettingType.NoProxy;
+					OptionManager.SaveOptions(false);
 					WebRequest.DefaultWebProxy = proxy;
 					trusted.ForEach(c => roots.GetType().GetMethod("Remove", new[] { monoCertificate }).Invoke(roots, new[] { c }));
 				}
