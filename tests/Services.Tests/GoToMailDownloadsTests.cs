@@ -192,11 +192,11 @@ namespace Services.Tests
 		{
 			int port = FreePort(), emptyPort = FreePort();
 			byte[] png = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 32, 0, 0, 0, 16, 8, 6, 0, 0, 0 };
-			var missing = new IImageSource(new byte[0], 0, 0);
+			var missing = new EncodedImage(new byte[0], 0, 0);
 			using ((IDisposable)ServeFiles(port, new Dictionary<string, byte[]> { { "/CustomImage", png } }))
 			using ((IDisposable)ServeFiles(emptyPort, new Dictionary<string, byte[]>()))
 			{
-				var image = (IImageSource)ConnectionIconCache.DownloadImage("http://127.0.0.1:" + port + "/portal/index.html", missing);
+				var image = (EncodedImage)ConnectionIconCache.DownloadImage("http://127.0.0.1:" + port + "/portal/index.html", missing);
 				Assert.Equal(png, image.Data);
 				Assert.Equal(32, image.Width);
 				Assert.Equal(16, image.Height);
