@@ -245,6 +245,12 @@ namespace App
 				action?.Invoke();
 			}
 
+			/// <summary>Runs an action on the UI thread (now).</summary>
+			public void InvokeOnUiThread(Action action)
+			{
+				action?.Invoke();
+			}
+
 			/// <summary>Runs an action and logs an exception instead of throwing it.</summary>
 			public void SafeInvoke(Action action)
 			{

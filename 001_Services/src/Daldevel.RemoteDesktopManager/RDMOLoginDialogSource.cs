@@ -18,6 +18,9 @@ namespace Daldevel.RemoteDesktopManager
 		BackupContainer = 3,
 
 		/// <summary>The custom installer service.</summary>
-		CustomInstaller = 4
+		CustomInstaller = 4,
+
+		/// <summary>The login of an online data source.</summary>
+		Login = 5
 	}
 }

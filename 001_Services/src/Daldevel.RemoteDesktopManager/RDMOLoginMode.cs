@@ -18,6 +18,9 @@ namespace Daldevel.RemoteDesktopManager
 		SetupOnly = 3,
 
 		/// <summary>The one-time code only.</summary>
-		TotpChallengeOnly = 4
+		TotpChallengeOnly = 4,
+
+		/// <summary>The credentials of the data source's owner only.</summary>
+		OwnerOnly = 5
 	}
 }

@@ -75,6 +75,24 @@ namespace Daldevel.RemoteDesktopManager
 		MaxLicenseUsersExceeded = 22,
 
 		/// <summary>Rdm online license invalid.</summary>
-		RdmOnlineLicenseInvalid = 23
+		RdmOnlineLicenseInvalid = 23,
+
+		/// <summary>Logged on, the subscription is expired and in its grace period.</summary>
+		SuccessInGracePeriod = 24,
+
+		/// <summary>The data source is disabled.</summary>
+		ConnectionFailed = 25,
+
+		/// <summary>Too many users for the subscription.</summary>
+		TooManyUsers = 26,
+
+		/// <summary>The user is inactive.</summary>
+		UserIsInactive = 27,
+
+		/// <summary>The user is not approved.</summary>
+		UserNotApproved = 28,
+
+		/// <summary>The data source is deleted.</summary>
+		DeletedDataSource = 29
 	}
 }
