@@ -8,11 +8,11 @@ namespace Daldevel.RemoteDesktopManager
 		/// <summary>Success.</summary>
 		Success = 0,
 
-		/// <summary>Ok.</summary>
-		Ok = 1,
+		/// <summary>Ok (the same answer as <see cref="Success"/>).</summary>
+		Ok = Success,
 
-		/// <summary>Logged on, the subscription is in its grace period.</summary>
-		InGracePeriod = 2,
+		/// <summary>Logged on, the subscription is in its grace period (the same answer as <see cref="Expired"/>).</summary>
+		InGracePeriod = Expired,
 
 		/// <summary>Login error.</summary>
 		LoginError = 3,
@@ -78,21 +78,21 @@ namespace Daldevel.RemoteDesktopManager
 		RdmOnlineLicenseInvalid = 23,
 
 		/// <summary>Logged on, the subscription is expired and in its grace period.</summary>
-		SuccessInGracePeriod = 24,
+		SuccessInGracePeriod = Expired,
 
 		/// <summary>The data source is disabled.</summary>
-		ConnectionFailed = 25,
+		ConnectionFailed = DataSourceDisabled,
 
 		/// <summary>Too many users for the subscription.</summary>
-		TooManyUsers = 26,
+		TooManyUsers = MaxLicenseUsersExceeded,
 
 		/// <summary>The user is inactive.</summary>
-		UserIsInactive = 27,
+		UserIsInactive = DisabledUser,
 
 		/// <summary>The user is not approved.</summary>
-		UserNotApproved = 28,
+		UserNotApproved = NotApproved,
 
 		/// <summary>The data source is deleted.</summary>
-		DeletedDataSource = 29
+		DeletedDataSource = SubscriptionNotFound
 	}
 }

@@ -1270,7 +1270,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private void UploadFileToServer(string xmlData)
         {
-            var t11 = WebFormAutoFill.PostForm(DaldevelDriveFileUrl, xmlData);
+            new CloudBlob(DaldevelDriveFileUrl).UploadText(xmlData);
         }
 
         private void RefreshAfterFileChange()
