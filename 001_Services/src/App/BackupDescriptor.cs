@@ -23,9 +23,9 @@ namespace App
 		public virtual string CurrentLocation => string.Empty;
 
 		/// <summary>
-		/// Whether the backup is kept in a data source.
+		/// Whether there is a current data source to back up.
 		/// </summary>
-		public virtual bool HasDataSource => false;
+		public virtual bool HasDataSource => DataSourceManager.CurrentDataSource != null;
 
 		/// <summary>
 		/// Whether the backup is turned on.
@@ -70,17 +70,26 @@ namespace App
 		/// <summary>
 		/// Writes a backup file of a data source in its folder under <see cref="CurrentLocation"/>, named by the
 		/// time and the suffix, then removes the oldest files ending with <paramref name="extension"/> past the
-		/// <paramref name="kept"/> newest.
+		/// <paramref name="kept"/> newest. False when the folder can't be written.
 		/// </summary>
-		protected void WriteBackupFile(DataSourceBase dataSource, string suffix, string extension, string content, int kept)
+		protected bool WriteBackupFile(DataSourceBase dataSource, string suffix, string extension, string content, int kept)
 		{
 			string folder = Path.Combine(this.CurrentLocation, dataSource.ID.ToString());
-			Directory.CreateDirectory(folder);
-			File.WriteAllText(Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd-HHmmss-fff") + suffix + extension), content);
+			try
+			{
+				Directory.CreateDirectory(folder);
+				File.WriteAllText(Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd-HHmmss-fff") + suffix + extension), content);
+			}
+			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+			{
+				Logger.HandleError(e);
+				return false;
+			}
 			foreach (FileInfo old in new DirectoryInfo(folder).GetFiles("*" + extension).OrderByDescending(f => f.Name).Skip(kept))
 			{
 				old.Delete();
 			}
+			return true;
 		}
 	}
 }

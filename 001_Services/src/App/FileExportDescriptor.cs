@@ -46,8 +46,7 @@ namespace App
             {
                 return false;
             }
-            WriteBackupFile(dataSource, manualBackup ? "-manual" : string.Empty, Extension, connectionsXml, KeptBackups);
-            return true;
+            return WriteBackupFile(dataSource, manualBackup ? "-manual" : string.Empty, Extension, connectionsXml, KeptBackups);
         }
 
         /// <summary>

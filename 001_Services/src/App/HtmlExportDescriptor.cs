@@ -55,8 +55,7 @@ namespace App
             {
                 return false;
             }
-            WriteBackupFile(dataSource, string.Empty, ".html", HtmlExporter.BuildHtmlDocument(connections.ToList(), dataSource.Name, this.Options), KeptBackups);
-            return true;
+            return WriteBackupFile(dataSource, string.Empty, ".html", HtmlExporter.BuildHtmlDocument(connections.ToList(), dataSource.Name, this.Options), KeptBackups);
         }
     }
 }

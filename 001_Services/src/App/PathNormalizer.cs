@@ -310,11 +310,11 @@ namespace App
         }
 
         /// <summary>
-        /// Same as <see cref="NormalizePath"/>.
+        /// A value (path, user name, password) with its variables resolved: same as <see cref="ExpandPath"/>.
         /// </summary>
         public static string Normalize(string path)
         {
-            return NormalizePath(path);
+            return ExpandPath(path);
         }
 
         /// <summary>
