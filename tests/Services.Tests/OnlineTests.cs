@@ -26,6 +26,7 @@ namespace Services.Tests
 		{
 			this.program = program;
 			program.Run("/bogus");
+			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
 			OnlineAccountService.LogOffOnline(true);
 		}
 
@@ -67,6 +68,114 @@ namespace Services.Tests
 				Assert.True(dataSource.DeleteConnection(entries[0]));
 				Assert.Equal(2, dataSource.GetConnections().Length);
 			}
+		}
+
+		[Fact]
+		public void OnlineAccountRefusesAWrongPasswordListsItsDataSourcesAndKeepsTheOnlineBackup()
+		{
+			using (OnlineServer server = NewServer(out Guid id))
+			{
+				OptionManager.CurrentOption.RDMOUrl = server.Url;
+				OptionManager.CurrentOption.RDMOUserName = Email;
+				OptionManager.CurrentOption.RDMOPassword = "not-the-password";
+				Assert.False(OnlineAccountService.TryLogin(false, true, RDMOLoginDialogSource.General));
+				OptionManager.CurrentOption.RDMOPassword = Password;
+				Assert.True(OnlineAccountService.TryLogin(false, true, RDMOLoginDialogSource.General));
+				Assert.Equal(new[] { "Team" }, OnlineAccountService.ApiClient.GetDataSources(OnlineAccountService.CurrentUserName, OnlineAccountService.CurrentPassword).Select(d => d.Name));
+
+				var local = new XmlConnectionDataSource { Name = "local", FileName = Path.Combine(program.Home, "online-backup.xml"), BackupConnectionType = BackupConnectionType.Online, OnlineBackupDataSourceName = "local" };
+				local.SaveConnection(NewEntry("kept01"));
+				ConnectionService2.CurrentDataSource = local;
+				BackupService.QueueManualBackup(local, local.GetConnections(), 1);
+
+				var backup = OnlineAccountService.GetBackupHistory("local").Single();
+				Assert.True(backup.ManualBackup);
+				Assert.True(BackupService.TryCreateDataSource("local", backup.ID.ToString(), "restored"));
+				Assert.Equal("restored", ConnectionService2.CurrentDataSource.Name);
+				Assert.Equal(new[] { "kept01" }, ConnectionService2.CurrentDataSource.GetConnections().Select(c => c.Name));
+			}
+		}
+
+		[Fact]
+		public void OnlineDriveStoresAndReadsItsEntriesFile()
+		{
+			if (Environment.GetEnvironmentVariable("RDM_TEST_AZURITE") == null) return;
+			using (OnlineServer server = NewServer(out Guid id))
+			{
+				var drive = new DaldevelOnlineDriveConnectionDataSource { Name = "drive", FileName = "mine.rdd", Server = server.Url, UserName = Email, Password = Password, UseDefaultDaldevelOnlineCredentials = false };
+				drive.Login();
+				Connection entry = NewEntry("drive01");
+				Assert.Equal(true, drive.SaveConnection(entry));
+				File.Delete(drive.FullFileName);
+
+				Assert.Equal(new[] { entry.ID }, drive.LoadConnections().Select(c => c.ID));
+				using (var account = new OnlineDataSource(server.Url, Email, false, Password, false))
+				{
+					Assert.Equal(new[] { "mine.rdd" }, account.GetDriveDataSourceInfos().Select(d => d.FileName));
+					Assert.True(account.IsLogged);
+					account.Logoff();
+					Assert.False(account.IsLogged);
+					Assert.Null(account.Password);
+				}
+			}
+		}
+
+		[Fact]
+		public void UnreachableServiceIsReported()
+		{
+			Console.SetIn(new StringReader(string.Empty));
+			var dataSource = new RDMOConnectionDataSource { Name = "Team", Server = "http://127.0.0.1:1", UserName = Email, Password = Password, DataSourceID = Guid.NewGuid().ToString(), PromptForPassword = false };
+			Assert.ThrowsAny<Exception>(() => dataSource.GetConnections());
+			Assert.False(dataSource.IsLogged);
+
+			using (var account = new OnlineDataSource("http://127.0.0.1:1", Email, false, Password, false))
+			{
+				Assert.Null(account.Connect());
+				Assert.False(account.IsLogged);
+			}
+		}
+
+		[Fact]
+		public void LocalBackupsAreQueuedWrittenAtExitPrunedAndRestored()
+		{
+			var local = new XmlConnectionDataSource { Name = "local", FileName = Path.Combine(program.Home, "local-backup.xml"), BackupConnectionType = BackupConnectionType.Local };
+			Connection first = NewEntry("first01");
+			local.SaveConnection(first);
+			OptionManager.CurrentOption.DataSourceList.Add(local);
+			OptionManager.SaveOptions(true);
+			program.Run("/enterpriseDataSourceId:" + local.ID);
+			Connection entry = NewEntry("backed01");
+			Assert.True(ConnectionService2.SaveConnection(ConnectionService2.CurrentDataSource, entry, ConnectionDataSourceDestination.Both));
+			Assert.True(BackupService.HasPendingBackups);
+			program.Run("/enterpriseDataSourceId:" + local.ID);
+			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+
+			string folder = Path.Combine(AppDirectories.CurrentEntryBackupFolder, local.ID.ToString());
+			Assert.False(BackupService.HasPendingBackups);
+			Assert.Single(Directory.GetFiles(folder, "*.rdm"));
+			for (int i = 0; i < 11; i++)
+			{
+				BackupService.QueueManualBackup(ConnectionService2.CurrentDataSource, ConnectionService2.AllConnections2.ToArray(), 1);
+				System.Threading.Thread.Sleep(2);
+			}
+
+			string[] files = Directory.GetFiles(folder, "*.rdm");
+			Assert.Equal(10, files.Length);
+			Assert.True(BackupService.TryCreateDataSource(null, files.Max(), "restored-local"));
+			Assert.Contains(ConnectionService2.CurrentDataSource.GetConnections(), c => c.ID == first.ID);
+
+			ConnectionService2.CurrentDataSource = local;
+			Directory.Delete(folder, true);
+			File.WriteAllText(folder, "not a folder");
+			TextWriter stdout = Console.Out, stderr = Console.Error;
+			var output = new StringWriter();
+			Console.SetOut(output);
+			Console.SetError(output);
+			BackupService.QueueManualBackup(local, new[] { entry }, 1);
+			Console.SetOut(stdout);
+			Console.SetError(stderr);
+			Assert.Contains(Messages.BackupFailed, output.ToString());
+			File.Delete(folder);
 		}
 	}
 }
