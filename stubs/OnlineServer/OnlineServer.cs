@@ -5,8 +5,9 @@
 // files are blobs of an Azure storage account (such as the local Azurite) reached through WindowsAzure.Storage:
 // the drive address call answers a blob address with a shared access signature.
 // Run: mono OnlineServer.exe <port|0> <e-mail> <password> [data source name...]; it prints its address, then the
-// id of each data source. The program reaches it through its online address setting (Options: RDMOUrl) or the
-// data source's server. The drive storage is taken from RDM_TEST_AZURITE (the account's blob address).
+// id of each data source, and at the end of its input the actions it was called for. The program reaches it
+// through its online address setting (Options: RDMOUrl) or the data source's server. The drive storage is taken
+// from RDM_TEST_AZURITE (the account's blob address).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -117,6 +118,7 @@ namespace Daldevel.OnlineServer
 				}
 
 				Console.In.ReadToEnd();
+				Console.WriteLine(string.Join(" ", server.Requests));
 			}
 		}
 

@@ -85,6 +85,7 @@ namespace Services.Tests
 
 				var local = new XmlConnectionDataSource { Name = "local", FileName = Path.Combine(program.Home, "online-backup.xml"), BackupConnectionType = BackupConnectionType.Online, OnlineBackupDataSourceName = "local" };
 				local.SaveConnection(NewEntry("kept01"));
+				OptionManager.CurrentOption.DataSourceList.Add(local);
 				ConnectionService2.CurrentDataSource = local;
 				BackupService.QueueManualBackup(local, local.GetConnections(), 1);
 
@@ -107,6 +108,7 @@ namespace Services.Tests
 				Connection entry = NewEntry("drive01");
 				Assert.Equal(true, drive.SaveConnection(entry));
 				File.Delete(drive.FullFileName);
+				drive.ResetFileDateTime();
 
 				Assert.Equal(new[] { entry.ID }, drive.LoadConnections().Select(c => c.ID));
 				using (var account = new OnlineDataSource(server.Url, Email, false, Password, false))

@@ -203,6 +203,9 @@ namespace App {
         }
 
         void ICloudDataSource.Login() {
+            if (this.IsLogged) {
+                return;
+            }
             IRDMOClient apiClient = this.Connect();
         }
 
