@@ -16,7 +16,7 @@ namespace Services.Tests
 	/// whether to go on, which the tests answer on standard input.
 	/// </summary>
 	[Collection("Program")]
-	public class OnlineTests
+	public class OnlineTests : IDisposable
 	{
 		private const string Email = "owner@example.com";
 		private const string Password = "owner-pw";
@@ -27,7 +27,12 @@ namespace Services.Tests
 			this.program = program;
 			program.Run("/bogus");
 			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+		}
+
+		public void Dispose()
+		{
 			OnlineAccountService.LogOffOnline(true);
+			Console.SetIn(new StringReader(string.Empty));
 		}
 
 		private static OnlineServer NewServer(out Guid dataSourceId)
@@ -39,9 +44,9 @@ namespace Services.Tests
 			return server;
 		}
 
-		private static RDMOConnectionDataSource NewDataSource(OnlineServer server, Guid id, string password = Password)
+		private static RDMOConnectionDataSource NewDataSource(OnlineServer server, Guid id)
 		{
-			return new RDMOConnectionDataSource { Name = "Team", Server = server.Url, UserName = Email, Password = password, DataSourceID = id.ToString(), PromptForPassword = false };
+			return new RDMOConnectionDataSource { Name = "Team", Server = server.Url, UserName = Email, Password = Password, DataSourceID = id.ToString(), PromptForPassword = false };
 		}
 
 		private static Connection NewEntry(string name)
@@ -117,7 +122,7 @@ namespace Services.Tests
 					Assert.True(account.IsLogged);
 					account.Logoff();
 					Assert.False(account.IsLogged);
-					Assert.Null(account.Password);
+					Assert.Empty(account.Password);
 				}
 			}
 		}
