@@ -13,6 +13,9 @@ using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 /// </summary>
 public static class AppHost
 {
+	/// <summary>The entry the session view works on.</summary>
+	public static IConnectionHandler ActiveSession { get; } = new ConnectionHandler2();
+
 	/// <summary>The entry types.</summary>
 	public static object ConnectionTypes => ConnectionTypeRegistry.Resolve<ConnectionCollection<ConnectionType, ConnectionNode>>();
 
@@ -35,14 +38,27 @@ public static class AppHost
 	/// <summary>The state of the licence.</summary>
 	public static class LicenseState
 	{
+		/// <summary>Whether a paid licence is registered.</summary>
+		public static bool IsActive => LicenseManager.IsEnterpriseLicensed;
+
 		/// <summary>Whether the licence is one of a beta version.</summary>
 		public static bool IsBetaLicense => LicenseManager.IsBeta;
+
+		/// <summary>Whether the licence runs the program in player mode (entries are only opened).</summary>
+		public static bool IsPlayerMode { get; set; }
 
 		/// <summary>Whether the free upgrade period of the licence still runs.</summary>
 		public static bool IsInUpgradePeriod()
 		{
 			return LicenseManager.IsUpgradeWithinPeriod();
 		}
+	}
+
+	/// <summary>The state of the session.</summary>
+	public static class SessionState
+	{
+		/// <summary>Whether the session runs in player mode (entries are only opened).</summary>
+		public static bool IsPlayerMode { get; set; }
 	}
 
 	/// <summary>Which client the program is.</summary>
@@ -71,6 +87,18 @@ public static class AppHost
 		public static void Log(Exception exception)
 		{
 			App.Logger.HandleError(exception);
+		}
+
+		/// <summary>Writes an error (as <see cref="Log(string)"/>).</summary>
+		public static void HandleException(string message)
+		{
+			Log(message);
+		}
+
+		/// <summary>Writes an exception (as <see cref="Log(Exception)"/>).</summary>
+		public static void HandleException(Exception exception)
+		{
+			Log(exception);
 		}
 	}
 
@@ -101,6 +129,9 @@ public static class AppHost
 	public static class UpdatePreferences
 	{
 		private static RemoteCommandMode remoteCommandMode = RemoteCommandMode.DataSource;
+
+		/// <summary>Whether the instance is managed (its updates and settings come from an administrator).</summary>
+		public static bool IsManagedInstance { get; set; }
 
 		/// <summary>How remote commands run when the entry and data source leave it to the user.</summary>
 		public static RemoteCommandMode RemoteCommandMode
@@ -200,7 +231,10 @@ public static class AppHost
 		{
 			OpenResult result = ConnectionService2.OpenConnection(connection, mode);
 			if (result != null)
+			{
 				SessionManager.Add(connection, result);
+				ActiveSession.Attach(connection);
+			}
 			return result;
 		}
 
@@ -313,6 +347,24 @@ public static class AppHost
 		public static void ShowError(string message)
 		{
 			Diagnostics2.Dialogs.ShowError(message);
+		}
+
+		/// <summary>
+		/// Asks the user to sign in at <paramref name="authUrl"/> and to give the authorization code the
+		/// sign-in hands to <paramref name="redirectUri"/>; null when cancelled.
+		/// </summary>
+		public static string ShowAuthorizationDialog(string secret, string account, bool showBrowser, string redirectUri, string authUrl)
+		{
+			Diagnostics2.Dialogs.ShowMessage("Sign in to " + account + " at " + authUrl);
+			string code = Diagnostics2.Dialogs.ReadText("Authorization code:");
+			return string.IsNullOrWhiteSpace(code) ? null : code.Trim();
+		}
+
+		/// <summary>Asks the password of a support session; null when cancelled.</summary>
+		public static string GetSessionPassword(string companyId, string accessToken)
+		{
+			string password = Diagnostics2.Dialogs.ReadText("Session password:");
+			return string.IsNullOrEmpty(password) ? null : password;
 		}
 
 		/// <summary>Shows an error; <paramref name="log"/> also writes it to the log.</summary>

@@ -452,9 +452,9 @@ namespace App
 		public bool IsTwoFactorEnabled => IsTwoFactorConfigured;
 
 		/// <summary>
-		/// Settings of the current user on this data source.
+		/// Settings of the current user on this data source (kept with the options when the data source has
+		/// no security of its own).
 		/// </summary>
-		[XmlIgnore]
 		public DataSourceUserSettings UserSettings
 		{
 			get { return _userSettings ?? (_userSettings = new DataSourceUserSettings()); }
@@ -494,7 +494,7 @@ namespace App
 			{
 				if (_handbook == null)
 				{
-					_handbook = CreateHandbookProvider();
+					_handbook = CreateHandbookProvider() ?? CreateSecurityModel();
 					if (_handbook != null)
 					{
 						_handbook.Parent = this;
@@ -1009,6 +1009,12 @@ namespace App
 				Login();
 				ConnectionStatus = IsLogged ? ConnectionState.Open : ConnectionState.Closed;
 				return IsLogged;
+			}
+			catch (Exception ex) when (ex is LicenseException || ex is DataSourceException && !(ex is GoOfflineException))
+			{
+				// logon refused or given up (user name, password, second factor, server), as the data source reported
+				ConnectionStatus = ConnectionState.Broken;
+				return false;
 			}
 			catch
 			{
@@ -1662,15 +1668,15 @@ namespace App
 		/// </summary>
 		public virtual bool? SaveConnection(Connection connection)
 		{
-			return null;
+			return SaveConnectionEntry(connection);
 		}
 
 		/// <summary>
-		/// Saves one entry record.
+		/// Saves one entry record (a data source saving its entries one record at a time); null when nothing was done.
 		/// </summary>
 		public virtual bool? SaveConnectionEntry(Connection connection)
 		{
-			return SaveConnection(connection);
+			return null;
 		}
 
 		/// <summary>
@@ -1844,17 +1850,12 @@ namespace App
 		}
 
 		/// <summary>
-		/// Removes the entry with the id of <paramref name="connection"/> and puts <paramref name="connection"/> in its place.
-		/// True when it replaced one.
+		/// Removes the entry with the id of <paramref name="connection"/>, to delete it or to make room for its new
+		/// version (which the caller adds). True when one was there.
 		/// </summary>
 		protected bool ReplaceAndRemoveConnection(List<Connection> connections, Connection connection)
 		{
-			var existed = RemoveConnection(connections, connection);
-			if (connections != null && connection != null)
-			{
-				connections.Add(connection);
-			}
-			return existed;
+			return RemoveConnection(connections, connection);
 		}
 
 		#endregion

@@ -26,7 +26,7 @@ namespace App
 		/// (errors to standard error) and a question reads its answer from standard input; a closed or
 		/// empty input answers "cancel" or "no".
 		/// </summary>
-		public sealed class ConsoleDialogs
+		public sealed partial class ConsoleDialogs
 		{
 			internal ConsoleDialogs()
 			{
@@ -364,15 +364,14 @@ namespace App
 
 			/// <summary>
 			/// Runs an action while a wait message is shown; the message is written when the action lasts
-			/// longer than the wait delay. The completion action runs afterwards.
+			/// longer than the wait delay.
 			/// </summary>
-			public void ShowWaitProgress(string message, Action action, Action completed)
+			public void ShowWaitProgress(string message, Action action, WaitProgressOptions options)
 			{
 				using (Timer timer = new Timer(_ => { if (!string.IsNullOrEmpty(message)) Write(message); }, null, waitProgressDelay, Timeout.Infinite))
 				{
 					action?.Invoke();
 				}
-				completed?.Invoke();
 			}
 
 			/// <summary>
@@ -429,6 +428,15 @@ namespace App
 			public void ShowMessage(string message)
 			{
 				Write(message);
+			}
+
+			/// <summary>Checks the browser extensions and shows the state of each.</summary>
+			public void RunExtensionCheck()
+			{
+				Write("Chrome: " + ExtensionDetector.GetChromeExtensionStatus());
+				Write("Edge: " + ExtensionDetector.GetEdgeExtensionStatus());
+				Write("Safari: " + ExtensionDetector.GetSafariExtensionStatus());
+				Write(ExtensionDetector.BrowserName + ": " + ExtensionDetector.GetFirefoxExtensionStatus());
 			}
 
 			/// <summary>Shows a message, as a warning when asked.</summary>
@@ -689,9 +697,14 @@ namespace App
 				messageShown = false;
 			}
 
-			/// <summary>The lock screen: asks the application password (three tries) until it matches the version stamp, then unlocks.</summary>
+			/// <summary>
+			/// The lock screen: with Touch ID chosen, the device is asked first; else, or when it does not recognise
+			/// the owner, asks the application password (three tries) until it matches the version stamp, then unlocks.
+			/// </summary>
 			public void ShowLockScreen()
 			{
+				if (LockManager.UsesFingerprint && BiometricAuthenticator.AuthenticateUser(true, "Unlock " + AppInfo.ApplicationName, "Enter Password").IsSuccess)
+					LockManager.IsLocked = false;
 				for (int attempt = 0; attempt < 3 && LockManager.IsLocked; attempt++)
 				{
 					string password = ReadLine("Locked. Application password:", true);
@@ -768,6 +781,55 @@ namespace App
 				if (choice < 0)
 					return DialogResult.Cancel;
 				return choice == 0 ? DialogResult.Yes : DialogResult.No;
+			}
+
+			/// <summary>Writes an alert.</summary>
+			public void ShowAlert(string message)
+			{
+				Write(message, true);
+			}
+
+			/// <summary>Asks the master password of a vault account.</summary>
+			public PassphrasePromptResult PromptForPassword(string accountName)
+			{
+				string password = ReadLine("Master password of " + accountName + ":", true);
+				return new PassphrasePromptResult { Canceled = string.IsNullOrEmpty(password), Passphrase = password };
+			}
+
+			/// <summary>Asks the master password of a 1Password data folder.</summary>
+			public PassphrasePromptResult PromptMasterPassword(string dataFolder)
+			{
+				return PromptForPassword(dataFolder);
+			}
+
+			/// <summary>Lets the user pick a LastPass item; an empty answer takes the item the entry names.</summary>
+			public ItemPromptResult SelectLastPassEntry(CredentialsConnection connection)
+			{
+				List<Daldevel.LastPassManagement.Account> accounts = (LastPassSession.GetAccounts() ?? Enumerable.Empty<Daldevel.LastPassManagement.Account>()).ToList();
+				int choice = ReadChoice("LastPass item:", accounts.Select(a => a.Name).ToList());
+				Daldevel.LastPassManagement.Account account = choice >= 0 ? accounts[choice] : accounts.FirstOrDefault(a => a.Name == connection.LastPassName);
+				return new ItemPromptResult { Canceled = account == null, UuId = account == null ? null : account.Id };
+			}
+
+			/// <summary>Asks the id of a 1Password item; an empty answer takes the item the entry names.</summary>
+			public ItemPromptResult PromptOnePasswordItem(CredentialsConnection connection)
+			{
+				string uuid = ReadLine("1Password item id:");
+				uuid = string.IsNullOrWhiteSpace(uuid) ? connection.OnePasswordID : uuid.Trim();
+				return new ItemPromptResult { Canceled = string.IsNullOrEmpty(uuid), UuId = uuid };
+			}
+
+			/// <summary>Asks the user to approve the log-on on another device; true when approved.</summary>
+			public bool ConfirmOutOfBandApproval(string method)
+			{
+				return ReadYesNo("Approve the log-on with " + method + ", then answer yes.") ?? false;
+			}
+
+			/// <summary>Asks the code of a second factor.</summary>
+			public SecondFactorPromptResult PromptForSecondFactor(Daldevel.LastPassManagement.Ui.SecondFactorMethod method)
+			{
+				string code = ReadLine(method + " code:");
+				return new SecondFactorPromptResult { Canceled = string.IsNullOrWhiteSpace(code), Key = code == null ? null : code.Trim() };
 			}
 
 			/// <summary>Asks for a confirmation; true when confirmed.</summary>
@@ -1270,10 +1332,8 @@ namespace App
 			}
 
 			/// <summary>Asks for a two-factor code; "offline" goes offline instead, an empty answer cancels.</summary>
-			public TwoFactorPromptResult PromptTwoFactorCode(TwoFactorInfo info, bool allowOffline, bool googleAuthenticator, bool lastTry)
+			public TwoFactorPromptResult PromptTwoFactorCode(TwoFactorInfo info, bool allowOffline, bool googleAuthenticator, bool firstTry)
 			{
-				if (lastTry)
-					Write("Last try.");
 				string code = ReadLine(googleAuthenticator ? "Authenticator code:" : "Two-factor code:");
 				if (string.IsNullOrWhiteSpace(code))
 					return new TwoFactorPromptResult { Canceled = true };
@@ -1541,6 +1601,16 @@ namespace App
 			public string AskAppleScript()
 			{
 				return ReadLine(LabelSource.mnuCustomAppleScript + ":");
+			}
+
+			/// <summary>Asks for the value of a credential entry given when it is used; not connected when none is given.</summary>
+			public CredentialSession GetCredentialSession(CredentialsConnection connection)
+			{
+				string value = ReadLine("Value:", true);
+				var session = new CredentialSession { IsConnected = value != null };
+				session.CredentialDynamicParameter.Result = !string.IsNullOrEmpty(value);
+				session.CredentialDynamicParameter.Value = value;
+				return session;
 			}
 
 			/// <summary>Runs a command of an action.</summary>

@@ -60,6 +60,12 @@ namespace App
 				HandleError(message, DebugLevel.Information, false);
 			}
 
+			/// <summary>Writes an exception.</summary>
+			public void Log(Exception ex)
+			{
+				HandleError(ex);
+			}
+
 			/// <summary>Writes a trace message.</summary>
 			public void Trace(string message)
 			{
@@ -90,8 +96,20 @@ namespace App
 				Logger.HandleError(ex);
 			}
 
+			/// <summary>Writes an error message.</summary>
+			public void LogError(string message)
+			{
+				HandleError(message, DebugLevel.Error, false);
+			}
+
 			/// <summary>Writes an exception.</summary>
 			public new void LogException(Exception ex)
+			{
+				Logger.HandleError(ex);
+			}
+
+			/// <summary>Writes an exception.</summary>
+			public void WriteLine(Exception ex)
 			{
 				Logger.HandleError(ex);
 			}
@@ -108,6 +126,15 @@ namespace App
 		{
 			/// <summary>Whether the profiler times operations.</summary>
 			public static bool ProfilerEnabled => Profiler.Level != ProfilerLevel.None;
+
+			/// <summary>Whether memory use is profiled.</summary>
+			public static bool IsMemoryProfiling { get; set; }
+
+			/// <summary>Whether the profiler writes messages of a level.</summary>
+			public static bool IsLevelEnabled(ProfilerLevel level)
+			{
+				return level <= Profiler.Level;
+			}
 
 			/// <summary>Writes a profiler message when its level is on.</summary>
 			public static void HandleError(string message, ProfilerLevel level)
@@ -132,7 +159,7 @@ namespace App
 				StringBuilder report = new StringBuilder();
 				report.AppendLine(AppInfo.ApplicationName + " " + AppInfo.VersionText);
 				report.AppendLine("Runtime: " + RuntimeInfo.Version);
-				report.AppendLine("OS: " + Environment.OSVersion);
+				report.AppendLine("OS: " + ConnectionTypeRegistry.Resolve<IPlatformInfo>().OperatingSystemDescription);
 				report.AppendLine("64-bit: " + Environment.Is64BitProcess);
 				report.AppendLine("Culture: " + System.Globalization.CultureInfo.CurrentCulture.Name);
 				report.AppendLine("Memory: " + (Environment.WorkingSet / (1024 * 1024)) + " MB");
@@ -234,6 +261,9 @@ namespace App
 			/// <summary>Key of the user's data (user and machine).</summary>
 			public static string DataKey => Environment.UserName + "@" + Environment.MachineName;
 
+			/// <summary>The reason given to a password server for reading a password: the program and its user.</summary>
+			public static string AccessReason => ApplicationName + " (" + DataKey + ")";
+
 			/// <summary>Whether the online features are on (not in offline mode).</summary>
 			public static bool HasOnlineFeatures => !AppRuntime.IsOffline;
 
@@ -301,22 +331,13 @@ namespace App
 		/// <summary>Finds installed applications.</summary>
 		public static class RegistryAccess
 		{
-			private static readonly string[] applicationFolders = { "/Applications", "/usr/bin", "/usr/local/bin", "/opt" };
+			/// <summary>Finds the installed applications.</summary>
+			public static readonly IAppLookupSource Applications = new MacOsApplicationProvider();
 
 			/// <summary>Path of an installed application, or null.</summary>
 			public static string GetApplicationPath(string applicationName)
 			{
-				if (string.IsNullOrEmpty(applicationName))
-					return null;
-				foreach (string folder in applicationFolders)
-				{
-					foreach (string candidate in new[] { Path.Combine(folder, applicationName + ".app"), Path.Combine(folder, applicationName) })
-					{
-						if (File.Exists(candidate) || Directory.Exists(candidate))
-							return candidate;
-					}
-				}
-				return null;
+				return string.IsNullOrEmpty(applicationName) ? null : Applications.GetApplicationPath(applicationName);
 			}
 
 			/// <summary>Folder of an installed application, or null.</summary>
@@ -581,63 +602,23 @@ namespace App
 
 		#region Images
 
-		private static readonly IImageFactory imageDecoder = new ImageFactory();
-
-		/// <summary>Decodes and resizes images.</summary>
-		public static IImageFactory ImageDecoder => imageDecoder;
-
-		/// <summary>Decodes images with <see cref="ImageReader"/>; resizing re-encodes them as PNG when the system can draw.</summary>
-		private sealed class ImageFactory : IImageFactory
-		{
-			public IImageSource LoadFromFile(Stream stream)
-			{
-				return ImageReader.FromStream(stream);
-			}
-
-			public IImageSource LoadFromFile(IImageSource image, int width, int height)
-			{
-				return ImageResizer.Resize(image, width, height);
-			}
-		}
+		/// <summary>Decodes and resizes images: the factory registered at the start.</summary>
+		public static IImageFactory ImageDecoder => ConnectionTypeRegistry.Resolve<IImageFactory>();
 
 		/// <summary>Resizes and encodes images.</summary>
 		public static class ImageResizer
 		{
-			internal static IImageSource Resize(IImageSource image, int width, int height)
-			{
-				if (image == null)
-					return null;
-				try
-				{
-					using (MemoryStream input = new MemoryStream(image.Data))
-					using (System.Drawing.Image source = System.Drawing.Image.FromStream(input))
-					using (System.Drawing.Bitmap result = new System.Drawing.Bitmap(width, height))
-					using (MemoryStream output = new MemoryStream())
-					{
-						using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(result))
-							graphics.DrawImage(source, 0, 0, width, height);
-						result.Save(output, System.Drawing.Imaging.ImageFormat.Png);
-						return new IImageSource(output.ToArray(), width, height);
-					}
-				}
-				catch (Exception ex)
-				{
-					Logger.HandleError("Image not resized: " + ex.Message, DebugLevel.Debug, false);
-					return new IImageSource(image.Data, width, height);
-				}
-			}
-
 			/// <summary>Returns the image at the given size (a placeholder image stays as is).</summary>
 			public static ImageResource ResizeImage(ImageResource image, int width, int height)
 			{
 				IImageSource source = image as IImageSource;
-				return source == null ? image : Resize(source, width, height);
+				return source == null ? image : (ImageResource)ImageDecoder.Create(source, width, height);
 			}
 
 			/// <summary>Encodes an image as base64 (empty for a placeholder image).</summary>
 			public static string ToBase64String(ImageResource image, System.Drawing.Imaging.ImageFormat format)
 			{
-				IImageSource source = image as IImageSource;
+				EncodedImage source = image as EncodedImage ?? (image is IIconProvider ? ImageReader.FromStream(new MemoryStream(FrameworkExtensions.ToPngBytes(FrameworkExtensions.ToNSImage(image)))) : null);
 				if (source == null)
 					return string.Empty;
 				if (format == null || format.Equals(System.Drawing.Imaging.ImageFormat.Png))

@@ -30,6 +30,11 @@ namespace App
 			"A database upgrade is required. If you don't upgrade, the data source will not be available. Upgrade now?";
 
 		/// <summary>
+		/// An unexpected error has occurred, please check the execution log.
+		/// </summary>
+		public static string AnUnexpectedErrorHasOccuredPleaseCheckTheExecutionLog => "An unexpected error has occurred, please check the execution log.";
+
+		/// <summary>
 		/// A SQL Server login exists for this user. Do you want to delete the SQL login {0}?
 		/// </summary>
 		public static string ASqlServerLoginExistsForThisUserDoWantTodeleteSqlLoginX => "A SQL Server login exists for this user. Do you want to delete the SQL login {0}?";
@@ -150,6 +155,11 @@ namespace App
 		/// The connection failed.
 		/// </summary>
 		public static string ConnectionFailed => "The connection failed.";
+
+		/// <summary>
+		/// The connection was lost, attempting to reestablish the connection.
+		/// </summary>
+		public static string ConnectionLostAttemptingReestablishConnection => "The connection was lost, attempting to reestablish the connection.";
 
 		/// <summary>
 		/// The connection failed due to a mismatch of users during the authentication process (requested: {0}, returne...
@@ -295,6 +305,16 @@ namespace App
 		public static string ConsoleManagerUnableToFindTheTemplate => "Unable to find the template.";
 
 		/// <summary>
+		/// Could not find the controls of the logon form.
+		/// </summary>
+		public static string CouldNotFindTheControls => "Could not find the controls of the logon form.";
+
+		/// <summary>
+		/// Could not load the HTML document.
+		/// </summary>
+		public static string CouldNotLoadTheHTMLDocument => "Could not load the HTML document.";
+
+		/// <summary>
 		/// Daldevel Server is not responding.
 		/// </summary>
 		public static string DVLSNotResponding => "Daldevel Server is not responding.";
@@ -358,6 +378,11 @@ namespace App
 		/// Sign in to the server to review your account.
 		/// </summary>
 		public static string EmailNotificationUrlText => "Sign in to the server to review your account.";
+
+		/// <summary>
+		/// The entry has no web address.
+		/// </summary>
+		public static string EmptyWebBrowserURL => "The entry has no web address.";
 
 		/// <summary>
 		/// The encryption keys were exported to the file {0}.
@@ -483,6 +508,12 @@ namespace App
 		public static string InitializingDataSource => "Initializing the data source...";
 
 		/// <summary>
+		/// Intel AMT: sending the command X...
+		/// </summary>
+		public static string IntelAMTSendingCommand =>
+			"Intel AMT: sending the command {0}...";
+
+		/// <summary>
 		/// Internet is not available.
 		/// </summary>
 		public static string InternetIsNotAvailable => "Internet is not available.";
@@ -506,6 +537,78 @@ namespace App
 		/// Invalid user name or password, please verify your credentials.
 		/// </summary>
 		public static string InvalidUserNameOrPasswordPleaseVerifyYourCredentials => "Invalid user name or password, please verify your credentials.";
+
+		/// <summary>
+		/// Invalid Google Authenticator code.
+		/// </summary>
+		public static string LastPassExceptionMessage_InvalidGoogleAuthenticatorCode =>
+			"Invalid Google Authenticator code.";
+
+		/// <summary>
+		/// Invalid LastPass password.
+		/// </summary>
+		public static string LastPassExceptionMessage_InvalidPasword =>
+			"Invalid LastPass password.";
+
+		/// <summary>
+		/// LastPass returned an invalid response.
+		/// </summary>
+		public static string LastPassExceptionMessage_InvalidResponse =>
+			"LastPass returned an invalid response.";
+
+		/// <summary>
+		/// Invalid LastPass user name.
+		/// </summary>
+		public static string LastPassExceptionMessage_InvalidUserName =>
+			"Invalid LastPass user name.";
+
+		/// <summary>
+		/// Invalid YubiKey code.
+		/// </summary>
+		public static string LastPassExceptionMessage_InvalidYubikeyCode =>
+			"Invalid YubiKey code.";
+
+		/// <summary>
+		/// LastPass returned an error.
+		/// </summary>
+		public static string LastPassExceptionMessage_OtherError =>
+			"LastPass returned an error.";
+
+		/// <summary>
+		/// Out-of-band authentication failed.
+		/// </summary>
+		public static string LastPassExceptionMessage_OutOfBandAuthenticationFailed =>
+			"Out-of-band authentication failed.";
+
+		/// <summary>
+		/// Out-of-band authentication is required.
+		/// </summary>
+		public static string LastPassExceptionMessage_OutOfBandAuthenticationRequired =>
+			"Out-of-band authentication is required.";
+
+		/// <summary>
+		/// LastPass returned an unknown error.
+		/// </summary>
+		public static string LastPassExceptionMessage_UnknownError =>
+			"LastPass returned an unknown error.";
+
+		/// <summary>
+		/// LastPass returned an unknown response.
+		/// </summary>
+		public static string LastPassExceptionMessage_UnknownResponseSchema =>
+			"LastPass returned an unknown response.";
+
+		/// <summary>
+		/// This LastPass feature is not supported.
+		/// </summary>
+		public static string LastPassExceptionMessage_UnsupportedFeature =>
+			"This LastPass feature is not supported.";
+
+		/// <summary>
+		/// Unable to reach the LastPass server.
+		/// </summary>
+		public static string LastPassExceptionMessage_WebException =>
+			"Unable to reach the LastPass server.";
 
 		/// <summary>
 		/// Do you want to link to the RDP file or import its content?
@@ -563,6 +666,12 @@ namespace App
 		public static string NewVersionAvailableGetInformation => "A new version is available. Do you want to get more information?";
 
 		/// <summary>
+		/// No companies found.
+		/// </summary>
+		public static string NoCompaniesFound =>
+			"No companies found.";
+
+		/// <summary>
 		/// No data source configuration found to import.
 		/// </summary>
 		public static string NoDataSourceConfigurationFoundToImport => "No data source configuration found to import.";
@@ -576,6 +685,12 @@ namespace App
 		/// No logon form was found on the page.
 		/// </summary>
 		public static string NoLogonFormFound => "No logon form was found on the page.";
+
+		/// <summary>
+		/// No machines found.
+		/// </summary>
+		public static string NoMachinesFound =>
+			"No machines found.";
 
 		/// <summary>
 		/// No new computer found.
@@ -621,6 +736,26 @@ namespace App
 		/// Overwrite the file
 		/// </summary>
 		public static string OverwriteTheFile => "Overwrite the file";
+
+		/// <summary>
+		/// The PasswordBox log on failed for an unknown reason.
+		/// </summary>
+		public static string PasswordBoxExceptionMessage_FailedForAnUnknownReason => "The PasswordBox log on failed for an unknown reason.";
+
+		/// <summary>
+		/// PasswordBox refused the e-mail or password.
+		/// </summary>
+		public static string PasswordBoxExceptionMessage_InvalidCredentials => "PasswordBox refused the e-mail or password.";
+
+		/// <summary>
+		/// PasswordBox gave an invalid response.
+		/// </summary>
+		public static string PasswordBoxExceptionMessage_InvalidResponse => "PasswordBox gave an invalid response.";
+
+		/// <summary>
+		/// The PasswordBox vault is not open.
+		/// </summary>
+		public static string PasswordBoxIsNotRunning => "The PasswordBox vault is not open.";
 
 		/// <summary>
 		/// Password filled in.
@@ -886,6 +1021,12 @@ namespace App
 		public static string TheHostIsUnreachableOnPortX => "The host is unreachable on port {0}.";
 
 		/// <summary>
+		/// Intel AMT is only available in the X.
+		/// </summary>
+		public static string TheIntelAMTIsOnlyAvailableInTheXEdition =>
+			"Intel AMT is only available in the {0}.";
+
+		/// <summary>
 		/// The name &quot;{0}&quot; already exists. Do you want to override it?
 		/// </summary>
 		public static string TheNameXAlreadyExistsDoYouWantToOverrideIt => "The name \"{0}\" already exists. Do you want to override it?";
@@ -956,6 +1097,11 @@ namespace App
 		public static string TheUserNameMustBeAValidEmail => "The user name must be a valid email.";
 
 		/// <summary>
+		/// The item {0} was not found in the vault.
+		/// </summary>
+		public static string TheVaultItemWasNotFound => "The item {0} was not found in the vault.";
+
+		/// <summary>
 		/// This play list name already exists. Overwrite it?
 		/// </summary>
 		public static string ThisPlayListNameAlreadyExistsOverwriteIt => "This play list name already exists. Overwrite it?";
@@ -1004,6 +1150,11 @@ namespace App
 		/// Unable to complete the operation: a restart is pending.
 		/// </summary>
 		public static string UnableToCompleteOperationPendingRestart => "Unable to complete the operation: a restart is pending.";
+
+		/// <summary>
+		/// Unable to connect, verify your settings.
+		/// </summary>
+		public static string UnableToConnectVerifyYourSettings => "Unable to connect, verify your settings.";
 
 		/// <summary>
 		/// Unable to connect the Cisco VPN.
@@ -1176,9 +1327,26 @@ namespace App
 		public static string UnableToInitializeTheSecurityProvider => "Unable to initialize the security provider.";
 
 		/// <summary>
+		/// Unable to load the LastPass entry. Has it been deleted?
+		/// </summary>
+		public static string UnableToLoadLastPassEntryHasItBeenDeleted =>
+			"Unable to load the LastPass entry. Has it been deleted?";
+
+		/// <summary>
+		/// Unable to load the 1Password entry. Has it been deleted?
+		/// </summary>
+		public static string UnableToLoadOnePasswordEntryHasItBeenDeleted =>
+			"Unable to load the 1Password entry. Has it been deleted?";
+
+		/// <summary>
 		/// Unable to load the option file.
 		/// </summary>
 		public static string UnableToLoadOptionFile => "Unable to load the option file.";
+
+		/// <summary>
+		/// Unable to load the PasswordBox entry, has it been deleted?
+		/// </summary>
+		public static string UnableToLoadPasswordBoxEntryHasItBeenDeleted => "Unable to load the PasswordBox entry, has it been deleted?";
 
 		/// <summary>
 		/// Unable to load the data.
@@ -1199,6 +1367,12 @@ namespace App
 		/// Unable to open the encrypted file.
 		/// </summary>
 		public static string UnableToOpenEncryptedFile => "Unable to open the encrypted file.";
+
+		/// <summary>
+		/// Unable to open the 1Password data folder.
+		/// </summary>
+		public static string UnableToOpenOnePasswordDataFolder =>
+			"Unable to open the 1Password data folder.";
 
 		/// <summary>
 		/// Unable to open the URL.
@@ -1369,6 +1543,11 @@ namespace App
 		/// Unable to validate your YubiKey.
 		/// </summary>
 		public static string UnableToValidateYourYubikey => "Unable to validate your YubiKey.";
+
+		/// <summary>
+		/// Unknown error
+		/// </summary>
+		public static string UnknownError => "Unknown error";
 
 		/// <summary>
 		/// Upgrading the database...

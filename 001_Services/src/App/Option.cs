@@ -294,6 +294,21 @@ namespace App
 		public int HttpBrowserLinkerPVMPort { get; set; }
 
 		/// <summary>
+		/// Whether the browser extension link is not started.
+		/// </summary>
+		public bool DisableHttpLinker { get; set; }
+
+		/// <summary>
+		/// Whether LastPass sees the program as a desktop client (else as a mobile one).
+		/// </summary>
+		public bool LastPassIsDesktopMode { get; set; }
+
+		/// <summary>
+		/// Whether the Intel AMT web interface is reached over HTTP or HTTPS.
+		/// </summary>
+		public IntelAMTWebSecurityType AMTWebSecurityType { get; set; }
+
+		/// <summary>
 		/// The filter only searches the favorites.
 		/// </summary>
 		public bool IncludeOnlyFavoriteOnlyInFilter { get; set; }

@@ -149,12 +149,21 @@ namespace App
         }
 
         /// <summary>
-        /// Resolves the variables of a text and escapes the characters that keystroke sending treats as commands
-        /// (+ ^ % ~ ( ) { } [ ]), so the text is typed as is.
+        /// Resolves the variables of a macro and escapes, in the values put in their place, the characters that
+        /// keystroke sending treats as commands (+ ^ % ~ ( ) { } [ ]), so the values are typed as they are; the
+        /// macro's own keys ({ENTER}, +, ...) stay commands.
         /// </summary>
         public static string EncodeSpecialCharacters(string text, Connection connection, int depth, bool expandEnvironment)
         {
-            string resolved = Resolve(text, connection, false, expandEnvironment, depth);
+            if (string.IsNullOrEmpty(text))
+            {
+                return text ?? string.Empty;
+            }
+            return VariablePattern.Replace(text, match => EncodeSpecialCharacters(Resolve(match.Value, connection, false, expandEnvironment, depth)));
+        }
+
+        private static string EncodeSpecialCharacters(string resolved)
+        {
             StringBuilder sb = new StringBuilder(resolved.Length + 8);
             foreach (char c in resolved)
             {
@@ -268,6 +277,15 @@ namespace App
                 result = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + result.Substring(1);
             }
             return result;
+        }
+
+        /// <summary>
+        /// The folder of a 1Password vault: the path expanded, without a trailing separator or "default" profile folder.
+        /// </summary>
+        public static string OnePasswordFixPath(string path)
+        {
+            string folder = ExpandPath(path).TrimEnd('/', '\\');
+            return string.Equals(System.IO.Path.GetFileName(folder), "default", StringComparison.Ordinal) ? System.IO.Path.GetDirectoryName(folder) : folder;
         }
 
         /// <summary>

@@ -9,6 +9,18 @@ namespace Daldevel.Utils
     public static class StreamUtils
     {
         /// <summary>
+        /// The text of a web page, fetched through the program's proxy settings.
+        /// </summary>
+        public static string ReadFileContentFromWeb(string url)
+        {
+            using (System.Net.WebClient client = new System.Net.WebClient())
+            {
+                App.ProxyHelper.ApplyProxySettings(client);
+                return client.DownloadString(url);
+            }
+        }
+
+        /// <summary>
         /// Copies the rest of <paramref name="source"/> into <paramref name="destination"/>.
         /// </summary>
         public static void Copy(this Stream source, Stream destination)
@@ -44,6 +56,14 @@ namespace Daldevel.Utils
                 Copy(stream, copy);
                 return copy.ToArray();
             }
+        }
+
+        /// <summary>
+        /// All the bytes of a stream (as <see cref="ToArray"/>).
+        /// </summary>
+        public static byte[] ReadFully(Stream stream)
+        {
+            return ToArray(stream);
         }
 
         /// <summary>
