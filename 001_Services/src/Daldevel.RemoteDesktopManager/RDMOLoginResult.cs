@@ -8,11 +8,11 @@ namespace Daldevel.RemoteDesktopManager
 		/// <summary>Success.</summary>
 		Success = 0,
 
-		/// <summary>Ok.</summary>
-		Ok = 1,
+		/// <summary>Ok (the same answer as <see cref="Success"/>).</summary>
+		Ok = Success,
 
-		/// <summary>Logged on, the subscription is in its grace period.</summary>
-		InGracePeriod = 2,
+		/// <summary>Logged on, the subscription is in its grace period (the same answer as <see cref="Expired"/>).</summary>
+		InGracePeriod = Expired,
 
 		/// <summary>Login error.</summary>
 		LoginError = 3,
@@ -75,6 +75,24 @@ namespace Daldevel.RemoteDesktopManager
 		MaxLicenseUsersExceeded = 22,
 
 		/// <summary>Rdm online license invalid.</summary>
-		RdmOnlineLicenseInvalid = 23
+		RdmOnlineLicenseInvalid = 23,
+
+		/// <summary>Logged on, the subscription is expired and in its grace period.</summary>
+		SuccessInGracePeriod = Expired,
+
+		/// <summary>The data source is disabled.</summary>
+		ConnectionFailed = DataSourceDisabled,
+
+		/// <summary>Too many users for the subscription.</summary>
+		TooManyUsers = MaxLicenseUsersExceeded,
+
+		/// <summary>The user is inactive.</summary>
+		UserIsInactive = DisabledUser,
+
+		/// <summary>The user is not approved.</summary>
+		UserNotApproved = NotApproved,
+
+		/// <summary>The data source is deleted.</summary>
+		DeletedDataSource = SubscriptionNotFound
 	}
 }
