@@ -892,12 +892,6 @@ namespace App
 			return user != null && user.UserSecurity.IsEnabled;
 		}
 
-		/// <summary>Gets the user loaded.</summary>
-		public static UserEntity GetCurrentUser()
-		{
-			return currentUser;
-		}
-
 		/// <summary>Gets the folder and name of an entry.</summary>
 		public static string GetConnectionPath(Connection connection)
 		{
@@ -910,12 +904,6 @@ namespace App
 			return connection == null ? string.Empty : connection.CreatedBy;
 		}
 
-		/// <summary>Gets the name of a user group.</summary>
-		public static string BuildGroupPath(object groupId, GroupInfoEntity[] groups)
-		{
-			return GetSecurityGroupName(groupId, groups);
-		}
-
 		/// <summary>Joins the names of an entry and of the folders above it.</summary>
 		public static string JoinConnectionNames(Connection connection, string separator)
 		{
@@ -926,12 +914,6 @@ namespace App
 		public static TwoFactorInfo GetTwoFactorInfo(Guid userId)
 		{
 			return Security == null ? null : Security.GetTwoFactorHint(userId);
-		}
-
-		/// <summary>Gets the user groups and roles of a user.</summary>
-		public static Guid[] GetAccessibleIds(Guid userId, bool includeRoles)
-		{
-			return GetSecurityGroupIds(userId, includeRoles);
 		}
 
 		/// <summary>Gets the users as a table.</summary>
@@ -999,12 +981,6 @@ namespace App
 		public static bool CanUserLogin(UserEntity user)
 		{
 			return UserHasAccess(user, UserHasAccessMode.Normal);
-		}
-
-		/// <summary>Checks that a user may use the data source in a mode.</summary>
-		public static bool CheckUserAccess(UserEntity user, UserHasAccessMode mode)
-		{
-			return UserHasAccess(user, mode);
 		}
 
 		/// <summary>Enables or disables a user and sets whether it is an administrator.</summary>

@@ -174,7 +174,7 @@ namespace App
 		/// <inheritdoc cref="CurrentUser2.IsUserActive"/>
 		bool IsUserActive(UserEntity user);
 
-		/// <inheritdoc cref="CurrentUser2.GetCurrentUser"/>
+		/// <inheritdoc cref="CurrentUser2.GetUserEntity"/>
 		UserEntity GetCurrentUser();
 
 		/// <inheritdoc cref="CurrentUser2.GetConnectionPath"/>
@@ -183,10 +183,10 @@ namespace App
 		/// <inheritdoc cref="CurrentUser2.GetConnectionOwner"/>
 		string GetConnectionOwner(Connection connection);
 
-		/// <inheritdoc cref="CurrentUser2.BuildGroupPath"/>
+		/// <inheritdoc cref="CurrentUser2.GetSecurityGroupName"/>
 		string BuildGroupPath(string groupId, GroupInfoEntity[] groups);
 
-		/// <inheritdoc cref="CurrentUser2.BuildGroupPath"/>
+		/// <inheritdoc cref="CurrentUser2.GetSecurityGroupName"/>
 		string BuildGroupPath(Guid groupId, GroupInfoEntity[] groups);
 
 		/// <inheritdoc cref="CurrentUser2.JoinConnectionNames"/>
@@ -195,7 +195,7 @@ namespace App
 		/// <inheritdoc cref="CurrentUser2.GetTwoFactorInfo"/>
 		Daldevel.RemoteDesktopManager.Business.TwoFactorInfo GetTwoFactorInfo(Guid userId);
 
-		/// <inheritdoc cref="CurrentUser2.GetAccessibleIds"/>
+		/// <inheritdoc cref="CurrentUser2.GetSecurityGroupIds"/>
 		Guid[] GetAccessibleIds(Guid userId);
 
 		/// <inheritdoc cref="CurrentUser2.GetUserDataTable"/>
@@ -231,7 +231,7 @@ namespace App
 		/// <inheritdoc cref="CurrentUser2.CanUserLogin"/>
 		bool CanUserLogin(UserEntity user);
 
-		/// <inheritdoc cref="CurrentUser2.CheckUserAccess"/>
+		/// <inheritdoc cref="CurrentUser2.UserHasAccess"/>
 		bool CheckUserAccess(UserEntity user, UserHasAccessMode mode);
 
 		/// <inheritdoc cref="CurrentUser2.TryUpdateUser"/>

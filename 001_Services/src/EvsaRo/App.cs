@@ -107,7 +107,7 @@ namespace App
         }
         public UserEntity GetCurrentUser()
         {
-            return CurrentUser2.GetCurrentUser();
+            return CurrentUser2.GetUserEntity();
         }
         public string GetConnectionPath(Connection connection)
         {
@@ -119,11 +119,11 @@ namespace App
         }
         public string BuildGroupPath(string groupId, GroupInfoEntity[] groups)
         {
-            return CurrentUser2.BuildGroupPath(groupId, groups);
+            return CurrentUser2.GetSecurityGroupName(groupId, groups);
         }
         public string BuildGroupPath(Guid groupId, GroupInfoEntity[] groups)
         {
-            return CurrentUser2.BuildGroupPath(groupId, groups);
+            return CurrentUser2.GetSecurityGroupName(groupId, groups);
         }
         public string JoinConnectionNames(Connection connection, string separator = ", ")
         {
@@ -135,7 +135,7 @@ namespace App
         }
         public Guid[] GetAccessibleIds(Guid userId)
         {
-            return CurrentUser2.GetAccessibleIds(userId, true);
+            return CurrentUser2.GetSecurityGroupIds(userId, true);
         }
         public DataTable GetUserDataTable()
         {
@@ -184,7 +184,7 @@ namespace App
         }
         public bool CheckUserAccess(UserEntity user, UserHasAccessMode mode)
         {
-            return CurrentUser2.CheckUserAccess(user, mode);
+            return CurrentUser2.UserHasAccess(user, mode);
         }
         public bool TryUpdateUser(string userName, bool firstOption, bool secondOption)
         {
