@@ -789,11 +789,10 @@ namespace App
 				Write(message, true);
 			}
 
-			/// <summary>Asks the master password of a vault account.</summary>
+			/// <summary>Asks the master password of a vault account (<see cref="PromptForPassphrase"/>).</summary>
 			public PassphrasePromptResult PromptForPassword(string accountName)
 			{
-				string password = ReadLine("Master password of " + accountName + ":", true);
-				return new PassphrasePromptResult { Canceled = string.IsNullOrEmpty(password), Passphrase = password };
+				return PromptForPassphrase(accountName);
 			}
 
 			/// <summary>Asks the master password of a 1Password data folder.</summary>
