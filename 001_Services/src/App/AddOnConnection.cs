@@ -11,7 +11,7 @@ namespace App
 		/// Initializes the VPN type of an add-on.
 		/// </summary>
 		protected AddOnConnection(IVPNAddOn addOn)
-			: base(Daldevel.RemoteDesktopManager.VPNApplication.None, addOn.AddOnID.ToString(), addOn.Name)
+			: base(Daldevel.RemoteDesktopManager.VPNApplication.AddOn, addOn.AddOnID.ToString(), addOn.Name)
 		{
 			AddOn = addOn;
 		}

@@ -26,6 +26,7 @@ namespace Daldevel.RemoteDesktopManager
 		TEAMVIEWER = 18,
 		VPNC = 19,
 		WatchGuard = 20,
+		AddOn = 21,
 		PULSE_SECURE = PulseSecure
 	}
 }

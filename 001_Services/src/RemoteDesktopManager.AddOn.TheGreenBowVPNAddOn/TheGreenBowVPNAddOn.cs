@@ -47,7 +47,7 @@ namespace RemoteDesktopManager.AddOn.TheGreenBowVPNAddOn
 				return null;
 			}
 			Process process = ClientLauncher.Launch(new ProcessStartInfo(Program, "/open:" + ClientLauncher.QuoteArgument(values.Host)) { UseShellExecute = false });
-			return new OpenResult2(Daldevel.RemoteDesktopManager.VPNApplication.None, AddOnID.ToString(), values.Host, null, process != null);
+			return new OpenResult2(Daldevel.RemoteDesktopManager.VPNApplication.AddOn, AddOnID.ToString(), values.Host, null, process != null);
 		}
 
 		/// <summary>Closes a tunnel.</summary>
