@@ -97,6 +97,19 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void SavedSshEntryWithoutPortForwardsBecomesAnITermEntry()
+		{
+			var entry = new Connection { Name = "ssh", ConnectionType = ConnectionType.SshShell, Host = "server01", HostPort = 2222 };
+			var dataSource = UseDataSource(entry);
+
+			var result = BatchActionRegistry.ExecuteBatchAction(Action<ConvertSshToITermAction>(), Saved(dataSource, entry), new BatchActionContext());
+
+			Assert.Equal(BatchActionResultStatus.Success, result.Status);
+			Assert.Equal(ConnectionType.ITerm, Saved(dataSource, entry).ConnectionType);
+			Assert.Empty(Saved(dataSource, entry).ITerm.PortForwardings);
+		}
+
+		[Fact]
 		public void TerminalEntryBecomesAPuttyEntryOfTheChosenProtocol()
 		{
 			var entry = new Connection { Name = "telnet", ConnectionType = ConnectionType.Telnet, Host = "server01", Terminal = Terminal() };
@@ -123,6 +136,7 @@ namespace Services.Tests
 			Assert.Equal("admin", saved.Putty.LoginName);
 			Assert.Equal(2222, saved.Putty.Port);
 			Assert.Equal(new[] { "8080:web:80" }, saved.Putty.PortFowardingArray);
+			Assert.True(Action<ConvertPuttyRebexToTerminalAction2>().CanRun(saved, null));
 		}
 
 		[Fact]
@@ -163,6 +177,7 @@ namespace Services.Tests
 			Assert.Equal(BatchActionResultStatus.Success, result.Status);
 			Connection saved = Saved(dataSource, entry);
 			Assert.Equal(ConnectionType.ExternalAppSSH, saved.ConnectionType);
+			Assert.True(Action<ConvertSshToITermAction>().CanRun(saved, null));
 			Assert.Equal("admin", saved.Terminal.Username);
 			Assert.Equal(2222, saved.Terminal.HostPort);
 			Assert.Equal(TerminalEncoding.UTF8, saved.Terminal.Encoding);

@@ -153,6 +153,19 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void HostListWithDetailsIsExportedOnTheLocalDataSource()
+		{
+			// the local SQLite data source has no security groups: its database is not even opened
+			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+			ConnectionService2.CurrentDataSource = new SQLiteConnectionDataSource { Name = LabelSource.gbLocalDataSource, Database = NewPath(".rdd") };
+			string path = NewPath(".csv");
+
+			ConnectionFileIO.ExportHostList(path, new[] { Entry("web02", "127.0.0.1") }, true);
+
+			Assert.Equal(new[] { "127.0.0.1", "", "", "web02", "Servers", "" }, ParseCsv(File.ReadAllLines(path)[1]));
+		}
+
+		[Fact]
 		public void HtmlReportListsTheEntries()
 		{
 			IReportExporter exporter = new ReportExporter();

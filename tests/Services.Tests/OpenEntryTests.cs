@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using App;
 using Daldevel.RemoteDesktopManager;
@@ -29,7 +30,7 @@ namespace Services.Tests
 			string bin = Path.Combine(program.Home, "bin-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(bin);
 			string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientPrograms", "client.sh");
-			foreach (string name in new[] { "ssh", "xfreerdp", "openvpn", "touch" })
+			foreach (string name in new[] { "ssh", "xfreerdp", "openvpn", "openconnect", "touch" })
 			{
 				File.Copy(script, Path.Combine(bin, name));
 				Process.Start("chmod", "+x " + Path.Combine(bin, name)).WaitForExit();
@@ -73,6 +74,72 @@ namespace Services.Tests
 			Assert.Equal(0, exitCode);
 			Assert.Equal(new[] { "ssh -p 2222 alice@127.0.0.1" }, RecordedCalls(1));
 			Assert.Contains("Open session: web01 127.0.0.1:2222 alice", File.ReadAllText(AppDirectories.SessionLogFilePath));
+		}
+
+		[Fact]
+		public void QuickConnectTemplatesStartTheirClient()
+		{
+			XmlConnectionDataSource dataSource = SaveEntries();
+
+			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Template=SSH&Host=127.0.0.1&Port=2299&Username=carol");
+			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Template=RDP&Host=127.0.0.1&Port=3391&Username=carol");
+
+			Assert.Equal(new[] { "ssh -p 2299 carol@127.0.0.1", "xfreerdp /v:127.0.0.1:3391 /u:carol" }, RecordedCalls(2));
+		}
+
+		[Fact]
+		public void SshEntryUnderEachNameOpensWithSsh()
+		{
+			string[] names = { "SSHShell", "SshShell", "Ssh", "SshConnection", "ExternalAppSSH" };
+			Connection[] entries = names.Select((name, i) => new Connection { Name = name, ConnectionType = (ConnectionType)Enum.Parse(typeof(ConnectionType), name), Host = "127.0.0.1", HostPort = 2240 + i, HostUserName = "alice" }).ToArray();
+			XmlConnectionDataSource dataSource = SaveEntries(entries);
+
+			foreach (Connection entry in entries)
+				program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+
+			Assert.Equal(entries.Select(e => "ssh -p " + e.HostPort + " alice@127.0.0.1"), RecordedCalls(entries.Length));
+		}
+
+		[Fact]
+		public void AnyConnectVpnUnderEitherNameStartsBeforeTheClient()
+		{
+			Connection first = SshEntry("vpn01", 2250), second = SshEntry("vpn02", 2251);
+			first.VPN.Application = VPNApplication.Anyconnect;
+			second.VPN.Application = VPNApplication.CiscoAnyConnect;
+			foreach (Connection entry in new[] { first, second })
+			{
+				entry.VPN.Enabled = true;
+				entry.VPN.VPNName = "vpn.example.com";
+			}
+			XmlConnectionDataSource dataSource = SaveEntries(first, second);
+
+			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + first.ID);
+			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + second.ID);
+
+			Assert.Equal(new[] { "openconnect --user=alice vpn.example.com", "ssh -p 2250 alice@127.0.0.1", "openconnect --user=alice vpn.example.com", "ssh -p 2251 alice@127.0.0.1" }, RecordedCalls(4));
+		}
+
+		[Fact]
+		public void SshJumpHostIsOpenedBehindThePaidEditionCheck()
+		{
+			Connection jump = SshEntry("jump01", 2260), entry = SshEntry("app01", 2261);
+			entry.Jump.JumpType = JumpType.Connection;
+			entry.Jump.ConnectionID = jump.ID;
+			XmlConnectionDataSource dataSource = SaveEntries(jump, entry);
+			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
+			Assert.Equal(new[] { "ssh -p 2261 alice@127.0.0.1" }, RecordedCalls(1));
+
+			LicenseManager.IsFreeEdition = false;
+			try
+			{
+				object[] arguments = { ConnectionService2.FindConnection(entry.ID), new OpenConnectionParameter(OpenConnectionMode.Default), null };
+				Assert.True((bool)typeof(ConnectionService2).GetMethod("TryOpenJumpConnection", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, arguments));
+			}
+			finally
+			{
+				LicenseManager.IsFreeEdition = true;
+			}
+			Assert.Equal("ssh -p 2260 alice@127.0.0.1", RecordedCalls(2)[1]);
 		}
 
 		[Fact]

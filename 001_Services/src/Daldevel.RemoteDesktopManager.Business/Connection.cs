@@ -1426,17 +1426,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 				case ConnectionType.RDPConfigured:
 					this.Port = 3389;
 					break;
-				case ConnectionType.SshShell:
 				case ConnectionType.SSHShell:
-				case ConnectionType.Ssh:
-				case ConnectionType.SshConnection:
 				case ConnectionType.SFTP:
 				case ConnectionType.SftpSession:
 				case ConnectionType.SshTunnelConnection:
 					this.Port = 22;
 					break;
 				case ConnectionType.Telnet:
-				case ConnectionType.TelnetConnection:
 					this.Port = 23;
 					break;
 				case ConnectionType.FTP:

@@ -47,7 +47,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// <summary>
 		/// Port forwards.
 		/// </summary>
-		public PortForward[] PortForwards { get; set; }
+		public PortForward[] PortForwards { get; set; } = new PortForward[0];
 
 		/// <summary>
 		/// Private key file.

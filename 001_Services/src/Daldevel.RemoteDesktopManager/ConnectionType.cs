@@ -1,7 +1,7 @@
 namespace Daldevel.RemoteDesktopManager
 {
 	/// <summary>
-	/// Kind of an entry (the values are the ones stored by the data sources).
+	/// Kind of an entry (the values are the ones stored by the data sources; the names of one kind are aliases of one value).
 	/// </summary>
 	public enum ConnectionType
 	{
@@ -78,12 +78,12 @@ namespace Daldevel.RemoteDesktopManager
 		PluginWithWrapper = 144,
 		PMTrack = 145,
 		PuTTY = 146,
-		PuttyShell = 147,
+		PuttyShell = PuTTY,
 		RADPAnywhere = 148,
-		RD = 149,
-		RDP = 150,
-		RdpConnection = 151,
-		RemoteDesktop = 152,
+		RD = RDPConfigured,
+		RDP = RDPConfigured,
+		RdpConnection = RDPConfigured,
+		RemoteDesktop = RDPConfigured,
 		RemoteDesktopGatewayConnection = 153,
 		RemoteScript = 154,
 		RibbonTemplateGroup = 155,
@@ -96,12 +96,12 @@ namespace Daldevel.RemoteDesktopManager
 		SpecialPluginConnection = 162,
 		SplAssSession = 163,
 		SQLServer = 164,
-		Ssh = 165,
-		SshConnection = 166,
-		SshShell = 167,
+		Ssh = SSHShell,
+		SshConnection = SSHShell,
+		SshShell = SSHShell,
 		TeamVault = 168,
 		TeamViewerConnection = 169,
-		TelnetConnection = 170,
+		TelnetConnection = Telnet,
 		Template = 171,
 		TempSession = 172,
 		Terminal = 173,
@@ -128,16 +128,16 @@ namespace Daldevel.RemoteDesktopManager
 		Container = 194,
 		Folder = 195,
 		SCP = 196,
-		Putty = 197,
-		PuttyRebex = 198,
+		Putty = PuTTY,
+		PuttyRebex = PuTTY,
 		ITerm = 199,
 		XModem = 200,
 		ZModem = 201,
 		Raw = 202,
 		ExternalAppGateway = 203,
 		ExternalAppProxy = 204,
-		ExternalAppSSH = 205,
-		ExternalAppTelnet = 206,
+		ExternalAppSSH = SSHShell,
+		ExternalAppTelnet = Telnet,
 		CredentialEntryVault = 207,
 		SessionVault = 208
 	}

@@ -13,7 +13,7 @@ namespace Daldevel.RemoteDesktopManager
 		AviatrixVPNClient = 5,
 		AzureVpnClient = 6,
 		CheckPoint = 7,
-		CiscoAnyConnect = 8,
+		CiscoAnyConnect = Anyconnect,
 		FortiClient = 9,
 		GlobalProtect = 10,
 		Jump = 11,
