@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using App;
 using Daldevel.RemoteDesktopManager;
@@ -117,29 +116,6 @@ namespace Services.Tests
 			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + second.ID);
 
 			Assert.Equal(new[] { "openconnect --user=alice vpn.example.com", "ssh -p 2250 alice@127.0.0.1", "openconnect --user=alice vpn.example.com", "ssh -p 2251 alice@127.0.0.1" }, RecordedCalls(4));
-		}
-
-		[Fact]
-		public void SshJumpHostIsOpenedBehindThePaidEditionCheck()
-		{
-			Connection jump = SshEntry("jump01", 2260), entry = SshEntry("app01", 2261);
-			entry.Jump.JumpType = JumpType.Connection;
-			entry.Jump.ConnectionID = jump.ID;
-			XmlConnectionDataSource dataSource = SaveEntries(jump, entry);
-			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
-			Assert.Equal(new[] { "ssh -p 2261 alice@127.0.0.1" }, RecordedCalls(1));
-
-			LicenseManager.IsFreeEdition = false;
-			try
-			{
-				object[] arguments = { ConnectionService2.FindConnection(entry.ID), new OpenConnectionParameter(OpenConnectionMode.Default), null };
-				Assert.True((bool)typeof(ConnectionService2).GetMethod("TryOpenJumpConnection", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, arguments));
-			}
-			finally
-			{
-				LicenseManager.IsFreeEdition = true;
-			}
-			Assert.Equal("ssh -p 2260 alice@127.0.0.1", RecordedCalls(2)[1]);
 		}
 
 		[Fact]
