@@ -74,6 +74,24 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void LinkToTheDataSourceWithAWrongPasswordReportsItAndTheRunFails()
+		{
+			var dataSource = NewDataSource();
+			if (dataSource == null) return;
+			dataSource.Password = "not-the-password";
+			program.Run("/bogus");
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
+
+			var (exitCode, output) = program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + Guid.NewGuid());
+
+			Assert.Contains("Error: ", output);
+			Assert.Contains("Access denied", output);
+			Assert.DoesNotContain(" at ", output);
+			Assert.Equal(-1, exitCode);
+		}
+
+		[Fact]
 		public void MissingDatabaseIsReported()
 		{
 			var dataSource = NewDataSource();

@@ -1,9 +1,13 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using App;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using CoreGraphics;
 using Xunit;
 
 namespace Services.Tests
@@ -80,6 +84,83 @@ namespace Services.Tests
 
 			Assert.Contains(Messages.ConsoleManagerEnterpriseOnly, output);
 			Assert.Equal(-1, exitCode);
+		}
+
+		[Fact]
+		public void LinkRunEndsOnceItsTypingMacroIsTyped()
+		{
+			ClientsOnPath("xfreerdp");
+			var entry = new Connection { Name = "desk02", ConnectionType = ConnectionType.RdpConnection, Host = "127.0.0.1", HostUserName = "alice" };
+			entry.Events.AfterConnectionTypingMacroEnabled = true;
+			entry.Events.AfterConnectionTypingMacro = "ok{ENTER}";
+			XmlConnectionDataSource dataSource = SaveEntries(entry);
+			int posted = CGEvent.Posted.Length;
+
+			program.Run(Link(dataSource, entry));
+
+			var keys = CGEvent.Posted.Skip(posted).Where(e => e.KeyDown).Select(e => e.GetUnicodeString() == string.Empty ? "#" + e.VirtualKey : e.GetUnicodeString());
+			Assert.Equal(new[] { "o", "k", "#36" }, keys);
+		}
+
+		[Fact]
+		public void NoInputAnswersNoAndTheEntryOfAVpnThatFailsStaysClosed()
+		{
+			string bin = ClientsOnPath("ssh");
+			var entry = new Connection { Name = "intra02", ConnectionType = ConnectionType.SshShell, Host = "127.0.0.1", HostPort = 2222, HostUserName = "alice" };
+			entry.VPN.Enabled = true;
+			entry.VPN.Application = VPNApplication.OpenVPN;
+			entry.VPN.VPNName = "office.ovpn";
+			XmlConnectionDataSource dataSource = SaveEntries(entry);
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", bin);
+			try
+			{
+				Assert.Contains(Messages.UnableToOpenVPNContinue, program.Run(Link(dataSource, entry)).Output);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+			}
+			Assert.False(File.Exists(AppDirectories.SessionLogFilePath) && File.ReadAllText(AppDirectories.SessionLogFilePath).Contains("Open session: intra02"));
+		}
+
+		/// <summary>Puts recording client programs of these names first on PATH; returns their folder (with clients.log).</summary>
+		private string ClientsOnPath(params string[] names)
+		{
+			string bin = Path.Combine(program.Home, "bin-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(bin);
+			foreach (string name in names)
+			{
+				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientPrograms", "client.sh"), Path.Combine(bin, name));
+				Process.Start("chmod", "+x " + Path.Combine(bin, name)).WaitForExit();
+			}
+			Environment.SetEnvironmentVariable("RDM_CLIENT_LOG", Path.Combine(bin, "clients.log"));
+			Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+			return bin;
+		}
+
+		private static string[] RecordedCalls(string bin, int count)
+		{
+			string log = Path.Combine(bin, "clients.log");
+			for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < count); i++)
+				Thread.Sleep(100);
+			return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+		}
+
+		private XmlConnectionDataSource SaveEntries(params Connection[] entries)
+		{
+			program.Run("/bogus");
+			var dataSource = new XmlConnectionDataSource { Name = "Servers", FileName = Path.Combine(program.Home, Guid.NewGuid() + ".xml") };
+			foreach (Connection entry in entries)
+				Assert.NotNull(dataSource.SaveConnection(entry));
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
+			return dataSource;
+		}
+
+		private static string Link(DataSourceBase dataSource, Connection entry)
+		{
+			return "rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID;
 		}
 	}
 }

@@ -123,9 +123,7 @@ namespace App
 
 			private static DialogResult ToYesNo(bool? answer)
 			{
-				if (answer == null)
-					return DialogResult.Cancel;
-				return answer.Value ? DialogResult.Yes : DialogResult.No;
+				return answer == true ? DialogResult.Yes : DialogResult.No;
 			}
 
 			#endregion

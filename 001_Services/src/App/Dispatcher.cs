@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Timers;
 using Daldevel.RemoteDesktopManager;
 
 namespace App
@@ -11,6 +12,9 @@ namespace App
 	/// </summary>
 	public static class Dispatcher
 	{
+		private static readonly object pendingLock = new object();
+		private static int pendingWork;
+
 		/// <summary>Runs work on the main thread of the user interface.</summary>
 		public interface IThreadDispatcher
 		{
@@ -61,12 +65,41 @@ namespace App
 			RunDelayed(action, delay);
 		}
 
-		/// <summary>Runs work on the thread pool; its exceptions are written to the log.</summary>
+		/// <summary>Runs work on the thread pool; its exceptions are written to the log. The run waits for it before it ends.</summary>
 		public static void QueueUserWorkItem(WaitCallback callback)
 		{
 			if (callback == null)
 				return;
-			ThreadPool.QueueUserWorkItem(state => Run(() => callback(state)));
+			ChangePendingWork(1);
+			ThreadPool.QueueUserWorkItem(state => { try { Run(() => callback(state)); } finally { ChangePendingWork(-1); } });
+		}
+
+		/// <summary>
+		/// Counts a timer's handler (such as a typing macro's) as pending work until it has run once: the run
+		/// does not end before (<see cref="WaitForPendingWork"/>).
+		/// </summary>
+		public static ElapsedEventHandler Pending(ElapsedEventHandler handler)
+		{
+			int done = 0;
+			ChangePendingWork(1);
+			return (sender, e) => { try { handler(sender, e); } finally { if (Interlocked.Exchange(ref done, 1) == 0) ChangePendingWork(-1); } };
+		}
+
+		/// <summary>Waits until the work queued in the background and the pending timers' handlers have run.</summary>
+		public static void WaitForPendingWork()
+		{
+			lock (pendingLock)
+				while (pendingWork > 0)
+					Monitor.Wait(pendingLock);
+		}
+
+		private static void ChangePendingWork(int change)
+		{
+			lock (pendingLock)
+			{
+				pendingWork += change;
+				Monitor.PulseAll(pendingLock);
+			}
 		}
 
 		/// <summary>Shows the login of the online account.</summary>

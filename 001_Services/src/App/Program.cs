@@ -15,9 +15,20 @@ namespace App
 				return exitCode.Value;
 
 			AppEnvironment.Initialize(args);
-			int? result = CommandLineHandler.ProcessStartupArguments(args);
-			if (result == null || QuickConnect.Close)
-				QuickConnect.Launch();
+			int? result;
+			try
+			{
+				result = CommandLineHandler.ProcessStartupArguments(args);
+				if (result == null || QuickConnect.Close)
+					QuickConnect.Launch();
+				Dispatcher.WaitForPendingWork();
+			}
+			catch (System.Exception ex) when (ex is DataSourceException || ex is System.Data.Common.DbException)
+			{
+				// A data source that can't be used (a refused log-on, an unanswered password prompt) is reported, and the run fails.
+				Diagnostics2.Dialogs.ShowError(ex.Message);
+				result = -1;
+			}
 			AppEnvironment.CleanupOnExit();
 
 			return result ?? 0;

@@ -118,7 +118,7 @@ namespace App
             }
             
             var timer = new TypingMacroTimer(con);
-            timer.Elapsed += TimerElapsed;
+            timer.Elapsed += Dispatcher.Pending(TimerElapsed);
             timer.Interval = 500 + (con.Events.AfterConnectionTypingMacroInitialDelay * 1000);
             timer.Start();
         }
