@@ -1,5 +1,12 @@
-// Stand-in for the Sparkle updater of macOS (SUUpdater): it keeps the feed it is given; the check itself
-// (Sparkle's own download, windows and installer) does not exist off macOS, so a check does nothing.
+// Stand-in for the Sparkle updater of macOS (SUUpdater): a check reads the appcast at the feed address (FeedURL, else
+// the SUFeedURL of the main bundle), compares its newest version (the sparkle:version of the items' enclosures) with
+// the application's (the CFBundleVersion of the main bundle) and tells the user on the console, where Sparkle shows
+// its window: a newer version, that the application is up to date, or that the appcast could not be read. Sparkle's
+// download and installer do not exist off macOS.
+using System;
+using System.Linq;
+using System.Net;
+using System.Xml.Linq;
 using Foundation;
 
 namespace Daldevel.Sparkle
@@ -10,6 +17,7 @@ namespace Daldevel.Sparkle
 	public class SUUpdater : NSObject
 	{
 		static readonly SUUpdater sharedUpdater = new SUUpdater();
+		static readonly XNamespace SparkleNamespace = "http://www.andymatuschak.org/xml-namespaces/sparkle";
 
 		/// <summary>
 		/// Gets the updater of the application.
@@ -30,6 +38,7 @@ namespace Daldevel.Sparkle
 		/// <param name="sender">The sender of the action.</param>
 		public void CheckForUpdates(NSObject sender)
 		{
+			Check(true);
 		}
 
 		/// <summary>
@@ -37,6 +46,36 @@ namespace Daldevel.Sparkle
 		/// </summary>
 		public void CheckForUpdatesInBackground()
 		{
+			Check(false);
+		}
+
+		void Check(bool showAll)
+		{
+			NSBundle host = NSBundle.MainBundle;
+			string name = Convert.ToString(host.ObjectForInfoDictionary("CFBundleName"));
+			Version current = Version.Parse(host.ObjectForInfoDictionary("CFBundleVersion").ToString());
+			Version newest;
+			try
+			{
+				string feed = FeedURL != null ? FeedURL.AbsoluteString : Convert.ToString(host.ObjectForInfoDictionary("SUFeedURL"));
+				if (string.IsNullOrEmpty(feed))
+					throw new InvalidOperationException("No appcast address: set SUFeedURL in Info.plist or the updater's feed address.");
+				using (var client = new WebClient())
+					newest = XDocument.Parse(client.DownloadString(feed)).Descendants("item").Select(item => item.Element("enclosure"))
+						.Select(enclosure => enclosure == null ? null : (string)enclosure.Attribute(SparkleNamespace + "version"))
+						.Select(text => { Version version; return Version.TryParse(text, out version) ? version : null; })
+						.Where(version => version != null).DefaultIfEmpty(new Version(0, 0)).Max();
+			}
+			catch (Exception ex)
+			{
+				if (showAll)
+					Console.WriteLine("Update Error! An error occurred in retrieving update information: " + ex.Message);
+				return;
+			}
+			if (newest > current)
+				Console.WriteLine("A new version of {0} is available! {0} {1} is now available - you have {2}.", name, newest, current);
+			else if (showAll)
+				Console.WriteLine("You're up-to-date! {0} {1} is currently the newest version available.", name, current);
 		}
 	}
 }

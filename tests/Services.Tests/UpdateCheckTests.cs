@@ -1,7 +1,10 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using App;
 using Xunit;
@@ -42,9 +45,33 @@ namespace Services.Tests
 			Assert.False(CheckAgainst("2017.4.0.0", "2018.3.0.0"));
 		}
 
+		[Fact]
+		public void ForceUpdateTellsOfANewerVersionOrThatTheProgramIsUpToDate()
+		{
+			string services = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Services.exe");
+			Func<string> forceUpdate = () =>
+			{
+				var start = new ProcessStartInfo("mono", "\"" + services + "\" /forceupdate") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true };
+				using (Process process = Process.Start(start))
+				{
+					process.StandardInput.Close();
+					return process.StandardOutput.ReadToEnd();
+				}
+			};
+
+			Assert.Contains("Services 2019.1.0.0 is now available - you have 2018.3.0.0.", WithAppcast(forceUpdate, "2018.1.0.0", "2019.1.0.0"));
+			Assert.Contains("You're up-to-date! Services 2018.3.0.0 is currently the newest version available.", WithAppcast(forceUpdate, "2017.4.0.0", "2018.3.0.0"));
+		}
+
 		private bool CheckAgainst(params string[] versions)
 		{
 			program.Run("/bogus");
+			return WithAppcast(() => new MaintenanceFacade().IsMaintenanceNeeded(), versions);
+		}
+
+		/// <summary>Serves an appcast of the given versions at RDM_UPDATE_FEED_URL while the check runs.</summary>
+		private static T WithAppcast<T>(Func<T> check, params string[] versions)
+		{
 			var items = new StringBuilder();
 			foreach (string version in versions)
 				items.AppendFormat(Item, version);
@@ -59,19 +86,24 @@ namespace Services.Tests
 			{
 				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 				listener.Start();
-				Task served = Task.Run(() =>
+				int served = 0;
+				Task.Run(() =>
 				{
-					HttpListenerContext context = listener.GetContext();
-					context.Response.ContentType = "application/rss+xml";
-					context.Response.OutputStream.Write(feed, 0, feed.Length);
-					context.Response.Close();
+					while (listener.IsListening)
+					{
+						HttpListenerContext context = listener.GetContext();
+						Interlocked.Increment(ref served);
+						context.Response.ContentType = "application/rss+xml";
+						context.Response.OutputStream.Write(feed, 0, feed.Length);
+						context.Response.Close();
+					}
 				});
 				Environment.SetEnvironmentVariable("RDM_UPDATE_FEED_URL", "http://127.0.0.1:" + port + "/appcast.xml");
 				try
 				{
-					bool newer = new MaintenanceFacade().IsMaintenanceNeeded();
-					Assert.True(served.Wait(TimeSpan.FromSeconds(10)));
-					return newer;
+					T result = check();
+					Assert.True(served > 0);
+					return result;
 				}
 				finally
 				{

@@ -57,12 +57,13 @@ namespace App
 		}
 
 		/// <summary>
-		/// Checks for updates now, through the update checker when it is built into the program.
+		/// Checks for updates now, through the update checker when it is built into the program: it points the
+		/// updater at the release or beta feed and clears the forced update.
 		/// </summary>
 		public static void StartUpdaterForce()
 		{
 			Type checker = typeof(AutoUpdater).Assembly.GetType("App.UpdateChecker");
-			MethodInfo check = checker == null ? null : checker.GetMethod("CheckForUpdatesGuarded", BindingFlags.Public | BindingFlags.Static);
+			MethodInfo check = checker == null ? null : checker.GetMethod("ConfigureAndCheckForUpdates", BindingFlags.Public | BindingFlags.Static);
 			if (check == null)
 				throw new NotSupportedException("The update check is not part of this build.");
 			check.Invoke(null, null);
