@@ -1,9 +1,13 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using App;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using CoreGraphics;
 using Xunit;
 
 namespace Services.Tests
@@ -80,6 +84,114 @@ namespace Services.Tests
 
 			Assert.Contains(Messages.ConsoleManagerEnterpriseOnly, output);
 			Assert.Equal(-1, exitCode);
+		}
+
+		[Fact]
+		public void LinkRunEndsOnceItsTypingMacroIsTyped()
+		{
+			ClientsOnPath("xfreerdp");
+			var entry = new Connection { Name = "desk02", ConnectionType = ConnectionType.RdpConnection, Host = "127.0.0.1", HostUserName = "alice" };
+			entry.Events.AfterConnectionTypingMacroEnabled = true;
+			entry.Events.AfterConnectionTypingMacro = "ok{ENTER}";
+			XmlConnectionDataSource dataSource = SaveEntries(entry);
+			int posted = CGEvent.Posted.Length;
+
+			program.Run(Link(dataSource, entry));
+
+			var keys = CGEvent.Posted.Skip(posted).Where(e => e.KeyDown).Select(e => e.GetUnicodeString() == string.Empty ? "#" + e.VirtualKey : e.GetUnicodeString());
+			Assert.Equal(new[] { "o", "k", "#36" }, keys);
+		}
+
+		[Fact]
+		public void NoInputAnswersNoAndTheEntryOfAVpnThatFailsStaysClosed()
+		{
+			string bin = ClientsOnPath("ssh");
+			var entry = new Connection { Name = "intra02", ConnectionType = ConnectionType.SshShell, Host = "127.0.0.1", HostPort = 2222, HostUserName = "alice" };
+			entry.VPN.Enabled = true;
+			entry.VPN.Application = VPNApplication.OpenVPN;
+			entry.VPN.VPNName = "office.ovpn";
+			XmlConnectionDataSource dataSource = SaveEntries(entry);
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", bin);
+			try
+			{
+				Assert.Contains(Messages.UnableToOpenVPNContinue, program.Run(Link(dataSource, entry)).Output);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+			}
+			Assert.False(File.Exists(AppDirectories.SessionLogFilePath) && File.ReadAllText(AppDirectories.SessionLogFilePath).Contains("Open session: intra02"));
+		}
+
+		[Fact]
+		public void VpnPingModeOpensTheVpnOnlyForAHostThatDoesNotAnswer()
+		{
+			string bin = ClientsOnPath("xfreerdp", "openvpn");
+			string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "Ping"));
+			Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+			Connection[] entries = { new Connection { Host = "127.0.0.1" }, new Connection { Host = "127.0.0.2" } };
+			foreach (Connection entry in entries)
+			{
+				entry.Name = entry.Host;
+				entry.ConnectionType = ConnectionType.RdpConnection;
+				entry.HostUserName = "alice";
+				entry.VPN.Application = VPNApplication.OpenVPN;
+				entry.VPN.VPNName = "office.ovpn";
+				entry.VPN.Mode = VPNMode.Ping;
+			}
+			XmlConnectionDataSource dataSource = SaveEntries(entries);
+
+			program.Run(Link(dataSource, entries[0]));
+			Assert.Equal(new[] { "xfreerdp /v:127.0.0.1:3389 /u:alice" }, RecordedCalls(bin, 1));
+
+			// 127.0.0.2 doesn't answer in a network of its own where the loopback is 127.0.0.1 alone.
+			string options = Path.GetDirectoryName(AppDirectories.SessionLogFilePath), script = Path.Combine(bin, "unanswered.sh");
+			Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(options), "Services"));
+			foreach (string file in Directory.GetFiles(options))
+				File.Copy(file, Path.Combine(Path.GetDirectoryName(options), "Services", Path.GetFileName(file)), true);
+			File.WriteAllText(script, "ip link set lo up && ip addr del 127.0.0.1/8 dev lo && ip addr add 127.0.0.1/32 dev lo && exec mono \"$1\" \"$2\" </dev/null >/dev/null 2>&1\n");
+			Process.Start(new ProcessStartInfo("unshare", "-rn sh \"" + script + "\" \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Services.exe") + "\" \"" + Link(dataSource, entries[1]) + "\"") { UseShellExecute = false }).WaitForExit(60000);
+			Assert.Equal(new[] { "openvpn --config office.ovpn", "xfreerdp /v:127.0.0.2:3389 /u:alice" }, RecordedCalls(bin, 3).Skip(1));
+		}
+
+		/// <summary>Puts recording client programs of these names first on PATH; returns their folder (with clients.log).</summary>
+		private string ClientsOnPath(params string[] names)
+		{
+			string bin = Path.Combine(program.Home, "bin-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(bin);
+			foreach (string name in names)
+			{
+				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientPrograms", "client.sh"), Path.Combine(bin, name));
+				Process.Start("chmod", "+x " + Path.Combine(bin, name)).WaitForExit();
+			}
+			Environment.SetEnvironmentVariable("RDM_CLIENT_LOG", Path.Combine(bin, "clients.log"));
+			Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+			return bin;
+		}
+
+		private static string[] RecordedCalls(string bin, int count)
+		{
+			string log = Path.Combine(bin, "clients.log");
+			for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < count); i++)
+				Thread.Sleep(100);
+			return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+		}
+
+		private XmlConnectionDataSource SaveEntries(params Connection[] entries)
+		{
+			program.Run("/bogus");
+			var dataSource = new XmlConnectionDataSource { Name = "Servers", FileName = Path.Combine(program.Home, Guid.NewGuid() + ".xml") };
+			foreach (Connection entry in entries)
+				Assert.NotNull(dataSource.SaveConnection(entry));
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
+			return dataSource;
+		}
+
+		private static string Link(DataSourceBase dataSource, Connection entry)
+		{
+			return "rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID;
 		}
 	}
 }
