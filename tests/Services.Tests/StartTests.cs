@@ -127,14 +127,14 @@ namespace Services.Tests
 		[Fact]
 		public void VpnPingModeOpensTheVpnOnlyForAHostThatDoesNotAnswer()
 		{
-			string bin = ClientsOnPath("xfreerdp", "openvpn");
+			string bin = ClientsOnPath("nxplayer", "openvpn");
 			string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "Ping"));
 			Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
 			Connection[] entries = { new Connection { Host = "127.0.0.1" }, new Connection { Host = "127.0.0.2" } };
 			foreach (Connection entry in entries)
 			{
 				entry.Name = entry.Host;
-				entry.ConnectionType = ConnectionType.RdpConnection;
+				entry.ConnectionType = ConnectionType.NoMachineConnection;
 				entry.HostUserName = "alice";
 				entry.VPN.Application = VPNApplication.OpenVPN;
 				entry.VPN.VPNName = "office.ovpn";
@@ -143,7 +143,7 @@ namespace Services.Tests
 			XmlConnectionDataSource dataSource = SaveEntries(entries);
 
 			program.Run(Link(dataSource, entries[0]));
-			Assert.Equal(new[] { "xfreerdp /v:127.0.0.1:3389 /u:alice" }, RecordedCalls(bin, 1));
+			Assert.Equal(new[] { "nxplayer --session 127.0.0.1" }, RecordedCalls(bin, 1));
 
 			// 127.0.0.2 doesn't answer in a network of its own where the loopback is 127.0.0.1 alone.
 			string options = Path.GetDirectoryName(AppDirectories.SessionLogFilePath), script = Path.Combine(bin, "unanswered.sh");
@@ -152,7 +152,7 @@ namespace Services.Tests
 				File.Copy(file, Path.Combine(Path.GetDirectoryName(options), "Services", Path.GetFileName(file)), true);
 			File.WriteAllText(script, "ip link set lo up && ip addr del 127.0.0.1/8 dev lo && ip addr add 127.0.0.1/32 dev lo && exec mono \"$1\" \"$2\" </dev/null >/dev/null 2>&1\n");
 			Process.Start(new ProcessStartInfo("unshare", "-rn sh \"" + script + "\" \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Services.exe") + "\" \"" + Link(dataSource, entries[1]) + "\"") { UseShellExecute = false }).WaitForExit(60000);
-			Assert.Equal(new[] { "openvpn --config office.ovpn", "xfreerdp /v:127.0.0.2:3389 /u:alice" }, RecordedCalls(bin, 3).Skip(1));
+			Assert.Equal(new[] { "openvpn --config office.ovpn", "nxplayer --session 127.0.0.2" }, RecordedCalls(bin, 3).Skip(1));
 		}
 
 		/// <summary>Puts recording client programs of these names first on PATH; returns their folder (with clients.log).</summary>
