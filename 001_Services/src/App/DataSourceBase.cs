@@ -733,8 +733,9 @@ namespace App
 		[XmlIgnore] public virtual bool RequiresLicense => IsAdvancedDataSource;
 		/// <summary>Whether the paid edition is needed to use the data source: an advanced data source shared by users;
 		/// a local one (a database file whose users are not kept, as SQLite) runs in the free edition, its paid features
-		/// (logs, history) checking the edition themselves.</summary>
-		[XmlIgnore] public virtual bool RequiresPaidEdition => IsAdvancedDataSource && !(Security != null && Security.IsLocal);
+		/// (logs, history) checking the edition themselves. An online data source is checked against its subscription
+		/// when it loads (<c>ConnectionService2.ValidateSubscription</c>).</summary>
+		[XmlIgnore] public virtual bool RequiresPaidEdition => IsAdvancedDataSource && !(Security != null && Security.IsLocal) && DataSourceType != DataSourceType.RemoteDesktopManagerOnline;
 		/// <summary>Whether the entries come sorted from the storage.</summary>
 		[XmlIgnore] public virtual bool IsPreSorted => false;
 

@@ -13,6 +13,7 @@ namespace Daldevel.RemoteDesktopManager
 		WebDav = 5,
 		DropBox = 6,
 		AmazonS3 = 7,
+		JetBrains = RemoteDesktopManagerOnline,
 		RemoteDesktopManagerOnline = 8,
 		Daldevel_Server = 9,
 		RDMS = Daldevel_Server,
@@ -22,7 +23,6 @@ namespace Daldevel.RemoteDesktopManager
 		WebConnection = 12,
 		GoogleDrive = 13,
 		DaldevelOnlineDrive = 14,
-		MariaDBConnection = 15,
-		JetBrains = 16
+		MariaDBConnection = 15
 	}
 }
