@@ -3,10 +3,10 @@ namespace Daldevel.RemoteDesktopManager
 	using System;
 
 	/// <summary>
-	/// The server rejected the login.
+	/// The server rejected the login: the data source can't be opened.
 	/// </summary>
 	[Serializable]
-	public class LoginRejectedException : Exception
+	public class LoginRejectedException : App.DataSourceException
 	{
 		/// <summary>
 		/// Initializes a new instance of the <see cref="LoginRejectedException"/> class.

@@ -326,7 +326,7 @@ namespace App
                 }
             }
 
-            if (this.RdmoDataSource.LoginInfo == null)
+            if (this.RdmoDataSource.LoginInfo == null || this.RdmoDataSource.LoginInfo.UserInfo == null)
                 return null;
 
             UserInfoEntity user = this.RdmoDataSource.LoginInfo.UserInfo;
