@@ -277,11 +277,13 @@ namespace App
 
 		#region Offline cache
 
-		/// <summary>Path of the offline cache file of a data source.</summary>
+		/// <summary>Path of the offline cache file of a data source: its offline file beside the data source's own
+		/// files (the caches folder is emptied at exit), or in the offline folder when one is set.</summary>
 		public static string GetCacheFilePath(DataSourceBase dataSource)
 		{
-			string folder = offlineFolder ?? Path.Combine(AppDirectories.CachesDirectory, "Offline");
-			return Path.Combine(folder, KeyOf(dataSource) + ".xml");
+			if (offlineFolder == null)
+				return AppDirectories.GetEntryOfflineFolder(dataSource);
+			return Path.Combine(offlineFolder, KeyOf(dataSource) + ".xml");
 		}
 
 		/// <summary>Whether a data source has an offline cache.</summary>
@@ -451,7 +453,7 @@ namespace App
 		private static void KeepInCache(Connection connection, DataSourceBase dataSource)
 		{
 			dataSource = dataSource ?? ConnectionService2.CurrentDataSource;
-			if (HasOfflineMode(dataSource, OfflineMode.Cache) && HasOfflineCache(dataSource))
+			if (HasOfflineMode(dataSource, OfflineMode.Cache))
 				Upsert(dataSource, connection, false);
 			if (!RequiresConnection(dataSource))
 				UpdateOfflineSave(dataSource, true);
@@ -500,14 +502,15 @@ namespace App
 			}
 		}
 
-		/// <summary>The settings of a data source (kept for offline use).</summary>
+		/// <summary>The settings of a data source (kept for offline use; offline, the storage is not reached: none when
+		/// none were kept).</summary>
 		public static DataSourceSettings LoadSettings(DataSourceBase dataSource)
 		{
 			lock (stateLock)
 			{
 				DataSourceSettings settings;
-				if (!RequiresConnection(dataSource) && settingsCache.TryGetValue(KeyOf(dataSource), out settings))
-					return settings;
+				if (!RequiresConnection(dataSource))
+					return settingsCache.TryGetValue(KeyOf(dataSource), out settings) ? settings : null;
 			}
 			DataSourceSettings loaded = dataSource.LoadSettings();
 			lock (stateLock)

@@ -77,6 +77,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			set { }
 		}
 
+		/// <summary>
+		/// Whether the server sends only the changes of the entries (its intelligent cache); otherwise every entry is sent.
+		/// </summary>
+		public override bool CachingEnabled
+		{
+			get { return base.CachingEnabled && this.CachingType == SessionCachingType.RemoteDesktopManagerOnline; }
+		}
+
 		public override DataSourceCategory DataSourceCategory
 		{
 			get { return DataSourceCategory.Cloud; }

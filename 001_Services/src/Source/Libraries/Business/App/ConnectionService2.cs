@@ -68,6 +68,7 @@ namespace App {
                         dataSourceSettings = null;
                     }
                     if (TryOfflineMode(context.Item)) {
+                        TryLoadOffline(context.Item, true);
                         return dataSourceChanged;
                     }
                     if (AppRuntime.IsOffline) {
