@@ -133,6 +133,9 @@ namespace App
             if (db.SaveConnection(connection) == null)
                 return false;
 
+            if (db == CurrentDataSource)
+                connectionCache2.Add(connection);
+
             Logger.OnConnectionSaved(connection);
 
             connection.Dispose();
