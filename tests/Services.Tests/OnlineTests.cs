@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using App;
@@ -31,6 +32,8 @@ namespace Services.Tests
 
 		public void Dispose()
 		{
+			// a data source of a test whose server is gone is not left as the current one
+			ConnectionService2.CurrentDataSource = new XmlConnectionDataSource { Name = "local", FileName = Path.Combine(program.Home, "current.xml") };
 			OnlineAccountService.LogOffOnline(true);
 			Console.SetIn(new StringReader(string.Empty));
 		}
@@ -52,6 +55,90 @@ namespace Services.Tests
 		private static Connection NewEntry(string name)
 		{
 			return new Connection { Name = name, ConnectionType = ConnectionType.SSHShell, Host = name + ".example", Group = "Servers" };
+		}
+
+		/// <summary>Adds the data source to the options and gives the link that opens the entry.</summary>
+		private static string Link(RDMOConnectionDataSource dataSource, Guid entryId)
+		{
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
+			return "rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entryId;
+		}
+
+		/// <summary>Puts a recording ssh on PATH; gives the file it writes its calls to.</summary>
+		private string RecordingSsh()
+		{
+			string bin = Path.Combine(program.Home, "bin-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(bin);
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientPrograms", "client.sh"), Path.Combine(bin, "ssh"));
+			Process.Start("chmod", "+x " + Path.Combine(bin, "ssh")).WaitForExit();
+			Environment.SetEnvironmentVariable("RDM_CLIENT_LOG", Path.Combine(bin, "clients.log"));
+			Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+			return Path.Combine(bin, "clients.log");
+		}
+
+		private static string[] Calls(string log, int count)
+		{
+			for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < count); i++)
+				System.Threading.Thread.Sleep(100);
+			return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+		}
+
+		[Fact]
+		public void LinkOpensTheOnlineEntryInTheFreeEditionThenFromItsCacheWhenTheServerIsStopped()
+		{
+			string calls = RecordingSsh();
+			var web02 = new Connection { Name = "web02", ConnectionType = ConnectionType.SshShell, Host = "127.0.0.1", HostPort = 2222, HostUserName = "alice" };
+			string link;
+			using (OnlineServer server = NewServer(out Guid id))
+			{
+				var dataSource = NewDataSource(server, id);
+				dataSource.OfflineMode = OfflineMode.ReadWrite;
+				dataSource.SaveConnection(web02);
+				link = Link(dataSource, web02.ID);
+
+				program.RunWithInput("y\n", link);
+				Assert.Equal(new[] { "ssh -p 2222 alice@127.0.0.1" }, Calls(calls, 1));
+			}
+
+			var other = new XmlConnectionDataSource { Name = "other", FileName = Path.Combine(program.Home, "other.xml") };
+			other.SaveConnection(NewEntry("other01"));
+			OptionManager.CurrentOption.DataSourceList.Add(other);
+			OptionManager.SaveOptions(true);
+			program.Run("/enterpriseDataSourceId:" + other.ID);
+
+			var (_, output) = program.RunWithInput("\n\ny\n", link);
+			Assert.Contains(Messages.DoYouWantToConnectInOfflineMode, output);
+			Assert.Equal(2, Calls(calls, 2).Length);
+		}
+
+		[Fact]
+		public void EnterpriseOnlineDataSourceIsRefusedInTheFreeEdition()
+		{
+			using (OnlineServer server = NewServer(out Guid id))
+			{
+				var dataSource = NewDataSource(server, id);
+				dataSource.SubscriptionType = RDMOSubscriptionType.Enterprise;
+
+				var (_, output) = program.RunWithInput("y\n", Link(dataSource, Guid.NewGuid()));
+
+				Assert.Contains(string.Format(Messages.EnterpriseAndProRDMODatabasesAreOnlySupportedInTheXEdition, LicenseManager.EnterpriseEditionName), output);
+			}
+		}
+
+		[Fact]
+		public void WrongOnlinePasswordIsReportedAndTheRunEnds()
+		{
+			using (OnlineServer server = NewServer(out Guid id))
+			{
+				var dataSource = NewDataSource(server, id);
+				dataSource.PromptForPassword = true;
+
+				var (_, output) = program.RunWithInput("\nnot-the-password\ny\n", Link(dataSource, Guid.NewGuid()));
+
+				Assert.Contains(Messages.InvalidUserNameOrPasswordPleaseVerifyYourCredentials, output);
+				Assert.DoesNotContain("Exception", output);
+			}
 		}
 
 		[Fact]
@@ -159,7 +246,9 @@ namespace Services.Tests
 
 			string folder = Path.Combine(AppDirectories.CurrentEntryBackupFolder, local.ID.ToString());
 			Assert.False(BackupService.HasPendingBackups);
-			Assert.Single(Directory.GetFiles(folder, "*.rdm"));
+			Assert.True(BackupService.TryCreateDataSource(null, Assert.Single(Directory.GetFiles(folder, "*.rdm")), "restored-at-exit"));
+			Assert.Equal(new[] { first.ID, entry.ID }.OrderBy(i => i), ConnectionService2.CurrentDataSource.GetConnections().Select(c => c.ID).OrderBy(i => i));
+			ConnectionService2.CurrentDataSource = local;
 			for (int i = 0; i < 11; i++)
 			{
 				BackupService.QueueManualBackup(ConnectionService2.CurrentDataSource, ConnectionService2.AllConnections2.ToArray(), 1);

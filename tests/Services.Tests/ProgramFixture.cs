@@ -24,12 +24,18 @@ namespace Services.Tests
 		/// <summary>Runs the program's entry point with the given arguments, as a new process would (no proxy until the options set one); returns its exit code and output.</summary>
 		public (int ExitCode, string Output) Run(params string[] args)
 		{
+			return RunWithInput(string.Empty, args);
+		}
+
+		/// <summary>Runs the program as <see cref="Run"/> does, with the given text as its standard input.</summary>
+		public (int ExitCode, string Output) RunWithInput(string input, params string[] args)
+		{
 			TextWriter stdout = Console.Out, stderr = Console.Error;
 			TextReader stdin = Console.In;
 			var output = new StringWriter();
 			Console.SetOut(output);
 			Console.SetError(output);
-			Console.SetIn(new StringReader(string.Empty));
+			Console.SetIn(new StringReader(input));
 			try
 			{
 				App.CommandLineHandler.ResetCommandLine();
