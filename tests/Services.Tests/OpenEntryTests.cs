@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -21,40 +20,23 @@ namespace Services.Tests
 	public class OpenEntryTests
 	{
 		private readonly ProgramFixture program;
-		private readonly string clientLog;
+		private readonly string bin, clientLog;
 
 		public OpenEntryTests(ProgramFixture program)
 		{
 			this.program = program;
-			string bin = Path.Combine(program.Home, "bin-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(bin);
-			string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientPrograms", "client.sh");
-			foreach (string name in new[] { "ssh", "xfreerdp", "openvpn", "openconnect", "touch" })
-			{
-				File.Copy(script, Path.Combine(bin, name));
-				Process.Start("chmod", "+x " + Path.Combine(bin, name)).WaitForExit();
-			}
+			bin = program.ClientsOnPath("ssh", "xfreerdp", "openvpn", "openconnect", "touch");
 			clientLog = Path.Combine(bin, "clients.log");
-			Environment.SetEnvironmentVariable("RDM_CLIENT_LOG", clientLog);
-			Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
 		}
 
 		private XmlConnectionDataSource SaveEntries(params Connection[] entries)
 		{
-			program.Run("/bogus");
-			var dataSource = new XmlConnectionDataSource { Name = "Servers", FileName = Path.Combine(program.Home, Guid.NewGuid() + ".xml") };
-			foreach (Connection entry in entries)
-				Assert.NotNull(dataSource.SaveConnection(entry));
-			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
-			OptionManager.SaveOptions(true);
-			return dataSource;
+			return program.SaveEntries(entries);
 		}
 
 		private string[] RecordedCalls(int count)
 		{
-			for (int i = 0; i < 100 && (!File.Exists(clientLog) || File.ReadAllLines(clientLog).Length < count); i++)
-				Thread.Sleep(100);
-			return File.Exists(clientLog) ? File.ReadAllLines(clientLog) : new string[0];
+			return ProgramFixture.RecordedCalls(bin, count);
 		}
 
 		private static Connection SshEntry(string name, int port)
@@ -271,8 +253,9 @@ namespace Services.Tests
 				Assert.Equal(new[] { "openvpn --config office.ovpn", "ssh -p 2222 alice@127.0.0.1" }, RecordedCalls(2));
 				Assert.True(OpenedConnectionTracker.IsConnectionOpen(entry) && VpnManager.CanDisconnect(entry));
 
-				Assert.Equal(0, program.Run("/closevpn", "/sessionId:" + entry.ID).ExitCode);
+				Assert.Equal(0, program.RunWithInput("y\n", "/closevpn", "/sessionId:" + entry.ID).ExitCode);
 
+				// the confirmation comes when the closed session is seen, during the run or after it
 				Console.SetIn(new StringReader("y\n"));
 				for (int i = 0; i < 100 && VpnManager.CanDisconnect(entry); i++)
 					Thread.Sleep(100);

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using App;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -89,11 +88,11 @@ namespace Services.Tests
 		[Fact]
 		public void LinkRunEndsOnceItsTypingMacroIsTyped()
 		{
-			ClientsOnPath("xfreerdp");
+			program.ClientsOnPath("xfreerdp");
 			var entry = new Connection { Name = "desk02", ConnectionType = ConnectionType.RdpConnection, Host = "127.0.0.1", HostUserName = "alice" };
 			entry.Events.AfterConnectionTypingMacroEnabled = true;
 			entry.Events.AfterConnectionTypingMacro = "ok{ENTER}";
-			XmlConnectionDataSource dataSource = SaveEntries(entry);
+			XmlConnectionDataSource dataSource = program.SaveEntries(entry);
 			int posted = CGEvent.Posted.Length;
 
 			program.Run(Link(dataSource, entry));
@@ -105,12 +104,12 @@ namespace Services.Tests
 		[Fact]
 		public void NoInputAnswersNoAndTheEntryOfAVpnThatFailsStaysClosed()
 		{
-			string bin = ClientsOnPath("ssh");
+			string bin = program.ClientsOnPath("ssh");
 			var entry = new Connection { Name = "intra02", ConnectionType = ConnectionType.SshShell, Host = "127.0.0.1", HostPort = 2222, HostUserName = "alice" };
 			entry.VPN.Enabled = true;
 			entry.VPN.Application = VPNApplication.OpenVPN;
 			entry.VPN.VPNName = "office.ovpn";
-			XmlConnectionDataSource dataSource = SaveEntries(entry);
+			XmlConnectionDataSource dataSource = program.SaveEntries(entry);
 			string path = Environment.GetEnvironmentVariable("PATH");
 			Environment.SetEnvironmentVariable("PATH", bin);
 			try
@@ -127,7 +126,7 @@ namespace Services.Tests
 		[Fact]
 		public void VpnPingModeOpensTheVpnOnlyForAHostThatDoesNotAnswer()
 		{
-			string bin = ClientsOnPath("nxplayer", "openvpn");
+			string bin = program.ClientsOnPath("nxplayer", "openvpn");
 			string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "Ping"));
 			Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
 			Connection[] entries = { new Connection { Host = "127.0.0.1" }, new Connection { Host = "127.0.0.2" } };
@@ -140,10 +139,10 @@ namespace Services.Tests
 				entry.VPN.VPNName = "office.ovpn";
 				entry.VPN.Mode = VPNMode.Ping;
 			}
-			XmlConnectionDataSource dataSource = SaveEntries(entries);
+			XmlConnectionDataSource dataSource = program.SaveEntries(entries);
 
 			program.Run(Link(dataSource, entries[0]));
-			Assert.Equal(new[] { "nxplayer --session 127.0.0.1" }, RecordedCalls(bin, 1));
+			Assert.Equal(new[] { "nxplayer --session 127.0.0.1" }, ProgramFixture.RecordedCalls(bin, 1));
 
 			// 127.0.0.2 doesn't answer in a network of its own where the loopback is 127.0.0.1 alone.
 			string options = Path.GetDirectoryName(AppDirectories.SessionLogFilePath), script = Path.Combine(bin, "unanswered.sh");
@@ -152,41 +151,7 @@ namespace Services.Tests
 				File.Copy(file, Path.Combine(Path.GetDirectoryName(options), "Services", Path.GetFileName(file)), true);
 			File.WriteAllText(script, "ip link set lo up && ip addr del 127.0.0.1/8 dev lo && ip addr add 127.0.0.1/32 dev lo && exec mono \"$1\" \"$2\" </dev/null >/dev/null 2>&1\n");
 			Process.Start(new ProcessStartInfo("unshare", "-rn sh \"" + script + "\" \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Services.exe") + "\" \"" + Link(dataSource, entries[1]) + "\"") { UseShellExecute = false }).WaitForExit(60000);
-			Assert.Equal(new[] { "openvpn --config office.ovpn", "nxplayer --session 127.0.0.2" }, RecordedCalls(bin, 3).Skip(1));
-		}
-
-		/// <summary>Puts recording client programs of these names first on PATH; returns their folder (with clients.log).</summary>
-		private string ClientsOnPath(params string[] names)
-		{
-			string bin = Path.Combine(program.Home, "bin-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(bin);
-			foreach (string name in names)
-			{
-				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientPrograms", "client.sh"), Path.Combine(bin, name));
-				Process.Start("chmod", "+x " + Path.Combine(bin, name)).WaitForExit();
-			}
-			Environment.SetEnvironmentVariable("RDM_CLIENT_LOG", Path.Combine(bin, "clients.log"));
-			Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
-			return bin;
-		}
-
-		private static string[] RecordedCalls(string bin, int count)
-		{
-			string log = Path.Combine(bin, "clients.log");
-			for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < count); i++)
-				Thread.Sleep(100);
-			return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
-		}
-
-		private XmlConnectionDataSource SaveEntries(params Connection[] entries)
-		{
-			program.Run("/bogus");
-			var dataSource = new XmlConnectionDataSource { Name = "Servers", FileName = Path.Combine(program.Home, Guid.NewGuid() + ".xml") };
-			foreach (Connection entry in entries)
-				Assert.NotNull(dataSource.SaveConnection(entry));
-			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
-			OptionManager.SaveOptions(true);
-			return dataSource;
+			Assert.Equal(new[] { "openvpn --config office.ovpn", "nxplayer --session 127.0.0.2" }, ProgramFixture.RecordedCalls(bin, 3).Skip(1));
 		}
 
 		private static string Link(DataSourceBase dataSource, Connection entry)
