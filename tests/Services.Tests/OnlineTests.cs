@@ -134,8 +134,9 @@ namespace Services.Tests
 				var dataSource = NewDataSource(server, id);
 				dataSource.PromptForPassword = true;
 
-				var (_, output) = program.RunWithInput("\nnot-the-password\ny\n", Link(dataSource, Guid.NewGuid()));
+				var (exitCode, output) = program.RunWithInput("\nnot-the-password\ny\n", Link(dataSource, Guid.NewGuid()));
 
+				Assert.Equal(-1, exitCode);
 				Assert.Contains(Messages.InvalidUserNameOrPasswordPleaseVerifyYourCredentials, output);
 				Assert.DoesNotContain("Exception", output);
 			}

@@ -20,7 +20,13 @@ namespace App
 			{
 				result = CommandLineHandler.ProcessStartupArguments(args);
 				if (result == null || QuickConnect.Close)
+				{
+					bool dataSourceAsked = QuickConnect.DataSourceID != System.Guid.Empty;
 					QuickConnect.Launch();
+					// A link whose data source could not be loaded (the data source has reported why) fails the run.
+					if (dataSourceAsked && !ConnectionService2.IsAvailable)
+						result = -1;
+				}
 				Dispatcher.WaitForPendingWork();
 			}
 			catch (System.Exception ex) when (ex is DataSourceException || ex is System.Data.Common.DbException)
