@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using App;
@@ -65,29 +64,10 @@ namespace Services.Tests
 			return "rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entryId;
 		}
 
-		/// <summary>Puts a recording ssh on PATH; gives the file it writes its calls to.</summary>
-		private string RecordingSsh()
-		{
-			string bin = Path.Combine(program.Home, "bin-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(bin);
-			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientPrograms", "client.sh"), Path.Combine(bin, "ssh"));
-			Process.Start("chmod", "+x " + Path.Combine(bin, "ssh")).WaitForExit();
-			Environment.SetEnvironmentVariable("RDM_CLIENT_LOG", Path.Combine(bin, "clients.log"));
-			Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
-			return Path.Combine(bin, "clients.log");
-		}
-
-		private static string[] Calls(string log, int count)
-		{
-			for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < count); i++)
-				System.Threading.Thread.Sleep(100);
-			return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
-		}
-
 		[Fact]
 		public void LinkOpensTheOnlineEntryInTheFreeEditionThenFromItsCacheWhenTheServerIsStopped()
 		{
-			string calls = RecordingSsh();
+			string bin = program.ClientsOnPath("ssh");
 			var web02 = new Connection { Name = "web02", ConnectionType = ConnectionType.SshShell, Host = "127.0.0.1", HostPort = 2222, HostUserName = "alice" };
 			string link;
 			using (OnlineServer server = NewServer(out Guid id))
@@ -98,7 +78,7 @@ namespace Services.Tests
 				link = Link(dataSource, web02.ID);
 
 				program.RunWithInput("y\n", link);
-				Assert.Equal(new[] { "ssh -p 2222 alice@127.0.0.1" }, Calls(calls, 1));
+				Assert.Equal(new[] { "ssh -p 2222 alice@127.0.0.1" }, ProgramFixture.RecordedCalls(bin, 1));
 			}
 
 			var other = new XmlConnectionDataSource { Name = "other", FileName = Path.Combine(program.Home, "other.xml") };
@@ -109,7 +89,7 @@ namespace Services.Tests
 
 			var (_, output) = program.RunWithInput("\n\ny\n", link);
 			Assert.Contains(Messages.DoYouWantToConnectInOfflineMode, output);
-			Assert.Equal(2, Calls(calls, 2).Length);
+			Assert.Equal(2, ProgramFixture.RecordedCalls(bin, 2).Length);
 		}
 
 		[Fact]
