@@ -87,8 +87,9 @@ namespace Services.Tests
 			OptionManager.SaveOptions(true);
 			program.Run("/enterpriseDataSourceId:" + other.ID);
 
-			var (_, output) = program.RunWithInput("\n\ny\n", link);
+			var (_, output) = program.RunWithInput("y\n", link);
 			Assert.Contains(Messages.DoYouWantToConnectInOfflineMode, output);
+			Assert.DoesNotContain(Messages.InvalidUserNameOrPasswordPleaseVerifyYourCredentials, output);
 			Assert.Equal(2, ProgramFixture.RecordedCalls(bin, 2).Length);
 		}
 

@@ -270,5 +270,25 @@ namespace Services.Tests
 			Assert.True(ConnectionService2.AllConnections2.Any(c => c.ID == entry.ID), output);
 			Assert.Equal(0, exitCode);
 		}
+
+		[Fact]
+		public void DefaultDataSourceIsMadeOnFirstUseOpensItsEntryFromALinkAndTakesImports()
+		{
+			string bin = program.ClientsOnPath("ssh");
+			program.Run("/bogus");
+			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+			var dataSource = Assert.IsType<SQLiteConnectionDataSource>(OptionManager.CurrentOption.DataSources[0]);
+			File.Delete(dataSource.DatabasePathExpanded);
+			ConnectionService2.CurrentDataSource = dataSource;
+			var web01 = new Connection { Name = "web01", ConnectionType = ConnectionType.SSHShell, Host = "127.0.0.1", HostPort = 2222, HostUserName = "alice" };
+			ConnectionService2.SaveConnection(dataSource, web01, (Connection)null);
+
+			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + web01.ID);
+			Assert.Equal(new[] { "ssh -p 2222 alice@127.0.0.1" }, ProgramFixture.RecordedCalls(bin, 1));
+
+			ConnectionFileIO.PrepareConnectionsForImport("Imported", new[] { new Connection { Name = "web02", ConnectionType = ConnectionType.SSHShell, Host = "web02.example" } });
+			var saved = new SQLiteConnectionDataSource { Database = dataSource.Database }.GetConnections().Select(c => c.Name);
+			Assert.Equal(new[] { "web01", "web02" }, saved.OrderBy(n => n));
+		}
 	}
 }

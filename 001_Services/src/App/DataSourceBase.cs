@@ -1007,6 +1007,12 @@ namespace App
 			ConnectionStatus = ConnectionState.Connecting;
 			try
 			{
+				// a storage held offline or that does not answer is not logged on: the load offers the offline cache
+				if (!CanGoOnline())
+				{
+					ConnectionStatus = ConnectionState.Broken;
+					return false;
+				}
 				Login();
 				ConnectionStatus = IsLogged ? ConnectionState.Open : ConnectionState.Closed;
 				return IsLogged;
@@ -1166,7 +1172,7 @@ namespace App
 		/// </summary>
 		public virtual bool Ping()
 		{
-			return true;
+			return IsServerOnline();
 		}
 
 		/// <summary>
@@ -1885,7 +1891,7 @@ namespace App
 		/// </summary>
 		public virtual bool IsServerOnline()
 		{
-			return Ping();
+			return IsServerReachable();
 		}
 
 		/// <summary>
@@ -1893,7 +1899,7 @@ namespace App
 		/// </summary>
 		public virtual bool IsServerReachable()
 		{
-			return IsServerOnline();
+			return PingServer();
 		}
 
 		/// <summary>
@@ -2326,7 +2332,7 @@ namespace App
 		/// </summary>
 		public virtual bool PingServer()
 		{
-			return Ping();
+			return true;
 		}
 
 		/// <summary>

@@ -22,6 +22,9 @@ namespace App
 				if (result == null || QuickConnect.Close)
 				{
 					bool dataSourceAsked = QuickConnect.DataSourceID != System.Guid.Empty;
+					// The host loads its current data source at its start: a link to it loads it here.
+					if (dataSourceAsked && !ConnectionService2.IsReady && QuickConnect.DataSourceID.ToString() == DataSourceManager.CurrentDataSourceId)
+						ConnectionService2.RefreshSource();
 					QuickConnect.Launch();
 					// A link whose data source could not be loaded (the data source has reported why) fails the run.
 					if (dataSourceAsked && !ConnectionService2.IsAvailable)

@@ -295,6 +295,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override IDbConnection CreateConnection(string connectionString)
         {
+            if (!initialized)
+            {
+                Initialize();
+            }
+
             return new SQLiteConnection(connectionString);
         }
 

@@ -556,7 +556,7 @@ namespace App
                 }
             }
 
-            var securityGroups = PermissionService.GetSecurityGroups();
+            var securityGroups = SecurityGroupProvider.GetSecurityGroups();
             foreach (var item in connections.Where(x => x.SecurityGroup != Guid.Empty).ToArray())
             {
                 if (securityGroups.All(g => g.ID != item.SecurityGroup))
