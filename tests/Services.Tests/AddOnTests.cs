@@ -54,5 +54,26 @@ namespace Services.Tests
 
 			Assert.Equal(new[] { "vpnconf /open:office", "ssh -p 2222 alice@127.0.0.1" }, ProgramFixture.RecordedCalls(bin, 2));
 		}
+
+		[Fact]
+		public void LinkOpensTheNetworkManagerAndVascoVpnsBeforeTheEntry()
+		{
+			string bin = program.ClientsOnPath("nmcli", "openconnect", "ssh");
+			var nm = new Connection { Name = "vpnnm01", ConnectionType = ConnectionType.SshShell, Host = "127.0.0.1", HostPort = 2222, HostUserName = "alice" };
+			var vasco = new Connection { Name = "vpnvasco01", ConnectionType = ConnectionType.SshShell, Host = "127.0.0.1", HostPort = 2222, HostUserName = "alice" };
+			foreach (var (entry, kind, name) in new[] { (nm, (VpnApplicationDescriptor)new VPNAddOnElementRasDialer(), "office-nm"), (vasco, new VPNAddOnElementVasco(), "vpn.example.com") })
+			{
+				entry.VPN.Enabled = true;
+				entry.VPN.Application = kind.Application;
+				entry.VPN.ApplicationSubType = kind.ApplicationSubType;
+				entry.VPN.VPNName = name;
+			}
+			var dataSource = program.SaveEntries(nm, vasco);
+
+			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + nm.ID);
+			Assert.Equal(new[] { "nmcli connection up id office-nm", "ssh -p 2222 alice@127.0.0.1" }, ProgramFixture.RecordedCalls(bin, 2));
+			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + vasco.ID);
+			Assert.Equal(new[] { "openconnect --user=alice vpn.example.com", "ssh -p 2222 alice@127.0.0.1" }, ProgramFixture.RecordedCalls(bin, 4).Skip(2));
+		}
 	}
 }

@@ -14,7 +14,7 @@ namespace App
 		/// Initializes the descriptor.
 		/// </summary>
 		public VPNAddOnElementRasDialer()
-			: base(VPNApplication.None, "RasDial", "Network Manager VPN")
+			: base(VPNApplication.AddOn, "RasDial", "Network Manager VPN")
 		{
 		}
 

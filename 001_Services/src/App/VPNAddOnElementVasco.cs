@@ -11,7 +11,7 @@ namespace App
 		/// Initializes the descriptor.
 		/// </summary>
 		public VPNAddOnElementVasco()
-			: base(VPNApplication.None, "Vasco", "Vasco Digipass VPN", null)
+			: base(VPNApplication.AddOn, "Vasco", "Vasco Digipass VPN", null)
 		{
 		}
 	}
