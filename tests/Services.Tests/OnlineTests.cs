@@ -57,7 +57,7 @@ namespace Services.Tests
 		}
 
 		/// <summary>Adds the data source to the options and gives the link that opens the entry.</summary>
-		private static string Link(RDMOConnectionDataSource dataSource, Guid entryId)
+		private static string Link(DataSourceBase dataSource, Guid entryId)
 		{
 			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
 			OptionManager.SaveOptions(true);
@@ -192,6 +192,25 @@ namespace Services.Tests
 					Assert.False(account.IsLogged);
 					Assert.Empty(account.Password);
 				}
+			}
+		}
+
+		[Fact]
+		public void LinkOpensTheOnlineDriveEntryInOfflineMode()
+		{
+			if (Environment.GetEnvironmentVariable("RDM_TEST_AZURITE") == null) return;
+			string bin = program.ClientsOnPath("ssh");
+			using (OnlineServer server = NewServer(out Guid id))
+			{
+				var drive = new DaldevelOnlineDriveConnectionDataSource { Name = "drive", FileName = "offline.rdd", Server = server.Url, UserName = Email, Password = Password, UseDefaultDaldevelOnlineCredentials = false, OfflineMode = OfflineMode.ReadWrite };
+				drive.Login();
+				Connection[] entries = { NewEntry("drive01"), new Connection { Name = "drive02", ConnectionType = ConnectionType.SshShell, Host = "127.0.0.1", HostPort = 2223, HostUserName = "alice" }, NewEntry("drive03") };
+				foreach (Connection entry in entries)
+					drive.SaveConnection(entry);
+
+				program.RunWithInput("y\n", Link(drive, entries[1].ID));
+
+				Assert.Equal(new[] { "ssh -p 2223 alice@127.0.0.1" }, ProgramFixture.RecordedCalls(bin, 1));
 			}
 		}
 
