@@ -277,7 +277,7 @@ namespace Services.Tests
 			string bin = program.ClientsOnPath("ssh");
 			program.Run("/bogus");
 			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-			var dataSource = Assert.IsType<SQLiteConnectionDataSource>(OptionManager.CurrentOption.DataSources[0]);
+			var dataSource = OptionManager.CurrentOption.DataSources.OfType<SQLiteConnectionDataSource>().First(d => d.Database.EndsWith("Daldevel.RemoteDesktopManager.Local.rdd"));
 			File.Delete(dataSource.DatabasePathExpanded);
 			ConnectionService2.CurrentDataSource = dataSource;
 			var web01 = new Connection { Name = "web01", ConnectionType = ConnectionType.SSHShell, Host = "127.0.0.1", HostPort = 2222, HostUserName = "alice" };
