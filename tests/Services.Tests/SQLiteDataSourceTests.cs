@@ -280,6 +280,7 @@ namespace Services.Tests
 			var dataSource = OptionManager.CurrentOption.DataSources.OfType<SQLiteConnectionDataSource>().First(d => d.Database.EndsWith("Daldevel.RemoteDesktopManager.Local.rdd"));
 			File.Delete(dataSource.DatabasePathExpanded);
 			ConnectionService2.CurrentDataSource = dataSource;
+			ConnectionService2.IsReady = false; // as at the start of a new process: no entries loaded yet
 			var web01 = new Connection { Name = "web01", ConnectionType = ConnectionType.SSHShell, Host = "127.0.0.1", HostPort = 2222, HostUserName = "alice" };
 			ConnectionService2.SaveConnection(dataSource, web01, (Connection)null);
 
