@@ -297,6 +297,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             if (!initialized)
             {
+                // the creation's own queries come back here: they find it under way (Initialize sets the result)
+                initialized = true;
                 Initialize();
             }
 
