@@ -205,6 +205,28 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void LinkOpensTheDropboxEntryInOfflineModeReadWrite()
+		{
+			string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rdm-dropbox-" + Guid.NewGuid().ToString("N"), "RDM")).Parent.FullName;
+			string bin = program.ClientsOnPath("ssh");
+			var dataSource = new DropBoxConnectionDataSource();
+			dataSource.SetDefaults();
+			dataSource.Mode = DropboxMode.Local;
+			dataSource.LocalPath = folder;
+			dataSource.Directory = "RDM";
+			Assert.Equal(OfflineMode.ReadWrite, dataSource.OfflineMode);
+			Connection[] entries = Enumerable.Range(1, 3).Select(i => new Connection { Name = "web0" + i, ConnectionType = ConnectionType.SSHShell, Host = "127.0.0.1", HostPort = 2200 + i, HostUserName = "alice" }).ToArray();
+			foreach (Connection entry in entries)
+				Assert.Equal(true, dataSource.SaveConnection(entry));
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
+
+			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entries[1].ID);
+
+			Assert.Equal(new[] { "ssh -p 2202 alice@127.0.0.1" }, ProgramFixture.RecordedCalls(bin, 1));
+		}
+
+		[Fact]
 		public void DropboxOnlineSavesAndLoadsEntriesThroughTheApiAndRefusesABadToken()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "rdm-dropbox-" + Guid.NewGuid().ToString("N"));

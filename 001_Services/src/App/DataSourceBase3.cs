@@ -103,6 +103,12 @@ namespace App
 		protected bool RefreshCancelled => _refreshCancelled;
 
 		/// <summary>
+		/// The document holds every entry: no intelligent cache sends only the changed entries.
+		/// </summary>
+		[XmlIgnore]
+		public override bool CachingEnabled => false;
+
+		/// <summary>
 		/// The document can be encrypted with a master key.
 		/// </summary>
 		[XmlIgnore]

@@ -60,14 +60,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             get { return !this.DisableLock; }
         }
 
-        /// <summary>
-        /// The drive's file holds every entry: there is no intelligent cache that sends only the changes of the entries.
-        /// </summary>
-        public override bool CachingEnabled
-        {
-            get { return false; }
-        }
-
         public override ImageResource DashboardImageLarge
         {
             get { return DataSourceImages.DashboardDaldevelOnlineDrive; }
