@@ -12,7 +12,7 @@ namespace App
 		/// Initializes the descriptor of an add-on.
 		/// </summary>
 		public AddOnConnectionTypeDescriptor(IDataEntryAddOn addOn)
-			: base(Daldevel.RemoteDesktopManager.DataEntryConnectionType.UsernamePassword, addOn.AddOnID.ToString(), addOn.Name)
+			: base(Daldevel.RemoteDesktopManager.DataEntryConnectionType.AddOn, addOn.AddOnID.ToString(), addOn.Name)
 		{
 			AddOn = addOn;
 		}

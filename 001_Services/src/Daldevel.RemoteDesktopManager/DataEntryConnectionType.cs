@@ -22,6 +22,7 @@ namespace Daldevel.RemoteDesktopManager
 		UrlLink = 14,
 		UsernamePassword = 15,
 		VaultManaged = 16,
-		Wifi = 17
+		Wifi = 17,
+		AddOn = 18
 	}
 }
