@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Runtime.InteropServices;
 
 namespace App
 {
@@ -47,7 +48,7 @@ namespace App
 			{
 				return null;
 			}
-			string opener = Environment.OSVersion.Platform == PlatformID.MacOSX ? "open" : "xdg-open";
+			string opener = Environment.OSVersion.Platform == PlatformID.MacOSX || RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? "open" : "xdg-open";
 			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
 			{
 				return Launch(new ProcessStartInfo(url) { UseShellExecute = true });
