@@ -187,7 +187,11 @@ namespace App
 					Connection read = record.value as Connection;
 					if (read == null)
 					{
-						string xml = record.value as string;
+						if (record.Data == null && record.value is string)
+						{
+							record.OpenSecurityAndDecrypt(dataSource, false);
+						}
+						string xml = record.Data;
 						if (!string.IsNullOrEmpty(xml))
 						{
 							read = ObjectSerializer.Deserialize<Connection>(xml, false);
