@@ -205,7 +205,7 @@ namespace App
 			Connection source = FindCredentialSource(connection, credentialConnectionId, privateVaultSearchString);
 			if (source == null)
 			{
-				return connection.Credentials == null ? null : new CredentialResolution(connection.Credentials);
+				return CreateResolution(connection.Credentials);
 			}
 			if (source.ConnectionType == ConnectionType.Credential && source.Credentials != null)
 			{
