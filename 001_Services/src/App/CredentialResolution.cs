@@ -41,7 +41,7 @@ namespace App
 			{
 				return true;
 			}
-			return string.IsNullOrEmpty(UserName) && string.IsNullOrEmpty(ResolvedPassword);
+			return !string.IsNullOrEmpty(UserName) && string.IsNullOrEmpty(ResolvedPassword);
 		}
 	}
 }
