@@ -967,7 +967,8 @@ namespace App
 		/// <summary>Gets the account kinds of the server's users.</summary>
 		public static ServerUserType[] GetServerUserTypes()
 		{
-			return Permissions.GetServerUserTypes();
+			ISecurityFacade permissions = Permissions;
+			return permissions == null ? new ServerUserType[0] : permissions.GetServerUserTypes();
 		}
 
 		/// <summary>Saves the users' logon names.</summary>
