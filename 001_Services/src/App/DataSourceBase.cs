@@ -901,7 +901,7 @@ namespace App
 			{
 				return true;
 			}
-			if (CheckConnectionIsReset(ex, true))
+			if (CheckConnectionIsReset(ex, true) && SupportOfflineMode && OfflineMode == OfflineMode.PendingOffline)
 			{
 				return true;
 			}
