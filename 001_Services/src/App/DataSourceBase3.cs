@@ -356,7 +356,7 @@ namespace App
 		public virtual void EndBatch()
 		{
 			FlushBatch();
-			_batchConnections = null;
+			if (_batchCount == 0) _batchConnections = null;
 		}
 
 		/// <summary>
