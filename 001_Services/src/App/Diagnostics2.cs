@@ -889,6 +889,7 @@ namespace App
 				{
 					stateFile = Path.Combine(directory ?? string.Empty, "ResolvedCredentials.txt");
 					values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+					session = null;
 					if (File.Exists(stateFile))
 					{
 						foreach (string line in File.ReadAllLines(stateFile))
