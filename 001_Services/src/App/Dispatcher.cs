@@ -44,7 +44,8 @@ namespace App
 		{
 			if (action == null)
 				return;
-			Task.Delay(Math.Max(0, delay)).ContinueWith(_ => Run(action));
+			ChangePendingWork(1);
+			Task.Delay(Math.Max(0, delay)).ContinueWith(_ => { try { Run(action); } finally { ChangePendingWork(-1); } });
 		}
 
 		/// <summary>Runs an action after a delay in milliseconds.</summary>
