@@ -108,7 +108,7 @@ namespace App {
 
 			var result = pathEvent.WaitOne(5000);
 
-			if (cancelled)
+			if (!result || cancelled)
 				return false;
 
 			return true;
@@ -117,7 +117,7 @@ namespace App {
 		public bool Upload(byte[] data) {
 			var result = client.Upload(data, FileUtils.Combine(remoteDirectory, fileName));
 			var completed = uploadEvent.WaitOne(5000);
-			return  true;
+			return  completed;
 		}
 
 		void OnResultReceived(object sender, System.EventArgs e) {
