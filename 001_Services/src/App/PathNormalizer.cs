@@ -324,7 +324,7 @@ namespace App
             }
             expanded = Path.DirectorySeparatorChar == '/' ? expanded.Replace('\\', '/') : expanded.Replace('/', '\\');
             string full = FileUtils.GetFullPath(expanded);
-            return full.Length > 1 ? full.TrimEnd(Path.DirectorySeparatorChar) : full;
+            return full.Length > 1 && full != Path.GetPathRoot(full) ? full.TrimEnd(Path.DirectorySeparatorChar) : full;
         }
 
         /// <summary>
