@@ -53,7 +53,7 @@ namespace App
 		public static bool HasDeleteAccess(Guid id)
 		{
 			var connection = ConnectionService2.FindConnection(id);
-			return connection != null && RightsService.CanDelete(connection, false);
+			return connection != null && RightsService.CanView(connection, false) && RightsService.CanDelete(connection, false);
 		}
 
 		/// <summary>
