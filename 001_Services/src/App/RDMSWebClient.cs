@@ -709,10 +709,12 @@ namespace App
 		/// Asks the server for an audit event.
 		/// </summary>
 		/// <param name="action">The action.</param>
+		/// <param name="date">The date of the event.</param>
+		/// <param name="message">The message of the event.</param>
 		/// <returns>The answer of the server.</returns>
-		public SaveInfoEntity SaveAuditEvent(AuditAction action)
+		public SaveInfoEntity SaveAuditEvent(AuditAction action, DateTime date, string message)
 		{
-			return this.Post<SaveInfoEntity>("SaveAuditEvent", new Dictionary<string, object> { { "action", action } });
+			return this.Post<SaveInfoEntity>("SaveAuditEvent", new Dictionary<string, object> { { "action", action }, { "date", date }, { "message", message } });
 		}
 
 		/// <summary>

@@ -143,11 +143,17 @@ namespace App
 			/// <summary>The action audited.</summary>
 			public AuditAction action;
 
+			/// <summary>The date of the event.</summary>
+			public DateTime date;
+
+			/// <summary>The message of the event.</summary>
+			public string message;
+
 			/// <summary>Runs the call.</summary>
 			/// <returns>The answer of the server.</returns>
 			public SaveInfoEntity Execute()
 			{
-				return this.Owner.BackupService.SaveAuditEvent(this.action);
+				return this.Owner.BackupService.SaveAuditEvent(this.action, this.date, this.message);
 			}
 		}
 

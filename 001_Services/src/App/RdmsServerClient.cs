@@ -97,6 +97,8 @@ namespace App
             AuditContext i = new AuditContext();
             i.Owner = this;
             i.action = action;
+            i.date = date;
+            i.message = message;
             return ExecuteResult<SaveInfoEntity>(new DataRequest<SaveInfoEntity>(i.Execute));
         }
 
