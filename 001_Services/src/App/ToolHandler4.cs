@@ -18,7 +18,7 @@ namespace App
 		/// <summary>Creates the executor that runs the tool.</summary>
 		public override ToolExecutor CreateExecutor()
 		{
-			return new ToolExecutor.Command("ssh", c => "-N -p " + (c.HostPort > 0 ? c.HostPort : 22) + " " + (string.IsNullOrEmpty(c.HostUserName) ? string.Empty : c.HostUserName + "@") + c.Host);
+			return new ToolExecutor.Command("ssh", c => "-N -p " + (c.HostPort > 0 ? c.HostPort : 22) + " -- " + ClientLauncher.QuoteArgument((string.IsNullOrEmpty(c.HostUserName) ? string.Empty : c.HostUserName + "@") + c.Host));
 		}
 	}
 }
