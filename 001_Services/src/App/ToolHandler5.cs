@@ -18,7 +18,7 @@ namespace App
 		/// <summary>Creates the executor that runs the tool.</summary>
 		public override ToolExecutor CreateExecutor()
 		{
-			return new ToolExecutor.Command("ssh", c => (string.IsNullOrEmpty(c.HostUserName) ? string.Empty : c.HostUserName + "@") + c.Host + " uptime");
+			return new ToolExecutor.Command("ssh", c => "-- " + ClientLauncher.QuoteArgument((string.IsNullOrEmpty(c.HostUserName) ? string.Empty : c.HostUserName + "@") + c.Host) + " uptime");
 		}
 	}
 }
