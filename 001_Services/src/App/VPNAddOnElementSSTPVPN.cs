@@ -18,7 +18,7 @@ namespace App
 		/// <summary>Creates the client that opens the VPNs of the type.</summary>
 		public override VpnClient GetVPNClient()
 		{
-			return new VpnClient(Application, ApplicationSubType, c => Command("sstpc", "--cert-warn", string.IsNullOrEmpty(VpnUser(c)) ? null : "--user", VpnUser(c), VpnName(c)), null);
+			return new VpnClient(Application, ApplicationSubType, c => Command("sstpc", string.IsNullOrEmpty(VpnUser(c)) ? null : "--user", VpnUser(c), VpnName(c)), null);
 		}
 	}
 }
