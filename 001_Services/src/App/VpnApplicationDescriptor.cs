@@ -71,7 +71,7 @@ namespace App
 		/// <summary>Gets whether the VPN of an entry is open (its client runs), so the program can close it.</summary>
 		public virtual bool CanDisconnect(Connection connection)
 		{
-			return connection != null && VpnClient.IsRunning(connection.VPN);
+			return connection != null && connection.VPN != null && VpnClient.IsRunning(connection.VPN);
 		}
 
 		/// <summary>Gets the VPN profiles the application knows on this machine.</summary>
