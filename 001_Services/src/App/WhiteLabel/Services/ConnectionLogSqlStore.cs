@@ -162,9 +162,9 @@ namespace App
 
             if (!string.IsNullOrEmpty(logAdministrationFilter.UserName))
             {
-                predicates.Add("((cl.UserName LIKE @LoggedUserName) OR (u.UserName LIKE @UserName))");
+                predicates.Add("((cl.UserName LIKE @SessUserName) OR (u.UserName LIKE @UserName))");
                 parameterList.Add(DataSource.CreateParameter("@UserName", logAdministrationFilter.UserName));
-                parameterList.Add(DataSource.CreateParameter("@LoggedUserName", logAdministrationFilter.UserName));
+                parameterList.Add(DataSource.CreateParameter("@SessUserName", logAdministrationFilter.UserName));
             }
 
             if (!string.IsNullOrEmpty(logAdministrationFilter.MachineName))
@@ -192,6 +192,7 @@ namespace App
             }
 
             predicates.Add("(cl.ContextID = @ContextID)");
+            parameterList.Add(DataSource.CreateParameter("@ContextID", AuditConstants.DefaultRepositoryId));
 
             if (predicates.Count == 0)
             {
@@ -316,9 +317,9 @@ namespace App
 
             if (!string.IsNullOrEmpty(logFilter.UserName))
             {
-                predicates.Add("((cl.UserName LIKE @LoggedUserName) OR (u.UserName LIKE @UserName))");
+                predicates.Add("((cl.UserName LIKE @SessUserName) OR (u.UserName LIKE @UserName))");
                 parameterList.Add(DataSource.CreateParameter("@UserName", logFilter.UserName));
-                parameterList.Add(DataSource.CreateParameter("@LoggedUserName", logFilter.UserName));
+                parameterList.Add(DataSource.CreateParameter("@SessUserName", logFilter.UserName));
             }
 
             if (!string.IsNullOrEmpty(logFilter.MachineName))
@@ -377,7 +378,7 @@ namespace App
 
             if (!string.IsNullOrEmpty(logFilter.RepositoryID))
             {
-                predicates.Add("(cl.ContextID = @ContextID)");
+                predicates.Add("(cl.RepositoryID = @RepositoryID)");
                 parameterList.Add(DataSource.CreateParameter("@ContextID", AuditConstants.DefaultRepositoryId));
                 parameterList.Add(DataSource.CreateParameter("@RepositoryID", SqlValues.ToGuidOrNull(string.IsNullOrWhiteSpace(logFilter.RepositoryID) ? AuditConstants.DefaultRepositoryId.ToString() : logFilter.RepositoryID)));
             }
@@ -691,7 +692,7 @@ namespace App
 
             if (!DataSource.IsRDMSMode || !string.IsNullOrEmpty(filter.RepositoryID))
             {
-                predicates.Add("(ContextID = @ContextID)");
+                predicates.Add("(ContextID = @RepositoryID)");
                 parameterList.Add(DataSource.CreateParameter("@ContextID", AuditConstants.DefaultRepositoryId));
                 object repositoryID = SqlValues.ToGuidOrNull(string.IsNullOrWhiteSpace(filter.RepositoryID) ? AuditConstants.DefaultRepositoryId.ToString() : filter.RepositoryID);
                 parameterList.Add(DataSource.CreateParameter("@RepositoryID", repositoryID));
