@@ -279,6 +279,7 @@ namespace App
 						info.UserName = connection.Credentials.UserName;
 						info.Domain = connection.Credentials.Domain;
 						info.Password = connection.Credentials.Password;
+						return info;
 					}
 					else
 					{
