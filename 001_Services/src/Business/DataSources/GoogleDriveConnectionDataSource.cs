@@ -265,6 +265,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 connecting = true;
                 if (client.Connect() != CompletionCode.Success)
                 {
+                    canceled = true;
+                    connecting = false;
                     return false;
                 }
 
