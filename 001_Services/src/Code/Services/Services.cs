@@ -610,7 +610,7 @@ namespace App
 					case "DE-DE": return new CultureInfo("de-DE", true);
 					case "JA-JA": return new CultureInfo("ja-JP", true);
 					case "ZH-CN": return new CultureInfo("zh-CN", true);
-					case "ZH-TW": return new CultureInfo("cht-TW", true);
+					case "ZH-TW": return new CultureInfo("zh-TW", true);
 					case "ES-ES": return new CultureInfo("es-ES", true);
 					case "RU-RU": return new CultureInfo("ru-RU", true);
 					case "FI-FI": return new CultureInfo("fi-FI", true);
