@@ -111,13 +111,13 @@ namespace App
 
                 SecStatusCode statusCode = SecKeyChain.Add(record);
 
-                return true;
+                return statusCode == SecStatusCode.Success;
             }
 
             record.ValueData = NSData.FromString (password);
             record.Account = username ?? string.Empty;
             SecStatusCode statusCode2 = SecKeyChain.Update(genericSearchRecord, record);
-            return true;
+            return statusCode2 == SecStatusCode.Success;
         }
 
         #region Private
