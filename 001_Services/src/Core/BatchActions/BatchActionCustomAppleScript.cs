@@ -122,6 +122,7 @@ namespace App
                 result.Status = BatchActionResultStatus.Failed;
                 StringBuilder s4 = sb.AppendLine(e.Message);
                 result.Message = sb.ToString();
+                return;
             }
 
             //return the result
