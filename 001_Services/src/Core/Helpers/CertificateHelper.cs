@@ -39,10 +39,14 @@ namespace App
             var p = Process.Start(new ProcessStartInfo()
             {
                 FileName = "/usr/bin/openssl",
-                Arguments = String.Format("rsa -in \"{0}\" -passin pass:\"{1}\" -out \"{2}\"", EscapeArgument(pemFilePath), EscapeArgument(passphrase), EscapeArgument(commonName)),
+                Arguments = String.Format("rsa -in \"{0}\" -passin stdin -out \"{1}\"", EscapeArgument(pemFilePath), EscapeArgument(commonName)),
                 UseShellExecute = false,
+                RedirectStandardInput = true,
                 WorkingDirectory = directoryPath
             });
+
+            p.StandardInput.WriteLine(passphrase);
+            p.StandardInput.Close();
 
             p.WaitForExit();
 
@@ -62,10 +66,14 @@ namespace App
             var openssl = Process.Start(new ProcessStartInfo()
             {
                 FileName = "/usr/bin/openssl",
-                Arguments = String.Format("rsa -in \"{0}\" -passin pass:\"{1}\" -noout -text", EscapeArgument(pemFilePath), EscapeArgument(passphrase)),
+                Arguments = String.Format("rsa -in \"{0}\" -passin stdin -noout -text", EscapeArgument(pemFilePath)),
                 UseShellExecute = false,
+                RedirectStandardInput = true,
                 RedirectStandardOutput = true
             });
+
+            openssl.StandardInput.WriteLine(passphrase);
+            openssl.StandardInput.Close();
 
             openssl.WaitForExit();
 
