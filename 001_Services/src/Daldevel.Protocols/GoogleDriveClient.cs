@@ -165,9 +165,18 @@ namespace Daldevel.Protocols
             return this.Run(TransferMode.Async, reply =>
             {
                 string query = "'" + parent.Replace("'", "\\'") + "' in parents" + (includeTrashed ? string.Empty : " and trashed=false");
-                string url = this.BaseAddress + "/drive/v3/files?pageSize=1000&fields=files(id,name,mimeType,size)&q=" + Uri.EscapeDataString(query);
-                JObject answer = JObject.Parse(this.Send("GET", url, null, null, true));
-                reply.Items = ((JArray)answer["files"] ?? new JArray()).Select(ToItem).ToArray();
+                List<CommandReply.DriveItem> items = new List<CommandReply.DriveItem>();
+                string pageToken = null;
+                do
+                {
+                    string url = this.BaseAddress + "/drive/v3/files?pageSize=1000&fields=nextPageToken,files(id,name,mimeType,size)&q=" + Uri.EscapeDataString(query)
+                        + (string.IsNullOrEmpty(pageToken) ? string.Empty : "&pageToken=" + Uri.EscapeDataString(pageToken));
+                    JObject answer = JObject.Parse(this.Send("GET", url, null, null, true));
+                    items.AddRange(((JArray)answer["files"] ?? new JArray()).Select(ToItem));
+                    pageToken = (string)answer["nextPageToken"];
+                }
+                while (!string.IsNullOrEmpty(pageToken));
+                reply.Items = items.ToArray();
             });
         }
 
@@ -256,8 +265,10 @@ namespace Daldevel.Protocols
             });
             if (done != null)
             {
-                done.WaitOne(120000);
-                done.Dispose();
+                if (done.WaitOne(120000))
+                {
+                    done.Dispose();
+                }
             }
             return id;
         }
