@@ -35,7 +35,7 @@ namespace App{
                     UserSecurityEntity userSecurity = UserSecurityEntity.ToEntity(userRow);
                     UserAccountEntity userAccount = UserAccountEntity.ToEntity(userRow);
                     UserProfileEntity userProfile;
-                    if (!this.IsLightQuery) {
+                    if (this.IsLightQuery) {
                         userProfile = new UserProfileEntity();
                         userProfile.ID = userSecurity.ID;
                     }
