@@ -1917,6 +1917,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			if (this.Terminal == null) this.Terminal = new TerminalConnection();
 			if (this.Ftp == null) this.Ftp = new FtpConnection();
 			if (this.Document == null) this.Document = new DocumentConnection();
+			if (this.Intel == null) this.Intel = new IntelConnection();
 			if (this.DataEntry == null) this.DataEntry = new DataEntryConnection();
 			if (this.Credentials == null) this.Credentials = new CredentialsConnection();
 			if (this.GroupDetails == null) this.GroupDetails = new GroupConnection();
