@@ -233,6 +233,7 @@ namespace App
                 catch (Exception ex)
                 {
                     Logger.HandleError(ex);
+                    throw;
                 }
             }
 
