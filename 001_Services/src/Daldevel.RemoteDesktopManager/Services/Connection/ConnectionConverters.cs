@@ -223,9 +223,10 @@ namespace App
 					{
 						port.Mode = PortForwardMode.Dynamic;
 					}
-					port.Destination = parts[1];
+					int separator = parts[1].LastIndexOf(':');
+					port.Destination = separator >= 0 ? parts[1].Substring(0, separator) : parts[1];
 					int destinationPort;
-					port.DestinationPort = int.TryParse(parts[1], out destinationPort) ? destinationPort : 0;
+					port.DestinationPort = int.TryParse(separator >= 0 ? parts[1].Substring(separator + 1) : parts[1], out destinationPort) ? destinationPort : 0;
 				}
 				else
 				{
