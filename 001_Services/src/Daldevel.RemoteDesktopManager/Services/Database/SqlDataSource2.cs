@@ -519,10 +519,9 @@ namespace App
 
         public override bool ExistsById(int connectionId)
         {
-            var sql = String.Format("DELETE FROM {0}DVLS_Entry WHERE ID = @Id", SQLTablePrefix);
-            var parameters = new[] { this.CreateParameter("@Id", connectionId) };
+            var sql = String.Format(System.Globalization.CultureInfo.InvariantCulture, "SELECT COUNT(*) FROM {0}DVLS_Entry WHERE ID = {1}", SQLTablePrefix, connectionId);
 
-            if (this.ExecuteCommand(sql, parameters) == 1)
+            if (this.ExecuteScalar<int>(sql) > 0)
             {
                 return true;
             }
