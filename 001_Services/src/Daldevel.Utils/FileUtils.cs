@@ -91,7 +91,12 @@ namespace Daldevel.Utils
         /// </summary>
         public static string TrimIllegalPathChars(string path)
         {
-            return TrimIllegalChars(path, string.Empty, Path.GetInvalidPathChars().Concat(new[] { '"', '<', '>', '|' }).ToArray());
+            if (string.IsNullOrEmpty(path))
+            {
+                return path;
+            }
+            char[] illegal = Path.GetInvalidPathChars().Concat(new[] { '"', '<', '>', '|' }).ToArray();
+            return new string(path.Where(c => Array.IndexOf(illegal, c) < 0 && c >= ' ').ToArray());
         }
 
         /// <summary>
