@@ -47,7 +47,7 @@ namespace Daldevel.Utils
                 Array.Reverse(counterBytes);
             }
             byte[] hash;
-            using (HMACSHA1 hmac = new HMACSHA1(Encoding.UTF8.GetBytes(key ?? string.Empty)))
+            using (HMACSHA1 hmac = new HMACSHA1(Base32Decode(key ?? string.Empty)))
             {
                 hash = hmac.ComputeHash(counterBytes);
             }
@@ -59,6 +59,30 @@ namespace Daldevel.Utils
                 modulo *= 10;
             }
             return (binary % modulo).ToString(new string('0', digits));
+        }
+
+        private static byte[] Base32Decode(string input)
+        {
+            string s = input.TrimEnd('=').ToUpperInvariant();
+            byte[] result = new byte[s.Length * 5 / 8];
+            int buffer = 0, bits = 0, index = 0;
+            foreach (char c in s)
+            {
+                int v = Base32Alphabet.IndexOf(c);
+                if (v < 0)
+                {
+                    throw new FormatException("Invalid base32 character.");
+                }
+                buffer = (buffer << 5) | v;
+                bits += 5;
+                if (bits >= 8)
+                {
+                    bits -= 8;
+                    result[index++] = (byte)(buffer >> bits);
+                    buffer &= (1 << bits) - 1;
+                }
+            }
+            return result;
         }
     }
 }
