@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Microsoft.Win32;
 
 namespace Daldevel.Utils
 {
@@ -34,7 +35,11 @@ namespace Daldevel.Utils
             {
                 if (Environment.OSVersion.Platform == PlatformID.Win32NT)
                 {
-                    return Environment.OSVersion.VersionString.IndexOf("Server", StringComparison.OrdinalIgnoreCase) >= 0;
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\ProductOptions"))
+                    {
+                        string productType = key == null ? null : key.GetValue("ProductType") as string;
+                        return productType != null && !productType.Equals("WinNT", StringComparison.OrdinalIgnoreCase);
+                    }
                 }
                 // A Unix machine without a graphical session is taken as a server.
                 return string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))
