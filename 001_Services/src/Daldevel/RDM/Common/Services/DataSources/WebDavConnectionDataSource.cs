@@ -278,7 +278,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 foreach (var current in connectionList)
                 {
-                    if (current.ConnectionType == ConnectionType.WebBrowser)
+                    if (current.ConnectionType == ConnectionType.WebBrowser && current.ID == connection.ID)
                     {
                         webBrowserIndex = connectionList.IndexOf(current);
                     }
