@@ -155,6 +155,9 @@ namespace App
                     return CopyDirectory(creds, fromContainer, fromFileName, toContainer, toFileName);
             }
 
+            if (fromBlob == null)
+                return false;
+
             fromBlob.StartCopyAsync(toBlob).Wait();
 
             return true;
@@ -239,6 +242,8 @@ namespace App
         public static bool DeleteBlob(StorageAccountSettings creds, string containerName, string fileName)
         {
             CloudBlockBlob blob = GetBlob(creds, containerName, fileName, false);
+            if (blob == null)
+                return false;
             return blob.DeleteIfExists();
         }
 
@@ -384,6 +389,8 @@ namespace App
         public static List<CloudBlobDirectory> ListDirectories(StorageAccountSettings creds, string containerName, string directoryPath)
         {
             CloudBlobDirectory folder = GetDirectory(creds, containerName, directoryPath);
+            if (folder == null)
+                return new List<CloudBlobDirectory>();
 
             List<CloudBlobDirectory> subFolders = new List<CloudBlobDirectory>();
             foreach (IListBlobItem item in folder.ListBlobs())
