@@ -123,6 +123,15 @@ namespace Daldevel.RemoteDesktopManager
 		UserConnectionFailed = 38,
 
 		/// <summary>Password recovery set.</summary>
-		PasswordRecoverySet = 39
+		PasswordRecoverySet = 39,
+
+		/// <summary>User create.</summary>
+		UserCreate = 40,
+
+		/// <summary>User modify.</summary>
+		UserModify = 41,
+
+		/// <summary>User delete.</summary>
+		UserDelete = 42
 	}
 }

@@ -628,7 +628,7 @@ namespace App
 
 			ConnectionLogEntry message =
 				new ConnectionLogEntry(mDataSource.ID.ToString(),
-					ConnectionLogMessage.UserConnectionSuccessful, securityUser.UserSecurity.Name, overrideName);
+					ConnectionLogMessage.UserCreate, securityUser.UserSecurity.Name, overrideName);
 			mDataSource.Log.AddConnectionLog(message);
 		}
 
@@ -638,7 +638,7 @@ namespace App
 
 			ConnectionLogEntry message =
 				new ConnectionLogEntry(mDataSource.ID.ToString(),
-					ConnectionLogMessage.UserConnectionFailed, securityUser.UserSecurity.Name, null);
+					ConnectionLogMessage.UserModify, securityUser.UserSecurity.Name, null);
 			mDataSource.Log.AddConnectionLog(message);
 		}
 
@@ -648,7 +648,7 @@ namespace App
 
 			ConnectionLogEntry message =
 				new ConnectionLogEntry(mDataSource.ID.ToString(),
-					ConnectionLogMessage.PasswordRecoverySet, securityUser.UserSecurity.Name, null);
+					ConnectionLogMessage.UserDelete, securityUser.UserSecurity.Name, null);
 			mDataSource.Log.AddConnectionLog(message);
 		}
 
