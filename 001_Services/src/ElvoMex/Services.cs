@@ -200,6 +200,11 @@ namespace App
 				bufferCameBeBroken.Add(connectionString[i]);
 			}
 
+			if (bufferCameBeBroken.Count > 0)
+			{
+				cx.Add(new string(bufferCameBeBroken.ToArray()));
+			}
+
 			return cx.ToArray();
 		}
 
