@@ -331,7 +331,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             Email = string.Empty;
         }
 
-        [DefaultValue(true)]
+        [DefaultValue(false)]
         public Boolean ManualAuthentication { get; set; }
 
         public override bool ContainsConnection(Connection connection)
@@ -351,8 +351,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
             }
 
-            DataSourceBase.RemoveConnection(connList, connection);
-            return Save(connList, true);
+            List<Connection> probeList = new List<Connection>(connList);
+            int countBefore = probeList.Count;
+            DataSourceBase.RemoveConnection(probeList, connection);
+            return probeList.Count < countBefore;
         }
 
         public override void FlushBatch()
