@@ -67,7 +67,9 @@ namespace App
 								connection.ClearTextPassword = StringUtils.NullToEmpty(ConnectionHandlerRegistry.GetPassword(connection, true));
 								break;
 						case ClearTextPasswordMode.DataSource:
-								connection.ClearTextPassword = StringUtils.NullToEmpty(dataSource.GetClearTextPassword(connection));
+								if (dataSource != null) {
+										connection.ClearTextPassword = StringUtils.NullToEmpty(dataSource.GetClearTextPassword(connection));
+								}
 								break;
 						}
 						if (connection.MetaInformation.PasswordHistory.Length == 0) {
