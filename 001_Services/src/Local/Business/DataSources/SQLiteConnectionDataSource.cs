@@ -362,7 +362,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                                     {
                                         ConnectionID = new Guid(reader["ConnectionID"].ToString()),
                                         Value = reader["Value"] as string,
-                                        SecurityGroup = (Guid?)reader["SecurityGroup"]
+                                        SecurityGroup = reader["SecurityGroup"] as Guid?
                                     };
 
                                     connections.Add(dsConnection);
