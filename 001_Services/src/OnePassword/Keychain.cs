@@ -67,7 +67,7 @@ namespace OnePassword
 			byte[] itemKeys = Decrypt(this.masterKeys, sealedKey.Skip(0).Take(16).ToArray(), sealedKey.Skip(16).Take(sealedKey.Length - 48).ToArray());
 			JObject details = JObject.Parse(Encoding.UTF8.GetString(OpData(Convert.FromBase64String((string)entry["d"]), itemKeys)));
 			JObject overview = JObject.Parse(Encoding.UTF8.GetString(OpData(Convert.FromBase64String((string)entry["o"]), this.overviewKeys)));
-			var fields = (details["fields"] ?? new JArray()).ToDictionary(f => (string)f["designation"] ?? string.Empty, f => (string)f["value"], StringComparer.Ordinal);
+			var fields = (details["fields"] ?? new JArray()).GroupBy(f => (string)f["designation"] ?? string.Empty, StringComparer.Ordinal).ToDictionary(g => g.Key, g => (string)g.First()["value"], StringComparer.Ordinal);
 			string userName, password;
 			fields.TryGetValue("username", out userName);
 			fields.TryGetValue("password", out password);
