@@ -29,10 +29,11 @@ namespace App
 					Database.CreateParameter("CreationTime", DateTime.UtcNow),
 					Database.CreateParameter("LastChange", DateTime.UtcNow),
 					Database.CreateParameter("CreatedBy", ValueConverter.GetInt(UserSession.CurrentUserInfoId, 0)),
-					Database.CreateParameter("LastChangeUser", ValueConverter.GetInt(UserSession.CurrentUserId, 0))
+					Database.CreateParameter("LastChangeUserID", ValueConverter.GetInt(UserSession.CurrentUserId, 0)),
+					Database.CreateParameter("LastChangeUser", ValueConverter.GetInt(UserSession.CurrentUserInfoId, 0))
 				};
 
-			Database.ExecuteCommand(string.Format("INSERT INTO {0}Entities (ID, Name, Description, ImageBytes, ImageName, IsAllowedOffline, RepositorySettings, CreationTime, LastChange, CreatedBy, LastChangeUser) VALUES (@ID, @Name, @Description, @ImageBytes, @ImageName, @IsAllowedOffline, @RepositorySettings, @CreationTime, @LastChange, @CreatedBy, @LastChangeUser)", Database.SQLTablePrefix), transaction, parameters, -1);
+			Database.ExecuteCommand(string.Format("INSERT INTO {0}Entities (ID, Name, Description, ImageBytes, ImageName, IsAllowedOffline, RepositorySettings, CreationTime, LastChange, CreatedBy, LastChangeUserID, LastChangeUser) VALUES (@ID, @Name, @Description, @ImageBytes, @ImageName, @IsAllowedOffline, @RepositorySettings, @CreationTime, @LastChange, @CreatedBy, @LastChangeUserID, @LastChangeUser)", Database.SQLTablePrefix), transaction, parameters, -1);
 		}
 
 		/// <summary>
