@@ -1140,6 +1140,11 @@ namespace App
 
 		private static void AddUniqueToImageLists(ImageResource smallImage, ImageResource largeImage, string generatedImageId, bool useToolbarFunctionPrint = false)
 		{
+			if (smallImage == null || largeImage == null)
+			{
+				return;
+			}
+
 			generatedImageId = generatedImageId.ToUpper();
 			if (imageList.ContainsKey(generatedImageId))
 			{
