@@ -866,6 +866,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         ProductInfo.Reset2();
                         System.Threading.Thread.Sleep(100);
                     }
+
+                    task.GetAwaiter().GetResult();
                 }
 
                 return true;
@@ -873,7 +875,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             catch (Exception ex)
             {
                 Logger.HandleError(ex);
-                return true;
+                return false;
             }
         }
 
@@ -1075,7 +1077,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             Logger.TraceMethod();
 
-            int rows = this.ExecuteCommand(string.Format("UPDATE [{0}tbConnections] SET ConnectionType='Favorite' WHERE Favorite=1", this.SQLTablePrefix));
+            int rows = this.ExecuteCommand(string.Format("UPDATE {0}[tbConnections] SET ConnectionType='Favorite' WHERE Favorite=1", this.SQLTablePrefix));
         }
 
         public void SetSecurityManager(ISecurityFacade securityManager)
