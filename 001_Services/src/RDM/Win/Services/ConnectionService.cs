@@ -126,7 +126,7 @@ namespace App
                         }
                         else if (connectionKeys != null)
                         {
-                            if (connectionKeys.Length > customConnections[connectionType].Length)
+                            if (customConnections[connectionType] == null || connectionKeys.Length > customConnections[connectionType].Length)
                                 customConnections[connectionType] = connectionKeys;
                         }
 
@@ -149,7 +149,7 @@ namespace App
                         }
                         else if (credentialKeys != null)
                         {
-                            if (credentialKeys.Length > customCredentials[credential].Length)
+                            if (customCredentials[credential] == null || credentialKeys.Length > customCredentials[credential].Length)
                                 customCredentials[credential] = credentialKeys;
                         }
 
@@ -169,7 +169,7 @@ namespace App
                         }
                         else if (protocolKeys != null)
                         {
-                            if (protocolKeys.Length > connectionProtocols[protocol].Length)
+                            if (connectionProtocols[protocol] == null || protocolKeys.Length > connectionProtocols[protocol].Length)
                                 connectionProtocols[protocol] = protocolKeys;
                         }
 
