@@ -55,7 +55,7 @@ namespace App
             
             var result = this.DataSource.Client.SetConnectionStateAt(connection.ID, userName, dtCreation);
             
-            return true;
+            return result.Result == SaveResult.Saved;
         }
 
         public override ConnectionStateInformation[] GetConnectionStates()
@@ -122,7 +122,7 @@ namespace App
             
             var result = this.DataSource.Client.MarkConnectionClosed(connection.ID);
             
-            return true;
+            return result.Result == SaveResult.Saved;
         }
 
         public override bool MarkConnectionClosedById(Guid connectionStateID)
@@ -140,7 +140,7 @@ namespace App
                 return false;
             
             var result = this.DataSource.Client.MarkConnectionClosedById(connectionStateID);
-            return true;
+            return result.Result == SaveResult.Saved;
         }
 
         public override bool MarkRunningAsClosed(Guid connectionStateID)
@@ -161,7 +161,7 @@ namespace App
                 return false;
             
             var result = this.DataSource.Client.MarkRunningAsClosed(connectionStateID);
-            return true;
+            return result.Result == SaveResult.Saved;
         }
 
         public override bool ClearConnectionState(Guid connectionStateID)
@@ -179,7 +179,7 @@ namespace App
                 return false;
 
             var result = this.DataSource.Client.ClearConnectionState(connectionStateID);
-            return true;
+            return result.Result == SaveResult.Saved;
         }
 
         #endregion
