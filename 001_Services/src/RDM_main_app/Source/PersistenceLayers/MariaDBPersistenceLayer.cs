@@ -20,7 +20,7 @@ namespace App
 
             string sql = "UPDATE {0}Connection SET DiffHash = @DiffHash, LastSrvUpdate = @LastSrvUpdate {1} WHERE ID = @ID";
             bool retroCompatibility = Security != null && Security.EnforceRetroCompatibility;
-            string authorityClause = retroCompatibility ? string.Format(",LastAuthoritySource {0} (null, @LastAuthoritySource)", SQLIsNullSyntax) : string.Empty;
+            string authorityClause = retroCompatibility ? string.Format(",LastAuthoritySource = {0}(null, @LastAuthoritySource)", SQLIsNullSyntax) : string.Empty;
             sql = string.Format(sql, SQLTablePrefix, authorityClause);
 
             List<IDbDataParameter> p = new List<IDbDataParameter>();
@@ -42,7 +42,7 @@ namespace App
                 throw new RequiredValueException("Could not reset hash");
 
             sql = StringTable.DecodeString(38433);
-            authorityClause = retroCompatibility ? string.Format(",LastAuthoritySource {0} (null, @LastAuthoritySource)", SQLIsNullSyntax) : string.Empty;
+            authorityClause = retroCompatibility ? string.Format(",LastAuthoritySource = {0}(null, @LastAuthoritySource)", SQLIsNullSyntax) : string.Empty;
             sql = string.Format(sql, SQLTablePrefix, authorityClause);
 
             p = new List<IDbDataParameter>();
@@ -157,7 +157,7 @@ namespace App
             string[] sources = (DataSource ?? string.Empty).Split(new string[] { StringTable.DecodeString(28762) }, StringSplitOptions.RemoveEmptyEntries).Select((x) => x.Trim()).ToArray();
 
             if (ArrayUtils.IsNullOrEmpty(sources))
-                return StringUtils.EnsureTraillingString(pairs.Select((x) => x.Value).Aggregate((x, y) => x + ";" + y), ";");
+                return StringUtils.EnsureTraillingString(string.Join(";", pairs.Select((x) => x.Value)), ";");
 
             sources.Select((x) =>
             {
