@@ -456,10 +456,10 @@ namespace App
                     {
                         if (Parent is RDMSConnectionDataSource ds)
                         {
+                            ds.SetCachePassword(StringUtils.FromSecureString(newPassword));
                             if (!ds.PromptForPassword)
                             {
                                 ds.Password = StringUtils.FromSecureString(newPassword);
-                                ds.SetCachePassword(StringUtils.FromSecureString(newPassword));
                                 if (!ds.PromptForPassword)
                                 {
                                     ds.Password = StringUtils.FromSecureString(newPassword);
