@@ -110,7 +110,7 @@ namespace App
 
                 Diagnostics2.Dialogs.ConnectionNotifier.UpdateConnectionTreeView(true);
 
-                return false;
+                return true;
             }
 
             if (!IsReady)
