@@ -99,7 +99,7 @@ namespace Daldevel.RemoteDesktopManager
         F18 = 79,
         F19 = 80,
         F20 = 90,
-        RSHIFT = 69,
+        RSHIFT = 60,
         RCONTROL = 62,
         NOOP = 255
     }
