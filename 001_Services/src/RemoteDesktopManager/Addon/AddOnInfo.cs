@@ -166,7 +166,7 @@ namespace RemoteDesktopManager.AddOn
 			this.lastVersion = String.Empty;
 			this.lastVersionDescription = String.Empty;
 		    this.changeHistory = String.Empty;
-			this.languageID = String.Empty;
+			this.languageID = "EN";
 			this.InstalledVersion = String.Empty;
 			this.name = String.Empty;
 			this.sourcesUrl = String.Empty;
