@@ -142,6 +142,29 @@ namespace RemoteDesktopManager.AddOn.OpenVPNAddOn
                     stream.WriteLine("nobind");
                 }
 
+                if (openvpnConfig.LocalPort > 0)
+                {
+                    stream.WriteLine("lport " + openvpnConfig.LocalPort);
+                }
+
+                if (openvpnConfig.ConnectRetry > 0)
+                {
+                    stream.WriteLine("connect-retry " + openvpnConfig.ConnectRetry);
+                }
+
+                if (openvpnConfig.AllowFloat)
+                {
+                    stream.WriteLine("float");
+                }
+
+                if (!string.IsNullOrEmpty(openvpnConfig.SocksProxy))
+                {
+                    if (!string.IsNullOrEmpty(openvpnConfig.SocksProxyPort))
+                    {
+                        stream.WriteLine("socks-proxy " + openvpnConfig.SocksProxy + " " + openvpnConfig.SocksProxyPort);
+                    }
+                }
+
                 if (openvpnConfig.PersistKey)
                 {
                     stream.WriteLine("persist-key");
