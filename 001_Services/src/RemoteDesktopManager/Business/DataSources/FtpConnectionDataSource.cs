@@ -125,9 +125,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
 			var connections = SerializeCallback(list.ToArray());
 			var data = Encoding.UTF8.GetBytes(connections);
+			_canSaveConnection = false;
+			saveConnectionsWaitHandle.Reset();
 			var ret = _client.UploadData(data, Filename);
 			var waitResponse = saveConnectionsWaitHandle.WaitOne(5000);
-			return _canSaveConnection;
+			return waitResponse && _canSaveConnection;
 		}
 
 		public bool WaitForServerReady()
@@ -142,9 +144,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			catch (Exception e)
 			{
 				Diagnostics2.DebugLogger.Trace("DataSource Error: " + e, DebugLevel.Error);
+				return false;
 			}
 			var waitResponse = getConnectionsWaitHandle.WaitOne(5000);
-			if (_prompt)
+			if (_prompt || !waitResponse)
 			{
 				return false;
 			}
@@ -195,9 +198,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
 			var connections = SerializeCallback(list.ToArray());
 			var data = Encoding.UTF8.GetBytes(connections);
+			_canSaveConnection = false;
+			saveConnectionsWaitHandle.Reset();
 			var ret = _client.UploadData(data, Filename);
 			var waitResponse = saveConnectionsWaitHandle.WaitOne(5000);
-			return _canSaveConnection;
+			return waitResponse && _canSaveConnection;
 		}
 
 		private static string CryptKey()
