@@ -837,7 +837,7 @@ namespace App
                             @operator = " AND";
                             try
                             {
-                                this.ParentDataSource.ExecuteCommand("DELETE FROM ConnectionLog WHERE Connection_ID IS NULL AND Message_Type = 7 AND Message IS NOT NULL AND Logged_User_Name IS NULL", tran, new IDbDataParameter[] {
+                                this.ParentDataSource.ExecuteCommand("DELETE FROM ConnectionLog WHERE Connection_ID IS NULL AND Message_Type = 7 AND Message IS NOT NULL AND Logged_User_Name IS NULL AND End_Date_Time < ?End_Date_Time", tran, new IDbDataParameter[] {
                                     this.ParentDataSource.CreateParameter("End_Date_Time", pStartTime.Value)
                                 }, -1);
                             }
