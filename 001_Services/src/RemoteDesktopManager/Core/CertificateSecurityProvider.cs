@@ -120,7 +120,7 @@ namespace App
         {
             if (FindCertificate(this.CertificateConfiguration) == null)
             {
-                return ObjectSerializer.SerializeToString(item);
+                throw new CryptographicException(string.Format(Messages.UnableToFindCertificateThumbprint, this.CertificateConfiguration.Thumbprint));
             }
 
             return Convert.ToBase64String(
