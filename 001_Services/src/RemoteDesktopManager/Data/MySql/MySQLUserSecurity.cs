@@ -218,7 +218,7 @@ namespace App
                     var transaction = connection.BeginTransaction();
                     try
                     {
-                        ((SqlDataSource2)ds).ExecuteCommand(string.Format("ALTER USER '{1}'@'%' IDENTIFIED BY \"{0}\"", StringUtils.FromSecureString(newPassword).Replace("\"", "\\\""), ds.ConnectionUserName), transaction, null, -1);
+                        ((SqlDataSource2)ds).ExecuteCommand(string.Format("ALTER USER '{1}'@'%' IDENTIFIED BY \"{0}\"", StringUtils.FromSecureString(newPassword).Replace("\\", "\\\\").Replace("\"", "\\\""), (ds.ConnectionUserName ?? string.Empty).Replace("\\", "\\\\").Replace("'", "\\'")), transaction, null, -1);
                         SafeExecute(transaction, StringTable.DecodeString(387552));
                         transaction.Commit();
                     }
@@ -277,7 +277,7 @@ namespace App
 
                         try
                         {
-                            i = ((SqlDataSource2)ds).ExecuteCommand(string.Format("DROP USER '{0}';", userName.Replace("\"", "\\\"")), transaction, null, -1);  // don't care if we successfully remove the login
+                            i = ((SqlDataSource2)ds).ExecuteCommand(string.Format("DROP USER '{0}';", userName.Replace("\\", "\\\\").Replace("'", "\\'")), transaction, null, -1);  // don't care if we successfully remove the login
                         }
                         catch (Exception ex)
                         {
@@ -394,7 +394,7 @@ namespace App
             }
             else
             {
-                sql = string.Format(StringTable.DecodeString(389201), userName.Replace("`", "``"), password.Replace("\"", "\\\""));
+                sql = string.Format(StringTable.DecodeString(389201), userName.Replace("`", "``"), password.Replace("\\", "\\\\").Replace("\"", "\\\""));
             }
 
             int res = ((SqlDataSource2)CurrentDataSource).ExecuteCommand(sql, transaction, null, -1);
@@ -402,6 +402,7 @@ namespace App
 
         private void ResetTlsOptions(IDbTransaction transaction, string database, string user, TlsOption tlsOption)
         {
+            user = user.Replace("\\\"", "\"").Replace("\\", "\\\\").Replace("'", "\\'");
             switch (tlsOption)
             {
                 case TlsOption.SSL:
