@@ -144,10 +144,11 @@ namespace App
             {
                 if (string.IsNullOrEmpty(c.GroupMain) || c.ConnectionType != ConnectionType.SessionTool)
                 {
-                    if (c.GroupDetails.IsSessionToolOnly)
+                    if (!c.GroupDetails.IsSessionToolOnly)
                         continue;
                 }
-                else if (!groupAdded.ContainsKey(c.GroupMain))
+
+                if (!groupAdded.ContainsKey(c.GroupMain))
                 {
                     AddGroup(c.GroupMain, groupAdded, added, rtn);
                 }
