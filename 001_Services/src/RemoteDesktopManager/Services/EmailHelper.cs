@@ -67,7 +67,7 @@ namespace App
 
             MailMessage mail = new MailMessage
             {
-                From = new MailAddress(emailOrigin ?? "noreply@mail.example"),
+                From = new MailAddress(string.IsNullOrEmpty(emailOrigin) ? "noreply@mail.example" : emailOrigin),
             };
 
             if (!string.IsNullOrEmpty(emailDestination))
