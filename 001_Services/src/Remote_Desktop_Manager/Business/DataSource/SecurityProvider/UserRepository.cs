@@ -255,7 +255,7 @@ namespace App
 SELECT [ID]
     FROM [{0}RoleUserAssoc]
     WHERE [UserID] = @UserID AND [RoleID] = @RoleID"
-                            , this.Database.SQLTablePrefix), new[] { this.Database.CreateParameter("RoleID", this.Database.ToDbValue(roleID, null)) }) != null)
+                            , this.Database.SQLTablePrefix), new[] { this.Database.CreateParameter("UserID", this.Database.ToDbValue(userID, null)), this.Database.CreateParameter("RoleID", this.Database.ToDbValue(roleID, null)) }) != null)
                         {
                             script = @"DELETE FROM [{0}RoleUserAssoc] WHERE [UserID] = @UserID AND [RoleID] = @RoleID";
                         }
@@ -355,7 +355,7 @@ SELECT [ID]
                 return null;
             }
 
-            return this.Database.ExecuteDataTable("SELECT [ID], [Name], [IsAdministrator] FROM [{0}Users] ORDER BY Name", null);
+            return this.Database.ExecuteDataTable(string.Format("SELECT [ID], [Name], [IsAdministrator] FROM [{0}Users] ORDER BY Name", this.Database.SQLTablePrefix), null);
         }
 
         /// <summary>
