@@ -79,7 +79,7 @@ namespace App
                     AddParameters(command, param);
                     ReplaceParameters(command);
                     var result = command.ExecuteScalar();
-                    if (result == DBNull.Value)
+                    if (result == null || result == DBNull.Value)
                         return default(T);
                     return result is IConvertible && !(result is T) ? (T)Convert.ChangeType(result, typeof(T)) : (T)result;
                 }
@@ -104,7 +104,7 @@ namespace App
                         }
                         ReplaceParameters(command);
                         var result = command.ExecuteScalar();
-                        if (result == DBNull.Value)
+                        if (result == null || result == DBNull.Value)
                             return default(T);
                         return result is IConvertible && !(result is T) ? (T)Convert.ChangeType(result, typeof(T)) : (T)result;
                     }
@@ -120,7 +120,7 @@ namespace App
                     AddParameters(command, param);
                     ReplaceParameters(command);
                     var result = command.ExecuteScalar();
-                    if (result == DBNull.Value)
+                    if (result == null || result == DBNull.Value)
                         return default(T);
                     return result is IConvertible && !(result is T) ? (T)Convert.ChangeType(result, typeof(T)) : (T)result;
                 }
