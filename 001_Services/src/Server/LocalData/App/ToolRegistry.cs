@@ -63,7 +63,7 @@ namespace App
             {
                 return null;
             }
-            return GetToolKey(connection.Tools.ConnectionType, connection.ConnectionSubType);
+            return GetToolKey(connection.Tools.ConnectionType, connection.Tools.ConnectionSubType);
         }
 
         public static string GetToolKey(SessionToolConnectionType connectionType, string connectionSubType)
