@@ -202,6 +202,11 @@ namespace App
         {
             get
             {
+                if (DataSourceManager.CurrentDataSource == null)
+                {
+                    return null;
+                }
+
                 if (!dataSourceCache.Contains(DataSourceManager.CurrentDataSourceId))
                 {
                     dataSourceCache[DataSourceManager.CurrentDataSourceId] = DataSourceManager.CurrentDataSource.CreatePrivateVaultDataSource();
