@@ -664,7 +664,14 @@ namespace App
 				return null;
 			}
 
-			if (QuickConnectHelper.OpenQuickConnect(new QuickConnectOptions() { TabTitle = tabTitle, HostName = hostname, Port = Convert.ToInt32(port), UserName = userName, Domain = domain, Password = StringUtils.ToSecureString(password), QuickConnectType = templateID }))
+			int portValue = 0;
+			if (!String.IsNullOrEmpty(port) && !int.TryParse(port, out portValue))
+			{
+				ConsoleManagerWriteLine(Messages.ConsoleManagerInvalidParameters);
+				return -1;
+			}
+
+			if (QuickConnectHelper.OpenQuickConnect(new QuickConnectOptions() { TabTitle = tabTitle, HostName = hostname, Port = portValue, UserName = userName, Domain = domain, Password = StringUtils.ToSecureString(password), QuickConnectType = templateID }))
 			{
 				return 0;
 			}
@@ -745,6 +752,7 @@ namespace App
 				if (lstConnection.Length > 0)
 				{
 					Connection connection = GetOpenableConnection(lstConnection);
+					if (connection == null) return -1;
 
 					if (connection.OpenEmbedded)
 					{
@@ -781,7 +789,6 @@ namespace App
 
 				Diagnostics2.Dialogs.LogError(Messages.ConsoleManagerTheApplicationIsUnableToExecuteTheAutoUpdate, false);
 			}
-			AutoUpdater.StartUpdaterForce();
 			return 0;
 		}
 
