@@ -101,10 +101,7 @@ namespace App
             }
             if (lines.Count == 0)
                 return null;
-            if (lines.Count == 1)
-                return lines[0];
-            else
-                return null;
+            return lines[0];
         }
 
         public static void ApplyDefaultApplications(Connection connection, ConnectionType connectionType)
