@@ -36,6 +36,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private string fullFileName;
         private SecureString previousPassword;
         private SecureString previousUserName;
+        private bool downloadRetrying;
+        private bool uploadRetrying;
         private string server;
         private CancellationTokenSource tokenSource;
         private string userName;
@@ -109,7 +111,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     var user = this.UserName;
                     if (String.IsNullOrEmpty(user))
                     {
-                        if (this.client != null)
+                        if (this.client != null && this.LoginInfo != null)
                         {
                             user = this.LoginInfo.UserInfo.Email;
                         }
@@ -626,6 +628,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         if (!StringUtils.IsNullOrEmpty(this.previousPassword))
                         {
                             localPassword = StringUtils.FromSecureString(this.previousPassword);
+                            this.previousPassword = null;
                         }
                         else if (this.RequestLoginWithDialog(ref localUserName, ref localPassword))
                         {
@@ -949,7 +952,19 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 case HttpStatusCode.Forbidden:
                     {
                         this.daldevelDriveFileUrl = null;
-                        this.DownloadSafeFileFromServer();
+                        if (!this.downloadRetrying)
+                        {
+                            this.downloadRetrying = true;
+                            try
+                            {
+                                this.DownloadSafeFileFromServer();
+                            }
+                            finally
+                            {
+                                this.downloadRetrying = false;
+                            }
+                        }
+
                         return;
                     }
 
@@ -1194,10 +1209,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 var l = Logger.IsRetryable(e);
 
-                if (e.ErrorCode == StorageErrorCode.AuthenticationFailure)
+                if (e.ErrorCode == StorageErrorCode.AuthenticationFailure && !this.uploadRetrying)
                 {
                     this.daldevelDriveFileUrl = null;
-                    return this.UploadSafeDataToServer(txt);
+                    this.uploadRetrying = true;
+                    try
+                    {
+                        return this.UploadSafeDataToServer(txt);
+                    }
+                    finally
+                    {
+                        this.uploadRetrying = false;
+                    }
                 }
                 AppRuntime.SetOfflineMode(this, true);
                 return false;
