@@ -121,7 +121,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             Exception ex;
-            if (TestConnectionUser(info.UserName, info.Password.FromSecureString(), out ex) || ex.Message.Contains("(using password: YES)"))
+            if (TestConnectionUser(info.UserName, info.Password.FromSecureString(), out ex))
             {
                 this.ConnectionUserName = info.UserName;
                 this.ConnectionPassword = info.Password;
@@ -786,7 +786,7 @@ CREATE TABLE `tbl_group_comp` (
                     CreateParameter ("GROUPNAMECONDITION", Security.UserName),
                     CreateParameter ("GROUPNOTIN", " AND `SecurityGroup` IS NOT NULL ")
                 };
-                var result = ExecuteCommand(@" UPDATE `sv_connection` SET SecurityGroup = NULL WHERE EXISTS(SELECT ID FROM `sv_security` WHERE `sv_security`.`ID` = `sv_connection`.`SecurityGroup` AND :GROUPNAME :GROUPNAMECONDITION :GROUPNOTIN);", parameters);
+                var result = ExecuteCommand(@" UPDATE `sv_connection` SET SecurityGroup = NULL WHERE `SecurityGroup` IS NOT NULL AND EXISTS(SELECT ID FROM `sv_security` WHERE `sv_security`.`ID` = `sv_connection`.`SecurityGroup` AND `sv_security`.`Name` = ?GROUPNAME);", parameters);
                 return;
             }
         }
