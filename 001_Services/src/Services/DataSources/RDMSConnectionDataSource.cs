@@ -799,7 +799,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override Connection[] GetNonSecureConnections()
         {
-            return ConnectionService2.AllConnections.Where(_ => _.IsSecureGroup).ToArray();
+            return ConnectionService2.AllConnections.Where(_ => !_.IsSecureGroup).ToArray();
         }
 
         public override byte[][] GetPublicKeys()
@@ -1264,9 +1264,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return false;
             }
 
-            this.IsLocked = this.LoginInfo.Result == ServerLoginResult.Granted;
+            this.IsLocked = this.LoginInfo.Result != ServerLoginResult.Granted;
 
-            return this.IsLocked;
+            return !this.IsLocked;
         }
 
         public override bool CheckTwoFactorCompleted()
@@ -1669,6 +1669,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private RDMSLoginInfo TestLoginOffline(string userName, string password)
         {
+            if (this.LoginInfo == null)
+            {
+                this.LoginInfo = new RDMSLoginInfo();
+            }
+
             if (!this.HasValidOfflineCredentials(userName, password))
             {
                 this.LoginInfo.Result = ServerLoginResult.Failed;
@@ -2682,7 +2687,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             Diagnostics2.Dialogs.ShowMessage(Messages.UnableToSaveTwoFactor);
             this.Logoff(true);
-            return true;
+            return false;
         }
 
         private bool HandleGoogleRequest()
@@ -2806,7 +2811,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (promptResult != null && !promptResult.Canceled)
             {
                 this.LoginInfo = this.LoginWithTwoFactor(userName, password, promptResult.ValidationCode, null);
-                if (this.LoginInfo.Result != ServerLoginResult.Granted)
+                if (this.LoginInfo == null || this.LoginInfo.Result != ServerLoginResult.Granted)
                 {
                     this.ProcessTwoFactorTestFailError();
                     retriesLeft = retriesLeft - 1;
@@ -2816,7 +2821,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return true;
             }
 
-            if (promptResult.GoOffline)
+            if (promptResult != null && promptResult.GoOffline)
             {
                 throw new GoOfflineException();
             }
