@@ -262,7 +262,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             DataSourceSettings tmp = base.GetSettings();
 
-            string extension = Path.GetExtension(this.FullFileName.ToLower());
+            string extension = Path.GetExtension(this.FullFileName?.ToLower());
             bool showCsv = (extension == ".ps_daldevel_csv" ||
                             extension == ".ps_remotedesktopmanager_csv" ||
                             extension == ".ps_remotedesktopmanager") == false;
