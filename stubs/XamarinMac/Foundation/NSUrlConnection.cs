@@ -1,5 +1,6 @@
 // Stand-in for macOS Foundation: a URL connection that really connects to the server; for https it
-// performs the TLS handshake and hands the server certificate to the delegate as a server trust challenge.
+// performs the TLS handshake and hands the server certificate to the delegate as a server trust challenge; for
+// http it sends the request and hands the response to a data delegate.
 using System;
 using System.Net;
 using System.Net.Security;
@@ -84,6 +85,8 @@ namespace Foundation
 				client.EndConnect(connect);
 				if (uri.Scheme == Uri.UriSchemeHttps)
 					Handshake(uri);
+				else
+					Respond(uri);
 			}
 			catch (SocketException ex)
 			{
@@ -134,6 +137,24 @@ namespace Foundation
 			var space = new NSUrlProtectionSpace(uri.Host, uri.Port, uri.Scheme, NSUrlProtectionSpace.AuthenticationMethodServerTrust, trust);
 			var challenge = new NSUrlAuthenticationChallenge(space);
 			Dispatch(() => connectionDelegate.WillSendRequestForAuthenticationChallenge(this, challenge));
+		}
+
+		// Sends the request over plain http and hands the response to a data delegate once its status line arrives.
+		void Respond(Uri uri)
+		{
+			var stream = client.GetStream();
+			var head = System.Text.Encoding.ASCII.GetBytes("GET " + uri.PathAndQuery + " HTTP/1.1\r\nHost: " + uri.Authority + "\r\nConnection: close\r\n\r\n");
+			stream.Write(head, 0, head.Length);
+			stream.ReadTimeout = (int)(request.TimeoutInterval * 1000);
+			var status = new System.IO.StreamReader(stream, System.Text.Encoding.ASCII).ReadLine();
+			if (status == null || !status.StartsWith("HTTP/", StringComparison.Ordinal))
+			{
+				Fail(-1011, "There was a bad response from the server.");
+				return;
+			}
+			var dataDelegate = connectionDelegate as NSUrlConnectionDataDelegate;
+			if (dataDelegate != null)
+				Dispatch(() => dataDelegate.ReceivedResponse(this, new NSUrlResponse(request.Url)));
 		}
 
 		void Fail(long code, string description)

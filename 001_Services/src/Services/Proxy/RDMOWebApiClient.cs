@@ -946,7 +946,7 @@ namespace Daldevel.RemoteDesktopManager.RDMOProxy
 		/// <summary>
 		/// Evaluation delegate
 		/// </summary>
-		private sealed class EvaludationDelegate : NSUrlConnectionDelegate
+		private sealed class EvaludationDelegate : NSUrlConnectionDataDelegate
 		{
 			private readonly Evaluation evaluation;
 			private readonly ManualResetEvent resetEvent;
@@ -955,6 +955,15 @@ namespace Daldevel.RemoteDesktopManager.RDMOProxy
 			{
 				this.resetEvent = resetEvent;
 				this.evaluation = evaluation;
+			}
+
+			public override void ReceivedResponse(NSUrlConnection connection, NSUrlResponse response)
+			{
+				if (this.evaluation.Result == Evaluation.EvaluationResult.NoCertificate && response != null && response.Url != null && string.Equals(response.Url.Scheme, "https", StringComparison.OrdinalIgnoreCase))
+				{
+					this.evaluation.Result = Evaluation.EvaluationResult.TrustedCertificate;
+				}
+				this.resetEvent.Set();
 			}
 
 			public override void FailedWithError(NSUrlConnection connection, NSError error)
