@@ -85,10 +85,10 @@ namespace App
         /// <returns>The private attachment.</returns>
         public override AttachmentItem GetByNameAndType(string fileName, PrivateAttachmentType privateAttachmentType)
         {
-            var fileNameParameter = Database.CreateParameter("@ConnectionID", Database.ToDbValue(fileName, null));
+            var fileNameParameter = Database.CreateParameter("@Filename", Database.ToDbValue(fileName, null));
             var subTypeParameter = Database.CreateParameter("@PrivateSubType", AttachmentHelper.FormatAttachmentType(privateAttachmentType));
 
-            string data = Database.ExecuteScalar<string>(string.Format("SELECT {0}PrivateAttachment_z.{1} FROM {0}PrivateAttachment as {0}PrivateAttachment_z INNER JOIN {0}PrivateAttachment as {0}PrivateAttachment INNER JOIN {0}PrivateAttachment_z ON {0}PrivateAttachment_z.ID = {0}PrivateAttachment_a.ID WHERE {0}PrivateAttachment.Filename = @Filename AND {0}PrivateAttachment.PrivateSubType = @PrivateSubType", Database.SQLTablePrefix, Database.GetFallbackScript(1), Database.GetDefaultScript(1)), new IDbDataParameter[] { fileNameParameter, subTypeParameter });
+            string data = Database.ExecuteScalar<string>(string.Format("SELECT {1} {0}PrivateAttachment.Filename FROM {0}PrivateAttachment WHERE {0}PrivateAttachment.Filename = @Filename AND {0}PrivateAttachment.PrivateSubType = @PrivateSubType{2}", Database.SQLTablePrefix, Database.GetFallbackScript(1), Database.GetDefaultScript(1)), new IDbDataParameter[] { fileNameParameter, subTypeParameter });
             if (string.IsNullOrEmpty(data)) return null;
             return ObjectSerializer.Deserialize<AttachmentItem>(data, false);
         }
@@ -119,9 +119,9 @@ namespace App
                 return null;
 
             var connectionIdParameter = Database.CreateParameter("@ConnectionID", Database.ToDbValue(connection.ID, null));
-            var fileNameParameter = Database.CreateParameter("@PrivateSubType", fileName);
+            var fileNameParameter = Database.CreateParameter("@Filename", fileName);
 
-            ItemList<AttachmentItem> items = this.GetAttachmentList(string.Format("SELECT {0}PrivateAttachment_z.{1} FROM {0}PrivateAttachment as {0}PrivateAttachment_z INNER JOIN {0}PrivateAttachment as {0}PrivateAttachment INNER JOIN {0}PrivateAttachment_z ON {0}PrivateAttachment_z.ID = {0}PrivateAttachment_a.ID WHERE {0}PrivateAttachment.ConnectionID = @ConnectionID AND {0}PrivateAttachment.Filename = @Filename", Database.SQLTablePrefix, Database.GetFallbackScript(1), Database.GetDefaultScript(1)), new IDbDataParameter[] { connectionIdParameter, fileNameParameter });
+            ItemList<AttachmentItem> items = this.GetAttachmentList(string.Format("SELECT {1} {0}PrivateAttachment.ID, {0}PrivateAttachment.ConnectionID, {0}PrivateAttachment.Filename, {0}PrivateAttachment.fUserID, {0}PrivateAttachment.fCreationDateTime, {0}PrivateAttachment.fUpdateDateTime, {0}PrivateAttachment.AttachmentFlags, {0}PrivateAttachment.GroupName,{0}PrivateAttachment.SecurityGroup, {0}PrivateAttachment.IsPrivate, {0}PrivateAttachment.HistoryID, {0}PrivateAttachment.Size, {0}PrivateAttachment.PrivateSubType FROM {0}PrivateAttachment WHERE {0}PrivateAttachment.ConnectionID = @ConnectionID AND {0}PrivateAttachment.Filename = @Filename{2}", Database.SQLTablePrefix, Database.GetFallbackScript(1), Database.GetDefaultScript(1)), new IDbDataParameter[] { connectionIdParameter, fileNameParameter });
             if (items.Count == 0) return null;
             return items[0];
         }
@@ -139,7 +139,14 @@ namespace App
 
             if (this.Exists(item.ID))
             {
+                item.Size = content.Length;
+                if (!string.IsNullOrEmpty(fileName))
+                {
+                    item.Filename = Path.GetFileName(fileName);
+                }
                 this.Save(item);
+                byte[] updatedData = this.EncryptContent(item, content);
+                Database.ExecuteCommand(string.Format("UPDATE {0}PrivateAttachment SET [AttachmentData] = @EncryptedData, [Size] = @Size, [AttachmentFlags] = @AttachmentFlags WHERE ID = @ID", Database.SQLTablePrefix), new IDbDataParameter[] { Database.CreateParameter("@EncryptedData", updatedData), Database.CreateParameter("@Size", updatedData.Length), Database.CreateParameter("@AttachmentFlags", AttachmentFlags.EncryptedWithMemoryProtection), Database.CreateParameter("@ID", Database.ToDbValue(item.ID, null)) });
                 return;
             }
 
@@ -198,7 +205,7 @@ namespace App
 				Database.CreateParameter("@ID", Database.ToDbValue(item.ID, null))
             };
 
-            int result = Database.ExecuteCommand(string.Format("UPDATE {0}PrivateAttachment SET [ConnectionID] = @ConnectionID, [Filename] = @Filename, [fUpdateDateTime] = @fUpdateDateTime, [fUpdateDateTime] = @fUpdateDateTime, [fUserID] = @fUserID, [fLastUpdateDateTime] = @LastUpdateDateTime, [GroupName] = @GroupName, [SecurityGroup] = @SecurityGroup, [IsPrivate] = @IsPrivate, [HistoryID] = @HistoryID, [PrivateSubType] = @PrivateSubType WHERE ID = @ID", Database.SQLTablePrefix), childParameters);
+            int result = Database.ExecuteCommand(string.Format("UPDATE {0}PrivateAttachment SET [ConnectionID] = @ConnectionID, [Filename] = @Filename, [fUpdateDateTime] = @LastUpdateDateTime, [fUserID] = @fUserID, [fLastUpdateDateTime] = @LastUpdateDateTime, [GroupName] = @GroupName, [SecurityGroup] = @SecurityGroup, [IsPrivate] = @IsPrivate, [HistoryID] = @HistoryID, [PrivateSubType] = @PrivateSubType WHERE ID = @ID", Database.SQLTablePrefix), childParameters);
         }
 
         /// <summary>
