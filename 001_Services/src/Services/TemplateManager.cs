@@ -380,7 +380,7 @@ namespace App
 
             if (tracking.Edited)
             {
-                SaveTemplateFile(typeId, connection);
+                SaveTemplateFile(typeId, templateSuffix, connection);
                 return true;
             }
 
@@ -390,6 +390,12 @@ namespace App
         public static bool EditDefaultCredentials()
         {
             Connection connection = LoadMyDefaultConnection(false);
+            if (connection == null)
+            {
+                connection = ConnectionService2.CreateConnection(ConnectionType.Credential, false);
+                connection.Name = ApplicationLabels.CredentialSourceMode_MyDefault;
+            }
+
             if (connection.Credentials.CredentialType == CredentialResolverConnectionType.Default)
             {
                 if (string.IsNullOrEmpty(connection.Credentials.UserName))
@@ -430,6 +436,12 @@ namespace App
         public static bool EditMyDefaultPrivateKey()
         {
             Connection connection = LoadMyDefaultPrivateKey(false);
+            if (connection == null)
+            {
+                connection = ConnectionService2.CreateConnection(ConnectionType.Credential, false);
+                connection.Name = ApplicationLabels.CreateMyDefaultPrivateKey_MyDefaultPrivateKey;
+            }
+
             connection.Credentials.CredentialType = CredentialResolverConnectionType.PrivateKey;
             ConnectionEditorState state = new ConnectionEditorState();
             state.Connection = connection;
@@ -778,10 +790,10 @@ namespace App
             return Path.Combine(AppDirectories.DataDirectory, StringTable.DecodeString(881574));
         }
 
-        private static void SaveTemplateFile(string typeId, Connection connection)
+        private static void SaveTemplateFile(string typeId, string templateSuffix, Connection connection)
         {
             Connection[] connections = new Connection[] { connection };
-            ConnectionFileIO.SaveConnectionsFile(GetTemplateFilePath(typeId, null), connections, true, true, false, null, false);
+            ConnectionFileIO.SaveConnectionsFile(GetTemplateFilePath(typeId, templateSuffix), connections, true, true, false, null, false);
         }
 
         private static void SaveMyDefaultConnection(Connection connection)
