@@ -28,7 +28,7 @@ namespace App
         {
             lock (subscribers)
             {
-                subscribers.ForEach(subscriber => subscriber.Invoke(args));
+                new List<INotificationSubscriber>(subscribers).ForEach(subscriber => subscriber.Invoke(args));
             }
         }
 
