@@ -63,7 +63,6 @@ namespace App
 
             if (HasAccessToRepository)
             {
-                setClause += ", REPOSITORIES = @Repos";
                 valuesClause += ", @LOGINEMAIL";
                 par.Add(Database.CreateParameter("Repos", user.UserSecurity.Repositories));
 
@@ -76,7 +75,7 @@ namespace App
                 par.Add(Database.CreateParameter("USERLICENCETYPE", user.UserSecurity.UserLicenceType));
             }
 
-            sqlCommand = String.Format(sqlCommand, Database.SQLTablePrefix, setClause, valuesClause);
+            sqlCommand = String.Format(sqlCommand, Database.SQLTablePrefix, setClause, string.Empty);
 
             Database.ExecuteCommand(sqlCommand, transaction, par.ToArray(), -1);
         }
@@ -131,7 +130,7 @@ namespace App
                 if (sqlEx.Number == 2601 && sqlEx.Message.Contains("IX_USERSECURITY"))
                 {
                     AppHost.Dialogs.ShowOutput(Messages.UnableToSaveUserDuplicateLoginEmail);
-                    return SaveDataRowResult.Success;
+                    return SaveDataRowResult.Error;
                 }
             }
 
@@ -168,7 +167,7 @@ namespace App
                 try
                 {
 
-                    string sqlCommand = string.Format("UPDATE {0}USERSECURITY Set REPOSITORIES = @REPOSITORIES, LASTUSEDATTEMPT = @LASTUSEDATTEMPT, LASTUSEDCOOLDOWN = @LASTUSEDCOOLDOWN WHERE ID = @ID", Database.SQLTablePrefix);
+                    string sqlCommand = string.Format("UPDATE {0}USERSECURITY Set REPOSITORIES = @Repos, DATAMODIFICATION = @DATAMODIFICATION, DATAMODIFIER = @DATAMODIFIER WHERE ID = @ID", Database.SQLTablePrefix);
                     IDbDataParameter[] parameters = new IDbDataParameter[]{Database.CreateParameter("Repos",user.UserSecurity.Repositories),
                                                                            Database.CreateParameter("DATAMODIFICATION",(object)DateTime.UtcNow),
                                                                            Database.CreateParameter("DATAMODIFIER", (object)ValueConverter.GetInt(UserSession.CurrentUserId, 0)),
@@ -224,7 +223,8 @@ namespace App
                 parameters = new IDbDataParameter[] { 
                                                          Database.CreateParameter("NAME", node.Name)
                                                        , Database.CreateParameter("DESCRIPTION", node.Description)
-                                                       , Database.CreateParameter("ORIGINALNAME", node.OriginalName)};
+                                                       , Database.CreateParameter("ORIGINALNAME", node.OriginalName)
+                                                       , Database.CreateParameter("ID", Database.ToDbValue(node.ID, null))};
             }
 
             int result = Database.ExecuteCommand(String.Format(sqlCommand, Database.SQLTablePrefix), transaction, parameters, -1);
