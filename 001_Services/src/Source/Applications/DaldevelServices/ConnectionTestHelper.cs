@@ -499,7 +499,7 @@ namespace App
 
             if (!_hasResolvedHostIPSuccessfully)
             {
-                IPAddressvalue = IPAddress.Parse("255.255.255.0");
+                IPAddressvalue = IPAddress.Broadcast;
             }
 
             return IPAddressvalue;
@@ -733,7 +733,7 @@ namespace App
         {
             string[] hexStrings = ip.Split(':');
             string result = string.Empty;
-            hexStrings.ForEach(c => result += string.Format("{0}:", Convert.ToInt32(c, 16)));
+            hexStrings.ForEach(c => result += string.Format("{0:x2}:", Convert.ToInt32(c, 16)));
             return result.Substring(0, result.Length - 1);
         }
 
