@@ -93,7 +93,7 @@ namespace App
                 return false;
             }
 
-            return RightsService.UserHasRight(connection, SecurityRoleRight.DeletePrivateAttachment, true);            
+            return RightsService.UserHasRight(connection, SecurityRoleRight.ReadPrivateAttachment, true);            
         }
 
         public static bool CanViewAttachments(Connection connection)
