@@ -77,11 +77,11 @@ namespace App
                 return null;
             }
 
-            StorePassword(dataFolder, prompt.Passphrase.ToSecureString());
-
             try
             {
-                return new Keychain(dataFolder, prompt.Passphrase);
+                Keychain keychain = new Keychain(dataFolder, prompt.Passphrase);
+                StorePassword(dataFolder, prompt.Passphrase.ToSecureString());
+                return keychain;
             }
             catch (ArgumentException ex)
             {
