@@ -225,7 +225,7 @@ namespace App
                         {
                             if (!rdmoDataSource.PromptForPassword)
                             {
-                                rdmoDataSource.Password = StringUtils.FromSecureString(oldPassword);
+                                rdmoDataSource.Password = StringUtils.FromSecureString(newPassword);
                             }
                         }
                     }
@@ -450,7 +450,7 @@ namespace App
 
         public override bool CheckOfflinePassword(SecurityInfo securityInfo)
         {
-            if (ConnectionService2.Settings.PromptForOfflinePassword != PromptForOfflinePassword.Never)
+            if (ConnectionService2.Settings.PromptForOfflinePassword == PromptForOfflinePassword.Never)
                 return true;
 
             if (securityInfo == null)
