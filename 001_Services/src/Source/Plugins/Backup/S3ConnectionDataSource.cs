@@ -279,7 +279,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				}
 				catch (Exception)
 				{
-					return null;
+					throw;
 				}
 				return string.Empty;
 			}
@@ -350,11 +350,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				catch (AmazonS3Exception exception)
 				{
 					var b = this.HandleIAmazonS3Exception(exception, "Amazon upload");
+					throw;
 				}
 				catch (Exception ex)
 				{
 					
 					Logger.IsRetryable(ex);
+					throw;
 				}
 			}
 			
