@@ -138,6 +138,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             var ser = SerializeConnections(connectionsList.ToArray());
             var bytes = Encoding.UTF8.GetBytes(ser);
 
+            saveConnectionsWaitHandle.Reset();
             var funcSave = client.PutItem(bytes, Filename);
             var wait = saveConnectionsWaitHandle.WaitOne(5000);
 
@@ -157,6 +158,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             catch (Exception ex)
             {
                 Diagnostics2.DebugLogger.Debug("SFTP Client : " + ex, DebugLevel.Info);
+                return false;
             }
 
             var wait = getConnectionsWaitHandle.WaitOne(5000);
@@ -226,6 +228,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             var connectionsBytes = Encoding.UTF8.GetBytes(strConn);
 
 
+            saveConnectionsWaitHandle.Reset();
             var funcSave = client.PutItem(connectionsBytes, Filename);
             var wait = saveConnectionsWaitHandle.WaitOne(5000);
             
@@ -376,8 +379,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private void ClientOnOnTransfer(object sender, EventArgs e)
         {
-          canSaveConnection = true;
-
             var args = client.PrintResult();
 
             if (args[0].ResultHandle == IntPtr.Zero) return;
@@ -410,6 +411,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
             else if (args[0].ResultType == ResultType.Upload)
             {
+                canSaveConnection = true;
                 var wait = saveConnectionsWaitHandle.Set();
             }
             else if (args[0].ResultType == ResultType.Directory)
