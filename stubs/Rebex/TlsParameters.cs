@@ -28,7 +28,7 @@ namespace Rebex.Net
         public TlsCipherSuite AllowedSuites { get; set; } = TlsCipherSuite.All;
 
         /// <summary>The protocol versions allowed.</summary>
-        public TlsVersion Version { get; set; } = TlsVersion.TLS10;
+        public TlsVersion Version { get; set; } = TlsVersion.TLS10 | TlsVersion.TLS11 | TlsVersion.TLS12;
 
         internal SslProtocols GetProtocols()
         {
@@ -41,7 +41,15 @@ namespace Rebex.Net
             }
             if ((this.Version & TlsVersion.TLS10) != 0)
             {
-                protocols |= SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12;
+                protocols |= SslProtocols.Tls;
+            }
+            if ((this.Version & TlsVersion.TLS11) != 0)
+            {
+                protocols |= SslProtocols.Tls11;
+            }
+            if ((this.Version & TlsVersion.TLS12) != 0)
+            {
+                protocols |= SslProtocols.Tls12;
             }
             return protocols;
         }

@@ -15,7 +15,13 @@ namespace Rebex.Net
         /// <summary>SSL 3.0.</summary>
         SSL30 = 1,
 
-        /// <summary>TLS (1.0 and the later versions the system offers).</summary>
+        /// <summary>TLS 1.0.</summary>
         TLS10 = 2,
+
+        /// <summary>TLS 1.1.</summary>
+        TLS11 = 4,
+
+        /// <summary>TLS 1.2.</summary>
+        TLS12 = 8,
     }
 }

@@ -346,7 +346,6 @@ namespace App
                 }
 
                 SshSession sshSession = new SshSession();
-                connection.SshSession = sshSession;
 
                 sshSession.AuthenticationRequest += authenticationRequestEventHandler;
                 sshSession.Connect(connection.FtpSshHost, connection.FtpSshPort);
@@ -389,6 +388,7 @@ namespace App
                     sshSession.Authenticate(cred.LoginName, cred.Password);
                 }
 
+                connection.SshSession = sshSession;
                 return sshSession;
             }
             catch (Exception ex)
@@ -461,7 +461,7 @@ namespace App
                     TlsVersion version = TlsVersion.None; //Default set to no SSL and no TLS
                     if (connection.TLS)
                     {
-                        version |= TlsVersion.TLS10;
+                        version |= TlsVersion.TLS10 | TlsVersion.TLS11 | TlsVersion.TLS12;
                     }
                     if (connection.SSL)
                     {
