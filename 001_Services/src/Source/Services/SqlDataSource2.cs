@@ -57,8 +57,8 @@ namespace App {
                 AddPasswordParameter(connection, parameters);
 
                 if (this.Security != null && this.Security.IsAuditEnabled == true) {
-                    query = query.Replace(", Data, ", ", ");
-                    query = query.Replace(", @Data, ", ", ");
+                    query = query.Replace(", Data, ", ", Data, OriginalRepositoryID, ");
+                    query = query.Replace(", @Data, ", ", @Data, @OriginalRepositoryID, ");
 
                     parameters.Add(CreateParameter("@OriginalRepositoryID", ToIdValue(connection, recordId)));
                 }
@@ -206,7 +206,7 @@ namespace App {
         /// <param name="token">The token to be associated with the dependency.</param>
         protected virtual void AddDisabledStep(string methodName, bool allowTransaction = true, string token = null) {
             if (isFinalized) {
-                if (AppInfo.IsDevelopmentComputer == false) {
+                if (AppInfo.IsDevelopmentComputer == true) {
                     System.Diagnostics.Debugger.Break();
                     System.Console.WriteLine("Trying to add a table dependency too late (before GenerateDefaultDatasource was called)");
                 }
@@ -233,7 +233,7 @@ namespace App {
         /// <param name="token">The token to be associated with the dependency.</param>
         protected virtual void AddFinalStep(string methodName, bool allowTransaction = true, string token = null) {
             if (initializing == false) {
-                if (AppInfo.IsDevelopmentComputer == false) {
+                if (AppInfo.IsDevelopmentComputer == true) {
                     System.Diagnostics.Debugger.Break();
                     System.Console.WriteLine("You must call AddFinalStep() or GenerateDefaultDatasource(), from the constructor method, only once");
                 }
@@ -331,7 +331,7 @@ namespace App {
                 AddPasswordParameter(connection, parameters);
 
                 if (this.Security != null && this.Security.UseRowVersion == true && connection.PermissionChanged == true) {
-                    query = query.Replace(", RowVersion = dbo.GetNewRowVersion() WHERE ID = @ID", string.Format(", RowVersion = {0} WHERE ID = @ID", "dbo.GetNewRowVersion()"));
+                    query = query.Replace(" WHERE ID = @ID", ", RowVersion = @RowVersion WHERE ID = @ID");
                     parameters.Add(CreateParameter("@RowVersion", ToDbValue(System.Guid.NewGuid(), null)));
                 }
                 else {
@@ -339,14 +339,14 @@ namespace App {
                 }
 
                 if (this.Security != null && this.Security.IsAuditEnabled == true) {
-                    string auditTemplate = ", OriginalRepositoryID = {0} INTO {1}ConnectionAudit FROM {1}Connection WHERE ID = @ID";
+                    string auditTemplate = "INSERT INTO {1}ConnectionAudit SELECT *, {0} AS OriginalRepositoryID FROM {1}Connection WHERE ID = @ID; ";
                     string repositoryParameter = null;
 
                     if (IsOriginalRepositoryIDSupported) {
                         repositoryParameter = "@LastRepositoryID";
                     }
 
-                    query = auditTemplate.Replace("{0}", repositoryParameter).Replace("{1}", query);
+                    query = auditTemplate.Replace("{0}", repositoryParameter ?? "NULL").Replace("{1}", SQLTablePrefix) + query;
                     query = query.Replace(", RowVersion = dbo.GetNewRowVersion() WHERE ID = @ID", string.Format(", RowVersion = {0} WHERE ID = @ID", "@RowVersion"));
                     parameters.Add(CreateParameter("@LastRepositoryID", ToIdValue(connection, recordId)));
 
