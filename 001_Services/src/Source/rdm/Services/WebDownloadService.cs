@@ -495,27 +495,29 @@ namespace App
 
             DriveResponse response = new DriveResponse();
 
-            HttpWebResponse httpWebResponse = GetHttpResponse(url, lastModified);
-            if (httpWebResponse == null)
+            using (HttpWebResponse httpWebResponse = GetHttpResponse(url, lastModified))
             {
-                return null;
-            }
+                if (httpWebResponse == null)
+                {
+                    return null;
+                }
 
-            response.StatusCode = httpWebResponse.StatusCode;
+                response.StatusCode = httpWebResponse.StatusCode;
 
-            if (httpWebResponse.StatusCode == HttpStatusCode.NotModified || httpWebResponse.StatusCode == HttpStatusCode.NotFound || httpWebResponse.StatusCode == HttpStatusCode.Forbidden)
-            {
+                if (httpWebResponse.StatusCode == HttpStatusCode.NotModified || httpWebResponse.StatusCode == HttpStatusCode.NotFound || httpWebResponse.StatusCode == HttpStatusCode.Forbidden)
+                {
+                    return response;
+                }
+                response.LastModified = httpWebResponse.LastModified;
+
+                using (Stream stream = httpWebResponse.GetResponseStream())
+                using (MemoryStream memoryStream = new MemoryStream())
+                {
+                    StreamUtils.Copy(stream, memoryStream);
+                    response.ByteArray = memoryStream.ToArray();
+                }
                 return response;
             }
-            response.LastModified = httpWebResponse.LastModified;
-
-            using (Stream stream = httpWebResponse.GetResponseStream())
-            using (MemoryStream memoryStream = new MemoryStream())
-            {
-                StreamUtils.Copy(stream, memoryStream);
-                response.ByteArray = memoryStream.ToArray();
-            }
-            return response;
         }
 
         public static string DownloadString(string address)
@@ -585,10 +587,7 @@ namespace App
                 requestStream.Write(bytes, 0, bytes.Length);
             }
 
-            using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
-            {
-                return httpWebResponse;
-            }
+            return (HttpWebResponse)httpWebRequest.GetResponse();
         }
 
         static HttpWebResponse GetHttpResponse(string url, DateTime ifModifiedSince)
