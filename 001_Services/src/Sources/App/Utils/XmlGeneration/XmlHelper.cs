@@ -103,7 +103,7 @@ namespace App
                 }
             }
 
-            ConnectionTracker.AddToSubConnectionClipboard(list.ToArray(), list.ToArray());
+            ConnectionTracker.AddToSubConnectionClipboard(list.ToArray(), connectionWithCredentials);
 
             var xml = ObjectSerializer.Serialize(list.ToArray());
             var data = NSData.FromString(xml);
