@@ -144,7 +144,7 @@ namespace App
             var result = InvokeAction<InfoDataEntity<LoginEntity>>(
                                                 new DataRequest<InfoDataEntity<LoginEntity>>(
                                                     () => webClient.LoginToServer(login, parameters)));
-            if (result.Data == null)
+            if (result?.Data == null)
             {
                 allowReauthentication = false;
                 return new RDMSLoginInfo { Result = ServerLoginResult.Failure };
