@@ -106,6 +106,8 @@ namespace App
                 return ConnectionDisplayMode.ExternalApplication;
             var preferences = OptionManager.CurrentOption;
             var preferredMode = preferences.DefaultDataEntryDisplayMode;
+            if (preferredMode == ConnectionDisplayMode.ExternalApplication)
+                return ConnectionDisplayMode.ExternalApplication;
             return ConnectionDisplayMode.RDMLikeDisplayMode;
         }
 
