@@ -121,6 +121,15 @@ namespace App
             try
             {
                 var result = this.ParentDataSource.Client.UploadAttachment(attachment);
+                if (result.Result == SaveResult.MaximumSizeReached)
+                {
+                    Diagnostics2.Dialogs.ShowError(Messages.UnableToSaveTheDocumentMaximumAttachmentSizeReached, false);
+                }
+                else if (result.Result != SaveResult.Success)
+                {
+                    Diagnostics2.Dialogs.LogError(
+                        Messages.UnableToSaveTheDocumentErrorCode + (string)result, false);
+                }
             }
             finally
             {
@@ -143,6 +152,11 @@ namespace App
             if (s.Result == SaveResult.Success)
             {
                 var res = this.ParentDataSource.Client.UploadAttachmentContent(attachment.ID, content);
+                if (res.Result != SaveResult.Success)
+                {
+                    Diagnostics2.Dialogs.LogError(
+                        Messages.UnableToSaveTheDocumentErrorCode + (string)res, false);
+                }
             }
             else if (s.Result == SaveResult.MaximumSizeReached)
             {
