@@ -422,7 +422,10 @@ namespace App
                 using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, decryptor, System.Security.Cryptography.CryptoStreamMode.Read))
 				{
 					var buffer = new byte[data.Length - iv.Length];
-					var bytesRead = cryptoStream.Read(buffer, 0, buffer.Length);
+					var bytesRead = 0;
+					int read;
+					while ((read = cryptoStream.Read(buffer, bytesRead, buffer.Length - bytesRead)) > 0)
+						bytesRead += read;
 					var result = new byte[bytesRead];
 					System.Buffer.BlockCopy(buffer, 0, result, 0, bytesRead);
 					return result;
