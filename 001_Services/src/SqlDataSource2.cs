@@ -125,7 +125,7 @@ namespace App
                 var ps = new List<IDbDataParameter>();
                 ps.Add(CreateParameter("pPropertyName", propertyName));
                 ps.Add(CreateParameter("pSectionName", sectionName));
-                ps.Add(CreateParameter("pUserInfoId", CurrentUser2.UserName2));
+                ps.Add(CreateParameter("pUserInfoId", ToDbValue(CurrentUser2.UserInfoID, null)));
                 ps.Add(CreateParameter("pContextId", CurrentUser2.UserInfoContext));
                 ps.Add(CreateParameter("pSecurity", ToDbValue(securityLevel, null)));
 #pragma warning disable 612
