@@ -242,7 +242,7 @@ namespace App
 
 			foreach (var connection in connections)
 			{
-				if (connection.ConnectionType != ConnectionType.MetaConnection)
+				if (connection.ConnectionType != ConnectionType.MetaConnection && UserSession.CanEditStatus(connection))
 				{
 					if (status.ID == "(clear)")
 					{
