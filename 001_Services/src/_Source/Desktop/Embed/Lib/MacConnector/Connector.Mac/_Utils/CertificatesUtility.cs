@@ -70,7 +70,7 @@ namespace App
 
         public bool EnterOfflineMode(OfflineMode mode = OfflineMode.On)
         {
-            return AppRuntime.EnterOfflineMode(OfflineMode.On);
+            return AppRuntime.EnterOfflineMode(mode);
         }
 
         public void ApplyOfflineSecurity(OfflineSecurity security, string password, bool save)
