@@ -215,29 +215,30 @@ namespace RemoteDesktopManager.AddOn.VPNAddOn
             sb.AppendLine("     end if");
             sb.AppendLine();
             sb.AppendLine("         set time_now to current date");
+            sb.AppendLine("         if time_now - start_time > " + configuration.ConnectionTimeout.ToString() + " then exit repeat");
             sb.AppendLine("         delay 2");
             sb.AppendLine("     end repeat");
             sb.AppendLine();
             sb.AppendLine("     tell process \"Cisco AnyConnect Secure Mobility Client\"");
 
-            sb.AppendLine(@" set value of text field 1 of window 1 to """ + EscapeAppleScript(configuration.Host) + @"""");
-            sb.AppendLine("         click button \"Connect\" of window 1");
+            sb.AppendLine(@" set value of text field 1 of window " + configuration.HostWindowIndex + @" to """ + EscapeAppleScript(configuration.Host) + @"""");
+            sb.AppendLine("         click button \"Connect\" of window " + configuration.HostWindowIndex);
             sb.AppendLine("     end tell");
 
             sb.AppendLine();
-            sb.AppendLine("         if time_now - start_time > " + configuration.ConnectionTimeout.ToString());
             if (configuration.ConnectAnywayConfirmation)
             {
                 sb.AppendLine();
                 sb.AppendLine("     set start_time to current date");
                 sb.AppendLine();
                 sb.AppendLine("     repeat");
-                sb.AppendLine("         if (exists window 1) then");
+                sb.AppendLine("         if (exists window " + configuration.ConnectAnywayWindowIndex + ") then");
                 sb.AppendLine("delay 1");
                 sb.AppendLine("         exit repeat");
                 sb.AppendLine("     end if");
                 sb.AppendLine();
                 sb.AppendLine("         set time_now to current date");
+                sb.AppendLine("         if time_now - start_time > " + configuration.ConnectionTimeout.ToString() + " then exit repeat");
                 sb.AppendLine("         delay 2");
                 sb.AppendLine("     end repeat");
                 sb.AppendLine();
@@ -258,6 +259,7 @@ namespace RemoteDesktopManager.AddOn.VPNAddOn
             sb.AppendLine("     end if");
             sb.AppendLine();
             sb.AppendLine("         set time_now to current date");
+            sb.AppendLine("         if time_now - start_time > " + configuration.ConnectionTimeout.ToString() + " then exit repeat");
             sb.AppendLine("         delay 2");
             sb.AppendLine("     end repeat");
             sb.AppendLine();
@@ -268,7 +270,7 @@ namespace RemoteDesktopManager.AddOn.VPNAddOn
                 sb.AppendLine("         click combo box 1 of window " + configuration.CredentialsWindowIndex);
                 sb.AppendLine("         delay 1");
                 sb.AppendLine("         delay 1");
-                sb.AppendLine("set value of  combo box 1 of window 1 to \"" + EscapeAppleScript(configuration.Group) + "\" ");
+                sb.AppendLine("set value of  combo box 1 of window " + configuration.CredentialsWindowIndex + " to \"" + EscapeAppleScript(configuration.Group) + "\" ");
                 sb.AppendLine("     delay 1");
             }
 
