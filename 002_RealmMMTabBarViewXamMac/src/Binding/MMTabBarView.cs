@@ -534,13 +534,13 @@ namespace Daldevel.MMTabBar {
 			}
 			[Export("setDelegate:")]
 			set {
-				if (value == null)
-					throw new ArgumentNullException ("value");
+				IntPtr valueHandle = value == null ? IntPtr.Zero : value.Handle;
 				if (IsDirectBinding) {
-					Messaging.void_objc_msgSend_IntPtr (this.Handle, selSetDelegate_Handle, value.Handle);
+					Messaging.void_objc_msgSend_IntPtr (this.Handle, selSetDelegate_Handle, valueHandle);
 				} else {
-					Messaging.void_objc_msgSendSuper_IntPtr (this.SuperHandle, selSetDelegate_Handle, value.Handle);
+					Messaging.void_objc_msgSendSuper_IntPtr (this.SuperHandle, selSetDelegate_Handle, valueHandle);
 				}
+				__mt_WeakDelegate_var = value;
 			}
 		}
 
@@ -592,5 +592,6 @@ namespace Daldevel.MMTabBar {
 		static readonly IntPtr selTearOffStyleHandle = Selector.GetHandle ("tearOffStyle");
 		static readonly IntPtr selUseOverflowMenuHandle = Selector.GetHandle ("useOverflowMenu");
 		static readonly IntPtr class_ptr = Class.GetHandle ("MMTabBarView");
+		object __mt_WeakDelegate_var;
 	}
 }
