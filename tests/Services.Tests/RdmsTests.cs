@@ -22,7 +22,7 @@ namespace Services.Tests
 	public class RdmsTests
 	{
 		// The base-32 secret of the ASCII key "12345678901234567890" (RFC 6238's test key)
-		private const string Secret = "GEZDGNBVGY3TQOJQGEZDGNBVGY3TQOJQ", SecretKey = "12345678901234567890";
+		private const string Secret = "GEZDGNBVGY3TQOJQGEZDGNBVGY3TQOJQ";
 
 		// One server for the run: the program keeps the data source it last opened as its current one
 		private static readonly RdmsServer server = new RdmsServer("admin", "admin-pw");
@@ -166,7 +166,7 @@ namespace Services.Tests
 		public void AuthenticatorSecretMakesTheLogonAskForItsCode()
 		{
 			var facade = new TwoFactorFacade();
-			string code = PasswordGenerator.GetOTP(SecretKey, 6);
+			string code = PasswordGenerator.GetOTP(Secret, 6);
 			Assert.True(facade.Verify(new TwoFactorInfo { AuthenticationType = TwoFactorAuthenticationType.Google, Key = Secret, ValidationCode = code }, null));
 			Assert.False(facade.Verify(new TwoFactorInfo { AuthenticationType = TwoFactorAuthenticationType.Google, Key = Secret, ValidationCode = code == "000000" ? "111111" : "000000" }, null));
 
@@ -178,7 +178,7 @@ namespace Services.Tests
 
 			Assert.Throws<DataSourceException>(() => LoggedOn("second", "second-pw", string.Empty));
 			Assert.Throws<DataSourceException>(() => LoggedOn("second", "second-pw", "000001\n000002\n000003\n"));
-			Assert.True(LoggedOn("second", "second-pw", PasswordGenerator.GetOTP(SecretKey, 6) + "\n").IsLogged);
+			Assert.True(LoggedOn("second", "second-pw", PasswordGenerator.GetOTP(Secret, 6) + "\n").IsLogged);
 			Assert.True(LoggedOn().IsLogged);
 		}
 
