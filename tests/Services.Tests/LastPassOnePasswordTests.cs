@@ -94,8 +94,22 @@ namespace Services.Tests
 			Assert.Null(OnePasswordVaultCache.GetKeychainItem(credential.Credentials));
 		}
 
+		[Fact]
+		public void OnePasswordPromptAsksAgainAfterAWrongMasterPasswordAndReadsAnItemWithUnnamedFields()
+		{
+			string folder = Path.Combine(program.Home, "Prompted.opvault");
+			WriteOpVault(folder, "op-master", "7C3E5B", "db admin", "dbadmin", "D8!", new JObject { { "name", "remember" }, { "value", "1" } }, new JObject { { "name", "team" }, { "value", "ops" } });
+			var credentials = new CredentialsConnection { OnePasswordDatabase = folder, OnePasswordID = "7C3E5B" };
+
+			Console.SetIn(new StringReader("guess\n"));
+			Assert.Null(OnePasswordVaultCache.GetKeychainItem(credentials));
+			Console.SetIn(new StringReader("op-master\n\n"));
+			var item = OnePasswordVaultCache.GetKeychainItem(credentials);
+			Assert.Equal(new[] { "dbadmin", "D8!" }, new[] { item?.UserName, item?.Password });
+		}
+
 		/// <summary>Writes a 1Password data folder (OPVault) holding one login item.</summary>
-		private static void WriteOpVault(string folder, string password, string uuid, string title, string userName, string itemPassword)
+		private static void WriteOpVault(string folder, string password, string uuid, string title, string userName, string itemPassword, params JObject[] otherFields)
 		{
 			byte[] salt = Random(16), masterMaterial = Random(256), overviewMaterial = Random(256), itemKeys = Random(64);
 			byte[] derived;
@@ -114,7 +128,7 @@ namespace Services.Tests
 			byte[] iv = Random(16);
 			byte[] sealedKey = iv.Concat(Encrypt(master, iv, itemKeys)).ToArray();
 			var profile = new JObject { { "salt", Convert.ToBase64String(salt) }, { "iterations", 1000 }, { "masterKey", OpData(masterMaterial, derived) }, { "overviewKey", OpData(overviewMaterial, derived) } };
-			var details = new JObject { { "fields", new JArray(new JObject { { "designation", "username" }, { "value", userName } }, new JObject { { "designation", "password" }, { "value", itemPassword } }) } };
+			var details = new JObject { { "fields", new JArray(new[] { new JObject { { "designation", "username" }, { "value", userName } }, new JObject { { "designation", "password" }, { "value", itemPassword } } }.Concat(otherFields)) } };
 			var item = new JObject
 			{
 				{ "uuid", uuid },
