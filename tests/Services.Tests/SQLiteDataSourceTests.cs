@@ -186,6 +186,21 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void ClosedDateOfATodoIsKeptWhenAddedAndWhenChanged()
+		{
+			var dataSource = CreateDataSource();
+			var closed = new DateTime(2026, 3, 4, 5, 6, 7);
+			var todo = new TodoEntity { ID = Guid.NewGuid(), ConnectionID = Guid.NewGuid(), Name = "patch", ClosedDate = closed };
+
+			dataSource.Todo.SaveTodo(todo);
+			Assert.Equal(closed, Assert.Single(dataSource.Todo.GetTodos(new TodoFilter { TodoID = todo.ID })).ClosedDate);
+
+			todo.ClosedDate = closed.AddDays(1);
+			dataSource.Todo.SaveTodo(todo);
+			Assert.Equal(closed.AddDays(1), Assert.Single(dataSource.Todo.GetTodos(new TodoFilter { TodoID = todo.ID })).ClosedDate);
+		}
+
+		[Fact]
 		public void CheckOutStateIsListedThenReset()
 		{
 			var dataSource = CreateDataSource();
