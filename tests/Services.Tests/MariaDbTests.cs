@@ -155,6 +155,19 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void PurgingHistoryBeforeADateKeepsLaterMessages()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			var id = new[] { dataSource.CreateParameter("@ID", Guid.NewGuid().ToString()) };
+			dataSource.ExecuteCommand("INSERT INTO ConnectionLog (ID, Message_Type, Message, End_Date_Time) VALUES (@ID, 7, 'kept', NOW())", id);
+
+			dataSource.Log.PurgeHistory(DateTime.Now.AddDays(-30));
+
+			Assert.Single(dataSource.ExecuteDataTable("SELECT ID FROM ConnectionLog WHERE ID = @ID", id).Rows);
+		}
+
+		[Fact]
 		public void KeepsHandbookPagesOfAnEntry()
 		{
 			var dataSource = Upgraded();
