@@ -170,6 +170,19 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void AttachmentSavedAgainKeepsTheNewContent()
+		{
+			CryptoHelper.RotateMasterkey("attachments");
+			var dataSource = CreateDataSource();
+			var item = new AttachmentItem { ID = Guid.NewGuid(), ConnectionID = Guid.NewGuid() };
+			dataSource.Attachment.Save(item, Path.Combine(folder, "notes.txt"), new byte[] { 1, 2, 3 });
+
+			dataSource.Attachment.Save(item, Path.Combine(folder, "notes.txt"), new byte[] { 4, 5 });
+
+			Assert.Equal(new byte[] { 4, 5 }, dataSource.Attachment.GetContent(item));
+		}
+
+		[Fact]
 		public void TodoIsSavedReadAndDeletedWithItsEntry()
 		{
 			var dataSource = CreateDataSource();
