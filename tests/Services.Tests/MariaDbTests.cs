@@ -250,6 +250,27 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void PasswordWithABackslashIsTheOneTheUserLogsOnWith()
+		{
+			var dataSource = Upgraded();
+			if (dataSource == null) return;
+			var user = new UserEntity();
+			user.UserSecurity.Name = "rdmu_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			user.UserSecurity.IsAdministrator = true;
+			Assert.Equal(SaveDataRowResult.Created, ((MySqlUserDataSource)dataSource.Security).SaveUser(user, false, @"first\pw", new RepositoryBase.IntegratedSaveUserOptions(), new Guid[0], SaveUserElement.All));
+			var asUser = NewDataSource();
+			asUser.Database = dataSource.Database;
+			asUser.User = user.UserSecurity.Name;
+			asUser.Password = @"first\pw";
+			Assert.Equal(string.Empty, MySqlSchemaExporter.TestConnection(asUser.ConnectionString));
+
+			string error;
+			Assert.True(((MySqlUserDataSource)asUser.Security).ChangePassword(user, Secure(@"first\pw"), Secure(@"second\pw"), out error));
+			Assert.Equal(string.Empty, MySqlSchemaExporter.TestConnection(asUser.ConnectionString));
+			Assert.True(((MySqlUserDataSource)dataSource.Security).AddUser(user));
+		}
+
+		[Fact]
 		public void KeepsAttachmentsOfAnEntry()
 		{
 			var dataSource = Upgraded();
