@@ -166,6 +166,24 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void CredentialEntryOfAVaultResolvesToTheVaultItem()
+		{
+			using (var server = new VaultServer())
+			{
+				server.Add("teampass", "tp-key", null).Items.Add(new VaultItem { Id = "12", Name = "rdp01", Login = "carol", Password = "tp-pw" });
+				var entry = new Connection { Name = "TeamPass account", ConnectionType = ConnectionType.Credential };
+				CredentialsConnection credentials = Credentials(CredentialResolverConnectionType.TeamPass, entry.Credentials);
+				credentials.TeamPassUrl = "http://127.0.0.1:" + server.Port;
+				credentials.TeamPassApiKey = "tp-key";
+				credentials.TeamPassItemId = "12";
+
+				CredentialResolution resolution = CredentialHelper.ResolveCredentials(entry, null, CredentialRepositoryDestination.Default, CredentialResolveMode.Resolve);
+
+				Assert.Equal(new[] { "carol", "tp-pw" }, new[] { resolution.UserName, resolution.ResolvedPassword });
+			}
+		}
+
+		[Fact]
 		public void TeamPassEntryTakesTheItemTheApiKeyReads()
 		{
 			var server = new VaultServer();
