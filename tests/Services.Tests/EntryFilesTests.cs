@@ -94,6 +94,16 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void RdmFileWithoutAnOpenableEntryIsRefused()
+		{
+			string path = NewPath(".rdm");
+			var credentials = new[] { new Connection { Name = "ops", ConnectionType = ConnectionType.Credential }, new Connection { Name = "dba", ConnectionType = ConnectionType.Credential } };
+			ConnectionFileIO.SaveConnectionsFile(path, credentials, true, false, false);
+
+			Assert.Equal(-1, CommandLineHandler.RunCommandLine(new[] { path }));
+		}
+
+		[Fact]
 		public void CsvExportIsAPasswordProtectedZip()
 		{
 			string path = NewPath(".zip");
