@@ -265,6 +265,23 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void OvpnFileKeepsItsGlobalOptions()
+		{
+			string folder = Path.Combine(program.Home, "ovpn-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "office.ovpn"), string.Join("\n",
+				"client", "remote vpn1.example.com 1194", "lport 1195", "connect-retry 5", "float", "socks-proxy 10.0.0.1 1080"));
+
+			OpenVPNConfiguration again = OpenVPNHelper.Import(OpenVPNHelper.Export(OpenVPNHelper.Import(Path.Combine(folder, "office.ovpn")), Path.Combine(folder, "out"), false));
+
+			Assert.Equal(1195, again.LocalPort);
+			Assert.Equal(5, again.ConnectRetry);
+			Assert.True(again.AllowFloat);
+			Assert.Equal("10.0.0.1", again.SocksProxy);
+			Assert.Equal("1080", again.SocksProxyPort);
+		}
+
+		[Fact]
 		public void RtfIsShownAsPlainText()
 		{
 			IDisplayNameSource source = new DisplayNameProvider();
