@@ -95,6 +95,14 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void CertificateProviderDoesNotSaveEntriesInClearWithoutItsCertificate()
+		{
+			var provider = new CertificateSecurityProvider { CertificateConfiguration = new CertificateSecurityProviderConfiguration { Thumbprint = "00112233445566778899AABBCCDDEEFF00112233" } };
+
+			Assert.Throws<System.Security.Cryptography.CryptographicException>(() => provider.EncryptConnection(new DataSourceContext(), new Connection { Name = "server04" }));
+		}
+
+		[Fact]
 		public void RegistrySelectsAndCreatesProviders()
 		{
 			SecurityProviderRegistry.ResetCachedProviderName();
