@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using AppKit;
 using Daldevel.MMTabBar;
 using Foundation;
@@ -31,6 +32,25 @@ namespace MMTabBarView.Tests
 			Assert.Equal(2u, tabBar.NumberOfTabViewItems());
 			Assert.Equal("Settings", tabBar.SelectedTabViewItem().Label);
 			Assert.Equal("Settings", tabBar.SelectedAttachedButton().Title);
+		}
+
+		[Fact]
+		public void DelegateIsKeptUntilItIsCleared()
+		{
+			var tabBar = new Daldevel.MMTabBar.MMTabBarView();
+			SetNewDelegate(tabBar);
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			Assert.NotNull(tabBar.Delegate);
+
+			tabBar.Delegate = null;
+			Assert.Null(tabBar.WeakDelegate);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static void SetNewDelegate(Daldevel.MMTabBar.MMTabBarView tabBar)
+		{
+			tabBar.Delegate = new MMTabBarViewDelegate();
 		}
 
 		[Fact]
