@@ -43,6 +43,12 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void TraditionalChineseIsTheTaiwanCulture()
+		{
+			Assert.Equal("zh-TW", new CultureFacade().GetCulture("zh-TW").Name);
+		}
+
+		[Fact]
 		public void EnumTextComesFromTheLabels()
 		{
 			program.Run("/bogus");
