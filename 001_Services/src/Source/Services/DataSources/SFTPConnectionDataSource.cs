@@ -162,7 +162,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             var wait = getConnectionsWaitHandle.WaitOne(5000);
-            if (!prompt)
+            if (!prompt && wait)
             {
                 return true;
             }
