@@ -180,6 +180,19 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void WebDavKeepsTheOtherWebEntriesWhenOneIsSaved()
+		{
+			var dataSource = NewWebDav("rdm-" + Guid.NewGuid().ToString("N"));
+			if (dataSource == null) return;
+			Connection[] sites = Enumerable.Range(1, 2).Select(i => new Connection { Name = "site" + i, ConnectionType = ConnectionType.WebBrowser, Host = "site" + i }).ToArray();
+
+			Assert.True(dataSource.Connect());
+			foreach (var site in sites)
+				Assert.Equal(true, dataSource.SaveConnection(site));
+			AssertSameEntries(sites, dataSource.LoadConnections());
+		}
+
+		[Fact]
 		public void WebDavRefusesAWrongPassword()
 		{
 			var dataSource = NewWebDav("rdm", "wrong");
