@@ -218,6 +218,19 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void DropboxFindsAnEntryWithoutDeletingIt()
+		{
+			string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rdm-dropbox-" + Guid.NewGuid().ToString("N"), "RDM")).Parent.FullName;
+			Connection[] entries = ThreeEntries("kept");
+			var dataSource = new DropBoxConnectionDataSource { Mode = DropboxMode.Local, LocalPath = folder, Directory = "RDM", FileName = "connections.xml" };
+			foreach (var entry in entries)
+				Assert.Equal(true, dataSource.AddConnection(entry));
+
+			Assert.True(dataSource.ContainsConnection(entries[1]));
+			AssertSameEntries(entries, dataSource.GetConnections());
+		}
+
+		[Fact]
 		public void LinkOpensTheDropboxEntryInOfflineModeReadWrite()
 		{
 			string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rdm-dropbox-" + Guid.NewGuid().ToString("N"), "RDM")).Parent.FullName;
