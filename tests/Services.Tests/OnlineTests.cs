@@ -12,7 +12,7 @@ namespace Services.Tests
 {
 	/// <summary>
 	/// The online service (through its stand-in): account, online data source, online drive, and the backups.
-	/// The stand-in answers over http: the program's certificate check waits for a certificate and then asks
+	/// The stand-in answers over http: the program's certificate check finds no certificate in its answer and asks
 	/// whether to go on, which the tests answer on standard input.
 	/// </summary>
 	[Collection("Program")]
