@@ -5,7 +5,7 @@ using Xunit;
 namespace Services.Tests
 {
 	/// <summary>
-	/// The options facade (A3): settings written through it are saved to the options file and read back.
+	/// The options facade: settings written through it are saved to the options file and read back.
 	/// </summary>
 	[Collection("Program")]
 	public class OptionsFacadeTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace Services.Tests
 {
 	/// <summary>
-	/// Saved searches (B2), kept in the options, exported, imported and run on the loaded entries.
+	/// Saved searches, kept in the options, exported, imported and run on the loaded entries.
 	/// </summary>
 	[Collection("Program")]
 	public class SavedSearchesTests
