@@ -18,24 +18,24 @@ namespace App
 		static SavedSearches()
 		{
 			SavedSearches.handlers = new List<ISearchHandler>();
-			handlers.Add( new SearchHandler01() );
-			handlers.Add( new SearchHandler02() );
-			handlers.Add( new SearchHandler03() );
-			handlers.Add( new SearchHandler04() );
-			handlers.Add( new SearchHandler05() );
-			handlers.Add( new SearchHandler06() );
-			handlers.Add( new SearchHandler07() );
-			handlers.Add( new SearchHandler08() );
-			handlers.Add( new SearchHandler09() );
-			handlers.Add( new SearchHandler10() );
-			handlers.Add( new SearchHandler11() );
-			handlers.Add( new SearchHandler12() );
-			handlers.Add( new SearchHandler13() );
-			handlers.Add( new SearchHandler14() );
-			handlers.Add( new SearchHandler15() );
-			handlers.Add( new SearchHandler16() );
-			handlers.Add( new SearchHandler17() );
-			handlers.Add( new SearchHandler18() );
+			handlers.Add( new NameSearchHandler() );
+			handlers.Add( new GroupSearchHandler() );
+			handlers.Add( new HostSearchHandler() );
+			handlers.Add( new DescriptionSearchHandler() );
+			handlers.Add( new UserNameSearchHandler() );
+			handlers.Add( new DomainSearchHandler() );
+			handlers.Add( new UrlSearchHandler() );
+			handlers.Add( new ConnectionTypeSearchHandler() );
+			handlers.Add( new ConnectionSubTypeSearchHandler() );
+			handlers.Add( new StatusSearchHandler() );
+			handlers.Add( new StatusMessageSearchHandler() );
+			handlers.Add( new CreatedBySearchHandler() );
+			handlers.Add( new UpdatedBySearchHandler() );
+			handlers.Add( new IdSearchHandler() );
+			handlers.Add( new TemplateNameSearchHandler() );
+			handlers.Add( new SecurityGroupSearchHandler() );
+			handlers.Add( new ImageNameSearchHandler() );
+			handlers.Add( new KeywordsSearchHandler() );
         }
 		public static ISearchHandler[] Handlers
 		{

@@ -6,7 +6,7 @@ namespace App
 	/// <summary>
 	/// Matches the url of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler07 : ISearchHandler
+	public sealed class UrlSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType

@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the tags of an entry in a saved search.
+	/// Matches the sub type of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler18 : ISearchHandler
+	public sealed class ConnectionSubTypeSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.Keywords; }
+			get { return SearchItemType.ConnectionSubType; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Tags"; }
+			get { return "Sub type"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.MetaInformation == null ? null : connection.MetaInformation.Keywords;
+			return connection == null ? null : connection.ConnectionSubType;
 		}
 	}
 }

@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the status of an entry in a saved search.
+	/// Matches the security group of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler10 : ISearchHandler
+	public sealed class SecurityGroupSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.Status; }
+			get { return SearchItemType.SecurityGroup; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Status"; }
+			get { return "Security group"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.Status;
+			return connection == null ? null : connection.SecurityGroup.ToString();
 		}
 	}
 }

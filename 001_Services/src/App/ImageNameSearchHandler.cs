@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the name of an entry in a saved search.
+	/// Matches the icon of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler01 : ISearchHandler
+	public sealed class ImageNameSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.Name; }
+			get { return SearchItemType.ImageName; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Name"; }
+			get { return "Icon"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.Name;
+			return connection == null ? null : connection.ImageName;
 		}
 	}
 }

@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the id of an entry in a saved search.
+	/// Matches the user name of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler14 : ISearchHandler
+	public sealed class UserNameSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.ID; }
+			get { return SearchItemType.UserName; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Id"; }
+			get { return "User name"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.ID.ToString();
+			return connection == null ? null : connection.UserName;
 		}
 	}
 }

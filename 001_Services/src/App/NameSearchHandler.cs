@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the icon of an entry in a saved search.
+	/// Matches the name of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler17 : ISearchHandler
+	public sealed class NameSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.ImageName; }
+			get { return SearchItemType.Name; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Icon"; }
+			get { return "Name"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.ImageName;
+			return connection == null ? null : connection.Name;
 		}
 	}
 }

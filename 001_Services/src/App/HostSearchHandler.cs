@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the updated by of an entry in a saved search.
+	/// Matches the host of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler13 : ISearchHandler
+	public sealed class HostSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.UpdatedBy; }
+			get { return SearchItemType.Host; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Updated by"; }
+			get { return "Host"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.UpdatedBy;
+			return connection == null ? null : connection.Host;
 		}
 	}
 }

@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the entry type of an entry in a saved search.
+	/// Matches the folder of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler08 : ISearchHandler
+	public sealed class GroupSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.ConnectionType; }
+			get { return SearchItemType.Group; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Entry type"; }
+			get { return "Folder"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.ConnectionType.ToString();
+			return connection == null ? null : connection.Group;
 		}
 	}
 }

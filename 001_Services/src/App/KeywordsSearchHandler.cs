@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the template of an entry in a saved search.
+	/// Matches the tags of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler15 : ISearchHandler
+	public sealed class KeywordsSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.TemplateName; }
+			get { return SearchItemType.Keywords; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Template"; }
+			get { return "Tags"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.TemplateName;
+			return connection == null ? null : connection.MetaInformation == null ? null : connection.MetaInformation.Keywords;
 		}
 	}
 }

@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the status message of an entry in a saved search.
+	/// Matches the domain of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler11 : ISearchHandler
+	public sealed class DomainSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.StatusMessage; }
+			get { return SearchItemType.Domain; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Status message"; }
+			get { return "Domain"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.StatusMessage;
+			return connection == null ? null : connection.Domain;
 		}
 	}
 }

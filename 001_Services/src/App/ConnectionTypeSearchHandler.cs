@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the domain of an entry in a saved search.
+	/// Matches the entry type of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler06 : ISearchHandler
+	public sealed class ConnectionTypeSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.Domain; }
+			get { return SearchItemType.ConnectionType; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Domain"; }
+			get { return "Entry type"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.Domain;
+			return connection == null ? null : connection.ConnectionType.ToString();
 		}
 	}
 }

@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the folder of an entry in a saved search.
+	/// Matches the status message of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler02 : ISearchHandler
+	public sealed class StatusMessageSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.Group; }
+			get { return SearchItemType.StatusMessage; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Folder"; }
+			get { return "Status message"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.Group;
+			return connection == null ? null : connection.StatusMessage;
 		}
 	}
 }

@@ -6,7 +6,7 @@ namespace App
 	/// <summary>
 	/// Matches the created by of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler12 : ISearchHandler
+	public sealed class CreatedBySearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType

@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the host of an entry in a saved search.
+	/// Matches the template of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler03 : ISearchHandler
+	public sealed class TemplateNameSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.Host; }
+			get { return SearchItemType.TemplateName; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Host"; }
+			get { return "Template"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.Host;
+			return connection == null ? null : connection.TemplateName;
 		}
 	}
 }

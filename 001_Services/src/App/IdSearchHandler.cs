@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the description of an entry in a saved search.
+	/// Matches the id of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler04 : ISearchHandler
+	public sealed class IdSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.Description; }
+			get { return SearchItemType.ID; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Description"; }
+			get { return "Id"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.Description;
+			return connection == null ? null : connection.ID.ToString();
 		}
 	}
 }

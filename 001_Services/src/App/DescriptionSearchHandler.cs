@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the user name of an entry in a saved search.
+	/// Matches the description of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler05 : ISearchHandler
+	public sealed class DescriptionSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.UserName; }
+			get { return SearchItemType.Description; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "User name"; }
+			get { return "Description"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.UserName;
+			return connection == null ? null : connection.Description;
 		}
 	}
 }

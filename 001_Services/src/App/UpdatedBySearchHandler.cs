@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the security group of an entry in a saved search.
+	/// Matches the updated by of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler16 : ISearchHandler
+	public sealed class UpdatedBySearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.SecurityGroup; }
+			get { return SearchItemType.UpdatedBy; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Security group"; }
+			get { return "Updated by"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.SecurityGroup.ToString();
+			return connection == null ? null : connection.UpdatedBy;
 		}
 	}
 }

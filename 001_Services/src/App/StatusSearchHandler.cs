@@ -4,26 +4,26 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace App
 {
 	/// <summary>
-	/// Matches the sub type of an entry in a saved search.
+	/// Matches the status of an entry in a saved search.
 	/// </summary>
-	public sealed class SearchHandler09 : ISearchHandler
+	public sealed class StatusSearchHandler : ISearchHandler
 	{
 		/// <inheritdoc/>
 		public SearchItemType SearchItemType
 		{
-			get { return SearchItemType.ConnectionSubType; }
+			get { return SearchItemType.Status; }
 		}
 
 		/// <inheritdoc/>
 		public string DisplayName
 		{
-			get { return "Sub type"; }
+			get { return "Status"; }
 		}
 
 		/// <inheritdoc/>
 		public string GetValue(Connection connection)
 		{
-			return connection == null ? null : connection.ConnectionSubType;
+			return connection == null ? null : connection.Status;
 		}
 	}
 }
