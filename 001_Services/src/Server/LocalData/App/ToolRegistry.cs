@@ -165,21 +165,21 @@ namespace App
         private static void RegisterHandlers()
         {
 
-            handlers.Add(new ToolHandler1());
-            handlers.Add(new ToolHandler2());
-            handlers.Add(new ToolHandler3());
-            handlers.Add(new ToolHandler4());
-            handlers.Add(new ToolHandler5());
-            handlers.Add(new ToolHandler6());
-            handlers.Add(new ToolHandler7());
-            handlers.Add(new ToolHandler8());
-            handlers.Add(new ToolHandler9());
-            handlers.Add(new ToolHandler10());
-            handlers.Add(new ToolHandler11());
-            handlers.Add(new ToolHandler12());
-            handlers.Add(new ToolHandler13());
-            handlers.Add(new ToolHandler14());
-            handlers.Add(new ToolHandler15());
+            handlers.Add(new PingToolHandler());
+            handlers.Add(new PortScannerToolHandler());
+            handlers.Add(new IpScannerToolHandler());
+            handlers.Add(new SshTunnelToolHandler());
+            handlers.Add(new RemoteCommandToolHandler());
+            handlers.Add(new TraceRouteToolHandler());
+            handlers.Add(new NameLookupToolHandler());
+            handlers.Add(new WhoisToolHandler());
+            handlers.Add(new DnsRecordsToolHandler());
+            handlers.Add(new HttpHeadersToolHandler());
+            handlers.Add(new TlsCertificateToolHandler());
+            handlers.Add(new PortCheckToolHandler());
+            handlers.Add(new ContinuousPingToolHandler());
+            handlers.Add(new WebPortScannerToolHandler());
+            handlers.Add(new RemoteControlPortScannerToolHandler());
         }
         
         private static readonly List<SessionToolConnectionTypeDescriptor> handlers;

@@ -3,22 +3,22 @@ using Daldevel.RemoteDesktopManager;
 namespace App
 {
 	/// <summary>
-	/// The Name Lookup session tool.
+	/// The Ping (20 times) session tool.
 	/// </summary>
-	public sealed class ToolHandler7 : SessionToolConnectionTypeDescriptor
+	public sealed class ContinuousPingToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler7()
-			: base(SessionToolConnectionType.Macro, "Nslookup", "Name Lookup")
+		public ContinuousPingToolHandler()
+			: base(SessionToolConnectionType.PingHost, "Continuous", "Ping (20 times)")
 		{
 		}
 
 		/// <summary>Creates the executor that runs the tool.</summary>
 		public override ToolExecutor CreateExecutor()
 		{
-			return new ToolExecutor.Command("nslookup", c => c.Host);
+			return new ToolExecutor.PingHost(20);
 		}
 	}
 }

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// The Remote Control Port Scanner session tool.
 	/// </summary>
-	public sealed class ToolHandler15 : SessionToolConnectionTypeDescriptor
+	public sealed class RemoteControlPortScannerToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler15()
+		public RemoteControlPortScannerToolHandler()
 			: base(SessionToolConnectionType.PortScanner, "RemoteControl", "Remote Control Port Scanner")
 		{
 		}

@@ -3,22 +3,22 @@ using Daldevel.RemoteDesktopManager;
 namespace App
 {
 	/// <summary>
-	/// The Whois session tool.
+	/// The IP Scanner session tool.
 	/// </summary>
-	public sealed class ToolHandler8 : SessionToolConnectionTypeDescriptor
+	public sealed class IpScannerToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler8()
-			: base(SessionToolConnectionType.Macro, "Whois", "Whois")
+		public IpScannerToolHandler()
+			: base(SessionToolConnectionType.IPScanner, string.Empty, "IP Scanner")
 		{
 		}
 
 		/// <summary>Creates the executor that runs the tool.</summary>
 		public override ToolExecutor CreateExecutor()
 		{
-			return new ToolExecutor.Command("whois", c => c.Host);
+			return new ToolExecutor.IpScan();
 		}
 	}
 }

@@ -3,22 +3,22 @@ using Daldevel.RemoteDesktopManager;
 namespace App
 {
 	/// <summary>
-	/// The IP Scanner session tool.
+	/// The Whois session tool.
 	/// </summary>
-	public sealed class ToolHandler3 : SessionToolConnectionTypeDescriptor
+	public sealed class WhoisToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler3()
-			: base(SessionToolConnectionType.IPScanner, string.Empty, "IP Scanner")
+		public WhoisToolHandler()
+			: base(SessionToolConnectionType.Macro, "Whois", "Whois")
 		{
 		}
 
 		/// <summary>Creates the executor that runs the tool.</summary>
 		public override ToolExecutor CreateExecutor()
 		{
-			return new ToolExecutor.IpScan();
+			return new ToolExecutor.Command("whois", c => c.Host);
 		}
 	}
 }

@@ -3,22 +3,22 @@ using Daldevel.RemoteDesktopManager;
 namespace App
 {
 	/// <summary>
-	/// The Trace Route session tool.
+	/// The Name Lookup session tool.
 	/// </summary>
-	public sealed class ToolHandler6 : SessionToolConnectionTypeDescriptor
+	public sealed class NameLookupToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler6()
-			: base(SessionToolConnectionType.Macro, "Traceroute", "Trace Route")
+		public NameLookupToolHandler()
+			: base(SessionToolConnectionType.Macro, "Nslookup", "Name Lookup")
 		{
 		}
 
 		/// <summary>Creates the executor that runs the tool.</summary>
 		public override ToolExecutor CreateExecutor()
 		{
-			return new ToolExecutor.Command("traceroute", c => c.Host);
+			return new ToolExecutor.Command("nslookup", c => c.Host);
 		}
 	}
 }

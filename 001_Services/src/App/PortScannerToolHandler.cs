@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// The Port Scanner session tool.
 	/// </summary>
-	public sealed class ToolHandler2 : SessionToolConnectionTypeDescriptor
+	public sealed class PortScannerToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler2()
+		public PortScannerToolHandler()
 			: base(SessionToolConnectionType.PortScanner, string.Empty, "Port Scanner")
 		{
 		}

@@ -3,22 +3,22 @@ using Daldevel.RemoteDesktopManager;
 namespace App
 {
 	/// <summary>
-	/// The DNS Records session tool.
+	/// The Trace Route session tool.
 	/// </summary>
-	public sealed class ToolHandler9 : SessionToolConnectionTypeDescriptor
+	public sealed class TraceRouteToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler9()
-			: base(SessionToolConnectionType.Macro, "Dig", "DNS Records")
+		public TraceRouteToolHandler()
+			: base(SessionToolConnectionType.Macro, "Traceroute", "Trace Route")
 		{
 		}
 
 		/// <summary>Creates the executor that runs the tool.</summary>
 		public override ToolExecutor CreateExecutor()
 		{
-			return new ToolExecutor.Command("dig", c => c.Host + " ANY");
+			return new ToolExecutor.Command("traceroute", c => c.Host);
 		}
 	}
 }

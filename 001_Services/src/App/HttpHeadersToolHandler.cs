@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// The HTTP Headers session tool.
 	/// </summary>
-	public sealed class ToolHandler10 : SessionToolConnectionTypeDescriptor
+	public sealed class HttpHeadersToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler10()
+		public HttpHeadersToolHandler()
 			: base(SessionToolConnectionType.Macro, "Curl", "HTTP Headers")
 		{
 		}

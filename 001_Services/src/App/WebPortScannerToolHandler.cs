@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// The Web Port Scanner session tool.
 	/// </summary>
-	public sealed class ToolHandler14 : SessionToolConnectionTypeDescriptor
+	public sealed class WebPortScannerToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler14()
+		public WebPortScannerToolHandler()
 			: base(SessionToolConnectionType.PortScanner, "Web", "Web Port Scanner")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// The Remote Command session tool.
 	/// </summary>
-	public sealed class ToolHandler5 : SessionToolConnectionTypeDescriptor
+	public sealed class RemoteCommandToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler5()
+		public RemoteCommandToolHandler()
 			: base(SessionToolConnectionType.Macro, string.Empty, "Remote Command")
 		{
 		}

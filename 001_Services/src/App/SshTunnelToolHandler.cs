@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// The SSH Tunnel session tool.
 	/// </summary>
-	public sealed class ToolHandler4 : SessionToolConnectionTypeDescriptor
+	public sealed class SshTunnelToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler4()
+		public SshTunnelToolHandler()
 			: base(SessionToolConnectionType.SSHTunnel, string.Empty, "SSH Tunnel")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// The Port Check session tool.
 	/// </summary>
-	public sealed class ToolHandler12 : SessionToolConnectionTypeDescriptor
+	public sealed class PortCheckToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler12()
+		public PortCheckToolHandler()
 			: base(SessionToolConnectionType.Macro, "Netcat", "Port Check")
 		{
 		}

@@ -3,22 +3,22 @@ using Daldevel.RemoteDesktopManager;
 namespace App
 {
 	/// <summary>
-	/// The Ping session tool.
+	/// The DNS Records session tool.
 	/// </summary>
-	public sealed class ToolHandler1 : SessionToolConnectionTypeDescriptor
+	public sealed class DnsRecordsToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler1()
-			: base(SessionToolConnectionType.PingHost, string.Empty, "Ping")
+		public DnsRecordsToolHandler()
+			: base(SessionToolConnectionType.Macro, "Dig", "DNS Records")
 		{
 		}
 
 		/// <summary>Creates the executor that runs the tool.</summary>
 		public override ToolExecutor CreateExecutor()
 		{
-			return new ToolExecutor.PingHost(4);
+			return new ToolExecutor.Command("dig", c => c.Host + " ANY");
 		}
 	}
 }

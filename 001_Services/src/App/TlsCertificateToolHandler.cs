@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// The TLS Certificate session tool.
 	/// </summary>
-	public sealed class ToolHandler11 : SessionToolConnectionTypeDescriptor
+	public sealed class TlsCertificateToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler11()
+		public TlsCertificateToolHandler()
 			: base(SessionToolConnectionType.Macro, "OpenSslCertificate", "TLS Certificate")
 		{
 		}

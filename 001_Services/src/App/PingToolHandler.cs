@@ -3,22 +3,22 @@ using Daldevel.RemoteDesktopManager;
 namespace App
 {
 	/// <summary>
-	/// The Ping (20 times) session tool.
+	/// The Ping session tool.
 	/// </summary>
-	public sealed class ToolHandler13 : SessionToolConnectionTypeDescriptor
+	public sealed class PingToolHandler : SessionToolConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ToolHandler13()
-			: base(SessionToolConnectionType.PingHost, "Continuous", "Ping (20 times)")
+		public PingToolHandler()
+			: base(SessionToolConnectionType.PingHost, string.Empty, "Ping")
 		{
 		}
 
 		/// <summary>Creates the executor that runs the tool.</summary>
 		public override ToolExecutor CreateExecutor()
 		{
-			return new ToolExecutor.PingHost(20);
+			return new ToolExecutor.PingHost(4);
 		}
 	}
 }
