@@ -417,19 +417,19 @@ namespace App
 
         private static void ApplicationPresets()
         {
-            _datasource.Add(new ConnectionTypeDescriptor1());
-            _datasource.Add(new ConnectionTypeDescriptor2());
-            _datasource.Add(new ConnectionTypeDescriptor3());
-            _datasource.Add(new ConnectionTypeDescriptor4());
-            _datasource.Add(new ConnectionTypeDescriptor5());
-            _datasource.Add(new ConnectionTypeDescriptor6());
-            _datasource.Add(new ConnectionTypeDescriptor7());
-            _datasource.Add(new ConnectionTypeDescriptor8());
-            _datasource.Add(new ConnectionTypeDescriptor9());
-            _datasource.Add(new ConnectionTypeDescriptor10());
-            _datasource.Add(new ConnectionTypeDescriptor11());
-            _datasource.Add(new ConnectionTypeDescriptor12());
-            _datasource.Add(new ConnectionTypeDescriptor13());
+            _datasource.Add(new UsernamePasswordConnectionTypeDescriptor());
+            _datasource.Add(new StaticUrlConnectionTypeDescriptor());
+            _datasource.Add(new BankInformationConnectionTypeDescriptor());
+            _datasource.Add(new CreditCardConnectionTypeDescriptor());
+            _datasource.Add(new EmailAccountConnectionTypeDescriptor());
+            _datasource.Add(new SoftwareConnectionTypeDescriptor());
+            _datasource.Add(new SecureNoteConnectionTypeDescriptor());
+            _datasource.Add(new PassportConnectionTypeDescriptor());
+            _datasource.Add(new WifiConnectionTypeDescriptor());
+            _datasource.Add(new ConnectionStringConnectionTypeDescriptor());
+            _datasource.Add(new ContactInformationConnectionTypeDescriptor());
+            _datasource.Add(new ServerWithExternalCredentialConnectionTypeDescriptor());
+            _datasource.Add(new InvoiceConnectionTypeDescriptor());
         }
 
         private static void BankingPresets()

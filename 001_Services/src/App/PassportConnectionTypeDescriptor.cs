@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Passport data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor8 : DataEntryConnectionTypeDescriptor
+	public sealed class PassportConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor8()
+		public PassportConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.Passport, string.Empty, "Passport")
 		{
 			AddField("Holder", c => c.HostUserName);

@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Software License data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor6 : DataEntryConnectionTypeDescriptor
+	public sealed class SoftwareConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor6()
+		public SoftwareConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.Software, string.Empty, "Software License")
 		{
 			AddField("Software", c => c.DataEntry.Software);

@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Secure Note data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor7 : DataEntryConnectionTypeDescriptor
+	public sealed class SecureNoteConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor7()
+		public SecureNoteConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.SecureNote, string.Empty, "Secure Note")
 		{
 		}

@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Account data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor1 : DataEntryConnectionTypeDescriptor
+	public sealed class UsernamePasswordConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor1()
+		public UsernamePasswordConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.UsernamePassword, string.Empty, "Account")
 		{
 			AddField("User Name", c => c.HostUserName);

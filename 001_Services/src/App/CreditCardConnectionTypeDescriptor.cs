@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Credit Card data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor4 : DataEntryConnectionTypeDescriptor
+	public sealed class CreditCardConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor4()
+		public CreditCardConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.CreditCard, string.Empty, "Credit Card")
 		{
 			AddField("Card Holder", c => c.HostUserName);

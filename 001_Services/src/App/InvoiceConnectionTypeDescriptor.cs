@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Invoice data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor13 : DataEntryConnectionTypeDescriptor
+	public sealed class InvoiceConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor13()
+		public InvoiceConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.Invoice, string.Empty, "Invoice")
 		{
 			AddField("Url", c => c.DataEntry.Url);

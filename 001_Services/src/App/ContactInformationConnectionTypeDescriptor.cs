@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Contact Information data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor11 : DataEntryConnectionTypeDescriptor
+	public sealed class ContactInformationConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor11()
+		public ContactInformationConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.Contact, string.Empty, "Contact Information")
 		{
 			AddField("Employee", c => c.DataEntry.Employee);

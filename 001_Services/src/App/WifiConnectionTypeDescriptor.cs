@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Wi-Fi data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor9 : DataEntryConnectionTypeDescriptor
+	public sealed class WifiConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor9()
+		public WifiConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.Wifi, string.Empty, "Wi-Fi")
 		{
 			AddField("Network", c => c.DataEntry.Host);

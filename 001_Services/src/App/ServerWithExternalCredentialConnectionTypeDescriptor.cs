@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Server data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor12 : DataEntryConnectionTypeDescriptor
+	public sealed class ServerWithExternalCredentialConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor12()
+		public ServerWithExternalCredentialConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.ServerWithExternalCredential, string.Empty, "Server")
 		{
 			AddField("Host", c => c.DataEntry.Host);

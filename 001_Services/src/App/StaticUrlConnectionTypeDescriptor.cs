@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Web Link data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor2 : DataEntryConnectionTypeDescriptor
+	public sealed class StaticUrlConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor2()
+		public StaticUrlConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.StaticUrl, string.Empty, "Web Link")
 		{
 			AddField("Url", c => c.DataEntry.Url);

@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Bank Information data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor3 : DataEntryConnectionTypeDescriptor
+	public sealed class BankInformationConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor3()
+		public BankInformationConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.BankInformation, string.Empty, "Bank Information")
 		{
 			AddField("Host", c => c.DataEntry.Host);

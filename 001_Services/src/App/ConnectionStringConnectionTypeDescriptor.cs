@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Connection String data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor10 : DataEntryConnectionTypeDescriptor
+	public sealed class ConnectionStringConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor10()
+		public ConnectionStringConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.ConnectionString, string.Empty, "Connection String")
 		{
 			AddField("Server", c => c.DataEntry.Host);

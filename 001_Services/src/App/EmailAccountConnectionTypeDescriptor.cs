@@ -6,12 +6,12 @@ namespace App
 	/// <summary>
 	/// The Email Account data entry type.
 	/// </summary>
-	public sealed class ConnectionTypeDescriptor5 : DataEntryConnectionTypeDescriptor
+	public sealed class EmailAccountConnectionTypeDescriptor : DataEntryConnectionTypeDescriptor
 	{
 		/// <summary>
 		/// Initializes the descriptor.
 		/// </summary>
-		public ConnectionTypeDescriptor5()
+		public EmailAccountConnectionTypeDescriptor()
 			: base(DataEntryConnectionType.EmailAccount, string.Empty, "Email Account")
 		{
 			AddField("Email", c => c.HostUserName);
