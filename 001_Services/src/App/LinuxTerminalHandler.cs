@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Linux Terminal entries (port 22): opens them with <c>ssh [-i {KeyFile}] -p {Port} [{UserName}@]{Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler12 : PrivateKeyConnectionHandler
+	public sealed class LinuxTerminalHandler : PrivateKeyConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler12()
+		public LinuxTerminalHandler()
 			: base(ConnectionType.LinuxConnection, "Linux Terminal", 22, "ssh [-i {KeyFile}] -p {Port} [{UserName}@]{Host}")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of SSH Tunnel entries (port 22): opens them with <c>ssh -N [-i {KeyFile}] -p {Port} [{UserName}@]{Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler09 : PrivateKeyConnectionHandler
+	public sealed class SshTunnelHandler : PrivateKeyConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler09()
+		public SshTunnelHandler()
 			: base(ConnectionType.SshTunnelConnection, "SSH Tunnel", 22, "ssh -N [-i {KeyFile}] -p {Port} [{UserName}@]{Host}")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of SSH Shell entries (port 22): opens them with <c>ssh [-i {KeyFile}] -p {Port} [{UserName}@]{Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler03 : PrivateKeyConnectionHandler
+	public sealed class SshShellHandler : PrivateKeyConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler03()
+		public SshShellHandler()
 			: base(ConnectionType.SshConnection, "SSH Shell", 22, "ssh [-i {KeyFile}] -p {Port} [{UserName}@]{Host}")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Citrix Web entries (port 443): opens them with <c>url {Address}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler17 : WebConnectionHandler
+	public sealed class CitrixWebHandler : WebConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler17()
+		public CitrixWebHandler()
 			: base(ConnectionType.CitrixXenAppConnection, "Citrix Web", 443, "url {Address}")
 		{
 		}

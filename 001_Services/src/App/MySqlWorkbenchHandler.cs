@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of MySQL Workbench entries (port 3306): opens them with <c>mysql-workbench --query [{UserName}@]{Host}:{Port}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler25 : ConnectionHandler
+	public sealed class MySqlWorkbenchHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler25()
+		public MySqlWorkbenchHandler()
 			: base(ConnectionType.MySQLWorkbenchConnection, "MySQL Workbench", 3306, "mysql-workbench --query [{UserName}@]{Host}:{Port}")
 		{
 		}

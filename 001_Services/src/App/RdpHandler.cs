@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Remote Desktop (RDP) entries (port 3389): opens them with <c>xfreerdp /v:{Host}:{Port} [/u:{UserName}] [/d:{Domain}]</c>.
 	/// </summary>
-	public sealed class BuiltInHandler02 : ConnectionHandler
+	public sealed class RdpHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler02()
+		public RdpHandler()
 			: base(ConnectionType.RdpConnection, "Remote Desktop (RDP)", 3389, "xfreerdp /v:{Host}:{Port} [/u:{UserName}] [/d:{Domain}]")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of SFTP entries (port 22): opens them with <c>sftp [-i {KeyFile}] -P {Port} [{UserName}@]{Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler08 : ConnectionHandler
+	public sealed class SftpHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler08()
+		public SftpHandler()
 			: base(ConnectionType.SftpSession, "SFTP", 22, "sftp [-i {KeyFile}] -P {Port} [{UserName}@]{Host}")
 		{
 		}

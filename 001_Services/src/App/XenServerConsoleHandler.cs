@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of XenServer Console entries (port 443): opens them with <c>url https://{Host}:{Port}/</c>.
 	/// </summary>
-	public sealed class BuiltInHandler23 : ConnectionHandler
+	public sealed class XenServerConsoleHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler23()
+		public XenServerConsoleHandler()
 			: base(ConnectionType.XenCenterConnection, "XenServer Console", 443, "url https://{Host}:{Port}/")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Citrix ICA entries (port 1494): opens them with <c>wfica {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler18 : ConnectionHandler
+	public sealed class CitrixIcaHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler18()
+		public CitrixIcaHandler()
 			: base(ConnectionType.CitrixICA, "Citrix ICA", 1494, "wfica {Host}")
 		{
 		}

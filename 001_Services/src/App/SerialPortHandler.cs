@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Serial Port entries (port 9600): opens them with <c>screen {Host} {Port}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler10 : NoCredentialConnectionHandler
+	public sealed class SerialPortHandler : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler10()
+		public SerialPortHandler()
 			: base(ConnectionType.SerialConnection, "Serial Port", 9600, "screen {Host} {Port}")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of WebDAV entries (port 443): opens them with <c>url davs://{Host}:{Port}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler11 : ConnectionHandler
+	public sealed class WebDavHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler11()
+		public WebDavHandler()
 			: base(ConnectionType.WebDavSession, "WebDAV", 443, "url davs://{Host}:{Port}")
 		{
 		}

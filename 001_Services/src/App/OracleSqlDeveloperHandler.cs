@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Oracle SQL Developer entries (port 1521): opens them with <c>sqldeveloper</c>.
 	/// </summary>
-	public sealed class BuiltInHandler26 : ConnectionHandler
+	public sealed class OracleSqlDeveloperHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler26()
+		public OracleSqlDeveloperHandler()
 			: base(ConnectionType.OracleSQLDeveloperSession, "Oracle SQL Developer", 1521, "sqldeveloper")
 		{
 		}

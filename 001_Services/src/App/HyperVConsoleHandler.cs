@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Hyper-V Console entries (port 2179): opens them with <c>xfreerdp /v:{Host}:{Port} [/u:{UserName}] [/d:{Domain}]</c>.
 	/// </summary>
-	public sealed class BuiltInHandler21 : ConnectionHandler
+	public sealed class HyperVConsoleHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler21()
+		public HyperVConsoleHandler()
 			: base(ConnectionType.HyperVConsoleSession, "Hyper-V Console", 2179, "xfreerdp /v:{Host}:{Port} [/u:{UserName}] [/d:{Domain}]")
 		{
 		}

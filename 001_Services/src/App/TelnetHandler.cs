@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Telnet entries (port 23): opens them with <c>telnet {Host} {Port}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler05 : ConnectionHandler
+	public sealed class TelnetHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler05()
+		public TelnetHandler()
 			: base(ConnectionType.TelnetConnection, "Telnet", 23, "telnet {Host} {Port}")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of FTP entries (port 21): opens them with <c>url ftp://[{UserName}@]{Host}:{Port}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler07 : ConnectionHandler
+	public sealed class FtpHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler07()
+		public FtpHandler()
 			: base(ConnectionType.FtpConnection, "FTP", 21, "url ftp://[{UserName}@]{Host}:{Port}")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of VMware Console entries (port 902): opens them with <c>vmrc vmrc://[{UserName}@]{Host}:{Port}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler20 : ConnectionHandler
+	public sealed class VMwareConsoleHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler20()
+		public VMwareConsoleHandler()
 			: base(ConnectionType.VMWareConsoleSession, "VMware Console", 902, "vmrc vmrc://[{UserName}@]{Host}:{Port}")
 		{
 		}

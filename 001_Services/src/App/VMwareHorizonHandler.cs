@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of VMware Horizon entries (port 443): opens them with <c>vmware-view --serverURL={Host} [--userName={UserName}] [--domainName={Domain}]</c>.
 	/// </summary>
-	public sealed class BuiltInHandler19 : ConnectionHandler
+	public sealed class VMwareHorizonHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler19()
+		public VMwareHorizonHandler()
 			: base(ConnectionType.VmwareView, "VMware Horizon", 443, "vmware-view --serverURL={Host} [--userName={UserName}] [--domainName={Domain}]")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of AnyDesk entries (no port): opens them with <c>anydesk {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler15 : ConnectionHandler
+	public sealed class AnyDeskHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler15()
+		public AnyDeskHandler()
 			: base(ConnectionType.AnyDeskSession, "AnyDesk", 0, "anydesk {Host}")
 		{
 		}
