@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Intel AMT entries (port 16992): opens them with <c>url http://{Host}:{Port}/</c>.
 	/// </summary>
-	public sealed class BuiltInHandler48 : ConnectionHandler
+	public sealed class IntelAmtHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler48()
+		public IntelAmtHandler()
 			: base(ConnectionType.IntelAMT, "Intel AMT", 16992, "url http://{Host}:{Port}/")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Web Browser entries (no port): opens them with <c>url {Address}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler41 : WebConnectionHandler
+	public sealed class WebBrowserHandler : WebConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler41()
+		public WebBrowserHandler()
 			: base(ConnectionType.WebBrowser, "Web Browser", 0, "url {Address}")
 		{
 		}

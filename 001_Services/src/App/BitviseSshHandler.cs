@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Bitvise SSH entries (port 22): opens them with <c>BvSsh -host={Host} -port={Port} [-user={UserName}]</c>.
 	/// </summary>
-	public sealed class BuiltInHandler46 : ConnectionHandler
+	public sealed class BitviseSshHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler46()
+		public BitviseSshHandler()
 			: base(ConnectionType.BitVisorConnection, "Bitvise SSH", 22, "BvSsh -host={Host} -port={Port} [-user={UserName}]")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of PuTTY Shell entries (port 22): opens them with <c>putty -ssh [-i {KeyFile}] -P {Port} [{UserName}@]{Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler51 : PrivateKeyConnectionHandler
+	public sealed class PuttyShellHandler : PrivateKeyConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler51()
+		public PuttyShellHandler()
 			: base(ConnectionType.PuttyShell, "PuTTY Shell", 22, "putty -ssh [-i {KeyFile}] -P {Port} [{UserName}@]{Host}")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Terminal Services entries (port 3389): opens them with <c>xfreerdp /v:{Host}:{Port} [/u:{UserName}] [/d:{Domain}]</c>.
 	/// </summary>
-	public sealed class BuiltInHandler29 : ConnectionHandler
+	public sealed class TerminalServicesHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler29()
+		public TerminalServicesHandler()
 			: base(ConnectionType.TerminalServicesConnection, "Terminal Services", 3389, "xfreerdp /v:{Host}:{Port} [/u:{UserName}] [/d:{Domain}]")
 		{
 		}

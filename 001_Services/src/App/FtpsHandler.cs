@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of FTPS entries (port 990): opens them with <c>url ftps://[{UserName}@]{Host}:{Port}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler34 : ConnectionHandler
+	public sealed class FtpsHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler34()
+		public FtpsHandler()
 			: base(ConnectionType.FTPS, "FTPS", 990, "url ftps://[{UserName}@]{Host}:{Port}")
 		{
 		}

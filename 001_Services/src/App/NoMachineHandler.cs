@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of NoMachine entries (port 4000): opens them with <c>nxplayer --session {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler44 : ConnectionHandler
+	public sealed class NoMachineHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler44()
+		public NoMachineHandler()
 			: base(ConnectionType.NoMachineConnection, "NoMachine", 4000, "nxplayer --session {Host}")
 		{
 		}

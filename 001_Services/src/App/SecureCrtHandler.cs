@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of SecureCRT entries (port 22): opens them with <c>SecureCRT /SSH2 [/L {UserName}] /P {Port} {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler43 : ConnectionHandler
+	public sealed class SecureCrtHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler43()
+		public SecureCrtHandler()
 			: base(ConnectionType.SecureCrtConnection, "SecureCRT", 22, "SecureCRT /SSH2 [/L {UserName}] /P {Port} {Host}")
 		{
 		}

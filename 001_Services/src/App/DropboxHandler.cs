@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Dropbox entries (port 443): opens them with <c>url https://www.dropbox.com/home</c>.
 	/// </summary>
-	public sealed class BuiltInHandler38 : ConnectionHandler
+	public sealed class DropboxHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler38()
+		public DropboxHandler()
 			: base(ConnectionType.DropBoxSession, "Dropbox", 443, "url https://www.dropbox.com/home")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Microsoft SQL Server entries (port 1433): opens them with <c>sqlcmd -S {Host},{Port} [-U {UserName}]</c>.
 	/// </summary>
-	public sealed class BuiltInHandler27 : ConnectionHandler
+	public sealed class SqlServerHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler27()
+		public SqlServerHandler()
 			: base(ConnectionType.SQLServer, "Microsoft SQL Server", 1433, "sqlcmd -S {Host},{Port} [-U {UserName}]")
 		{
 		}

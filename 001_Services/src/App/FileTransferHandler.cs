@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of File Transfer entries (port 22): opens them with <c>url sftp://[{UserName}@]{Host}:{Port}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler33 : ConnectionHandler
+	public sealed class FileTransferHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler33()
+		public FileTransferHandler()
 			: base(ConnectionType.FileTransferConnection, "File Transfer", 22, "url sftp://[{UserName}@]{Host}:{Port}")
 		{
 		}

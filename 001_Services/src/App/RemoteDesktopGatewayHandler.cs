@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Remote Desktop Gateway entries (port 443): opens them with <c>xfreerdp /g:{Host}:{Port} [/gu:{UserName}] [/gd:{Domain}]</c>.
 	/// </summary>
-	public sealed class BuiltInHandler28 : ConnectionHandler
+	public sealed class RemoteDesktopGatewayHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler28()
+		public RemoteDesktopGatewayHandler()
 			: base(ConnectionType.RemoteDesktopGatewayConnection, "Remote Desktop Gateway", 443, "xfreerdp /g:{Host}:{Port} [/gu:{UserName}] [/gd:{Domain}]")
 		{
 		}
