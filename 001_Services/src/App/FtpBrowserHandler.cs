@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of FTP Browser entries (port 21): opens them with <c>url ftp://[{UserName}@]{Host}:{Port}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler67 : ConnectionHandler
+	public sealed class FtpBrowserHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler67()
+		public FtpBrowserHandler()
 			: base(ConnectionType.FTP, "FTP Browser", 21, "url ftp://[{UserName}@]{Host}:{Port}")
 		{
 		}

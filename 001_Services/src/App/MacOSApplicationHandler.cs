@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of macOS Application entries (no port): opens them with <c>open -a {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler68 : NoCredentialConnectionHandler
+	public sealed class MacOSApplicationHandler : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler68()
+		public MacOSApplicationHandler()
 			: base(ConnectionType.MacOSApp, "macOS Application", 0, "open -a {Host}")
 		{
 		}

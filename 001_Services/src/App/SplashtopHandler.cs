@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Splashtop entries (no port): opens them with <c>url st-business://com.splashtop.business?account={UserName}&amp;computer={Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler62 : ConnectionHandler
+	public sealed class SplashtopHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler62()
+		public SplashtopHandler()
 			: base(ConnectionType.SplAssSession, "Splashtop", 0, "url st-business://com.splashtop.business?account={UserName}&computer={Host}")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of WebDAV Folder entries (port 80): opens them with <c>url dav://{Host}:{Port}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler65 : ConnectionHandler
+	public sealed class WebDavFolderHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler65()
+		public WebDavFolderHandler()
 			: base(ConnectionType.WebDav, "WebDAV Folder", 80, "url dav://{Host}:{Port}")
 		{
 		}

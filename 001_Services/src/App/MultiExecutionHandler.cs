@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Multi-Execution entries (port 22): opens them with <c>ssh [-i {KeyFile}] -p {Port} [{UserName}@]{Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler76 : PrivateKeyConnectionHandler
+	public sealed class MultiExecutionHandler : PrivateKeyConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler76()
+		public MultiExecutionHandler()
 			: base(ConnectionType.MultiExec, "Multi-Execution", 22, "ssh [-i {KeyFile}] -p {Port} [{UserName}@]{Host}")
 		{
 		}

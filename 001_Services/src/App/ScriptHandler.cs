@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Script entries (no port): opens them with <c>sh {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler56 : NoCredentialConnectionHandler
+	public sealed class ScriptHandler : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler56()
+		public ScriptHandler()
 			: base(ConnectionType.Script, "Script", 0, "sh {Host}")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Shortcut entries (no port): opens them with <c>url {Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler72 : NoCredentialConnectionHandler
+	public sealed class ShortcutHandler : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler72()
+		public ShortcutHandler()
 			: base(ConnectionType.Shortcut, "Shortcut", 0, "url {Host}")
 		{
 		}

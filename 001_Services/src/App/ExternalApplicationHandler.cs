@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of External Application entries (no port): opens them with <c>{Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler70 : NoCredentialConnectionHandler
+	public sealed class ExternalApplicationHandler : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler70()
+		public ExternalApplicationHandler()
 			: base(ConnectionType.ExternalTool, "External Application", 0, "{Host}")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Password Manager Tracker entries (port 443): opens them with <c>url {Address}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler75 : WebConnectionHandler
+	public sealed class PasswordManagerTrackerHandler : WebConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler75()
+		public PasswordManagerTrackerHandler()
 			: base(ConnectionType.PMTrack, "Password Manager Tracker", 443, "url {Address}")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Microsoft Remote Desktop entries (port 3389): opens them with <c>xfreerdp /v:{Host}:{Port} [/u:{UserName}] [/d:{Domain}]</c>.
 	/// </summary>
-	public sealed class BuiltInHandler64 : ConnectionHandler
+	public sealed class MicrosoftRemoteDesktopHandler : ConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler64()
+		public MicrosoftRemoteDesktopHandler()
 			: base(ConnectionType.RemoteDesktop, "Microsoft Remote Desktop", 3389, "xfreerdp /v:{Host}:{Port} [/u:{UserName}] [/d:{Domain}]")
 		{
 		}

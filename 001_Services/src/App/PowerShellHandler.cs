@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of PowerShell entries (no port): opens them with <c>pwsh -NoExit</c>.
 	/// </summary>
-	public sealed class BuiltInHandler58 : NoCredentialConnectionHandler
+	public sealed class PowerShellHandler : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler58()
+		public PowerShellHandler()
 			: base(ConnectionType.Powershell, "PowerShell", 0, "pwsh -NoExit")
 		{
 		}

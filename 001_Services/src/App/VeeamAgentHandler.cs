@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Veeam Agent entries (no port): opens them with <c>veeamconfig ui</c>.
 	/// </summary>
-	public sealed class BuiltInHandler60 : NoCredentialConnectionHandler
+	public sealed class VeeamAgentHandler : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler60()
+		public VeeamAgentHandler()
 			: base(ConnectionType.VeeamAgentSession, "Veeam Agent", 0, "veeamconfig ui")
 		{
 		}

@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Terminal entries (no port): opens them with <c>xterm</c>.
 	/// </summary>
-	public sealed class BuiltInHandler69 : NoCredentialConnectionHandler
+	public sealed class TerminalHandler : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler69()
+		public TerminalHandler()
 			: base(ConnectionType.Terminal, "Terminal", 0, "xterm")
 		{
 		}

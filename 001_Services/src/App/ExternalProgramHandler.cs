@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of External Program entries (no port): opens them with <c>{Host}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler71 : NoCredentialConnectionHandler
+	public sealed class ExternalProgramHandler : NoCredentialConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler71()
+		public ExternalProgramHandler()
 			: base(ConnectionType.External, "External Program", 0, "{Host}")
 		{
 		}

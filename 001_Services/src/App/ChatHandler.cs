@@ -5,12 +5,12 @@ namespace App
 	/// <summary>
 	/// Handler of Chat entries (no port): opens them with <c>url {Address}</c>.
 	/// </summary>
-	public sealed class BuiltInHandler74 : WebConnectionHandler
+	public sealed class ChatHandler : WebConnectionHandler
 	{
 		/// <summary>
 		/// Initializes the handler.
 		/// </summary>
-		public BuiltInHandler74()
+		public ChatHandler()
 			: base(ConnectionType.Chat, "Chat", 0, "url {Address}")
 		{
 		}
