@@ -48,12 +48,20 @@ namespace App
 			{
 				return null;
 			}
-			string opener = Environment.OSVersion.Platform == PlatformID.MacOSX || RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? "open" : "xdg-open";
 			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
 			{
 				return Launch(new ProcessStartInfo(url) { UseShellExecute = true });
 			}
-			return Launch(new ProcessStartInfo(opener, QuoteArgument(url)) { UseShellExecute = false });
+			return Launch(new ProcessStartInfo(DesktopOpener, QuoteArgument(url)) { UseShellExecute = false });
+		}
+
+		/// <summary>
+		/// The program that opens a URL or document with the desktop's default program: <c>open</c> on macOS (where
+		/// the runtime reports Unix), <c>xdg-open</c> elsewhere.
+		/// </summary>
+		public static string DesktopOpener
+		{
+			get { return Environment.OSVersion.Platform == PlatformID.MacOSX || RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? "open" : "xdg-open"; }
 		}
 
 		/// <summary>

@@ -320,7 +320,7 @@ namespace App
 				{
 					return null;
 				}
-				string opener = Environment.OSVersion.Platform == PlatformID.MacOSX || System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.OSX) ? "open" : "xdg-open";
+				string opener = ClientLauncher.DesktopOpener;
 				return new ProcessStartInfo(opener, ClientLauncher.QuoteArgument(parts[1])) { UseShellExecute = false };
 			}
 			StringBuilder arguments = new StringBuilder();

@@ -358,7 +358,7 @@ namespace App
 					return;
 				try
 				{
-					string opener = Environment.OSVersion.Platform == PlatformID.MacOSX || System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.OSX) ? "open" : "xdg-open";
+					string opener = ClientLauncher.DesktopOpener;
 					Process.Start(new ProcessStartInfo(opener, "\"" + url + "\"") { UseShellExecute = false });
 				}
 				catch (Exception ex)

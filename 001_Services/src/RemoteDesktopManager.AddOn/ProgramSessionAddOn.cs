@@ -96,7 +96,7 @@ namespace RemoteDesktopManager.AddOn
 			{
 				return null;
 			}
-			string opener = Environment.OSVersion.Platform == PlatformID.MacOSX || System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.OSX) ? "open" : "xdg-open";
+			string opener = ClientLauncher.DesktopOpener;
 			return Command(opener, target);
 		}
 
