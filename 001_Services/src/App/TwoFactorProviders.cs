@@ -18,11 +18,6 @@ namespace App
 		private const int TimeStep = 30;
 
 		/// <summary>
-		/// Letters of the base-32 keys.
-		/// </summary>
-		private const string Base32Alphabet = "ABCDEFGHIJKLMNOPQRSTUVWXYZ234567";
-
-		/// <summary>
 		/// The providers.
 		/// </summary>
 		private static readonly TwoFactorOption[] AllProviders =
@@ -100,7 +95,7 @@ namespace App
 				return false;
 			}
 
-			byte[] key = DecodeBase32(info.Key);
+			byte[] key = Daldevel.Utils.PasswordGenerator.DecodeBase32(info.Key);
 			if (key == null || key.Length == 0)
 			{
 				return false;
@@ -138,39 +133,6 @@ namespace App
 				int modulo = digits == 8 ? 100000000 : 1000000;
 				return (binary % modulo).ToString(new string('0', digits), System.Globalization.CultureInfo.InvariantCulture);
 			}
-		}
-
-		/// <summary>
-		/// Decodes a base-32 key (RFC 4648, case and spaces ignored).
-		/// </summary>
-		private static byte[] DecodeBase32(string text)
-		{
-			var bytes = new System.Collections.Generic.List<byte>();
-			int buffer = 0;
-			int bits = 0;
-			foreach (char c in text.ToUpperInvariant())
-			{
-				if (c == ' ' || c == '-' || c == '=')
-				{
-					continue;
-				}
-
-				int value = Base32Alphabet.IndexOf(c);
-				if (value < 0)
-				{
-					return null;
-				}
-
-				buffer = (buffer << 5) | value;
-				bits += 5;
-				if (bits >= 8)
-				{
-					bits -= 8;
-					bytes.Add((byte)((buffer >> bits) & 0xFF));
-				}
-			}
-
-			return bytes.ToArray();
 		}
 	}
 }

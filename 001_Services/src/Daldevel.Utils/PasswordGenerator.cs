@@ -47,7 +47,12 @@ namespace Daldevel.Utils
                 Array.Reverse(counterBytes);
             }
             byte[] hash;
-            using (HMACSHA1 hmac = new HMACSHA1(Base32Decode(key ?? string.Empty)))
+            byte[] secret = DecodeBase32(key ?? string.Empty);
+            if (secret == null)
+            {
+                throw new FormatException("Invalid base32 character.");
+            }
+            using (HMACSHA1 hmac = new HMACSHA1(secret))
             {
                 hash = hmac.ComputeHash(counterBytes);
             }
@@ -61,28 +66,37 @@ namespace Daldevel.Utils
             return (binary % modulo).ToString(new string('0', digits));
         }
 
-        private static byte[] Base32Decode(string input)
+        /// <summary>
+        /// Decodes a base-32 key (RFC 4648, case and spaces ignored).
+        /// </summary>
+        public static byte[] DecodeBase32(string text)
         {
-            string s = input.TrimEnd('=').ToUpperInvariant();
-            byte[] result = new byte[s.Length * 5 / 8];
-            int buffer = 0, bits = 0, index = 0;
-            foreach (char c in s)
+            var bytes = new System.Collections.Generic.List<byte>();
+            int buffer = 0;
+            int bits = 0;
+            foreach (char c in text.ToUpperInvariant())
             {
-                int v = Base32Alphabet.IndexOf(c);
-                if (v < 0)
+                if (c == ' ' || c == '-' || c == '=')
                 {
-                    throw new FormatException("Invalid base32 character.");
+                    continue;
                 }
-                buffer = (buffer << 5) | v;
+
+                int value = Base32Alphabet.IndexOf(c);
+                if (value < 0)
+                {
+                    return null;
+                }
+
+                buffer = (buffer << 5) | value;
                 bits += 5;
                 if (bits >= 8)
                 {
                     bits -= 8;
-                    result[index++] = (byte)(buffer >> bits);
-                    buffer &= (1 << bits) - 1;
+                    bytes.Add((byte)((buffer >> bits) & 0xFF));
                 }
             }
-            return result;
+
+            return bytes.ToArray();
         }
     }
 }
