@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.Utils;
 using System.Security;
 using System.Data;
+using MySqlClientHelper = MySql.Data.MySqlClient.MySqlHelper;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -218,7 +219,7 @@ namespace App
                     var transaction = connection.BeginTransaction();
                     try
                     {
-                        ((SqlDataSource2)ds).ExecuteCommand(string.Format("ALTER USER '{1}'@'%' IDENTIFIED BY \"{0}\"", StringUtils.FromSecureString(newPassword).Replace("\\", "\\\\").Replace("\"", "\\\""), (ds.ConnectionUserName ?? string.Empty).Replace("\\", "\\\\").Replace("'", "\\'")), transaction, null, -1);
+                        ((SqlDataSource2)ds).ExecuteCommand(string.Format("ALTER USER '{1}'@'%' IDENTIFIED BY \"{0}\"", MySqlClientHelper.EscapeString(StringUtils.FromSecureString(newPassword)), MySqlClientHelper.EscapeString(ds.ConnectionUserName ?? string.Empty)), transaction, null, -1);
                         SafeExecute(transaction, StringTable.DecodeString(387552));
                         transaction.Commit();
                     }
@@ -277,7 +278,7 @@ namespace App
 
                         try
                         {
-                            i = ((SqlDataSource2)ds).ExecuteCommand(string.Format("DROP USER '{0}';", userName.Replace("\\", "\\\\").Replace("'", "\\'")), transaction, null, -1);  // don't care if we successfully remove the login
+                            i = ((SqlDataSource2)ds).ExecuteCommand(string.Format("DROP USER '{0}';", MySqlClientHelper.EscapeString(userName)), transaction, null, -1);  // don't care if we successfully remove the login
                         }
                         catch (Exception ex)
                         {
@@ -394,7 +395,7 @@ namespace App
             }
             else
             {
-                sql = string.Format(StringTable.DecodeString(389201), userName.Replace("`", "``"), password.Replace("\\", "\\\\").Replace("\"", "\\\""));
+                sql = string.Format(StringTable.DecodeString(389201), userName.Replace("`", "``"), MySqlClientHelper.EscapeString(password));
             }
 
             int res = ((SqlDataSource2)CurrentDataSource).ExecuteCommand(sql, transaction, null, -1);
@@ -402,7 +403,7 @@ namespace App
 
         private void ResetTlsOptions(IDbTransaction transaction, string database, string user, TlsOption tlsOption)
         {
-            user = user.Replace("\\\"", "\"").Replace("\\", "\\\\").Replace("'", "\\'");
+            user = MySqlClientHelper.EscapeString(user.Replace("\\\"", "\""));
             switch (tlsOption)
             {
                 case TlsOption.SSL:
