@@ -306,7 +306,8 @@ namespace App
         public static Connection LoadMyDefaultConnection(bool nullIfMissing = false)
         {
             string fileName = GetMyDefaultConnectionFilePath();
-            if (!File.Exists(fileName))
+            Connection[] connections = File.Exists(fileName) ? ObjectSerializer.DeserializeFile(fileName, typeof(Connection[])) as Connection[] : null;
+            if (connections == null || connections.Length == 0)
             {
                 if (nullIfMissing)
                 {
@@ -318,17 +319,6 @@ namespace App
                 return connection;
             }
 
-            Connection[] connections = ObjectSerializer.DeserializeFile(fileName, typeof(Connection[])) as Connection[];
-            if (connections == null)
-            {
-                return null;
-            }
-
-            if (connections.Length == 0)
-            {
-                return null;
-            }
-
             connections[0].Name = ApplicationLabels.CredentialSourceMode_MyDefault;
             return connections[0];
         }
@@ -336,7 +326,8 @@ namespace App
         public static Connection LoadMyDefaultPrivateKey(bool nullIfMissing = false)
         {
             string fileName = GetMyDefaultPrivateKeyFilePath();
-            if (!File.Exists(fileName))
+            Connection[] connections = File.Exists(fileName) ? ObjectSerializer.DeserializeFile(fileName, typeof(Connection[])) as Connection[] : null;
+            if (connections == null || connections.Length == 0)
             {
                 if (nullIfMissing)
                 {
@@ -346,17 +337,6 @@ namespace App
                 Connection connection = ConnectionService2.CreateConnection(ConnectionType.Credential, false);
                 connection.Name = ApplicationLabels.CreateMyDefaultPrivateKey_MyDefaultPrivateKey;
                 return connection;
-            }
-
-            Connection[] connections = ObjectSerializer.DeserializeFile(fileName, typeof(Connection[])) as Connection[];
-            if (connections == null)
-            {
-                return null;
-            }
-
-            if (connections.Length == 0)
-            {
-                return null;
             }
 
             connections[0].Name = ApplicationLabels.CreateMyDefaultPrivateKey_MyDefaultPrivateKey;
@@ -390,12 +370,6 @@ namespace App
         public static bool EditDefaultCredentials()
         {
             Connection connection = LoadMyDefaultConnection(false);
-            if (connection == null)
-            {
-                connection = ConnectionService2.CreateConnection(ConnectionType.Credential, false);
-                connection.Name = ApplicationLabels.CredentialSourceMode_MyDefault;
-            }
-
             if (connection.Credentials.CredentialType == CredentialResolverConnectionType.Default)
             {
                 if (string.IsNullOrEmpty(connection.Credentials.UserName))
@@ -436,12 +410,6 @@ namespace App
         public static bool EditMyDefaultPrivateKey()
         {
             Connection connection = LoadMyDefaultPrivateKey(false);
-            if (connection == null)
-            {
-                connection = ConnectionService2.CreateConnection(ConnectionType.Credential, false);
-                connection.Name = ApplicationLabels.CreateMyDefaultPrivateKey_MyDefaultPrivateKey;
-            }
-
             connection.Credentials.CredentialType = CredentialResolverConnectionType.PrivateKey;
             ConnectionEditorState state = new ConnectionEditorState();
             state.Connection = connection;
