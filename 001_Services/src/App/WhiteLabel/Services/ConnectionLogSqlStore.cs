@@ -379,7 +379,6 @@ namespace App
             if (!string.IsNullOrEmpty(logFilter.RepositoryID))
             {
                 predicates.Add("(cl.RepositoryID = @RepositoryID)");
-                parameterList.Add(DataSource.CreateParameter("@ContextID", AuditConstants.DefaultRepositoryId));
                 parameterList.Add(DataSource.CreateParameter("@RepositoryID", SqlValues.ToGuidOrNull(string.IsNullOrWhiteSpace(logFilter.RepositoryID) ? AuditConstants.DefaultRepositoryId.ToString() : logFilter.RepositoryID)));
             }
 
@@ -693,7 +692,6 @@ namespace App
             if (!DataSource.IsRDMSMode || !string.IsNullOrEmpty(filter.RepositoryID))
             {
                 predicates.Add("(ContextID = @RepositoryID)");
-                parameterList.Add(DataSource.CreateParameter("@ContextID", AuditConstants.DefaultRepositoryId));
                 object repositoryID = SqlValues.ToGuidOrNull(string.IsNullOrWhiteSpace(filter.RepositoryID) ? AuditConstants.DefaultRepositoryId.ToString() : filter.RepositoryID);
                 parameterList.Add(DataSource.CreateParameter("@RepositoryID", repositoryID));
             }
