@@ -36,8 +36,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private string fullFileName;
         private SecureString previousPassword;
         private SecureString previousUserName;
-        private bool downloadRetrying;
-        private bool uploadRetrying;
         private string server;
         private CancellationTokenSource tokenSource;
         private string userName;
@@ -927,7 +925,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return FileUtils.ReadAllText(this.FullFileName);
         }
 
-        private void DownloadSafeFileFromServer()
+        private void DownloadSafeFileFromServer(bool retried = false)
         {
             if (String.IsNullOrEmpty(this.DaldevelDriveFileUrl))
             {
@@ -952,17 +950,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 case HttpStatusCode.Forbidden:
                     {
                         this.daldevelDriveFileUrl = null;
-                        if (!this.downloadRetrying)
+                        if (!retried)
                         {
-                            this.downloadRetrying = true;
-                            try
-                            {
-                                this.DownloadSafeFileFromServer();
-                            }
-                            finally
-                            {
-                                this.downloadRetrying = false;
-                            }
+                            this.DownloadSafeFileFromServer(true);
                         }
 
                         return;
@@ -1188,7 +1178,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return false;
         }
 
-        private bool UploadSafeDataToServer(string txt)
+        private bool UploadSafeDataToServer(string txt, bool retried = false)
         {
             if (string.IsNullOrEmpty(txt))
             {
@@ -1209,18 +1199,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 var l = Logger.IsRetryable(e);
 
-                if (e.ErrorCode == StorageErrorCode.AuthenticationFailure && !this.uploadRetrying)
+                if (e.ErrorCode == StorageErrorCode.AuthenticationFailure && !retried)
                 {
                     this.daldevelDriveFileUrl = null;
-                    this.uploadRetrying = true;
-                    try
-                    {
-                        return this.UploadSafeDataToServer(txt);
-                    }
-                    finally
-                    {
-                        this.uploadRetrying = false;
-                    }
+                    return this.UploadSafeDataToServer(txt, true);
                 }
                 AppRuntime.SetOfflineMode(this, true);
                 return false;
