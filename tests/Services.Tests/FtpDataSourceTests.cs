@@ -45,8 +45,24 @@ namespace Services.Tests
 			return Guid.NewGuid().ToString("N") + ".rdm";
 		}
 
+		/// <summary>
+		/// Opens an SFTP session to the server under the name <paramref name="host"/>, answering the program's question on
+		/// its host key with <paramref name="answer"/>; a key trusted once is kept for the run.
+		/// </summary>
+		private static bool ConnectsAs(DbConnectionStringBuilder server, string host, string answer)
+		{
+			var settings = Settings(server);
+			settings.Host = host;
+			TextReader stdin = Console.In;
+			Console.SetIn(new StringReader(answer));
+			bool connected = SftpHelper.EnsureConnected(settings, null) != null;
+			Console.SetIn(stdin);
+			return connected;
+		}
+
 		private static SFTPConnectionDataSource NewSftp(DbConnectionStringBuilder server)
 		{
+			Assert.True(ConnectsAs(server, (string)server["Host"], "y\n"));
 			var dataSource = new SFTPConnectionDataSource { Name = "SFTP", Filename = NewFileName(), FtpConnection = Settings(server) };
 			dataSource.Password = (string)server["Password"];
 			return dataSource;
@@ -144,6 +160,9 @@ namespace Services.Tests
 		{
 			var server = Server("RDM_TEST_SFTP");
 			if (server == null) return;
+			Assert.False(ConnectsAs(server, "localhost", string.Empty));
+			Assert.True(ConnectsAs(server, "localhost", "y\n"));
+			Assert.True(ConnectsAs(server, (string)server["Host"], "y\n"));
 			string fingerprint = null;
 			var connected = new ManualResetEventSlim();
 			var client = new SftpClient { Host = (string)server["Host"], Port = int.Parse((string)server["Port"]), User = (string)server["User"], Password = FrameworkExtensions.ToSecureText((string)server["Password"]) };

@@ -5,7 +5,8 @@ namespace App
 	using Rebex.Net;
 
 	/// <summary>
-	/// Host key check, private key and login of the SSH connections the program opens (SSH tunnels of FTP entries).
+	/// Host key check, private key and login of the SSH connections the program opens (SSH tunnels of FTP entries, SFTP
+	/// sessions).
 	/// </summary>
 	public static class SshHelper
 	{

@@ -9,6 +9,9 @@ namespace Daldevel.Protocols
 		Allow = 0,
 
 		/// <summary>Trust the key for this connection only.</summary>
-		KeyAcceptedOnce = 1
+		KeyAcceptedOnce = 1,
+
+		/// <summary>Refuse the key: the connection is closed.</summary>
+		Reject = 2
 	}
 }

@@ -172,7 +172,7 @@ namespace App
 					Thread.Sleep(1);
 				}
 				SftpExtensions.EndConnect(sftp, asyncResult);
-				return true;
+				return sftp.State != SftpState.Disconnected && SshHelper.VerifySshRemoteHostFingerprint(connection.Host, sftp.Fingerprint.ToString());
 			}
 			catch (Exception ex)
 			{

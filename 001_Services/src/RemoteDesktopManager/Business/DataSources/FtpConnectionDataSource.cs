@@ -401,7 +401,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
 		private SshServerAuthenticationResponse _client_onAuthenticateServerCallback(object sender, SshServerAuthenticationCode code, string serverFingerprint)
 		{
-			return SshServerAuthenticationResponse.KeyAcceptedOnce;
+			return SshHelper.VerifySshRemoteHostFingerprint(this.FtpConnection.Host, serverFingerprint) ? SshServerAuthenticationResponse.KeyAcceptedOnce : SshServerAuthenticationResponse.Reject;
 		}
 
 		#endregion

@@ -442,7 +442,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private SshServerAuthenticationResponse ClientOnOnAuthenticationRequested(object sender,
             SshServerAuthenticationCode code, string info)
         {
-            return SshServerAuthenticationResponse.Allow;
+            return SshHelper.VerifySshRemoteHostFingerprint(FtpConnection.Host, info) ? SshServerAuthenticationResponse.Allow : SshServerAuthenticationResponse.Reject;
         }
 
         #endregion Ftp event
