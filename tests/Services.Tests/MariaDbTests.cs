@@ -240,6 +240,7 @@ namespace Services.Tests
 			Assert.True(ownUser.ChangePassword(user, Secure("first-pw"), Secure("second-pw"), out error));
 			Assert.Equal(string.Empty, MySqlSchemaExporter.TestConnection(asUser.ConnectionString));
 			Assert.True(ownUser.ValidateUserPassword(user, "second-pw"));
+			Assert.False(ownUser.ValidateUserPassword(user, "first-pw"));
 
 			var duplicate = new UserEntity();
 			duplicate.UserSecurity.Name = name;

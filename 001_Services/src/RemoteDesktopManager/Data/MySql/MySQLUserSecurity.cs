@@ -319,6 +319,10 @@ namespace App
             if (ds == null)
                 return false;
 
+            var userLogin = new MySql.Data.MySqlClient.MySqlConnectionStringBuilder(ds.ConnectionString) { UserID = userSecurity.UserSecurity.Name, Password = password, Pooling = false };
+            if (MySqlSchemaExporter.TestConnection(userLogin.ConnectionString) != string.Empty)
+                return false;
+
             using (var connection = ds.OpenConnection(null, false))
             {
                 CurrentDataSource.OpenConnection(connection);
