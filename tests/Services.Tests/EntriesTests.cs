@@ -285,6 +285,26 @@ namespace Services.Tests
 		}
 
 		[Fact]
+		public void SynchronizationDeletesAnEntryItsSourceNoLongerGives()
+		{
+			var dataSource = NewDataSource("synced");
+			Connection kept = NewEntry("kept", "Web"), gone = NewEntry("gone", "Web");
+			dataSource.SaveConnection(kept);
+			dataSource.SaveConnection(gone);
+			OptionManager.CurrentOption.DataSourceList.Add(dataSource);
+			OptionManager.SaveOptions(true);
+			program.Run("/enterpriseDataSourceId:" + dataSource.ID, "/sessionId:" + Guid.NewGuid());
+			var context = new SyncContext(1, DataSourceManager.CurrentDataSourceId, ConnectionIdentity.DataSourcesFileName);
+			var source = new SyncSource(NewEntry("sync", "Web"));
+			source.DeletedConnections.Add(gone);
+			context.Complete(source);
+
+			Assert.NotNull(SyncManager.StartSyncJob(context));
+
+			Assert.Equal(new[] { "kept" }, NewDataSource("synced").GetConnections().Select(c => c.Name).ToArray());
+		}
+
+		[Fact]
 		public void ConsoleOpenTemplateIsRefusedWithoutAPaidLicence()
 		{
 			var (exitCode, output) = program.Run("/openTemplate:" + Guid.NewGuid(), "/hostname:server01");

@@ -163,7 +163,7 @@ namespace App
                         {
                             if (deleted.Parent == null)
                             {
-                                ConnectionService2.SaveConnection(ConnectionService2.CurrentDataSource, deleted, ConnectionDataSourceDestination.Default);
+                                ConnectionService2.CurrentDataSource.DeleteConnection(deleted);
                             }
                             else
                             {
