@@ -159,8 +159,14 @@ namespace App
                 return false;
 
             fromBlob.StartCopyAsync(toBlob).Wait();
+            fromBlob.FetchAttributes();
+            while (fromBlob.CopyState.Status == CopyStatus.Pending)
+            {
+                System.Threading.Thread.Sleep(500);
+                fromBlob.FetchAttributes();
+            }
 
-            return true;
+            return fromBlob.CopyState.Status == CopyStatus.Success;
         }
 
         public static bool CopyDirectory(StorageAccountSettings creds, string fromContainer, string fromFileName, string toContainer, string toFileName)
