@@ -995,7 +995,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             using (IDbConnection connection = this.OpenConnection(null, false))
             {
                 connection.Open();
-                using (IDataReader a2FarmsTable = this.ExecuteReader3("SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME LIKE 'tbLogin_d%' ORDER BY TABLE_NAME DESC", connection, null))
+                using (IDataReader a2FarmsTable = this.ExecuteReader3("SELECT TABLE_NAME, 'ALTER INDEX ALL ON [' + TABLE_NAME + '] REBUILD' FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME LIKE 'tbLogin_d%' ORDER BY TABLE_NAME DESC", connection, null))
                 {
                     try
                     {
