@@ -818,7 +818,7 @@ namespace App
                 role.Groups = groupIds.Select(x => x.ToString()).ToArray();
             }
 
-            var result = ConnectionDataSource.Client.SaveRole(role, SaveRoleElement.SaveRoleAndAllPermissions);
+            var result = ConnectionDataSource.Client.SaveRole(role, saveElement);
             if (result.Result != SaveResult.Ok)
             {
                 return SaveDataRowResult.Error;
