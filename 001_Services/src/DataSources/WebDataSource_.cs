@@ -482,7 +482,7 @@ namespace App
 
 		public bool IsUserActive(Guid userId)
 		{
-			return mDataSource.Security.IsAdministrator(userId);
+			return CurrentUser2.IsUserActive(mDataSource.Security.GetUser(userId));
 		}
 
 		/// <summary>
