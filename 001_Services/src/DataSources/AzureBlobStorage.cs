@@ -159,7 +159,6 @@ namespace App
                 return false;
 
             fromBlob.StartCopyAsync(toBlob).Wait();
-            fromBlob.FetchAttributes();
             while (fromBlob.CopyState.Status == CopyStatus.Pending)
             {
                 System.Threading.Thread.Sleep(500);
