@@ -101,18 +101,24 @@ namespace Services.Tests
 		}
 
 		[Fact]
-		public void LinkedCredentialEntryGivesTheUser()
+		public void LinkedCredentialAndKeyEntriesGiveTheUserAndTheKey()
 		{
 			var credential = new Connection { Name = "ops account", ConnectionType = ConnectionType.Credential };
 			credential.Credentials.UserName = "ops";
+			var key = new Connection { Name = "ops key", ConnectionType = ConnectionType.Credential };
+			key.Credentials.CredentialType = CredentialResolverConnectionType.PrivateKey;
+			CredentialHelper.SetPrivateKey(key, new DataPrivateKey { PrivateKeyData = "KEY" });
 			Connection entry = SshEntry("log01", 2224);
 			entry.HostUserName = string.Empty;
 			entry.CredentialConnectionID = credential.ID.ToString();
-			XmlConnectionDataSource dataSource = SaveEntries(credential, entry);
+			entry.PrivateKeyConnectionID = key.ID.ToString();
+			XmlConnectionDataSource dataSource = SaveEntries(credential, key, entry);
 
 			program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
 
-			Assert.Equal(new[] { "ssh -p 2224 ops@127.0.0.1" }, RecordedCalls(1));
+			string keyFile = Path.Combine(Path.GetTempPath(), "key-" + entry.ID.ToString("N"));
+			Assert.Equal(new[] { "ssh -i " + keyFile + " -p 2224 ops@127.0.0.1" }, RecordedCalls(1));
+			Assert.Equal("KEY", File.ReadAllText(keyFile));
 		}
 
 		[Fact]

@@ -34,7 +34,7 @@ namespace App
 
 		#region Fields
 
-		private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Connection, DataPrivateKey> privateKeys = new System.Runtime.CompilerServices.ConditionalWeakTable<Connection, DataPrivateKey>();
+		private static readonly System.Collections.Concurrent.ConcurrentDictionary<Guid, DataPrivateKey> privateKeys = new System.Collections.Concurrent.ConcurrentDictionary<Guid, DataPrivateKey>();
 
 		private readonly string commandTemplate;
 		private readonly int defaultPort;
@@ -804,7 +804,7 @@ namespace App
 		public virtual DataPrivateKey GetPrivateKey(Connection connection)
 		{
 			DataPrivateKey key;
-			return connection != null && privateKeys.TryGetValue(connection, out key) ? key : null;
+			return connection != null && privateKeys.TryGetValue(connection.ID, out key) ? key : null;
 		}
 
 		/// <summary>Gives an entry the private key its session authenticates with (ignored by types without one).</summary>
@@ -814,10 +814,10 @@ namespace App
 			{
 				return;
 			}
-			privateKeys.Remove(connection);
+			privateKeys.TryRemove(connection.ID, out _);
 			if (privateKey != null)
 			{
-				privateKeys.Add(connection, privateKey);
+				privateKeys.TryAdd(connection.ID, privateKey);
 			}
 		}
 
