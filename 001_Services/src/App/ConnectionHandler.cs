@@ -862,11 +862,12 @@ namespace App
 				return string.Empty;
 			}
 			string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "key-" + connection.ID.ToString("N"));
-			System.IO.File.WriteAllText(path, key.PrivateKeyData.Replace("\r\n", "\n"));
+			System.IO.File.WriteAllText(path, string.Empty);
 			if (Environment.OSVersion.Platform == PlatformID.Unix || Environment.OSVersion.Platform == PlatformID.MacOSX)
 			{
-				ClientLauncher.Launch(new ProcessStartInfo("chmod", "600 " + ClientLauncher.QuoteArgument(path)) { UseShellExecute = false });
+				ClientLauncher.Launch(new ProcessStartInfo("chmod", "600 " + ClientLauncher.QuoteArgument(path)) { UseShellExecute = false })?.WaitForExit();
 			}
+			System.IO.File.WriteAllText(path, key.PrivateKeyData.Replace("\r\n", "\n"));
 			return path;
 		}
 
