@@ -217,11 +217,16 @@ namespace Services.Tests
 
 			var copy = existing.GeneralCloneConnection(true);
 			copy.ID = existing.ID;
-			ConnectionQueryResult result = WithInput("3\n", () => ConnectionFileIO.PrepareConnectionsForImport("Imported", new[] { copy, Entry("app02", "app02.example.com") }));
+			var database = new Connection { Name = "db01", ConnectionType = ConnectionType.Credential };
+			database.Credentials.CredentialType = CredentialResolverConnectionType.ConnectionString;
+			database.Credentials.ConnectionString = "Server=db01";
+			ConnectionQueryResult result = WithInput("3\n", () => ConnectionFileIO.PrepareConnectionsForImport("Imported", new[] { copy, Entry("app02", "app02.example.com"), database }));
 
-			Assert.Equal(2, result.AddedConnections.Length);
+			Assert.Equal(3, result.AddedConnections.Length);
 			Assert.NotEqual(existing.ID, result.AddedConnections[0].ID);
-			Assert.Equal(3, new XmlConnectionDataSource { FileName = dataSource.FileName }.GetConnections().Length);
+			Connection[] saved = new XmlConnectionDataSource { FileName = dataSource.FileName }.GetConnections();
+			Assert.Equal(4, saved.Length);
+			Assert.Equal("Server=db01", saved.Single(c => c.Name == "db01").Credentials.ConnectionString);
 		}
 
 		[Fact]

@@ -669,7 +669,7 @@ namespace App
                             }
                         }
 
-                        if (!string.IsNullOrEmpty(connection.Credentials.ClearTextConnectionString) || connection.Credentials.CredentialType == CredentialResolverConnectionType.ConnectionString)
+                        if (!string.IsNullOrEmpty(connection.Credentials.ClearTextConnectionString) && connection.Credentials.CredentialType == CredentialResolverConnectionType.ConnectionString)
                         {
                             connection.Credentials.ConnectionString = connection.Credentials.ClearTextConnectionString;
                             connection.Credentials.ClearTextConnectionString = string.Empty;
