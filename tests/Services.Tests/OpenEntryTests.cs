@@ -145,6 +145,11 @@ namespace Services.Tests
 			entry.Events.AfterConnectionTypingMacro = "ls{ENTER}";
 			XmlConnectionDataSource dataSource = SaveEntries(entry);
 			int posted = CoreGraphics.CGEvent.Posted.Length;
+			TextWriter stderr = Console.Error;
+			DebugLevel level = Daldevel.RemoteDesktopManager.Business.Logger.MinimumLevel;
+			var log = new StringWriter();
+			Console.SetError(log);
+			Daldevel.RemoteDesktopManager.Business.Logger.MinimumLevel = DebugLevel.Debug;
 
 			var (_, output) = program.Run("rdmurl://open?DataSource=" + dataSource.ID + "&Session=" + entry.ID);
 
@@ -155,8 +160,11 @@ namespace Services.Tests
 			Assert.Contains("touch after", calls);
 			for (int i = 0; i < 50 && CoreGraphics.CGEvent.Posted.Length < posted + 6; i++)
 				Thread.Sleep(100);
+			Daldevel.RemoteDesktopManager.Business.Logger.MinimumLevel = level;
+			Console.SetError(stderr);
 			var keys = CoreGraphics.CGEvent.Posted.Skip(posted).Where(e => e.KeyDown).Select(e => e.GetUnicodeString() == string.Empty ? "#" + e.VirtualKey : e.GetUnicodeString());
 			Assert.Equal(new[] { "l", "s", "#36" }, keys);
+			Assert.DoesNotContain("Key: l", output + log);
 		}
 
 		[Fact]

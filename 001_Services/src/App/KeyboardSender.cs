@@ -10,7 +10,7 @@ namespace App
 	{
 		private static void Post(VirtualKeyCode key, CGEventFlags flags, string text)
 		{
-			Logger.HandleError("Key: " + (text ?? flags + " " + key), DebugLevel.Debug, false);
+			Logger.HandleError("Key: " + (text != null ? "*" : flags + " " + key), DebugLevel.Debug, false);
 			foreach (bool keyDown in new[] { true, false })
 			{
 				CGEvent keyEvent = new CGEvent(null, (ushort)key, keyDown) { Flags = flags };
