@@ -14,7 +14,7 @@ namespace Daldevel.Protocols
         {
             this.Core.Connected = () => this.OnConnectionCompleted?.Invoke(this, EventArgs.Empty);
             this.Core.ResultSink = r => this.OnLoginSucessful?.Invoke(this, EventArgs.Empty);
-            this.Core.Settings.AuthenticateServer = (c, f) => this.OnAuthenticateServerCallback != null ? this.OnAuthenticateServerCallback(this, c, f) : SshServerAuthenticationResponse.KeyAcceptedOnce;
+            this.Core.Settings.AuthenticateServer = (c, f) => this.OnAuthenticateServerCallback != null ? this.OnAuthenticateServerCallback(this, c, f) : SshServerAuthenticationResponse.Reject;
         }
 
         /// <summary>Raised once connected and logged in.</summary>

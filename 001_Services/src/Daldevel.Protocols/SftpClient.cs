@@ -14,7 +14,7 @@ namespace Daldevel.Protocols
         {
             this.Core.Connected = () => this.OnConnect?.Invoke(this, EventArgs.Empty);
             this.Core.ResultSink = r => this.OnTransfer?.Invoke(this, EventArgs.Empty);
-            this.Core.Settings.AuthenticateServer = (c, f) => this.OnAuthenticationRequested != null ? this.OnAuthenticationRequested(this, c, f) : SshServerAuthenticationResponse.KeyAcceptedOnce;
+            this.Core.Settings.AuthenticateServer = (c, f) => this.OnAuthenticationRequested != null ? this.OnAuthenticationRequested(this, c, f) : SshServerAuthenticationResponse.Reject;
         }
 
         /// <summary>Raised once connected and authenticated.</summary>
