@@ -588,8 +588,8 @@ namespace App
         {
             var argsBuilder = new StringBuilder();
             var invariantCulture = CultureInfo.InvariantCulture;
-            uint timeoutInSeconds = Convert.ToUInt32(Math.Floor((timeout + 1000) / 1000d));
-            argsBuilder.AppendFormat(invariantCulture, " -n {0} -w {1} -i {2}", 1, timeoutInSeconds, pingOptions.Ttl);
+            uint timeoutInMilliseconds = Convert.ToUInt32(timeout);
+            argsBuilder.AppendFormat(invariantCulture, " -n {0} -w {1} -i {2}", 1, timeoutInMilliseconds, pingOptions.Ttl);
 
             if (pingOptions.DontFragment)
             {
