@@ -435,7 +435,7 @@ namespace App
                 if (LoginEmailExists(userSecurity.UserSecurity.ID.ToString(), userSecurity.UserSecurity.LoginEmail))
                 {
                     Diagnostics2.Dialogs.ShowWarning(Messages.UnableToSaveUserDuplicateLoginEmail);
-                    return SaveDataRowResult.Updated;
+                    return SaveDataRowResult.Ignored;
                 }
             }
 

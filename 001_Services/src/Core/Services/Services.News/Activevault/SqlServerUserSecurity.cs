@@ -1151,7 +1151,7 @@ namespace App
                 if (this.LoginEmailExists(user.UserSecurity.ID.ToString(), user.UserSecurity.LoginEmail))
                 {
                     Diagnostics2.Dialogs.ShowWarning(Messages.UnableToSaveUserDuplicateLoginEmail);
-                    return Daldevel.RemoteDesktopManager.SaveDataRowResult.DataSaved;
+                    return Daldevel.RemoteDesktopManager.SaveDataRowResult.NoChange;
                 }
             }
 
