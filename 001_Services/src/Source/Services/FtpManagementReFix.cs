@@ -52,7 +52,6 @@ namespace App
                 if (suppressMessages)
                 {
                     AppHost.ErrorLogger.HandleException(Messages.ConnectionLostAttemptingReestablishConnection);
-                    return ftp;
                 }
             }
 
