@@ -445,7 +445,7 @@ namespace App
 
 	    public Guid[] GetRoleIds(bool bShowDisabled = true)
 	    {
-	        return mDataSource.Security.GetUserIds();
+	        return mDataSource.Security.GetRoles().Select(r => r.ID).ToArray();
 	    }
 
 	    public bool TestConnection()
