@@ -760,7 +760,7 @@ namespace App
                         EndDateTime = @EndDate,
                         EndDateTimeUTC = @EndDateUTC,
                         EndTime = @EndTime,
-                        LogText = @Data,
+                        LoggedUserName = @Data,
                         CloseMode = @CloseMode,
                         ClosePrompt = @ClosePrompt,
                         ActiveTime = @ActiveTime
